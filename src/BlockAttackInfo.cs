@@ -1,0 +1,13 @@
+using APIDomain.Server.ConnectionPackages;
+using UnityEngine;
+
+
+public class BlockAttackInfo
+{
+	public Vector3i hitPosition;
+	public float damagePerHit;
+	/// <summary>
+	/// Starts at zero for each new attack record.
+	/// </summary>
+	public float damage = 0f;
+}

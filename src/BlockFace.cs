@@ -1,0 +1,11 @@
+/// <summary>
+/// Byte-backed faces; Top..East occupy 0-5 and None sits apart at 255.
+/// </summary>
+public enum BlockFace : byte {
+    Top, 
+    Bottom, 
+    North, 
+    West, 
+    South, 
+    East, 
+    None = 255}

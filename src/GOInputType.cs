@@ -1,0 +1,6 @@
+/// <summary>
+/// Dropdown is 0 and is the value of an unset field.
+/// </summary>
+public enum GOInputType {
+    Dropdown, 
+    Textbox}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A factory that hands out chunk game objects on request.
+/// </summary>
+public interface IChunkGameObjectCreator {
+    ChunkGameObject CreateChunkGameObject();
+}

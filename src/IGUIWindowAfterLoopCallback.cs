@@ -1,0 +1,6 @@
+/// <summary>
+/// Single hook invoked after the window loop.
+/// </summary>
+public interface IGUIWindowAfterLoopCallback {
+    void OnAfterWindowLoop();
+}

@@ -1,0 +1,7 @@
+public class NullConnection : NetConnection
+{
+	public NullConnection()
+		: base(0, 0, true)
+	{
+	}
+}

@@ -1,0 +1,7 @@
+public enum ParticleType : byte
+{
+  /// <summary>
+  /// Stored as a byte, and Dynamic is the only kind.
+  /// </summary>
+  Dynamic
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Same stage timing as TimedSwitchBlock; only the hardness differs.
+/// </summary>
+public class SlowTimedSwitchBlock : TimedSwitchBlock
+{
+    public SlowTimedSwitchBlock() { }
+
+    public override float GetHardness(WorldAccess _world, int _x, int _y, int _z) { return 3f; }
+}
