@@ -1,0 +1,10 @@
+using System;
+
+// The start: does what the player of the engine would do, building the objects that the game's scenes hold.
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        return 0;
+    }
+}
