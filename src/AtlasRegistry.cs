@@ -13,6 +13,10 @@ public class AtlasRegistry
 
 	public static AtlasRegistry[] Layers;
 
+	public static AtlasRegistry[] Meshes => Layers;
+
+	public TextureAtlas vt => TextureAtlas;
+
 	public string MeshName;
 
 	public string MeshTag;

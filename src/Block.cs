@@ -329,6 +329,8 @@ public class Block {
         return GetUvRect(_meshIndex, _side, (_vertices == null) ? Vector3.zero : _vertices[0], _blockValue);
     }
 
+    public Rect GetUvSideTextureInfo (int _meshIndex, BlockFace _side, Vector3[] _vertices, BlockValue _blockValue) => GetUvRect(_meshIndex, _side, _vertices, _blockValue);
+
     public virtual Rect GetUvRect (int _meshIndex, BlockFace _side, Vector3 _vertex, BlockValue _blockValue) {
         int textureId = GetTextureId(_blockValue, _side);
         // A missing texture instance gives an empty UV rect, not an exception.
@@ -433,6 +435,14 @@ public class Block {
     }
 
     public virtual void OnBlockRemoved (WorldAccess _world, int _x, int _y, int _z, BlockValue _blockValue) {
+    }
+
+    // The random tick around the players (clients too) runs the loaded-block hook.
+    public virtual void UpdateTickRandom (WorldAccess _world, int _x, int _y, int _z, BlockValue _blockValue) {
+        OnBlockLoaded(_world, _x, _y, _z, _blockValue);
+    }
+
+    public virtual void OnBlockLoaded (WorldAccess _world, int _x, int _y, int _z, BlockValue _blockValue) {
     }
 
     public virtual void OnNeighborBlockChanged (World world, Vector3i _myBlockPos, BlockValue _newNeighborBlockValue, BlockValue _oldNeighborBlockValue, Vector3i _blockPosThatChanged) {

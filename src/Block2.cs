@@ -23,6 +23,11 @@ public class Block2 {
     private float frictionXZ = 1f;
     private float frictionY = 1f;
     public bool IsFlammable;
+    public bool IsLiquid;
+    public bool IsPlant;
+    public int Mass;
+    public bool ឤᙃ { get { return IsLiquid; } }
+    public int ឧᙃ { get { return Mass; } }
 
     public Block2() {
     }

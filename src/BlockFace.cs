@@ -8,4 +8,5 @@ public enum BlockFace : byte {
     West, 
     South, 
     East, 
-    None = 255}
+    None = 255,
+    Sides = North, Beside = West, Fwd = South, Other = East}

@@ -63,7 +63,7 @@ public class BlockShapeBillboardDiagonal : BlockShapeBillboardAbstract
         MeshBuilder meshDescription = _meshes[(int)this.sideAll];
         // For the billboard atlas, each plane is added once with explicit UVs from the block's
         // side texture. Otherwise it is added twice with reversed winding to show from both sides.
-        if (this.sideAll == AtlasRegistry.billboardTexture) {
+        if (this.sideAll == AtlasRegistry.GrassIndex) {
         	Rect uvrect = this.block.GetUvSideTextureInfo(this.sideAll, BlockFace.Top, array, _blockValue);
         	meshDescription.AddSimpleTri(array[0], BlockShape.uvZero, array[1], BlockShape.uvRightBot, array[5], BlockShape.uvOne, array[4], BlockShape.uvLeftTop, Vector3.up, BlockShape.tngRight, uvrect, sunLight, blockLight);
         	meshDescription.AddSimpleTri(array[3], BlockShape.uvZero, array[2], BlockShape.uvRightBot, array[6], BlockShape.uvOne, array[7], BlockShape.uvLeftTop, Vector3.up, BlockShape.tngRight, uvrect, sunLight, blockLight);

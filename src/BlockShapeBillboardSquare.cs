@@ -20,10 +20,10 @@ public class BlockShapeBillboardSquare:BlockShapeBillboardAbstract
             // Each of the four heights is the midpoint of one vertical edge of the supplied
             // corners, lowered by yPosSubtract; with corners at y 0 and 1 and yPosSubtract 0 this
             // gives 0.5.
-            num = _vertices[0].y + (_vertices[3].y - _vertices[0].y) * 0.5f - BlockShapeBillboardSquare.yPosSubtract;
-            num2 = _vertices[3].y + (_vertices[7].y - _vertices[3].y) * 0.5f - BlockShapeBillboardSquare.yPosSubtract;
-            num3 = _vertices[0].y + (_vertices[4].y - _vertices[0].y) * 0.5f - BlockShapeBillboardSquare.yPosSubtract;
-            num4 = _vertices[4].y + (_vertices[7].y - _vertices[4].y) * 0.5f - BlockShapeBillboardSquare.yPosSubtract;
+            num = _vertices[0].y + (_vertices[3].y - _vertices[0].y) * 0.5f - this.yPosSubtract;
+            num2 = _vertices[3].y + (_vertices[7].y - _vertices[3].y) * 0.5f - this.yPosSubtract;
+            num3 = _vertices[0].y + (_vertices[4].y - _vertices[0].y) * 0.5f - this.yPosSubtract;
+            num4 = _vertices[4].y + (_vertices[7].y - _vertices[4].y) * 0.5f - this.yPosSubtract;
         }
         // The four edge heights are blended into one base height; every point below uses either
         // this base or the base plus one.

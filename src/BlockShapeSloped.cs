@@ -188,14 +188,12 @@ public class BlockShapeSloped : BlockShapeCube
                 boundsArr[1].max -= new Vector3(0, 0, 0.7f);
                 break;
             case 2:
-                // Raising max.x past 1 makes the boxes reach out of the cell on that side. At
-                // rotation 2 the low box ends at x = 1.3.
-                boundsArr[0].max += new Vector3(0.3f, 0.0f, 0.0f);
-                boundsArr[1].max += new Vector3(0.7f, 0.0f, 0.0f);
+                boundsArr[0].min += new Vector3(0.3f, 0.0f, 0.0f);
+                boundsArr[1].min += new Vector3(0.7f, 0.0f, 0.0f);
                 break;
             case 1:
-                boundsArr[0].max += new Vector3(0, 0, 0.3f);
-                boundsArr[1].max += new Vector3(0, 0, 0.7f);
+                boundsArr[0].min += new Vector3(0, 0, 0.3f);
+                boundsArr[1].min += new Vector3(0, 0, 0.7f);
                 break;
         }
         return boundsArr;

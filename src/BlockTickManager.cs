@@ -45,6 +45,8 @@ public class BlockTickManager
 		}
 	}
 	
+	public void AddScheduledBlockUpdate(Vector3i _pos, int _blockId, int _ticks) { ScheduleBlockTick(_pos, _blockId, _ticks); }
+
 	public void ScheduleBlockTick(Vector3i _pos, int _blockId, int _ticks)
 	{
 		// A tick is dropped unless every chunk within 8 blocks of the position is loaded.

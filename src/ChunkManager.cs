@@ -257,7 +257,7 @@ public class ChunkManager
 			this.logger.log("COPYING: " + this.lightingChunk, true);
 		}
 		int num = 0;
-		int num2 = AtlasRegistry.NumAtlases - 1;
+		int num2 = AtlasRegistry.SpareIndex - 1;
 		int num3 = 0;
 		bool flag5 = false;
 		if (this.repeatDisplayUpdate)

@@ -3,4 +3,5 @@
 /// </summary>
 public enum GOInputType {
     Dropdown, 
-    Textbox}
+    Textbox,
+    Radiolist = Dropdown}

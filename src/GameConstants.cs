@@ -144,4 +144,34 @@ public class GameConstants
     public static Vector3 SpawnOffset = new Vector3(0f, 200f, 0f);
     public static Vector3 OriginPoint = new Vector3(0f, 0f, 0f);
     public static BlockValue SeedSource = new BlockValue(1u);
+    public static bool IsOS32Bit = GameConstants.Is32Bit;
+    public static int DefaultServerPort = GameConstants.ServerPort;
+    public static int cDefaultPort = GameConstants.ServerPort;
+    public static string cCmdServer = GameConstants.DedicatedServerArgument;
+    public static string BatchModeArgument = "-batchmode";
+    public static bool IsDedicatedServer = false;
+    public static string cWebsite = "http://www.example.com";
+    public static string cWikiDownloads = "http://www.example.com/wiki/downloads";
+    public static int TicksPerSecond = 20;
+    public static int MaxBlockDamage = 15;
+    public static int BlockMaxDamage { get { return MaxBlockDamage; } }
+    public static int FullBlockDamage = 8;
+    public static bool sinkBillboards = true;
+    public static bool ᤂᙂ = true;
+    public static float ItemDropLifetime = 60f;
+    public static int ExplosionLayerMask = -1;
+    public static int CollisionMeshLayer = GameConstants.BitIndexB;
+    public static int cLayerItemMask = 1 << GameConstants.BitIndexD;
+    public static int cVoxelHitMask = -1;
+    public static Vector3 cSpawnErrorPos = new Vector3(0f, 250f, 0f);
+    public static float cWelcomeScreenDuration = 3f;
+    public static float cDeathTimeDelay = GameConstants.RespawnDelay;
+    public static float cRepositionTimeDelay = 1f;
+    public static float cBlockInteractDistance = 4f;
+    public static float cEntityInteractDistance = 4f;
+    public static Color[] TeamColors = GameConstants.PlayerTeamColors;
+    public static int MaxTeamNumber = 2;
+    public static int TeamCount = 2;
+    public static int DefaultTickets = 100;
+    public static string cGameSceneName = "SceneGame";
 }

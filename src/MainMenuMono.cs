@@ -263,7 +263,7 @@ public class MainMenuMono : MonoBehaviour, IGUIWindowMessageBoxCallback
         this.windowManager.Add(EnumNGUIWindow.ConnectToServer.ToString(), new NGuiWindowPanel(EnumNGUIWindow.ConnectToServer));
         this.windowManager.Add(EnumNGUIWindow.AccountSteam.ToString(), new NGuiWindowPanel(EnumNGUIWindow.AccountSteam));
         this.windowManager.Add(EnumNGUIWindow.Credits.ToString(), new NGuiWindowPanel(EnumNGUIWindow.Credits));
-        this.windowManager.Add(DefaultWindow.DefaultWindowId, new DefaultWindow());
+        this.windowManager.Add(DefaultWindow.WindowName, new DefaultWindow());
 
         // Despite its name, this only starts the login and marks the version check as done.
         this.pingGameServerList();

@@ -14,7 +14,7 @@ public class MobSpawnerTileEntity : TileEntity
 	
 	public override void UpdateTick(World world)
 	{
-		if (world.IsEditor || world.IsLoading)
+		if (world.IsEditor() || world.IsLoading)
 		{
 			return;
 		}

@@ -419,7 +419,7 @@ public class MonoGameOptionPanel : MonoBehaviour
 		GameModeList.items.Clear();
 		_gameModes.Clear();
 
-		for (int j=0;j<GameMode.AvailGameModes.Count;j++) {
+		for (int j=0;j<GameMode.AvailGameModes.Length;j++) {
 			GameModeList.items.Add (Localization.Localize(GameMode.AvailGameModes[j].GetName()));
 			_gameModes.Add (GameMode.AvailGameModes[j]);
 		}

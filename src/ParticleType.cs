@@ -1,7 +1,8 @@
 public enum ParticleType : byte
 {
   /// <summary>
-  /// Stored as a byte, and Dynamic is the only kind.
+  /// Stored as a byte. Dynamic is a prefab effect; possibleCustom is a named effect.
   /// </summary>
-  Dynamic
+  Dynamic,
+  possibleCustom
 }

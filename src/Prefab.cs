@@ -410,7 +410,7 @@ public class Prefab
             entityCreationData.id = Entity.InvalidEntityId;
             Entity entity = EntityFactory.CreateEntity(entityCreationData);
             // The world offset is added to the position the new entity got from its creation data.
-            entity.SetPosition(entity.serverPos + _destinationPos.ToVector3());
+            entity.SetPosition(entity.GetPosition() + _destinationPos.ToVector3());
             _world.SpawnEntityInWorld(entity, false);
             if (_entityIds != null)
             {

@@ -38,6 +38,7 @@ public class RegionFileCache : WorldChunkCache
     private string loadDirectory, saveDirectory;
     private int chunksMaxInCache;
     private volatile bool runSaveThread;
+    private Thread saveThread;
     private bool bSaveOnChunkDrop;
     
     /// <summary>
@@ -55,10 +56,10 @@ public class RegionFileCache : WorldChunkCache
         this.regionAccess.ReadDirectory(_saveDirectory, availableChunks);
         chunksMaxInCache = _maxChunksInCache;
         runSaveThread = true;
-        Thread t = ThreadMaster.Create("thread_SaveChunks", this.runSaveChunk);
+        saveThread = ThreadMaster.Create("thread_SaveChunks", this.runSaveChunk);
         // Lowest priority keeps disk writes from competing with the game threads.
-        t.Priority = System.Threading.ThreadPriority.Lowest;
-        t.Start();
+        saveThread.Priority = System.Threading.ThreadPriority.Lowest;
+        saveThread.Start();
     }
 
     /// <summary>
@@ -68,6 +69,7 @@ public class RegionFileCache : WorldChunkCache
     public void Cleanup() {
         runSaveThread = false;
         saveSignal.Set();
+        saveThread.Join();
         regionAccess.Close();
     }
 

@@ -7,12 +7,12 @@ public class SlidingBlock : StatefulBlock
 
     public SlidingBlock() { }
 
-    public override int TickDelay() { return 6; }
+    public override int GetMaxGrowthStage() { return 6; }
 
     /// <summary>
     /// Each advance bumps Meta by one and runs the matching stage; a Meta past 6 does nothing.
     /// </summary>
-    public override void AdvanceStage(WorldAccess _world, int _x, int _y, int _z, BlockValue _blockValue)
+    public override void Grow(WorldAccess _world, int _x, int _y, int _z, BlockValue _blockValue)
     {
         // The sibling acts as the empty slot the sliding block leaves behind or moves into.
         var EmptyBlock = SiblingBlockValue;
@@ -82,5 +82,5 @@ public class SlidingBlock : StatefulBlock
     }
 
 
-    public override float GetHardness(WorldAccess _world, int _x, int _y, int _z) { return 5f; }
+    public override float GetGrowthChance(WorldAccess _world, int _x, int _y, int _z) { return 5f; }
 }

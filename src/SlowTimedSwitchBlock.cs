@@ -7,5 +7,5 @@ public class SlowTimedSwitchBlock : TimedSwitchBlock
 {
     public SlowTimedSwitchBlock() { }
 
-    public override float GetHardness(WorldAccess _world, int _x, int _y, int _z) { return 3f; }
+    public override float GetGrowthChance(WorldAccess _world, int _x, int _y, int _z) { return 3f; }
 }

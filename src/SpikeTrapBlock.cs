@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class SpikeTrapBlock : ContactDamageBlock
+public class SpikeTrapBlock : DamageBlock
 {
 	public override void GetBoundsWithOffset(BlockValue _blockValue, int _x, int _y, int _z, float _distortedAddY, List<Bounds> _result)
 	{

@@ -25,10 +25,10 @@ public abstract class StatefulBlock : SoilDependentBlock
         {
             return;
         }
-        // Needs a light value of at least 9 above. damage is used as the growth stage.
+        // Needs a light value of at least 9 above. Meta is the growth stage.
         if (_world.GetBlockLightValue(_blockPos + Vector3i.up) >= 9)
         {
-            if ((int)_blockValue.damage >= this.GetMaxGrowthStage())
+            if ((int)_blockValue.Meta >= this.GetMaxGrowthStage())
             {
                 return;
             }

@@ -8,9 +8,9 @@ public class TimedSwitchBlock : StatefulBlock
 {
     public TimedSwitchBlock() { }
 
-    public override int TickDelay() { return 2; }
+    public override int GetMaxGrowthStage() { return 2; }
 
-    public override void AdvanceStage(WorldAccess _world, int _x, int _y, int _z, BlockValue _blockValue)
+    public override void Grow(WorldAccess _world, int _x, int _y, int _z, BlockValue _blockValue)
     {
         _blockValue.Meta++;
         switch (_blockValue.Meta)
@@ -29,5 +29,5 @@ public class TimedSwitchBlock : StatefulBlock
         }
     }
 
-    public override float GetHardness(WorldAccess _world, int _x, int _y, int _z) { return 5f; }
+    public override float GetGrowthChance(WorldAccess _world, int _x, int _y, int _z) { return 5f; }
 }

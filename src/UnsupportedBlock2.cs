@@ -1,4 +1,4 @@
-public class UnsupportedBlock2 : SupportBlockBase
+public class UnsupportedBlock2 : SoilDependentBlock
 {
 	public UnsupportedBlock2()
 	{
@@ -8,7 +8,7 @@ public class UnsupportedBlock2 : SupportBlockBase
 	/// <summary>
 	/// Replaceable blocks are left alone; anything else is cleared when support is checked.
 	/// </summary>
-	public override void CheckBlockSupport(WorldAccess _world, int _x, int _y, int _z, BlockValue _blockValue)
+	public override void DropIfUnsupported(WorldAccess _world, int _x, int _y, int _z, BlockValue _blockValue)
 	{
 		if (!CanBeReplaced(_world, _x, _y, _z, _blockValue))
 		{

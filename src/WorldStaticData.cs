@@ -22,31 +22,31 @@ public class WorldStaticData
 		NoiseManager.InitStatic();
 		MaterialsFromXml.CreateMaterials(new XmlFile("materials"));
 		TextureAtlasExternalModels textureAtlasExternalModels = new TextureAtlasExternalModels();
-		textureAtlasExternalModels.LoadModels(_texturesDiffuse[AtlasRegistry.IndexModels], _texturesNormal[AtlasRegistry.IndexModels]);
+		textureAtlasExternalModels.LoadModels(_texturesDiffuse[AtlasRegistry.ModelsIndex], _texturesNormal[AtlasRegistry.ModelsIndex]);
 		TextAsset obj = Resources.Load("Textures/Atlases/ta_opaquexml") as TextAsset;
 		TextureAtlasBlocks textureAtlasBlocks = new TextureAtlasBlocks();
-		textureAtlasBlocks.LoadTextureAtlas(new XmlFile(obj), _texturesDiffuse[AtlasRegistry.IndexOpaque], _texturesNormal[AtlasRegistry.IndexOpaque], _textureCracks);
+		textureAtlasBlocks.LoadTextureAtlas(new XmlFile(obj), _texturesDiffuse[AtlasRegistry.OpaqueIndex], _texturesNormal[AtlasRegistry.OpaqueIndex], _textureCracks);
 		obj = Resources.Load("Textures/Atlases/ta_waterxml") as TextAsset;
 		TextureAtlasBlocks textureAtlasBlocks2 = new TextureAtlasBlocks();
-		textureAtlasBlocks2.LoadTextureAtlas(new XmlFile(obj), _texturesDiffuse[AtlasRegistry.IndexWater], _texturesNormal[AtlasRegistry.IndexWater], _textureCracks);
+		textureAtlasBlocks2.LoadTextureAtlas(new XmlFile(obj), _texturesDiffuse[AtlasRegistry.WaterIndex], _texturesNormal[AtlasRegistry.WaterIndex], _textureCracks);
 		obj = Resources.Load("Textures/Atlases/ta_cutoutxml") as TextAsset;
 		TextureAtlasBlocks textureAtlasBlocks3 = new TextureAtlasBlocks();
-		textureAtlasBlocks3.LoadTextureAtlas(new XmlFile(obj), _texturesDiffuse[AtlasRegistry.IndexCutout], _texturesNormal[AtlasRegistry.IndexCutout], _textureCracks);
+		textureAtlasBlocks3.LoadTextureAtlas(new XmlFile(obj), _texturesDiffuse[AtlasRegistry.AlphaCutIndex], _texturesNormal[AtlasRegistry.AlphaCutIndex], _textureCracks);
 		obj = Resources.Load("Textures/Atlases/ta_grassxml") as TextAsset;
 		TextureAtlasBlocks textureAtlasBlocks4 = new TextureAtlasBlocks();
-		textureAtlasBlocks4.LoadTextureAtlas(new XmlFile(obj), _texturesDiffuse[AtlasRegistry.IndexGrass], _texturesNormal[AtlasRegistry.IndexGrass], _textureCracks);
+		textureAtlasBlocks4.LoadTextureAtlas(new XmlFile(obj), _texturesDiffuse[AtlasRegistry.GrassIndex], _texturesNormal[AtlasRegistry.GrassIndex], _textureCracks);
 		obj = Resources.Load("Textures/Atlases/ta_leavesxml") as TextAsset;
 		TextureAtlasBlocks textureAtlasBlocks5 = new TextureAtlasBlocks();
-		textureAtlasBlocks5.LoadTextureAtlas(new XmlFile(obj), _texturesDiffuse[AtlasRegistry.IndexLeaves], _texturesNormal[AtlasRegistry.IndexLeaves], _textureCracks);
+		textureAtlasBlocks5.LoadTextureAtlas(new XmlFile(obj), _texturesDiffuse[AtlasRegistry.LeavesIndex], _texturesNormal[AtlasRegistry.LeavesIndex], _textureCracks);
 		obj = Resources.Load("Textures/Atlases/ta_transparentxml") as TextAsset;
 		TextureAtlasBlocks textureAtlasBlocks6 = new TextureAtlasBlocks();
-		textureAtlasBlocks6.LoadTextureAtlas(new XmlFile(obj), _texturesDiffuse[AtlasRegistry.IndexTransparent], _texturesNormal[AtlasRegistry.IndexTransparent], _textureCracks);
+		textureAtlasBlocks6.LoadTextureAtlas(new XmlFile(obj), _texturesDiffuse[AtlasRegistry.TransparentIndex], _texturesNormal[AtlasRegistry.TransparentIndex], _textureCracks);
 		obj = Resources.Load("Textures/Atlases/ta_decalsxml") as TextAsset;
 		TextureAtlasBlocks textureAtlasBlocks7 = new TextureAtlasBlocks();
-		textureAtlasBlocks7.LoadTextureAtlas(new XmlFile(obj), _texturesDiffuse[AtlasRegistry.IndexDecals], _texturesNormal[AtlasRegistry.IndexDecals], _textureCracks);
+		textureAtlasBlocks7.LoadTextureAtlas(new XmlFile(obj), _texturesDiffuse[AtlasRegistry.DecalsIndex], _texturesNormal[AtlasRegistry.DecalsIndex], _textureCracks);
 		obj = Resources.Load("Textures/Atlases/ta_terrainxml") as TextAsset;
 		TextureAtlasBlocks textureAtlasBlocks8 = new TextureAtlasBlocks();
-		textureAtlasBlocks8.LoadTextureAtlas(new XmlFile(obj), _texturesDiffuse[AtlasRegistry.IndexTerrain], _texturesNormal[AtlasRegistry.IndexTerrain], _textureCracks);
+		textureAtlasBlocks8.LoadTextureAtlas(new XmlFile(obj), _texturesDiffuse[AtlasRegistry.TerrainIndex], _texturesNormal[AtlasRegistry.TerrainIndex], _textureCracks);
 		// This order differs from the load order above (transparent comes before the models and
 		// grass atlases), so keep it as it is unless whatever reads the registry by position is
 		// changed to match.
@@ -62,7 +62,7 @@ public class WorldStaticData
 			textureAtlasBlocks7,
 			textureAtlasBlocks8
 		};
-		AtlasRegistry.AddTextureAtlases(atlasList);
+		AtlasRegistry.CreateLayers(atlasList);
 		// Blocks must exist before items are made from them, and siblings and item late init run
 		// only after both sets are loaded.
 		Block.InitBlocks();
@@ -100,11 +100,11 @@ public class WorldStaticData
 		CraftingManager.Cleanup();
 		// Each atlas is cleaned up before the registry list is cleared, because afterwards they
 		// can no longer be reached through it.
-		foreach (AtlasRegistry registry in AtlasRegistry.list)
+		foreach (AtlasRegistry registry in AtlasRegistry.Layers)
 		{
-			registry.textureAtlas.Cleanup();
+			registry.TextureAtlas.Cleanup();
 		}
-		AtlasRegistry.ClearAll();
+		AtlasRegistry.ClearLayers();
 		EntityFactory.Cleanup();
 		bInitialized = false;
 	}

@@ -20,9 +20,9 @@ public class WorldUtils {
         // Every atlas layer gets a builder; the four non-collision layers share a second builder
         // that is built and then dropped, so only the first builder's geometry reaches the
         // collider.
-        MeshBuilder[] meshBuilderArray = new MeshBuilder[AtlasRegistry.LayerCount];
+        MeshBuilder[] meshBuilderArray = new MeshBuilder[AtlasRegistry.SpareIndex];
         for (int index = 0; index < meshBuilderArray.Length; ++index)
-            meshBuilderArray[index] = index != AtlasRegistry.NonCollisionLayer1 && index != AtlasRegistry.NonCollisionLayer2 && (index != AtlasRegistry.NonCollisionLayer3 && index != AtlasRegistry.NonCollisionLayer4) ? meshBuilder1 : meshBuilder2;
+            meshBuilderArray[index] = index != AtlasRegistry.WaterIndex && index != AtlasRegistry.GrassIndex && (index != AtlasRegistry.LeavesIndex && index != AtlasRegistry.DecalsIndex) ? meshBuilder1 : meshBuilder2;
         new ChunkMeshBuilder(_world).BuildMeshesAround(_position, _radius, meshBuilderArray, false);
         UnityEngine.Mesh mesh = new UnityEngine.Mesh();
         mesh.vertices = meshBuilder1.Vertices.ToArray();

@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using ManagedSteam;
+using UnityEngine;
+
+/// <summary>
+/// The game's scenes, as the engine's scene files would hold them: each is a method that creates
+/// the scene's objects. Components are named by type and added when the build holds them.
+/// </summary>
+public static class Scenes
+{
+    public const string SplashScene = "SceneSplash";
+    public const string MenuScene = "SceneIntro";
+
+    /// <summary>
+    /// The children of each menu window that its controller (NGuiWdw + window name) looks up. The
+    /// prefix gives the widget: btn button, lbl label, sld slider, cbx checkbox, pop popup list,
+    /// edt text input; a '/' nests.
+    /// </summary>
+    public static readonly Dictionary<EnumNGUIWindow, string[]> WindowChildren = new Dictionary<EnumNGUIWindow, string[]>
+    {
+        { EnumNGUIWindow.TitleMenu, new[] { "btnNewGame", "btnContinueGame", "btnConnectToServer", "btnCreateWorld", "btnExit", "btnCredits", "btnOptions" } },
+        { EnumNGUIWindow.AccountSteam, new[] { "btnStart", "btnExit", "btnWebsite", "lblFeedback" } },
+        { EnumNGUIWindow.CheckingVersion, new[] { "btnStart", "btnWebsite", "lblText" } },
+    };
+
+    public static void RegisterAll()
+    {
+        Player.RegisterScene(SplashScene, BuildSplash);
+        Player.RegisterScene(MenuScene, BuildMenu);
+        Player.RegisterScene(GameConstants.cGameSceneName, BuildGame);
+    }
+
+    /// <summary>The splash panel, and the objects that live through every scene.</summary>
+    public static void BuildSplash()
+    {
+        GameObject root = new GameObject("UI Root");
+        GameObject panel = Child(root, "wdwSplashScreen", "UIPanel", "NGuiPanelFade");
+        Child(panel, "lblSplash", "UILabel");
+        new GameObject("SplashScreen").AddComponent<SplashScreenScript>().wdwSplashScreen = panel.transform;
+
+        Persistent<SteamInterface>();
+        Persistent<Authenticator>();
+        Persistent<ConnectionManager>();
+        Persistent<CustomInputs>();
+        Add(new GameObject("BackgroundMusic"), "BackgroundMusicMono");
+    }
+
+    /// <summary>The menu: MainMenuMono, both window managers, one hidden panel per window, the labels.</summary>
+    public static void BuildMenu()
+    {
+        GameObject menu = new GameObject("MainMenu");
+        menu.AddComponent<GUIWindowManager>();
+        menu.AddComponent<MainMenuMono>();
+
+        GameObject root = new GameObject("UI Root");
+        root.AddComponent<NGUIWindowManager>();
+        foreach (EnumNGUIWindow w in Enum.GetValues(typeof(EnumNGUIWindow)))
+        {
+            GameObject panel = Child(root, "wdw" + w, "UIPanel");
+            string[] children;
+            if (WindowChildren.TryGetValue(w, out children))
+            {
+                foreach (string c in children)
+                    Widget(panel, c);
+                Add(panel, "NGuiWdw" + w);
+            }
+            panel.SetActive(false);
+        }
+        Child(root, "lblCopyright", "UILabel");
+        Child(root, "lblVersion", "UILabel");
+        MenuWindows.Build(root);
+    }
+
+    /// <summary>The game scene: its managers; GameManager starts the world.</summary>
+    public static void BuildGame()
+    {
+        GameObject game = new GameObject("GameManager");
+        game.AddComponent<GUIWindowManager>();
+        game.AddComponent<GameManager>();
+        new GameObject("UI Root").AddComponent<NGUIWindowManager>();
+    }
+
+    static void Persistent<T>() where T : SingletonMonoBehaviour<T>
+    {
+        new GameObject(typeof(T).Name).AddComponent<T>().IsPersistant = true;
+    }
+
+    internal static void Widget(GameObject _panel, string _path)
+    {
+        GameObject parent = _panel;
+        string[] parts = _path.Split('/');
+        for (int i = 0; i < parts.Length - 1; i++)
+        {
+            Transform t = parent.transform.Find(parts[i]);
+            parent = (t != null) ? t.gameObject : Child(parent, parts[i]);
+        }
+        string name = parts[parts.Length - 1];
+        switch (name.Substring(0, 3))
+        {
+            case "btn": Child(parent, name, "NGuiButtonOnClickHandler", name == "btnWebsite" ? "NGuiButtonWWW" : null); break;
+            case "lbl": Child(parent, name, "UILabel"); break;
+            case "sld": Child(parent, name, "UISlider"); break;
+            case "cbx": Child(parent, name, "UICheckbox"); break;
+            case "pop": Child(parent, name, "UIPopupList"); break;
+            case "edt": Child(parent, name, "UIInput"); break;
+            default: Child(parent, name); break;
+        }
+    }
+
+    internal static GameObject Child(GameObject _parent, string _name, params string[] _components)
+    {
+        GameObject go = new GameObject(_name);
+        go.transform.parent = _parent.transform;
+        foreach (string c in _components)
+            Add(go, c);
+        return go;
+    }
+
+    /// <summary>Adds the component of that type name when the build holds the type.</summary>
+    static void Add(GameObject _go, string _typeName)
+    {
+        Type t = T(_typeName);
+        if (t != null)
+            _go.AddComponent(t);
+    }
+
+    static Type T(string _typeName)
+    {
+        return _typeName == null ? null : (typeof(MainMenuMono).Assembly.GetType(_typeName) ?? typeof(GameObject).Assembly.GetType(_typeName));
+    }
+
+    /// <summary>The Steam stand-in's account is the one of the player name setting.</summary>
+    public static void SignInSteamAccount()
+    {
+        if (Steam.Instance != null)
+            Steam.Instance.Friends.SetPersonaName(GamePrefs.GetString(EnumGamePrefs.PlayerName));
+    }
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// What dealt a hit.
+/// </summary>
+public enum EnumDamageSourceType
+{
+	DamageBlock,
+	Explosion
+}

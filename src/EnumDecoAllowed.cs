@@ -1,0 +1,8 @@
+/// <summary>
+/// Whether a column can still take a decoration; a placed decoration closes its footprint.
+/// </summary>
+public enum EnumDecoAllowed
+{
+    Everything,
+    Nothing
+}

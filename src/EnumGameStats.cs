@@ -1,0 +1,8 @@
+public enum EnumGameStats
+{
+    GameState,
+    IsCheatMode,
+    IsVersionCheckDone,
+    IsShowAllPlayersOnMap,
+    TimeLimitThisRound
+}

@@ -1,0 +1,62 @@
+/// <summary>
+/// The slots an entity carries at hand (the quick-access bar of a player).
+/// </summary>
+public class Inventory
+{
+	public const int SlotCount = 8;
+
+	protected ItemStack[] slots = new ItemStack[SlotCount];
+
+	/// <summary>
+	/// The slot held in the hand.
+	/// </summary>
+	public int holdingItemIdx;
+
+	private ItemInventoryData[] slotData = new ItemInventoryData[SlotCount];
+
+	public ItemValue holdingItemItemValue => slots[holdingItemIdx].itemValue;
+
+	public ItemClass holdingItem => ItemClass.list[holdingItemItemValue.type];
+
+	/// <summary>
+	/// The held item's data, made anew when the slot's item changed.
+	/// </summary>
+	public ItemInventoryData holdingItemData
+	{
+		get
+		{
+			ItemInventoryData data = slotData[holdingItemIdx];
+			if (data == null || data.item != holdingItem)
+			{
+				data = slotData[holdingItemIdx] = new ItemInventoryData(holdingItem, slots[holdingItemIdx]);
+			}
+			data.itemStack = slots[holdingItemIdx];
+			return data;
+		}
+	}
+
+	/// <summary>
+	/// Onto the first stack that takes the whole count, else into the first empty slot; false when
+	/// neither is there.
+	/// </summary>
+	public bool AddItem(ItemStack _itemStack)
+	{
+		for (int i = 0; i < slots.Length; i++)
+		{
+			if (slots[i].CanStackWith(_itemStack))
+			{
+				slots[i].count += _itemStack.count;
+				return true;
+			}
+		}
+		for (int i = 0; i < slots.Length; i++)
+		{
+			if (slots[i].IsEmpty())
+			{
+				slots[i] = _itemStack;
+				return true;
+			}
+		}
+		return false;
+	}
+}

@@ -1,0 +1,305 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The running world: its chunks (through the chunk cache), entities, clock and seed.
+/// </summary>
+public class World : WorldAccess, IChunkAccess, IBlockAccess
+{
+    public WorldChunkCache ChunkCache;
+    public IChunkProvider ChunkProvider;
+    public ulong worldTime;
+    public int Seed;
+    public bool isRemote;
+    public bool isEditor;
+    public bool IsLoading;
+    public int LevelBlockYDim = WorldAccess.ChunkBlockYDim;
+    /// <summary>
+    /// Chunk bounds of a finite world (x and y hold chunk x and z), both inclusive; zero for an
+    /// endless one.
+    /// </summary>
+    public Vector2i ChunkMinPos;
+    public Vector2i ChunkMaxPos;
+
+    public Dictionary<int, Entity> Entities = new Dictionary<int, Entity>();
+    public DictionaryList<int, EntityPlayer> Players = new DictionaryList<int, EntityPlayer>();
+    public EntityPlayer localPlayer;
+    public int localPlayerId = Entity.InvalidEntityId;
+
+    private GameManager gameManager;
+    private BlockTickManager blockTickManager;
+    private System.Random rand = new System.Random();
+
+    public World(GameManager _gameManager, EntityPlayer _localPlayer, WorldChunkCache _chunkCache, IChunkProvider _chunkProvider, bool _bEditor)
+    {
+        gameManager = _gameManager;
+        localPlayer = _localPlayer;
+        ChunkCache = _chunkCache;
+        ChunkProvider = _chunkProvider;
+        isEditor = _bEditor;
+        blockTickManager = new BlockTickManager(this);
+    }
+
+    public ref ulong ᡧᙃ => ref worldTime;
+    public ref Vector2i ᡳᙃ => ref ChunkMinPos;
+    public ref Vector2i ᡀᙃ => ref ChunkMaxPos;
+    public ref Vector2i ᡣᙃ => ref ChunkMinPos;
+    public ref Vector2i ᡢᙃ => ref ChunkMaxPos;
+    public DictionaryList<int, EntityPlayer> ᡡᙃ { get { return Players; } }
+
+    public static Vector3i WorldToBlockPos(Vector3 _pos)
+    {
+        return new Vector3i(Mathf.FloorToInt(_pos.x), Mathf.FloorToInt(_pos.y), Mathf.FloorToInt(_pos.z));
+    }
+
+    public static Vector3i worldToBlockPos(Vector3 _pos) => WorldToBlockPos(_pos);
+
+    public static Vector3i ᡑᙂ(Vector3 _pos) => WorldToBlockPos(_pos);
+
+    /// <summary>
+    /// The chunk coordinate of a block coordinate (floored, so -1 is in chunk -1).
+    /// </summary>
+    public static int toChunkXZ(int _v)
+    {
+        return _v >> WorldAccess.ChunkBlockXPow;
+    }
+
+    public static int ᡏᙂ(int _v) => toChunkXZ(_v);
+
+    /// <summary>
+    /// The coordinate inside its chunk of a block coordinate.
+    /// </summary>
+    public static int toBlockXZ(int _v)
+    {
+        return _v & WorldAccess.ChunkBlockXMask;
+    }
+
+    public static int ToBlockXZ(int _v) => toBlockXZ(_v);
+
+    public static int ᡍᙂ(int _v) => toBlockXZ(_v);
+
+    public static int ToBlockY(int _v)
+    {
+        return _v & WorldAccess.ChunkBlockYDimM1;
+    }
+
+    public static int ᡎᙂ(int _v) => ToBlockY(_v);
+
+    /// <summary>
+    /// The bottom centre of a block.
+    /// </summary>
+    public static Vector3 blockToTransformPos(Vector3i _pos)
+    {
+        return new Vector3(_pos.x + 0.5f, _pos.y, _pos.z + 0.5f);
+    }
+
+    public override bool IsRemote() => isRemote;
+
+    public override bool IsEditor() => isEditor;
+
+    public override System.Random GetRand() => rand;
+
+    public void SetSeed(int _seed)
+    {
+        Seed = _seed;
+        rand = new System.Random(_seed);
+    }
+
+    public override GameManager GetGameManager() => gameManager;
+
+    public override BlockTickManager GetWBT() => blockTickManager;
+
+    public Chunk GetChunk(int _chunkX, int _chunkY, int _chunkZ)
+    {
+        return ChunkCache.GetChunkSync(WorldChunkCache.makeKey(_chunkX, _chunkZ));
+    }
+
+    public Chunk GetChunk(int _chunkX, int _chunkZ)
+    {
+        return ChunkCache.GetChunkSync(WorldChunkCache.makeKey(_chunkX, _chunkZ));
+    }
+
+    public override Chunk GetChunkFromWorldPos(int _x, int _y, int _z)
+    {
+        return GetChunk(toChunkXZ(_x), toChunkXZ(_z));
+    }
+
+    public Chunk GetChunkFromWorldPos(Vector3i _pos)
+    {
+        return GetChunkFromWorldPos(_pos.x, _pos.y, _pos.z);
+    }
+
+    /// <summary>
+    /// Fills the eight chunks around _chunk, null where one is not loaded.
+    /// </summary>
+    public void GetNeighborChunks(Chunk _chunk, Chunk[] _neighbours)
+    {
+        int i = 0;
+        for (int dx = -1; dx <= 1; dx++)
+        {
+            for (int dz = -1; dz <= 1; dz++)
+            {
+                if (dx != 0 || dz != 0)
+                    _neighbours[i++] = GetChunk(_chunk.X + dx, _chunk.Z + dz);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Every chunk touching the block box is loaded.
+    /// </summary>
+    public bool IsChunkAreaLoaded(int _minX, int _minY, int _minZ, int _maxX, int _maxY, int _maxZ)
+    {
+        for (int cx = toChunkXZ(_minX); cx <= toChunkXZ(_maxX); cx++)
+        {
+            for (int cz = toChunkXZ(_minZ); cz <= toChunkXZ(_maxZ); cz++)
+            {
+                if (GetChunk(cx, cz) == null)
+                    return false;
+            }
+        }
+        return true;
+    }
+
+    public override BlockValue GetBlock(int _x, int _y, int _z)
+    {
+        if (_y < 0 || _y >= WorldAccess.ChunkBlockYDim)
+            return BlockValue.Air;
+        Chunk c = GetChunkFromWorldPos(_x, _y, _z);
+        return c == null ? BlockValue.Air : c.GetBlock(toBlockXZ(_x), _y, toBlockXZ(_z));
+    }
+
+    public void SetBlock(Vector3i _pos, BlockValue _bv)
+    {
+        SetBlock(_pos, _bv, true, true);
+    }
+
+    /// <summary>
+    /// Sets the block in its chunk; with _bNotify the old block is told it was removed, the new one
+    /// that it was added (or its value changed) and the six neighbours of the change. The chunk and
+    /// neighbours on its edge are rebuilt, and with _updateLight relit.
+    /// </summary>
+    public void SetBlock(Vector3i _pos, BlockValue _bv, bool _updateLight, bool _bNotify)
+    {
+        Chunk c = GetChunkFromWorldPos(_pos);
+        if (c == null || _pos.y < 0 || _pos.y >= WorldAccess.ChunkBlockYDim)
+            return;
+        int x = toBlockXZ(_pos.x), z = toBlockXZ(_pos.z);
+        BlockValue old = c.GetBlock(x, _pos.y, z);
+        c.SetBlock(this, x, _pos.y, z, _bv);
+        c.NeedsRegeneration = true;
+        if (_updateLight)
+            c.NeedsLightCalculation = true;
+        foreach (Vector3i dir in Vector3i.AllDirections)
+        {
+            Chunk n = GetChunkFromWorldPos(_pos + dir);
+            if (n != null && n != c)
+                n.NeedsRegeneration = true;
+        }
+        if (!_bNotify || Block.Blocks == null)
+            return;
+        if (old.type != _bv.type)
+        {
+            Block.Blocks[old.type].OnBlockRemoved(this, _pos.x, _pos.y, _pos.z, old);
+            Block.Blocks[_bv.type].OnBlockAdded(this, _pos, _bv);
+        }
+        else
+        {
+            Block.Blocks[_bv.type].OnBlockValueChanged(this, _pos.x, _pos.y, _pos.z, old, _bv);
+        }
+        foreach (Vector3i dir in Vector3i.AllDirections)
+        {
+            Vector3i npos = _pos + dir;
+            BlockValue nbv = GetBlock(npos);
+            if (nbv.type != 0)
+                Block.Blocks[nbv.type].OnNeighborBlockChanged(this, npos, _bv, old, _pos);
+        }
+    }
+
+    /// <summary>
+    /// A block change that the game sends to every client; without a game it is set here only.
+    /// </summary>
+    public override void SetBlockRPC(Vector3i _pos, BlockValue _bv)
+    {
+        if (gameManager != null)
+            gameManager.SetBlocksRPC(new List<BlockPosType> { new BlockPosType(_pos, _bv, true) });
+        else
+            SetBlock(_pos, _bv);
+    }
+
+    public override void AddFallingBlock(int _x, int _y, int _z, bool _bFromGravity)
+    {
+        BlockValue bv = GetBlock(_x, _y, _z);
+        int y = _y;
+        while (y > 0 && GetBlock(_x, y - 1, _z).type == 0)
+            y--;
+        if (y == _y)
+            return;
+        SetBlockRPC(new Vector3i(_x, _y, _z), BlockValue.Air);
+        SetBlockRPC(new Vector3i(_x, y, _z), bv);
+    }
+
+    /// <summary>
+    /// The smoothing offsets of the eight corners of the block, as the chunk meshes draw them.
+    /// </summary>
+    public void GetDisplacedBlock(Vector3i _pos, Vector3[] _displacement)
+    {
+        System.Array.Clear(_displacement, 0, _displacement.Length);
+        Chunk c = GetChunkFromWorldPos(_pos);
+        ChunkCacheNeighborChunks nc = new ChunkCacheNeighborChunks(this);
+        if (!GameConstants.ᤂᙂ || c == null || !nc.Init(c))
+            return;
+        ChunkCacheNeighborBlocks nb = new ChunkCacheNeighborBlocks();
+        nb.Init(nc, toBlockXZ(_pos.x), toBlockXZ(_pos.z));
+        for (int i = 0; i < _displacement.Length; i++)
+            _displacement[i] = VertexOffsetHelper.afo(nb, _pos.ToVector3(), BlockShapeCube.Cube[i]);
+    }
+
+    public TileEntity GetTileEntity(Vector3i _pos)
+    {
+        Chunk c = GetChunkFromWorldPos(_pos);
+        return c == null ? null : c.GetTileEntity(new Vector3i(toBlockXZ(_pos.x), _pos.y, toBlockXZ(_pos.z)));
+    }
+
+    public override Entity GetEntity(int _entityId)
+    {
+        Entity e;
+        lock (Entities)
+            return Entities.TryGetValue(_entityId, out e) ? e : null;
+    }
+
+    public EntityPlayer GetLocalPlayer()
+    {
+        return localPlayer;
+    }
+
+    /// <summary>
+    /// Adds the entity under its id, giving it the next free id first if it has none.
+    /// </summary>
+    public void SpawnEntityInWorld(Entity _entity, bool _bFromNetwork)
+    {
+        if (_entity.entityId == Entity.InvalidEntityId)
+            _entity.entityId = EntityFactory.nextEntityID++;
+        _entity.world = this;
+        lock (Entities)
+            Entities[_entity.entityId] = _entity;
+        EntityPlayer player = _entity as EntityPlayer;
+        if (player != null)
+            Players.Add(_entity.entityId, player);
+    }
+
+    public void RemoveEntity(int _entityId)
+    {
+        Entity e;
+        lock (Entities)
+        {
+            if (!Entities.TryGetValue(_entityId, out e))
+                return;
+            Entities.Remove(_entityId);
+        }
+        Players.Remove(_entityId);
+        if (e != null)
+            UnityEngine.Object.Destroy(e.gameObject);
+    }
+}
