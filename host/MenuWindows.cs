@@ -48,6 +48,8 @@ public static class MenuWindows
         GameObject cont = Window<NGuiWdwContinueGame>(_root, EnumNGUIWindow.ContinueGame, "btnStart", "btnBack", "btnDelete", "pnlConfirm/btnConfirm", "pnlConfirm/btnCancel");
         cont.transform.Find("pnlConfirm").gameObject.SetActive(false);
         OptionsPanel(cont, false, row, levelItem, saveItem);
+
+        ServerBrowserWindow.Build(_root);
     }
 
     /// <summary>The window's panel with its widgets and its controller.</summary>

@@ -43,7 +43,7 @@ public static class Scenes
         Persistent<Authenticator>();
         Persistent<ConnectionManager>();
         Persistent<CustomInputs>();
-        Add(new GameObject("BackgroundMusic"), "BackgroundMusicMono");
+        Persistent<BackgroundMusicMono>();
     }
 
     /// <summary>The menu: MainMenuMono, both window managers, one hidden panel per window, the labels.</summary>
@@ -79,6 +79,36 @@ public static class Scenes
         game.AddComponent<GUIWindowManager>();
         game.AddComponent<GameManager>();
         new GameObject("UI Root").AddComponent<NGUIWindowManager>();
+        // The sky, sun and moon, border box and border planes that WorldGameObject finds and
+        // WorldEnvironment moves and colours; its planes are copies of a drawn plane.
+        GameObject sunAndMoon = new GameObject("SunAndMoon");
+        Drawn(sunAndMoon, "PlaneMoon");
+        Drawn(sunAndMoon, "PlaneSun");
+        GameObject lights = new GameObject("SunAndMoonLight");
+        Child(lights, "LightSun", "UnityEngine.Light");
+        Child(lights, "LightMoon", "UnityEngine.Light");
+        GameObject sky = new GameObject("Sky");
+        Drawn(sky, "Clouds");
+        Drawn(sky, "Horizon");
+        Add(Drawn(null, "BorderCube"), "RenderCube");
+        new GameObject("BorderPlanes");
+        Type wgoType = T("WorldGameObject");
+        if (wgoType == null)
+            return;
+        Component wgo = game.AddComponent(wgoType);
+        Transform plane = Drawn(null, "Plane").transform;
+        foreach (string f in new[] { "prefabWorldPlane", "prefabSkyPlane" })
+            wgoType.GetField(f).SetValue(wgo, plane);
+        foreach (string f in new[] { "materialWaterPlane", "materialGroundPlane" })
+            wgoType.GetField(f).SetValue(wgo, new Material(Shader.Find("Diffuse")));
+    }
+
+    static GameObject Drawn(GameObject _parent, string _name)
+    {
+        GameObject go = _parent == null ? new GameObject(_name) : Child(_parent, _name);
+        go.AddComponent<MeshFilter>();
+        go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse"));
+        return go;
     }
 
     static void Persistent<T>() where T : SingletonMonoBehaviour<T>

@@ -31,10 +31,4 @@ public class BiomeLayer
     {
         get { return m_ResourceProbsSum.Count == 0 ? 0f : m_ResourceProbsSum[m_ResourceProbsSum.Count - 1]; }
     }
-
-    public void AddResource(BlockValue _block, float _prob)
-    {
-        m_ResourceProbsSum.Add(TotalResourceProb + _prob);
-        m_Resources.Add(new LayerBlock(_block));
-    }
 }

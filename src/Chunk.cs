@@ -55,7 +55,7 @@ public class Chunk : IMemoryPoolableObject
     public volatile bool CSLightingStatus;
     public volatile bool CSLightRegenerationStatus;
     /// <summary>
-    /// Set once the meshes have been rebuilt from the blocks.
+    /// Set once the meshes have been rebuilt from the blocks, cleared with them.
     /// </summary>
     public volatile bool ᣚᙂ;
 
@@ -65,9 +65,12 @@ public class Chunk : IMemoryPoolableObject
     public bool ᣙᙂ { get { return NeedsLightCalculation; } set { NeedsLightCalculation = value; } }
     public bool needsSaving { get { return NeedsSaving; } set { NeedsSaving = value; } }
 
+    /// <summary>
+    /// Its meshes are built and can be shown.
+    /// </summary>
     public bool IsAvailable
     {
-        get { return !IsLocked && !IsDisposed && !NeedsDecoration && !CSLightingStatus && !CSLightRegenerationStatus && !CSCopyingStatus; }
+        get { return ᣚᙂ && !IsDisposed; }
     }
 
     private ChunkBlockStore[] layers = new ChunkBlockStore[WorldAccess.ChunkBlockYDim];
@@ -381,6 +384,7 @@ public class Chunk : IMemoryPoolableObject
     {
         foreach (MeshBuilder m in GetMeshes())
             m.ConditionalClear();
+        ᣚᙂ = false;
     }
 
     public int GetTris()
@@ -402,6 +406,19 @@ public class Chunk : IMemoryPoolableObject
         TileEntity te;
         lock (tileEntities)
             return tileEntities.TryGetValue(_localPos, out te) ? te : null;
+    }
+
+    public TileEntity GetTileEntity(int _entityId)
+    {
+        lock (tileEntities)
+        {
+            foreach (TileEntity te in tileEntities.Values)
+            {
+                if (te.entityId == _entityId)
+                    return te;
+            }
+        }
+        return null;
     }
 
     public void RemoveTileEntityAt<T>(World _world, Vector3i _localPos) where T : TileEntity

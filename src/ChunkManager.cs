@@ -140,7 +140,7 @@ public class ChunkManager
 						bool flag = !observedEntity.chunksAround.hashSet.Contains(item);
 						if (flag)
 						{
-							this.chunkRequestQueue.Add(new NetPackageRemoveChunk(item));
+							this.chunkRequestQueue.Add(new ChunkRemovePacket(item));
 							this.chunkKeyRemoveList.Add(item);
 						}
 					}
@@ -165,7 +165,7 @@ public class ChunkManager
 						bool flag4 = chunk != null && !chunk.NeedsDecoration;
 						if (flag4)
 						{
-							this.chunkRequestQueue.Add(new NetPackageChunk(chunk));
+							this.chunkRequestQueue.Add(new ChunkPacket(chunk));
 							observedEntity.chunksLoaded.Add(num);
 						}
 					}
@@ -657,9 +657,9 @@ public class ChunkManager
 			{
 				this.observedEntities[k].chunksAround.Clear();
 			}
-			// l goes up to 17, so this reads consecutiveChunkRings[17]. Only entities with
-			// viewDim+1 >= l take part in ring l, so each entity covers rings 0..viewDim+1.
-			for (int l = 0; l <= 17; l++)
+			// Only entities with viewDim+1 >= l take part in ring l, so each entity covers rings
+			// 0..viewDim+1.
+			for (int l = 0; l < this.consecutiveChunkRings.Length; l++)
 			{
 				for (int m = 0; m < this.observedEntities.Count; m++)
 				{
@@ -921,6 +921,8 @@ public class ChunkManager
 	{
 		return this.chunkGameObjectByKey.Values;
 	}
+
+	public ICollection ᣰ() => GetDisplayedGameObjects();
 
 	public ICollection GetUnusedGameObjects()
 	{

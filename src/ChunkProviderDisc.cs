@@ -21,6 +21,8 @@ public class ChunkProviderDisc : IChunkProvider
     private IWorldDecorator worldDecorator;
     private bool bDecorationsEnabled = true;
     private object generateLock = new object();
+    public int ChunksLoaded;
+    public int ChunksGenerated;
 
     public ChunkProviderDisc(WorldFileHeader _header, string _levelName, string _gameName)
     {
@@ -88,9 +90,15 @@ public class ChunkProviderDisc : IChunkProvider
             return;
         Chunk chunk = regionCache.GetChunk(key);
         if (chunk != null)
+        {
             regionCache.RemoveChunk(key);
+            ChunksLoaded++;
+        }
         else
+        {
             chunk = GenerateChunk(_x, _z);
+            ChunksGenerated++;
+        }
         lock (world.ChunkCache.GetSyncRoot())
         {
             if (!world.ChunkCache.ContainsChunk(key))

@@ -21,4 +21,24 @@ public class DamageInfo : DamageSource
 		hitPosition = _hitPosition;
 		knockback = _knockback;
 	}
+
+	public override string GetBodyPartName()
+	{
+		return bodyPartName;
+	}
+
+	public override Vector3 GetHitPosition()
+	{
+		return hitPosition;
+	}
+
+	public override Vector2 GetKnockback()
+	{
+		return knockback;
+	}
+
+	public override int GetEntityId()
+	{
+		return sourceEntityId;
+	}
 }

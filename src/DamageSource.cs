@@ -32,6 +32,47 @@ public class DamageSource
 		bIgnoreArmor = _bIgnoreArmor;
 	}
 
+	protected bool bIgnoreConsecutiveDamages;
+
+	public EnumDamageSourceType GetName() => GetDamageType();
+
+	public Vector3 GetSourcePosition() => GetDirection();
+
+	public string GetSourceName() => GetBodyPartName();
+
+	public virtual Vector2 GetKnockback()
+	{
+		return Vector2.zero;
+	}
+
+	public bool IsIgnoreConsecutiveDamages()
+	{
+		return bIgnoreConsecutiveDamages;
+	}
+
+	public void SetIgnoreConsecutiveDamages(bool _b)
+	{
+		bIgnoreConsecutiveDamages = _b;
+	}
+
+	public virtual string GetBodyPartName()
+	{
+		return null;
+	}
+
+	public virtual Vector3 GetHitPosition()
+	{
+		return Vector3.zero;
+	}
+
+	/// <summary>
+	/// The entity that dealt the hit, or -1.
+	/// </summary>
+	public virtual int GetEntityId()
+	{
+		return -1;
+	}
+
 	public bool IsIgnoreArmor()
 	{
 		return bIgnoreArmor;

@@ -8,6 +8,7 @@ public class Entity : MonoBehaviour
     public const int InvalidEntityId = -1;
     public static int InvalidId { get { return InvalidEntityId; } }
     public static int ᙯᙃ { get { return InvalidEntityId; } }
+    public const int DefaultHealth = 100;
 
     public int entityId = InvalidEntityId;
     public int entityClass;
@@ -15,13 +16,33 @@ public class Entity : MonoBehaviour
     public Vector3 position;
     public float width = 1f;
     public float depth = 1f;
+    public float height = 1.8f;
+    public Bounds boundingBox;
+    public float rotationYaw;
+    public float rotationPitch;
+    public bool onGround;
+    public bool isEntityRemote;
+    public int lerpTicks;
 
     public int EntityId { get { return entityId; } set { entityId = value; } }
     public ref int jn => ref entityId;
+    public ref Vector3 ᣧᙂ => ref position;
+    public ref Vector3 Position => ref position;
+    public ref Bounds ᙧᙃ => ref boundingBox;
 
     public Vector3 motion;
     public ref Vector3 Motion => ref motion;
     public float MoveSpeed;
+
+    // The move the editor gives an entity that stands still otherwise: a heading and a code.
+    public bool IsMoving;
+    public Vector3 moveVec;
+    public float moveYaw;
+    public int MotionCode;
+
+    private Vector3 lerpPos;
+    private float lerpYaw, lerpPitch;
+    private bool markedToUnload;
 
     /// <summary>
     /// True when the hit took effect; a plain entity takes none.
@@ -46,6 +67,14 @@ public class Entity : MonoBehaviour
     // Mass in kg; a block under an entity gives way below a tenth of it in stability.
     public float weight = 70f;
 
+    /// <summary>
+    /// The entity is kept in its level's entities.xml; players are saved with their own data.
+    /// </summary>
+    public virtual bool IsSavedToFile()
+    {
+        return !(this is EntityPlayer);
+    }
+
     public virtual float GetWeight()
     {
         return weight;
@@ -61,7 +90,14 @@ public class Entity : MonoBehaviour
         return (position - _pos).sqrMagnitude;
     }
 
+    public float GetDistanceSq(Entity _other)
+    {
+        return GetDistanceSq(_other.position);
+    }
+
     public float ke(Vector3 _pos) => GetDistanceSq(_pos);
+
+    public float ke(Entity _other) => GetDistanceSq(_other.position);
 
     /// <summary>
     /// A noise was made near the entity; creatures that hear override this.
@@ -75,9 +111,105 @@ public class Entity : MonoBehaviour
         return position;
     }
 
+    /// <summary>
+    /// Moves the entity, its object and its box (feet at the bottom centre).
+    /// </summary>
     public virtual void SetPosition(Vector3 _pos)
     {
         position = _pos;
         transform.position = _pos;
+        boundingBox = new Bounds(_pos + new Vector3(0f, height / 2f, 0f), new Vector3(width, height, depth));
+    }
+
+    public void SetRotation(float _yaw, float _pitch)
+    {
+        rotationYaw = _yaw;
+        rotationPitch = _pitch;
+        transform.rotation = Quaternion.Euler(_pitch, _yaw, 0f);
+    }
+
+    public void SetLastTickPos(Vector3 _pos)
+    {
+        lerpPos = _pos;
+        lerpTicks = 0;
+    }
+
+    /// <summary>
+    /// A position and rotation from the network, reached over _ticks ticks.
+    /// </summary>
+    public void SetLerpTarget(Vector3 _pos, float _pitch, float _yaw, int _ticks)
+    {
+        lerpPos = _pos;
+        lerpPitch = _pitch;
+        lerpYaw = _yaw;
+        lerpTicks = _ticks;
+    }
+
+    public void SetPosAndRotFromNetwork(Vector3 _pos, float _yaw, float _pitch, int _ticks)
+    {
+        SetLerpTarget(_pos, _pitch, _yaw, _ticks);
+    }
+
+    public void SetRotFromNetwork(float _yaw, float _pitch, int _ticks)
+    {
+        SetLerpTarget(lerpTicks > 0 ? lerpPos : position, _pitch, _yaw, _ticks);
+    }
+
+    /// <summary>
+    /// One step of the way to the network's position and rotation.
+    /// </summary>
+    protected void updateLerp()
+    {
+        if (lerpTicks <= 0)
+            return;
+        float f = 1f / lerpTicks--;
+        SetPosition(position + (lerpPos - position) * f);
+        SetRotation(rotationYaw + Mathf.DeltaAngle(rotationYaw, lerpYaw) * f, rotationPitch + (lerpPitch - rotationPitch) * f);
+    }
+
+    /// <summary>
+    /// True for an entity that a client steers (a player).
+    /// </summary>
+    public virtual bool IsClientControlled()
+    {
+        return false;
+    }
+
+    /// <summary>
+    /// The editor's move: a heading and a motion code (0 stands).
+    /// </summary>
+    public void SetMoveYaw(float _yaw, int _motionCode)
+    {
+        moveYaw = _yaw;
+        MotionCode = _motionCode;
+        IsMoving = _motionCode != 0;
+        moveVec = Quaternion.Euler(0f, _yaw, 0f) * Vector3.forward;
+        SetRotation(_yaw, rotationPitch);
+    }
+
+    /// <summary>
+    /// The entity leaves the world at its next update.
+    /// </summary>
+    public void MarkToUnload()
+    {
+        markedToUnload = true;
+    }
+
+    public bool IsMarkedForUnload()
+    {
+        return markedToUnload;
+    }
+
+    /// <summary>
+    /// One tick of the entity, run by the world.
+    /// </summary>
+    public virtual void OnUpdateEntity()
+    {
+        if (markedToUnload && world != null)
+        {
+            world.RemoveEntity(entityId);
+            return;
+        }
+        updateLerp();
     }
 }

@@ -23,6 +23,24 @@ public class EntityCreationData
         rot = _entity.transform.eulerAngles;
     }
 
+    /// <summary>
+    /// An entity of a level's entities.xml: class, id, pos and rot attributes.
+    /// </summary>
+    public EntityCreationData(System.Xml.XmlElement _element)
+    {
+        entityClass = int.Parse(_element.GetAttribute("class"));
+        if (_element.HasAttribute("id"))
+            id = int.Parse(_element.GetAttribute("id"));
+        pos = GameUtils.ParseVector3(_element.GetAttribute("pos"));
+        rot = GameUtils.ParseVector3(_element.GetAttribute("rot"));
+    }
+
+    public void writeXml(StreamWriter _sw)
+    {
+        System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.InvariantCulture;
+        _sw.WriteLine(string.Format(ci, "  <entity class=\"{0}\" id=\"{1}\" pos=\"{2},{3},{4}\" rot=\"{5},{6},{7}\"/>", entityClass, id, pos.x, pos.y, pos.z, rot.x, rot.y, rot.z));
+    }
+
     public EntityCreationData Clone()
     {
         return (EntityCreationData)MemberwiseClone();

@@ -33,12 +33,12 @@ public class EntityDamagePacket : NetPackage
         this.TargetEntityId = _targetEntityId;
         this.damageStr = _damageSource.GetName();
         this.Strength = _strength;
-        this.DamageType = _damageSource.GetDamageType();
+        this.DamageType = _damageSource.GetEntityId();
         this.SourceX = (_damageSource.GetSourcePosition()).x;
         this.SourceY = (_damageSource.GetSourcePosition()).y;
         this.SourceZ = (_damageSource.GetSourcePosition()).z;
         this.SourceName = _damageSource.GetSourceName() != null ? _damageSource.GetSourceName() : string.Empty;
-        this.Direction = _damageSource.GetDirection();
+        this.Direction = _damageSource.GetHitPosition();
         this.KnockbackX = (_damageSource.GetKnockback()).x;
         this.KnockbackY = (_damageSource.GetKnockback()).y;
         this.bIgnoreConsecutiveDamages = _damageSource.IsIgnoreConsecutiveDamages();

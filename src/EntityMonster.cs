@@ -18,4 +18,19 @@ public abstract class EntityMonster : LivingEntityBase
 	{
 		return null;
 	}
+
+	/// <summary>
+	/// The entity that tamed this monster; none tames it here, so it stays wild.
+	/// </summary>
+	protected Entity2 owner;
+
+	public bool IsTamed()
+	{
+		return owner != null;
+	}
+
+	public Entity2 GetOwner()
+	{
+		return owner;
+	}
 }

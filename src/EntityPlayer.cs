@@ -1,8 +1,21 @@
 /// <summary>
-/// A player's entity.
+/// A player's entity: a client steers it, and it keeps its spawn points.
 /// </summary>
 public class EntityPlayer : Entity2
 {
-    public string EntityName;
-    public System.Collections.Generic.List<Vector3i> SpawnPoints = new System.Collections.Generic.List<Vector3i>();
+
+    protected virtual void Awake()
+    {
+        width = 0.6f;
+        depth = 0.6f;
+        height = 1.8f;
+        speedWander = speedApproach = 1f;
+    }
+
+    public UnityEngine.Vector3 GetCameraLook(float _partialTicks) => GetLookVector();
+
+    public override bool IsClientControlled()
+    {
+        return true;
+    }
 }

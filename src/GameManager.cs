@@ -7,7 +7,7 @@ using UnityEngine;
 /// The game scene's manager: starts the world (static data, world, chunk provider) and saves it
 /// when the game ends.
 /// </summary>
-public class GameManager : MonoBehaviour, IGameManager
+public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator, INetConnectionCallbacks
 {
     public static bool IsDedicatedServer;
     public static bool IsPhysicsEnabled = true;
@@ -42,7 +42,8 @@ public class GameManager : MonoBehaviour, IGameManager
     public void StartGame()
     {
         WorldStaticData.Init(false, textureAtlasesDiffuse ?? blankTextures(), textureAtlasesNormal ?? blankTextures(), textureCracks ?? new Texture2D(1, 1));
-        world = new World(this, null, new WorldChunkCache(), null, false);
+        m_ChunkManager = new ChunkManager(this);
+        world = new World(this, null, m_ChunkManager.ChunkCache, null, false);
         world.isRemote = Network.isClient;
         if (!world.IsRemote())
         {
@@ -55,12 +56,16 @@ public class GameManager : MonoBehaviour, IGameManager
             world.SetSeed(worldHeader.seed);
             world.worldTime = worldHeader.worldTime;
             EntityFactory.nextEntityID = worldHeader.nextEntityID;
-            chunkProvider = new ChunkProviderDisc(worldHeader, worldName, GamePrefs.GetString(EnumGamePrefs.GameName));
+            ChunkProviderDisc provider = new ChunkProviderDisc(worldHeader, worldName, GamePrefs.GetString(EnumGamePrefs.GameName));
+            chunkProvider = provider;
             world.ChunkProvider = chunkProvider;
             chunkProvider.Init(world);
             loadSpawnChunks();
-            Debug.Log("World '" + worldName + "' started with " + world.ChunkCache.Count() + " chunks, seed " + world.Seed);
+            Debug.Log("World '" + worldName + "' started with " + world.ChunkCache.Count() + " chunks (" + provider.ChunksLoaded + " loaded, " + provider.ChunksGenerated + " generated), seed " + world.Seed);
         }
+        startWorld();
+        if (ConnectionManager.Instance != null)
+            ConnectionManager.Instance.GameStarted(this);
         IsGameStarted = true;
     }
 
@@ -70,6 +75,7 @@ public class GameManager : MonoBehaviour, IGameManager
     /// </summary>
     private void createGame(string _worldName)
     {
+        bNewGame = true;
         string worldHeaderPath = GameUtils.GetDataPath("Data/Worlds") + "/" + _worldName + "/main.ttw";
         if (!File.Exists(worldHeaderPath))
         {
@@ -119,10 +125,12 @@ public class GameManager : MonoBehaviour, IGameManager
         if (!IsGameStarted)
             return;
         IsGameStarted = false;
+        stopWorld();
         SaveWorld();
         if (chunkProvider != null)
             chunkProvider.Cleanup();
         chunkProvider = null;
+        m_ChunkManager.Shutdown();
     }
 
     /// <summary>
@@ -149,8 +157,23 @@ public class GameManager : MonoBehaviour, IGameManager
     /// </summary>
     public void SetBlocksRPC(List<BlockPosType> _blocks)
     {
+        if (Network.isClient)
+        {
+            ConnectionManager.Instance.SendToServer(new SetBlocksPacket(_blocks));
+            return;
+        }
+        if (Network.isServer)
+            SetBlocksOnClients(Entity.InvalidEntityId, new SetBlocksPacket(_blocks));
+        ChangeBlocks(_blocks);
+    }
+
+    public void ChangeBlocks(List<BlockPosType> _blocks)
+    {
         foreach (BlockPosType bpt in _blocks)
+        {
             world.SetBlock(bpt.pos, bpt.blockValue, bpt.updateLight, true);
+            notifyPhysics(bpt);
+        }
     }
 
     public void DropEntityItemServer(int _itemRawData, int _count, Vector3 _pos, Vector3 _rotation, Vector3 _randomPosAdd, float _lifetime, int _entityId, int _slot)
@@ -275,6 +298,176 @@ public class GameManager : MonoBehaviour, IGameManager
         source.PlayOneShot(Resources.Load<AudioClip>("Sounds/" + _audioClip));
     }
 
+    /// <summary>
+    /// The sky and ground planes' scale: ten blocks each.
+    /// </summary>
+    private const float cSkySize = 200f;
+    public ChunkManager m_ChunkManager;
+    private PhysicsCalculator physicsCalculator;
+    private WorldEnvironment worldEnvironment;
+    private Dictionary<int, Entity> observedEntities = new Dictionary<int, Entity>();
+    private Entity spawnObserver;
+    private System.Threading.Thread chunkLoadingThread;
+    private volatile bool bChunkLoading;
+
+    /// <summary>
+    /// The world comes alive: the chunk manager streams chunks around the observers (on a
+    /// dedicated server one stands at the spawn), a server loads them on its own thread, the
+    /// clock runs a day in DayNightLength minutes, unsupported blocks fall and the sky follows the
+    /// clock.
+    /// </summary>
+    private void startWorld()
+    {
+        m_ChunkManager.Initialize(world, chunkProvider, world.ChunkMinPos == Vector2i.zero && world.ChunkMaxPos == Vector2i.zero);
+        world.ᡦᙃ = new TickAccumulator(24000f / (60f * Mathf.Max(1, GamePrefs.GetInt(EnumGamePrefs.DayNightLength))));
+        physicsCalculator = new PhysicsCalculator();
+        physicsCalculator.Initialize(this, world);
+        WorldGameObject wgo = (WorldGameObject)Object.FindObjectOfType(typeof(WorldGameObject));
+        if (wgo != null)
+        {
+            wgo.CreateSkyAndGroundPlane(cSkySize);
+            if (world.ChunkMinPos != Vector2i.zero || world.ChunkMaxPos != Vector2i.zero)
+            {
+                Vector2i min = world.ChunkMinPos, size = world.ChunkMaxPos - world.ChunkMinPos;
+                const int d = WorldAccess.ChunkBlockXDim;
+                wgo.SetColliders(min.x * d, min.y * d, (size.x + 1) * d, (size.y + 1) * d, cSkySize * 10f, 0f);
+            }
+            wgo.CreateLevelBorderBox(world);
+            worldEnvironment = new WorldEnvironment(wgo, world, new WorldBiomeProvider(world.Seed));
+        }
+        m_ChunkManager.StartThreads();
+        if (chunkProvider != null)
+        {
+            bChunkLoading = true;
+            chunkLoadingThread = ThreadMaster.Create("thread_ChunkLoading", thread_ChunkLoading);
+            chunkLoadingThread.Start();
+        }
+        if (IsDedicatedServer)
+        {
+            Vector2i min = world.ChunkMinPos, max = world.ChunkMaxPos;
+            spawnObserver = new GameObject("SpawnObserver").AddComponent<Entity>();
+            spawnObserver.SetPosition(new Vector3((min.x + max.x) / 2 * WorldAccess.ChunkBlockXDim, WorldAccess.WaterLevel, (min.y + max.y) / 2 * WorldAccess.ChunkBlockZDim));
+            observedEntities.Add(spawnObserver.entityId, spawnObserver);
+            m_ChunkManager.AddObservedEntity(spawnObserver, false, GamePrefs.GetInt(EnumGamePrefs.OptionsChunksViewDim));
+        }
+        startEntities();
+    }
+
+    private void stopWorld()
+    {
+        bChunkLoading = false;
+        if (chunkLoadingThread != null)
+            chunkLoadingThread.Join();
+        m_ChunkManager.StopThreads();
+        Debug.Log("Chunk streaming stopped with " + world.ChunkCache.Count() + " chunks loaded, " + m_ChunkManager.GetDisplayedGameObjects().Count + " shown");
+        PathFinderThread.Cleanup();
+    }
+
+    /// <summary>
+    /// Each frame: the chunks around the observers, their meshes shown, then the world's ticks
+    /// due by now, each a step of the clock and the block ticks around the players, and the sky.
+    /// </summary>
+    protected void Update()
+    {
+        if (!IsGameStarted)
+            return;
+        updateObservers();
+        m_ChunkManager.UpdateObservedChunks(false);
+        m_ChunkManager.SignalRegeneration();
+        m_ChunkManager.CopyChunkStep();
+        world.ᡦᙃ.Advance();
+        for (int i = 0; i < world.ᡦᙃ.WholeTicks; i++)
+        {
+            world.worldTime++;
+            world.GetWBT().Tick(m_ChunkManager.GetChunksAroundPlayers(), world.GetLocalPlayer());
+        }
+        tickEntities();
+        if (worldEnvironment != null)
+        {
+            worldEnvironment.UpdateEnvironment();
+            worldEnvironment.UpdateSkyColors();
+        }
+    }
+
+    /// <summary>
+    /// An observer for each player in the world; the local player's chunks are shown.
+    /// </summary>
+    private void updateObservers()
+    {
+        foreach (EntityPlayer player in world.Players.list)
+        {
+            if (!observedEntities.ContainsKey(player.entityId))
+            {
+                observedEntities.Add(player.entityId, player);
+                m_ChunkManager.AddObservedEntity(player, player == world.GetLocalPlayer(), GamePrefs.GetInt(EnumGamePrefs.OptionsChunksViewDim));
+            }
+        }
+        if (observedEntities.Count == world.Players.Count + (spawnObserver != null ? 1 : 0))
+            return;
+        foreach (int id in new List<int>(observedEntities.Keys))
+        {
+            if (observedEntities[id] != spawnObserver && !world.Players.dict.ContainsKey(id))
+            {
+                observedEntities.Remove(id);
+                m_ChunkManager.RemoveObservedEntity(id);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Loads or generates the chunks the chunk manager asks for, nearest first; one that fails is
+    /// logged and skipped.
+    /// </summary>
+    private void thread_ChunkLoading()
+    {
+        while (bChunkLoading)
+        {
+            long key = m_ChunkManager.DequeueChunkToLoad();
+            if (key == long.MaxValue)
+            {
+                System.Threading.Thread.Sleep(10);
+                continue;
+            }
+            int x = WorldChunkCache.extractX(key), z = WorldChunkCache.extractZ(key);
+            bool bFinite = world.ChunkMinPos != Vector2i.zero || world.ChunkMaxPos != Vector2i.zero;
+            if (bFinite && (x < world.ChunkMinPos.x || x > world.ChunkMaxPos.x || z < world.ChunkMinPos.y || z > world.ChunkMaxPos.y))
+                continue;
+            try
+            {
+                chunkProvider.GetChunk(x, z);
+            }
+            catch (System.Exception e)
+            {
+                Debug.LogError("Loading chunk " + x + "/" + z + ": " + e);
+            }
+        }
+        ThreadMaster.Remove(System.Threading.Thread.CurrentThread.Name);
+    }
+
+    /// <summary>
+    /// A chunk shown on this client: a scene object under the game manager.
+    /// </summary>
+    public ChunkGameObject CreateChunkGameObject()
+    {
+        GameObject go = new GameObject("Chunk");
+        go.transform.parent = transform;
+        return go.AddComponent<ChunkGameObject>();
+    }
+
+    /// <summary>
+    /// The server's physics hears of each block change: a removed block may leave others
+    /// unsupported.
+    /// </summary>
+    private void notifyPhysics(BlockPosType _bpt)
+    {
+        if (!IsPhysicsEnabled || physicsCalculator == null || world.IsRemote())
+            return;
+        if (_bpt.blockValue.type == 0)
+            physicsCalculator.OnBlockRemoved(_bpt.pos.x, _bpt.pos.y, _bpt.pos.z);
+        else
+            physicsCalculator.OnBlockChanged(_bpt.pos.x, _bpt.pos.y, _bpt.pos.z, _bpt.blockValue);
+    }
+
     private static Texture2D[] blankTextures()
     {
         Texture2D[] arr = new Texture2D[AtlasRegistry.TerrainIndex + 1];
@@ -282,4 +475,143 @@ public class GameManager : MonoBehaviour, IGameManager
             arr[i] = new Texture2D(1, 1);
         return arr;
     }
+
+    public BanFile banFile;
+
+    /// <summary>
+    /// A message to the players: a client sends it to the server, which shows it and sends it on.
+    /// </summary>
+    public void SendChatMessage(string _message, int _senderEntityId, string _senderName)
+    {
+        if (Network.isClient)
+            ConnectionManager.Instance.SendToServer(new ChatMessagePacket(EnumGameMessages.PlaintextLocal, _message, _senderEntityId, _senderName));
+        else
+            ChatMessage(EnumGameMessages.PlaintextLocal, _message, _senderEntityId, _senderName);
+    }
+
+    public void ChatMessage(EnumGameMessages _type, string _message, int _senderEntityId, string _senderName)
+    {
+        Debug.Log("Chat (" + _type + ") '" + _senderName + "':" + _message);
+        if (Network.isServer)
+            ConnectionManager.Instance.SendToConnectedClients(Entity.InvalidEntityId, 1, new ChatMessagePacket(_type, _message, _senderEntityId, _senderName));
+    }
+
+    public void PlayerDenied(string _reason)
+    {
+        Debug.Log("Disconnected by the server:" + _reason);
+        ConnectionManager.Instance.Disconnect();
+    }
+
+    public void RequestToEnterGame(int _clientId, string _playerName)
+    {
+        ConnectionManager.Instance.RequestToEnterGame(_clientId, _playerName);
+    }
+
+    public void PlayerId(int _entityId)
+    {
+        ConnectionManager.Instance.PlayerEntered(_entityId);
+    }
+
+    /// <summary>The entity activated its held item; a server tells the other clients.</summary>
+    public void SimpleRPC(int _entityId, SimpleRPCType _type, bool _bFromNetwork, bool _bEditor)
+    {
+        Entity2 entity = world.GetEntity(_entityId) as Entity2;
+        if (entity != null && _type == SimpleRPCType.OnActivateItem)
+            entity.RightArmAnimationUse = true;
+        if (Network.isServer)
+            ConnectionManager.Instance.SendToClientsExcept(_entityId, new SimpleRpcPacket(_entityId, _type));
+    }
+
+    public void PlaySoundAtEntity(int _entityId, string _audioClip, EnumSoundPlayMode _playMode, bool _bEditor, int _excludePlayer)
+    {
+        if (world.localPlayerId != _excludePlayer)
+            PlaySoundAtEntity(_entityId, _audioClip, true);
+        if (Network.isServer)
+            ConnectionManager.Instance.SendToClientsExcept(_excludePlayer, new PlaySoundPacket(_entityId, _audioClip, _playMode, _excludePlayer));
+    }
+
+    public void SetBlocksOnClients(int _excludeEntityId, SetBlocksPacket _packet)
+    {
+        ConnectionManager.Instance.SendToClientsExcept(_excludeEntityId, _packet);
+    }
+
+    public void LootContainerSlotChangedServer(LootContainer2 _container, int _slot, ItemStack _stack, bool _bWasEmpty)
+    {
+        _container.UpdateSlot(_slot, _stack);
+        if (Network.isServer)
+            ConnectionManager.Instance.SendToConnectedClients(Entity.InvalidEntityId, 1, new UpdateLootSlotPacket(_slot, _container));
+    }
+
+    public void RemoveChunk(long _chunkKey)
+    {
+        if (m_ChunkManager != null)
+            m_ChunkManager.UnloadChunk(_chunkKey);
+        else
+            world.ChunkCache.RemoveChunk(_chunkKey);
+    }
+
+    public GameSessionState ss = new GameSessionState();
+    public EntitySpawnerList entitySpawners = new EntitySpawnerList();
+    private TickAccumulator entityTicks;
+    private bool bNewGame;
+
+    /// <summary>
+    /// Entities come alive: paths are found on their own thread, a server keeps one spawner of
+    /// each kind, and a client gets its player.
+    /// </summary>
+    private void startEntities()
+    {
+        entityTicks = new TickAccumulator(GameConstants.TicksPerSecond);
+        PathFinderThread.Instance.StartWorkerThread();
+        if (!world.IsRemote())
+        {
+            foreach (string name in EntitySpawnerClass.list.Keys)
+                entitySpawners.Add(new EntitySpawner(name));
+        }
+        if (!IsDedicatedServer)
+            CreateLocalPlayer();
+    }
+
+    /// <summary>
+    /// The player of this machine (the entity class of EntityPlayerLocal), its controller and
+    /// camera, joined to the world and respawned as the game began (new, loaded or joined).
+    /// </summary>
+    public EntityPlayerLocal CreateLocalPlayer()
+    {
+        int classId = -1;
+        foreach (EntityClass ec in EntityClass.list.Values)
+        {
+            if (ec.classname == typeof(EntityPlayerLocal))
+                classId = ec.id;
+        }
+        EntityPlayerLocal player = (EntityPlayerLocal)EntityFactory.CreateEntity(new EntityCreationData { entityClass = classId, pos = GameConstants.cSpawnErrorPos });
+        player.gameObject.AddComponent("PlayerMoveController");
+        world.localPlayer = player;
+        world.localPlayerId = player.entityId;
+        ss.iz = player;
+        world.SpawnEntityInWorld(player, false);
+        player.Respawn(world.IsRemote() ? RespawnType.EnterMultiplayer : (bNewGame ? RespawnType.NewGame : RespawnType.LoadedGame));
+        return player;
+    }
+
+    /// <summary>
+    /// The entity ticks due by now (TicksPerSecond a second): the paths found since reach their
+    /// entities, each entity runs a tick, and once a second a server's spawners fill up.
+    /// </summary>
+    private void tickEntities()
+    {
+        entityTicks.Advance();
+        for (int i = 0; i < entityTicks.WholeTicks; i++)
+        {
+            PathFinderThread.Instance.Update();
+            world.TickEntities();
+            if (++entityTickCount % GameConstants.TicksPerSecond == 0)
+            {
+                foreach (EntitySpawner spawner in entitySpawners)
+                    spawner.Spawn(world);
+            }
+        }
+    }
+
+    private int entityTickCount;
 }

@@ -1,5 +1,5 @@
 /// <summary>
-/// Survive with the others as long as you can: zombies come at night, the world keeps what you build.
+/// Survive as long as you can; the world keeps what is built in it.
 /// </summary>
 public class GameModeSurvival : GameMode
 {

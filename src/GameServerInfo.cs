@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class GameServerInfo
@@ -205,12 +206,12 @@ public class GameServerInfo
 
 	/// <summary>
 	/// The cache key is built from IP, port and GUID only, so the same endpoint keeps its password
-	/// even if its name or player counts change. String.GetHashCode is not guaranteed to be the
-	/// same across runtimes, so cached entries can stop matching.
+	/// even if its name or player counts change. The hash is computed here, as string.GetHashCode
+	/// differs per process.
 	/// </summary>
 	public override int GetHashCode()
 	{
-		return string.Format("{0},{1},{2}", this.IP, this.Port.ToString(), this.GUID ?? string.Empty).GetHashCode();
+		return string.Format("{0},{1},{2}", this.IP, this.Port.ToString(), this.GUID ?? string.Empty).Aggregate(17, (h, c) => h * 31 + c);
 	}
 
 	/// <summary>

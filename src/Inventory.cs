@@ -12,6 +12,11 @@ public class Inventory
 	/// </summary>
 	public int holdingItemIdx;
 
+	/// <summary>
+	/// The entity that carries the inventory.
+	/// </summary>
+	public Entity2 entity;
+
 	private ItemInventoryData[] slotData = new ItemInventoryData[SlotCount];
 
 	public ItemValue holdingItemItemValue => slots[holdingItemIdx].itemValue;
@@ -31,8 +36,35 @@ public class Inventory
 				data = slotData[holdingItemIdx] = new ItemInventoryData(holdingItem, slots[holdingItemIdx]);
 			}
 			data.itemStack = slots[holdingItemIdx];
+			data.holdingEntity = entity;
 			return data;
 		}
+	}
+
+	public ItemStack itemArmor;
+
+	public ItemStack itemOnBack;
+
+	public ItemStack holdingItemStack => slots[holdingItemIdx];
+
+	public void SetSlot(int _idx, ItemStack _itemStack)
+	{
+		slots[_idx] = _itemStack;
+	}
+
+	public void SetItem(int _idx, ItemStack _itemStack) => SetSlot(_idx, _itemStack);
+
+	public ItemStack GetOnInventoryPosition(int _idx)
+	{
+		return slots[_idx];
+	}
+
+	/// <summary>
+	/// Picks the slot in the hand; an index past either end wraps around.
+	/// </summary>
+	public void SetHoldingItemIdx(int _idx)
+	{
+		holdingItemIdx = ((_idx % SlotCount) + SlotCount) % SlotCount;
 	}
 
 	/// <summary>

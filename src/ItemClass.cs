@@ -37,6 +37,14 @@ public class ItemClass
 
 	public EnumCrosshairType CrosshairType = EnumCrosshairType.Plus;
 
+	/// <summary>
+	/// What a swing of the item does (the AttackRange, AttackDelay, DamageEntity and DamageBlock
+	/// properties make it an attack); null for none.
+	/// </summary>
+	public ItemAction AttackAction;
+
+	public ItemAction UseAction;
+
 	protected bool bIsBlock;
 
 	protected bool bIsGun;
@@ -106,6 +114,18 @@ public class ItemClass
 		if (Properties.Values.ContainsKey("DegradationBreaksAfter"))
 		{
 			bool.TryParse(Properties.Values["DegradationBreaksAfter"], out BreaksAfterUse);
+		}
+		if (Properties.Values.ContainsKey("AttackRange"))
+		{
+			ItemActionAttack attack = new ItemActionAttack();
+			float.TryParse(Properties.Values["AttackRange"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out attack.Range);
+			if (Properties.Values.ContainsKey("AttackDelay"))
+				float.TryParse(Properties.Values["AttackDelay"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out attack.Delay);
+			if (Properties.Values.ContainsKey("DamageEntity"))
+				int.TryParse(Properties.Values["DamageEntity"], out attack.DamageEntity);
+			if (Properties.Values.ContainsKey("DamageBlock"))
+				float.TryParse(Properties.Values["DamageBlock"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out attack.DamageBlock);
+			AttackAction = attack;
 		}
 		if (Properties.Values.ContainsKey("CanHold"))
 		{

@@ -10,9 +10,19 @@ public class ItemInventoryData
 
 	public byte rotation;
 
+	public Entity2 holdingEntity;
+
+	public ItemActionData attackActionData;
+
+	public ItemActionData useActionData;
+
+	public WorldRayHitInfoExt hitInfo = new WorldRayHitInfoExt();
+
 	public ItemInventoryData(ItemClass _item, ItemStack _itemStack)
 	{
 		item = _item;
 		itemStack = _itemStack;
+		attackActionData = new ItemActionData(this, 0);
+		useActionData = new ItemActionData(this, 1);
 	}
 }

@@ -79,8 +79,9 @@ public abstract class MasterServerConnection
 
 	public virtual string GetCountry()
 	{
-		// This blocking web request runs inside the constructor, so construction waits on the
-		// network and throws if the request fails.
-		return new WebClient().DownloadString("http://api.hostip.info/country.php");
+		// This blocking web request runs inside the constructor; without an answer the country
+		// stays empty.
+		try { return new WebClient().DownloadString("http://api.hostip.info/country.php"); }
+		catch (WebException) { return string.Empty; }
 	}
 }

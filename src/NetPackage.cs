@@ -12,35 +12,28 @@ public abstract class NetPackage
 	static NetPackage()
 	{
 		NetPackage.packageTypeMap = new Dictionary<NetPacketType, Type>();
-		NetPackage.packageTypeMap.Add(NetPacketType.WorldInfo, typeof(NetPackageWorldInfo));
+		NetPackage.packageTypeMap.Add(NetPacketType.Chunk, typeof(ChunkPacket));
+		NetPackage.packageTypeMap.Add(NetPacketType.EntityPosAndRotation, typeof(EntityPositionPacket));
+		NetPackage.packageTypeMap.Add(NetPacketType.PlayerStats, typeof(PlayerStatsPackage));
+		NetPackage.packageTypeMap.Add(NetPacketType.SimpleRPC, typeof(SimpleRpcPacket));
+		NetPackage.packageTypeMap.Add(NetPacketType.UpdateLootContainerSlot, typeof(UpdateLootSlotPacket));
+		NetPackage.packageTypeMap.Add(NetPacketType.RequestToEnterGame, typeof(RequestToEnterGamePacket));
+		NetPackage.packageTypeMap.Add(NetPacketType.ChunkRemove, typeof(ChunkRemovePacket));
+		NetPackage.packageTypeMap.Add(NetPacketType.EntityDestroy, typeof(EntityDestroyPackage));
+		NetPackage.packageTypeMap.Add(NetPacketType.EntitySpawn, typeof(EntitySpawnPackage));
+		NetPackage.packageTypeMap.Add(NetPacketType.PlayerId, typeof(PlayerIdPacket));
+		NetPackage.packageTypeMap.Add(NetPacketType.PlaySoundAtEntity, typeof(PlaySoundPacket));
+		NetPackage.packageTypeMap.Add(NetPacketType.DamageEntity, typeof(EntityDamagePacket));
+		NetPackage.packageTypeMap.Add(NetPacketType.AddScore, typeof(AddScorePacket));
+		NetPackage.packageTypeMap.Add(NetPacketType.SetBlock, typeof(SetBlocksPacket));
 		NetPackage.packageTypeMap.Add(NetPacketType.EntityRelPosAndRotation, typeof(EntityRelPosAndRotationPackage));
-		NetPackage.packageTypeMap.Add(NetPacketType.EntityPosAndRotation, typeof(EntityPosAndRotationPackage));
 		NetPackage.packageTypeMap.Add(NetPacketType.EntityRotation, typeof(EntityRotationPackage));
 		NetPackage.packageTypeMap.Add(NetPacketType.EntityTeleport, typeof(EntityTeleportPackage));
-		NetPackage.packageTypeMap.Add(NetPacketType.Chunk, typeof(NetPackageChunk));
-		NetPackage.packageTypeMap.Add(NetPacketType.EntityState, typeof(EntityStatePackage));
-		NetPackage.packageTypeMap.Add(NetPacketType.PlayerData, typeof(NetPackagePlayerData));
-		NetPackage.packageTypeMap.Add(NetPacketType.PlayerLogin, typeof(NetPackagePlayerLogin));
-		NetPackage.packageTypeMap.Add(NetPacketType.BlockChange, typeof(NetPackageBlockChange));
-		NetPackage.packageTypeMap.Add(NetPacketType.Time, typeof(NetPackageTime));
-		NetPackage.packageTypeMap.Add(NetPacketType.RemoveChunk, typeof(NetPackageRemoveChunk));
-		NetPackage.packageTypeMap.Add(NetPacketType.EntityRemove, typeof(EntityRemovePackage));
-		NetPackage.packageTypeMap.Add(NetPacketType.EntitySpawn, typeof(EntitySpawnPackage));
-		NetPackage.packageTypeMap.Add(NetPacketType.Chat, typeof(NetPackageChat));
-		NetPackage.packageTypeMap.Add(NetPacketType.GameInfo, typeof(NetPackageGameInfo));
-		NetPackage.packageTypeMap.Add(NetPacketType.EntityDamage, typeof(EntityDamagePacket));
-		NetPackage.packageTypeMap.Add(NetPacketType.PlayerStats, typeof(NetPackagePlayerStats));
-		NetPackage.packageTypeMap.Add(NetPacketType.ItemDrop, typeof(NetPackageItemDrop));
-		NetPackage.packageTypeMap.Add(NetPacketType.Inventory, typeof(NetPackageInventory));
-		NetPackage.packageTypeMap.Add(NetPacketType.Container, typeof(NetPackageContainer));
-		NetPackage.packageTypeMap.Add(NetPacketType.EntityHealth, typeof(NetPackageEntityHealth));
-		NetPackage.packageTypeMap.Add(NetPacketType.PlayerAction, typeof(NetPackagePlayerAction));
-		NetPackage.packageTypeMap.Add(NetPacketType.BlockInteract, typeof(NetPackageBlockInteract));
-		NetPackage.packageTypeMap.Add(NetPacketType.BlockUpdate, typeof(NetPackageBlockUpdate));
-		NetPackage.packageTypeMap.Add(NetPacketType.Sound, typeof(NetPackageSound));
-		NetPackage.packageTypeMap.Add(NetPacketType.Particle, typeof(NetPackageParticle));
-		NetPackage.packageTypeMap.Add(NetPacketType.ConsoleCommand, typeof(NetPackageConsoleCommand));
-		NetPackage.packageTypeMap.Add(NetPacketType.Custom, typeof(NetPackageCustom));
+		NetPackage.packageTypeMap.Add(NetPacketType.PlayerDenied, typeof(KickPackage));
+		NetPackage.packageTypeMap.Add(NetPacketType.EntityLookAt, typeof(LookAtPacket));
+		NetPackage.packageTypeMap.Add(NetPacketType.LootContainerSetEmpty, typeof(LootContainerClearPacket));
+		NetPackage.packageTypeMap.Add(NetPacketType.ClientInfo, typeof(ClientPingMessage));
+		NetPackage.packageTypeMap.Add(NetPacketType.ChatMessage, typeof(ChatMessagePacket));
 	}
 
 	public static NetPackage CreatePacket(NetPacketType _type)

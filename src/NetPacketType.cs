@@ -36,5 +36,6 @@ public enum NetPacketType : byte
   WorldInfo,
   RequestToSpawnPlayer,
   ClientInfo,
+  ChatMessage,
   ExtraPacket
 }

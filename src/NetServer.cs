@@ -45,13 +45,14 @@ public class NetServer
 		// resolve local ip
 		string serverIP = GamePrefs.GetString(EnumGamePrefs.ServerIP);
 		IPAddress ip = IPAddress.Any;
-		// The parsed address is only local, so the listeners are not bound to it here.
 		if (serverIP != null && !serverIP.IsEmpty())
 			ip = IPAddress.Parse(serverIP);
 
-		// No listener is created, so Disconnect skips stopping them until something assigns them.
-		tcpListener = null;
+		// Started here, so a port in use fails on the caller's thread.
+		tcpListener = new TcpListener(ip, _port);
+		tcpListener.Start();
         secondListener = null;
+		ThreadMaster.Create("thread_ListenForClients", ListenForClients).Start(new ListenerArgs(tcpListener, clientConnections, (s, c) => new ServerConnection(1, s, c)));
     }
 
 	public INetConnectionCallbacks GetPlayerConnectedCallback() {
@@ -96,7 +97,8 @@ public class NetServer
 		ListenerArgs _listenerLogic = (ListenerArgs) _listenerArgs;
 
 		TcpListener listener = _listenerLogic.tcpListener;
-        UnityEngine.Debug.Log("Started thread_ListenForClients on port " + ((IPEndPoint)listener.LocalEndpoint).Port);
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        UnityEngine.Debug.Log("Started thread_ListenForClients on port " + port);
 
 		listener.Start ();
 		System.Collections.Generic.List<NetConnection> clientConnections = _listenerLogic.clientConnections;
@@ -124,6 +126,6 @@ public class NetServer
 			}
 		}
 
-		UnityEngine.Debug.Log("Exited thread_ListenForClients on port " + ((IPEndPoint)listener.LocalEndpoint).Port);
+		UnityEngine.Debug.Log("Exited thread_ListenForClients on port " + port);
 	}
 }

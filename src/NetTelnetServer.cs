@@ -43,8 +43,8 @@ public class NetTelnetServer {
         this.tcpListener.Start();
         while (!this.exitListenThread) {
             Thread.Sleep(10);
-            TcpClient tcpClient = this.tcpListener.AcceptTcpClient();
             try {
+                TcpClient tcpClient = this.tcpListener.AcceptTcpClient();
                 this.networkStream = tcpClient.GetStream();
                 StreamReader reader = new StreamReader(this.networkStream);
                 this.WriteToClient("*** Connected with 7DTD server.");

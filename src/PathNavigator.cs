@@ -163,6 +163,12 @@ public class PathNavigator
         return currentPath;
     }
 
+    public NodeCursor លᙂ() => GetPath();
+
+    public bool ហᙂ() => IsPathDone();
+
+    public void ឳᙂ() => ClearPath();
+
     public void UpdateNavigation()
     {
         ++totalTicks;
@@ -183,7 +189,7 @@ public class PathNavigator
         }
 
         PathNode node = currentPath.currentNode;
-        entity.GetMoveHelper().SetMoveTo(node, speed);
+        entity.GetMoveHelper().SetGoalPoint(node, speed);
     }
 
     private void PathFollow()

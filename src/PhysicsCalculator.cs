@@ -417,7 +417,7 @@ public class PhysicsCalculator
         public PhysicsIterator(PhysicsCalculator _sp)
         {
             this.physicsCalculator = _sp;
-            this.stopwatch = MicroStopwatch.a();
+            this.stopwatch = MicroStopwatch.StartNew();
         }
 
         /// <summary>
@@ -440,7 +440,7 @@ public class PhysicsCalculator
 
             if (UnityEngine.Application.isPlaying)
             {
-                this.stopwatch.Reset();
+                this.stopwatch.Restart();
                 this.physicsCalculator.ProcessCollapses();
                 // Collapses run first, then isolation, then stability checks, all sharing one
                 // timeBudgetMicroseconds per pass.

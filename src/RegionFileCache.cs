@@ -39,6 +39,7 @@ public class RegionFileCache : WorldChunkCache
     private int chunksMaxInCache;
     private volatile bool runSaveThread;
     private Thread saveThread;
+    private volatile bool bSaving;
     private bool bSaveOnChunkDrop;
     
     /// <summary>
@@ -98,6 +99,7 @@ public class RegionFileCache : WorldChunkCache
                             keysInSlots.MoveNext();
                             key = keysInSlots.Current;
                             pms = chunksToBeSaved[key];
+                            bSaving = true;
                             chunksToBeSaved.Remove(key);
                         }
                     }
@@ -134,6 +136,7 @@ public class RegionFileCache : WorldChunkCache
                     // for chunks that have reached disk.
                     availableChunks.Add(makeKey(chunkX, chunkZ));
                 }
+                bSaving = false;
             }
         }
         catch (Exception e)
@@ -277,14 +280,11 @@ public class RegionFileCache : WorldChunkCache
                 }
             }
         }
-        // Holding the lock for the whole batch keeps the save thread from taking entries until
-        // every chunk is queued.
-        lock (chunksToBeSaved)
+        // While all pooled streams wait for the save thread, the next chunk waits for one.
+        for (int i = 0; i < listChunksToSave.Count; i++)
         {
-            for (int i = 0; i < listChunksToSave.Count; i++)
-            {
-                SaveChunk(listChunksToSave[i]);
-            }
+            while (!SaveChunk(listChunksToSave[i]) && this.saveDirectory != null)
+                Thread.Sleep(10);
         }
         saveSignal.Set();
     }
@@ -298,7 +298,7 @@ public class RegionFileCache : WorldChunkCache
 		do
 		{
             lock (chunksToBeSaved) {
-                currentChunksToSave = chunksToBeSaved.Count;
+                currentChunksToSave = chunksToBeSaved.Count + (bSaving ? 1 : 0);
             }
             Thread.Sleep(20);
 		} while (currentChunksToSave > 0);

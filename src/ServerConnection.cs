@@ -27,6 +27,7 @@ public class ServerConnection : NetConnection
 		{
 			Debug.Log("Closing connection with unknown client id: " + ClientId);
 			stream.Close();
+			Stop();
 			return;
 		}
 		thread_CommReader(_stream);

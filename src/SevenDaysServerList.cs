@@ -34,7 +34,7 @@ public class SevenDaysServerList
         if (_request != this.request)
             return;
         GameServerItem item = Steam.Instance.MatchmakingServers.GetServerDetails(_request, _server);
-        this.masterServer.AddGameServer(new GameServerInfo(item.GameTags));
+        this.masterServer.AddGameServer(new GameServerInfo(item.Rules.ContainsKey("gameinfo") ? item.Rules["gameinfo"] : item.GameTags));
     }
 
     private void OnRefreshComplete(ServerListRequest _request, MatchMakingServerResponse _response)

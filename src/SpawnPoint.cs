@@ -83,3 +83,33 @@ public class SpawnPointList : System.Collections.Generic.List<SpawnPoint> {
         }
     }
 }
+
+/// <summary>
+/// A player's spawn point (a placed spawn block): where and facing which way the player appears.
+/// </summary>
+public class SpawnPoint
+{
+    public SpawnPosition spawnPosition;
+
+    public SpawnPoint()
+    {
+    }
+
+    public SpawnPoint(Vector3i _blockPos, float _heading)
+    {
+        spawnPosition = new SpawnPosition(_blockPos, _heading);
+    }
+
+    public void Read(BinaryReader _br, uint _version)
+    {
+        spawnPosition = new SpawnPosition(new Vector3(_br.ReadSingle(), _br.ReadSingle(), _br.ReadSingle()), _br.ReadSingle());
+    }
+
+    public void Write(BinaryWriter _bw)
+    {
+        _bw.Write(spawnPosition.position.x);
+        _bw.Write(spawnPosition.position.y);
+        _bw.Write(spawnPosition.position.z);
+        _bw.Write(spawnPosition.heading);
+    }
+}

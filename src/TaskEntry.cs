@@ -10,6 +10,10 @@ public class TaskEntry
 
 	public AITask Action;
 
+	public ref int priority => ref Priority;
+
+	public ref AITask task => ref Action;
+
 	public TaskEntry(int _prio, AITask _action)
 	{
 		Priority = _prio;

@@ -6,6 +6,7 @@ public class TickAccumulator
 	private double lastTime;
 	public int WholeTicks;
 	public float FractionalTicks;
+	public ref float vy => ref FractionalTicks;
 	private float timeScale;
 	public float PendingTicks;
 	private long lastMillis;
@@ -23,7 +24,7 @@ public class TickAccumulator
 		ticksPerSecond = _t;
 		startTime = Time.timeSinceLevelLoad;
 		lastMillis = GetMillis();
-		lastCalibrationTime = GetMicros() * 100 / 1000000;
+		lastCalibrationTime = GetMicros() / 1000;
 	}
 
 	private long GetMillis()
@@ -41,7 +42,7 @@ public class TickAccumulator
 		timeScale = Time.timeScale;
 		long num = GetMillis();
 		long num2 = num - lastMillis;
-		long num3 = GetMicros() * 100 / 1000000;
+		long num3 = GetMicros() / 1000;
 		double num4 = (double)num3 / 1000.0;
 		if (num2 > 1000)
 		{
@@ -58,9 +59,8 @@ public class TickAccumulator
 			if (accumulatedMillis > 1000)
 			{
 				long num5 = num3 - lastCalibrationTime;
-				// Both sides are in milliseconds: the micros value times 100 / 1000000 is in units
-				// of 10 ms, divided by 1000 gives seconds, and num5 is measured in those same
-				// units.
+				// Both sides are in milliseconds: num3 is the micros value / 1000, divided by 1000
+				// gives seconds.
 				double num6 = (double)accumulatedMillis / (double)num5;
 				// The speed factor moves 20 percent toward the measured ratio each calibration,
 				// smoothing jitter.

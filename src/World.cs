@@ -29,6 +29,15 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
 
     private GameManager gameManager;
     private BlockTickManager blockTickManager;
+    private LightProcessor lightProcessor;
+    /// <summary>
+    /// The world's ticks; its fraction (vy) is the part of the next tick already passed.
+    /// </summary>
+    public TickAccumulator ᡦᙃ;
+    /// <summary>
+    /// The sky light (0..15) of the last sky update.
+    /// </summary>
+    public int ᡤᙃ = 15;
     private System.Random rand = new System.Random();
 
     public World(GameManager _gameManager, EntityPlayer _localPlayer, WorldChunkCache _chunkCache, IChunkProvider _chunkProvider, bool _bEditor)
@@ -39,6 +48,7 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         ChunkProvider = _chunkProvider;
         isEditor = _bEditor;
         blockTickManager = new BlockTickManager(this);
+        lightProcessor = new LightProcessor(this);
     }
 
     public ref ulong ᡧᙃ => ref worldTime;
@@ -109,6 +119,56 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
     public override GameManager GetGameManager() => gameManager;
 
     public override BlockTickManager GetWBT() => blockTickManager;
+
+    /// <summary>
+    /// Sky brightness 0..1 from the sun's height: full from well before noon to well after, none
+    /// at night.
+    /// </summary>
+    public float ᡄᙂ(float _partialTicks)
+    {
+        float angle = WorldEnvironment.GetSmoothedDayTime(worldTime, _partialTicks) * Mathf.PI * 2f;
+        return Mathf.Clamp01(Mathf.Cos(angle) * 2f + 0.5f);
+    }
+
+    /// <summary>
+    /// The sky light level, 4 at night to 15 by day.
+    /// </summary>
+    public int ᠰᙂ(float _partialTicks)
+    {
+        return 4 + (int)(ᡄᙂ(_partialTicks) * 11f);
+    }
+
+    /// <summary>
+    /// The sun is above the horizon.
+    /// </summary>
+    public bool IsDaytime()
+    {
+        return Mathf.Cos(WorldEnvironment.GetSmoothedDayTime(worldTime, 0f) * Mathf.PI * 2f) > 0f;
+    }
+
+    public Color ᡂᙂ(float _partialTicks)
+    {
+        return skyTinted(1f, 1f, 1f, _partialTicks);
+    }
+
+    public Color ᡵᙂ(float _partialTicks)
+    {
+        return skyTinted(0.5f, 0.55f, 0.6f, _partialTicks);
+    }
+
+    public Color ᡃᙂ(float _partialTicks)
+    {
+        return skyTinted(0.1f, 0.3f, 0.5f, _partialTicks);
+    }
+
+    /// <summary>
+    /// A colour darkened to a tenth at night.
+    /// </summary>
+    private Color skyTinted(float _r, float _g, float _b, float _partialTicks)
+    {
+        float v = 0.1f + 0.9f * ᡄᙂ(_partialTicks);
+        return new Color(_r * v, _g * v, _b * v, 1f);
+    }
 
     public Chunk GetChunk(int _chunkX, int _chunkY, int _chunkZ)
     {
@@ -188,9 +248,15 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         int x = toBlockXZ(_pos.x), z = toBlockXZ(_pos.z);
         BlockValue old = c.GetBlock(x, _pos.y, z);
         c.SetBlock(this, x, _pos.y, z, _bv);
+        updateStability(c, x, _pos.y, z);
         c.NeedsRegeneration = true;
         if (_updateLight)
+        {
             c.NeedsLightCalculation = true;
+            lightProcessor.RefreshSunlightAtLocalPos(c, x, z, true, true);
+            lightProcessor.RefreshLightAtLocalPos(c, x, _pos.y, z, Chunk.LIGHT_TYPE.SUN);
+            lightProcessor.RefreshLightAtLocalPos(c, x, _pos.y, z, Chunk.LIGHT_TYPE.BLOCK);
+        }
         foreach (Vector3i dir in Vector3i.AllDirections)
         {
             Chunk n = GetChunkFromWorldPos(_pos + dir);
@@ -215,6 +281,18 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
             if (nbv.type != 0)
                 Block.Blocks[nbv.type].OnNeighborBlockChanged(this, npos, _bv, old, _pos);
         }
+    }
+
+    /// <summary>
+    /// As Chunk.ResetStability has it, a block is anchored (15) while the column under it is
+    /// unbroken down to the bottom, else 0: a change anchors or frees the blocks from it up.
+    /// </summary>
+    private void updateStability(Chunk _c, int _x, int _y, int _z)
+    {
+        byte stability = (byte)(_c.GetBlock(_x, _y, _z).type != 0 && (_y == 0 || _c.GetStability(_x, _y - 1, _z) == 15) ? 15 : 0);
+        _c.SetStability(_x, _y, _z, stability);
+        for (int y = _y + 1; y < WorldAccess.ChunkBlockYDim && _c.GetBlock(_x, y, _z).type != 0; y++)
+            _c.SetStability(_x, y, _z, stability);
     }
 
     /// <summary>
@@ -262,6 +340,18 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         return c == null ? null : c.GetTileEntity(new Vector3i(toBlockXZ(_pos.x), _pos.y, toBlockXZ(_pos.z)));
     }
 
+    /// <summary>The tile entity that belongs to the entity, in any loaded chunk.</summary>
+    public TileEntity GetTileEntity(int _entityId)
+    {
+        foreach (Chunk c in ChunkCache.GetChunkArray())
+        {
+            TileEntity te = c.GetTileEntity(_entityId);
+            if (te != null)
+                return te;
+        }
+        return null;
+    }
+
     public override Entity GetEntity(int _entityId)
     {
         Entity e;
@@ -282,11 +372,100 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         if (_entity.entityId == Entity.InvalidEntityId)
             _entity.entityId = EntityFactory.nextEntityID++;
         _entity.world = this;
+        if (_bFromNetwork)
+            _entity.isEntityRemote = true;
         lock (Entities)
             Entities[_entity.entityId] = _entity;
         EntityPlayer player = _entity as EntityPlayer;
         if (player != null)
             Players.Add(_entity.entityId, player);
+        Entity2 living = _entity as Entity2;
+        if (living != null)
+            living.OnAddedToWorld();
+    }
+
+    /// <summary>
+    /// Runs one tick of every entity.
+    /// </summary>
+    public void TickEntities()
+    {
+        List<Entity> list;
+        lock (Entities)
+            list = new List<Entity>(Entities.Values);
+        foreach (Entity e in list)
+        {
+            if (e != null && e.world == this)
+                e.OnUpdateEntity();
+        }
+    }
+
+    /// <summary>
+    /// The nearest living player within _maxDistance of the entity, other than itself.
+    /// </summary>
+    public EntityPlayer GetClosestPlayer(Entity _entity, float _maxDistance)
+    {
+        EntityPlayer closest = null;
+        float best = _maxDistance * _maxDistance;
+        foreach (EntityPlayer player in Players.list)
+        {
+            float d = player.GetDistanceSq(_entity);
+            if (player != _entity && player.IsAlive() && d < best)
+            {
+                closest = player;
+                best = d;
+            }
+        }
+        return closest;
+    }
+
+    /// <summary>
+    /// The entities of the type (or a subtype) whose position lies in the box.
+    /// </summary>
+    public List<Entity> GetEntitiesInBounds(Type _type, Bounds _bb)
+    {
+        List<Entity> list = new List<Entity>();
+        lock (Entities)
+        {
+            foreach (Entity e in Entities.Values)
+            {
+                if ((_type == null || _type.IsInstanceOfType(e)) && _bb.Contains(e.GetPosition()))
+                    list.Add(e);
+            }
+        }
+        return list;
+    }
+
+    /// <summary>
+    /// A random place in the loaded chunks to stand on: the top of a column, on a solid block,
+    /// with two cells of air above it.
+    /// </summary>
+    public bool FindRandomSpawnPointEverywhere(out int _x, out int _y, out int _z)
+    {
+        Chunk[] chunks = ChunkCache.GetChunkArray();
+        for (int i = 0; i < 10 && chunks.Length > 0; i++)
+        {
+            Chunk c = chunks[rand.Next(chunks.Length)];
+            _x = (c.X << WorldAccess.ChunkBlockXPow) + rand.Next(WorldAccess.ChunkBlockXDim);
+            _z = (c.Z << WorldAccess.ChunkBlockXPow) + rand.Next(WorldAccess.ChunkBlockZDim);
+            if (findGround(_x, _z, out _y))
+                return true;
+        }
+        _x = _y = _z = 0;
+        return false;
+    }
+
+    /// <summary>
+    /// The cell above the highest block of the column, if that block is solid ground and two
+    /// cells of air lie above it.
+    /// </summary>
+    public bool findGround(int _x, int _z, out int _y)
+    {
+        _y = WorldAccess.ChunkBlockYDim - 3;
+        while (_y > 0 && GetBlock(_x, _y, _z).type == 0)
+            _y--;
+        BlockValue ground = GetBlock(_x, _y, _z);
+        _y++;
+        return ground.type != 0 && !Block.Blocks[ground.type].Material.IsLiquid && Block.Blocks[ground.type].IsSolid && GetBlock(_x, _y + 1, _z).type == 0;
     }
 
     public void RemoveEntity(int _entityId)

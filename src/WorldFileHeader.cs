@@ -58,6 +58,7 @@ public class WorldFileHeader
     public void SetFrom(World _world, IChunkProvider _chunkProvider)
     {
         seed = _world.Seed;
+        activeGameMode = GameMode.GetID(GamePrefs.GetString(EnumGamePrefs.GameMode));
         worldTime = _world.worldTime;
         nextEntityID = EntityFactory.nextEntityID;
         chunkMinPos = _world.ChunkMinPos;

@@ -5,6 +5,9 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
+// The tests share the engine's one scene (Player.Reset clears it) and the prefs: one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 // The start as the host joins it: in this process for the scenes, as a child process where the
 // command line counts (MainMenuMono reads the process's own arguments, once).
 [Collection("Start")]

@@ -13,6 +13,20 @@ namespace UnityEngine
 		public Vector3 size { get; set; } = Vector3.one;
 	}
 
+	public class CapsuleCollider : Collider
+	{
+		public Vector3 center { get; set; } = Vector3.zero;
+		public float radius { get; set; } = 0.5f;
+		public float height { get; set; } = 2f;
+		public int direction { get; set; } = 1;
+	}
+
+	public class SphereCollider : Collider
+	{
+		public Vector3 center { get; set; } = Vector3.zero;
+		public float radius { get; set; } = 0.5f;
+	}
+
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh { get; set; }
