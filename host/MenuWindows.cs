@@ -81,12 +81,12 @@ public static class MenuWindows
         }
     }
 
-    static UILabel Label(GameObject _parent, string _name)
+    internal static UILabel Label(GameObject _parent, string _name)
     {
         return Scenes.Child(_parent, _name).AddComponent<UILabel>();
     }
 
-    static T List<T>(GameObject _parent, string _name, GameObject _item) where T : NGuiList
+    internal static T List<T>(GameObject _parent, string _name, GameObject _item) where T : NGuiList
     {
         GameObject list = Scenes.Child(_parent, _name);
         Scenes.Child(Scenes.Child(list, "GridPanel"), "UIGrid", "UIGrid");
@@ -96,7 +96,7 @@ public static class MenuWindows
     }
 
     /// <summary>A list entry: a checkbox row with its sprites and label.</summary>
-    static GameObject ListItem(GameObject _prefabs)
+    internal static GameObject ListItem(GameObject _prefabs)
     {
         GameObject item = Scenes.Child(_prefabs, "ListItem", "UICheckbox", "UnityEngine.BoxCollider");
         Scenes.Child(item, "Background", "UISprite");

@@ -78,7 +78,8 @@ public static class Scenes
         GameObject game = new GameObject("GameManager");
         game.AddComponent<GUIWindowManager>();
         game.AddComponent<GameManager>();
-        new GameObject("UI Root").AddComponent<NGUIWindowManager>();
+        game.AddComponent<GUIInGame>();
+        GameWindows.Build(new GameObject("UI Root"));
         // The sky, sun and moon, border box and border planes that WorldGameObject finds and
         // WorldEnvironment moves and colours; its planes are copies of a drawn plane.
         GameObject sunAndMoon = new GameObject("SunAndMoon");

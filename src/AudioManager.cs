@@ -73,13 +73,16 @@ public class AudioManager
         {
             // The hash code of the name serves as its enum. Add throws if another registered name
             // has the same hash.
-            audioClipLookup.Add(_clipName.GetHashCode(), audioClips);
-            mapStringToInt[_clipName] = _clipName.GetHashCode();
-            mapIntToString[_clipName.GetHashCode()] = _clipName;
+            audioClipLookup.Add(stableHash(_clipName), audioClips);
+            mapStringToInt[_clipName] = stableHash(_clipName);
+            mapIntToString[stableHash(_clipName)] = _clipName;
             return true;
         }
         return false;
     }
+
+    // string.GetHashCode differs from process to process on .NET, while ids are saved and sent.
+    private static int stableHash(string _s) { int h = 0; foreach (char c in _s) h = h * 31 + c; return h; }
 
     private void AddSearchFolder(string _directoryPath)
     {
@@ -161,6 +164,34 @@ public class AudioManager
         // picked.
         return array[UnityEngine.Random.Range(0, array.Length)];
     }
+    private Dictionary<Vector3i, AudioSource> soundsAtPosition = new Dictionary<Vector3i, AudioSource>();
+
+    /// <summary>
+    /// Plays the clip from the block's centre until stopped; one sound per block.
+    /// </summary>
+    public void StartSoundAtPosition(Vector3i _pos, int _clipEnum, bool _bLoop)
+    {
+        StopSoundAtPosition(_pos);
+        GameObject go = new GameObject("Sound_" + _pos);
+        go.transform.position = _pos.ToVector3() + new Vector3(0.5f, 0.5f, 0.5f);
+        AudioSource source = go.AddComponent<AudioSource>();
+        source.clip = GetAudioClip(_clipEnum);
+        source.loop = _bLoop;
+        source.Play();
+        soundsAtPosition[_pos] = source;
+    }
+
+    public void StopSoundAtPosition(Vector3i _pos)
+    {
+        AudioSource source;
+        if (soundsAtPosition.TryGetValue(_pos, out source))
+        {
+            source.Stop();
+            UnityEngine.Object.Destroy(source.gameObject);
+            soundsAtPosition.Remove(_pos);
+        }
+    }
+
     public string GetAudioClipName(int _clipEnum)
     {
         if(mapIntToString.ContainsKey(_clipEnum))

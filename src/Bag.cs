@@ -29,6 +29,7 @@ public class Bag
 
 	public bool CanTakeItem(ItemStack _itemStack)
 	{
+		this.checkInit();
 		foreach (ItemStack _itemStack2 in this.invGridComp.GetItemStack())
 		{
 			if (_itemStack2.CanStackWith(_itemStack) || _itemStack2.IsEmpty())
@@ -53,6 +54,7 @@ public class Bag
 
 	public bool AddItem(ItemStack _itemStack)
 	{
+		this.checkInit();
 		return this.invGridComp.AddItemStack(_itemStack);
 	}
 

@@ -86,10 +86,11 @@ public class BanFile
 	// This will update and close the file
 	public void Close() {
 		try {
-			if (!bModified)
+			// An unchanged file is released unwritten, so it can be opened again.
+			if (!bModified || !bEnableWrites) {
+				stream.Close();
 				return;
-			if (!bEnableWrites)
-				return;
+			}
 
 			// Truncate before writing so a shorter list leaves no stale tail from the old
 			// contents.

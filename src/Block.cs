@@ -715,8 +715,7 @@ public class Block {
     public Color GetParticleColor (BlockValue _blockValue, BlockFace _side) {
         Block block = Blocks[_blockValue.Type];
         TextureAtlas _atlasBlocks = AtlasRegistry.Meshes[block.Shape.MeshIndex].vt;
-        // The face comes from the last voxel ray hit, not from _side.
-        int num = block.GetTextureId(_blockValue, Voxel.voxelRayHitInfo.blockFace);
+        int num = block.GetTextureId(_blockValue, _side);
         if (num != -1 && _atlasBlocks.uvMapping.Length > num) {
             return _atlasBlocks.uvMapping[num].color;
         }

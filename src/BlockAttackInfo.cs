@@ -1,4 +1,3 @@
-using APIDomain.Server.ConnectionPackages;
 using UnityEngine;
 
 

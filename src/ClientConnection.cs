@@ -69,17 +69,21 @@ public class ClientConnection : NetConnection
 
 	public override void Stop()
 	{
-		if (serverStream != null)
+		// The reader thread and the main thread may both stop the link.
+		lock (this)
 		{
-			serverStream.Flush();
-			Thread.Sleep(50);
-			serverStream.Close();
-			serverStream = null;
-		}
-		if (tcpClient != null)
-		{
-			tcpClient.Close();
-			tcpClient = null;
+			if (serverStream != null)
+			{
+				serverStream.Flush();
+				Thread.Sleep(50);
+				serverStream.Close();
+				serverStream = null;
+			}
+			if (tcpClient != null)
+			{
+				tcpClient.Close();
+				tcpClient = null;
+			}
 		}
 		base.Stop();
 	}

@@ -28,6 +28,7 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
     private float nextStatsTime;
     private float nextPingTime;
     private int chunkCount;
+    private bool bEnteredGame;
 
     public void Connect(string _ip, int _port, string _password)
     {
@@ -69,8 +70,8 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
     }
 
     /// <summary>
-    /// Called by the game once its world exists: a server starts listening (with the console and
-    /// the server list on a dedicated server), a client asks to enter the game.
+    /// Called by the game once its world exists: a server starts listening (a dedicated one with
+    /// its console) and enters the server list, a client asks to enter the game.
     /// </summary>
     public void GameStarted(GameManager _gm)
     {
@@ -162,8 +163,6 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
         Debug.Log("Client " + _clientId + " (" + ci.playerName + ") disconnected");
         if (ci.entityId != Entity.InvalidEntityId && gameManager != null && gameManager.World != null)
         {
-            if (gameManager.m_ChunkManager != null)
-                gameManager.m_ChunkManager.RemoveObservedEntity(ci.entityId);
             gameManager.World.RemoveEntity(ci.entityId);
             if (masterServer != null)
                 masterServer.DecrementPlayerCount();
@@ -206,7 +205,7 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
 
     /// <summary>
     /// A client asks to enter: a banned player is refused; otherwise its player enters the world
-    /// at the spawn, the chunks around it are sent and the client learns its entity id.
+    /// at the spawn (the game sends the chunks around it) and the client learns its entity id.
     /// </summary>
     public void RequestToEnterGame(int _clientId, string _playerName)
     {
@@ -231,8 +230,6 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
         player.SetPosition(new Vector3(0f, WorldAccess.ChunkBlockYDim / 2, 0f));
         gameManager.World.SpawnEntityInWorld(player, true);
         ci.entityId = player.entityId;
-        if (gameManager.m_ChunkManager != null)
-            gameManager.m_ChunkManager.AddObservedEntity(player, false, GamePrefs.GetInt(EnumGamePrefs.OptionsChunksViewDim) / 2);
         ci.netConnection.EnqueuePackage(new PlayerIdPacket(player.entityId));
         if (masterServer != null)
             masterServer.IncrementPlayerCount();
@@ -254,6 +251,7 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
         world.SpawnEntityInWorld(player, true);
         world.localPlayer = player;
         world.localPlayerId = _entityId;
+        bEnteredGame = true;
         Debug.Log("Entered the game as entity " + _entityId);
     }
 
@@ -372,14 +370,16 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
             Disconnect();
             return;
         }
-        World world = gameManager != null ? gameManager.World : null;
+        if (gameManager == null)
+            return;
+        World world = gameManager.World;
         foreach (NetPackage p in connectionToServer.TakeReceivedPackages())
         {
             p.Process(world, gameManager);
             if (connectionToServer == null)
                 return;
         }
-        if (world != null && world.localPlayer != null && Time.time >= nextStatsTime)
+        if (bEnteredGame && world.localPlayer != null && Time.time >= nextStatsTime)
         {
             nextStatsTime = Time.time + cStatsInterval;
             if (world.ChunkCache.Count() != chunkCount)
@@ -394,6 +394,7 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
         if (connectionToServer != null)
             connectionToServer.Stop();
         connectionToServer = null;
+        bEnteredGame = false;
         foreach (ClientInfo ci in ᤒ())
             ci.netConnection.Stop();
         lock (clients)
@@ -412,6 +413,11 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
     }
 
     protected void OnApplicationQuit()
+    {
+        stopAll();
+    }
+
+    protected void OnDestroy()
     {
         stopAll();
     }

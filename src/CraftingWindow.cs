@@ -3,6 +3,7 @@ using UnityEngine;
 public class CraftingWindow : GUIWindow
 {
     public static string WindowName = typeof(CraftingWindow).Name;
+    public static string ID => WindowName;
 
     private LootContainer2 te;
 

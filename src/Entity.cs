@@ -21,10 +21,12 @@ public class Entity : MonoBehaviour
     public float rotationYaw;
     public float rotationPitch;
     public bool onGround;
+    public float fallDistance;
     public bool isEntityRemote;
     public int lerpTicks;
 
     public int EntityId { get { return entityId; } set { entityId = value; } }
+    public ref int entityClassId => ref entityClass;
     public ref int jn => ref entityId;
     public ref Vector3 ᣧᙂ => ref position;
     public ref Vector3 Position => ref position;
@@ -168,8 +170,26 @@ public class Entity : MonoBehaviour
     }
 
     /// <summary>
+    /// The loot list its class gives the entity (LootList), 0 for none.
+    /// </summary>
+    public int GetLootList()
+    {
+        EntityClass ec;
+        int list = 0;
+        if (EntityClass.list.TryGetValue(entityClass, out ec) && ec.Properties.Values.ContainsKey("LootList"))
+            int.TryParse(ec.Properties.Values["LootList"], out list);
+        return list;
+    }
+
+    /// <summary>
     /// True for an entity that a client steers (a player).
     /// </summary>
+    /// <summary>Whether the map shows the entity, and with which sprite, layer and blinking.</summary>
+    public virtual bool IsDrawMapIcon() => false;
+    public virtual string GetMapIcon() => GetType().Name;
+    public virtual int GetLayerForMapIcon() => 2;
+    public virtual bool IsMapIconBlinking() => false;
+
     public virtual bool IsClientControlled()
     {
         return false;

@@ -10,6 +10,7 @@ public class Entity2 : Entity
     public Inventory inventory = new Inventory();
     public Bag bag = new Bag();
     public bool isEntityInvulnerable;
+    public bool godMode;
 
     public int Health = DefaultHealth;
     public int maxHealth = DefaultHealth;
@@ -289,11 +290,13 @@ public class Entity2 : Entity
         moveForward = _f;
     }
 
+    /// <summary>
+    /// Walks at the speed (toward a node on top of a climb too: the climb comes from pressing
+    /// against it).
+    /// </summary>
     public void SetMoveSpeed(float _speed, bool _bOnTop)
     {
         moveForward = _speed;
-        if (_bOnTop)
-            Climbing = false;
     }
 
     public void SetPosXZ(float _x, float _z)
@@ -427,7 +430,7 @@ public class Entity2 : Entity
     /// </summary>
     public override bool DamageEntity(DamageSource _damageSource, int _strength, bool _isCriticalHit)
     {
-        if (isEntityInvulnerable || !IsAlive())
+        if (isEntityInvulnerable || godMode || !IsAlive())
             return false;
         Health -= _strength;
         hasBeenAttackedTime = 10;
@@ -495,7 +498,7 @@ public class Entity2 : Entity
     public override void OnUpdateEntity()
     {
         base.OnUpdateEntity();
-        if (isEntityRemote || world == null)
+        if (world == null || (isEntityRemote && !isDrivenHere()))
             return;
         if (IsDead)
         {
@@ -517,6 +520,10 @@ public class Entity2 : Entity
                 motion.y = 0.42f;
         }
         Travel(moveStrafe, moveForward);
+        if (isCollidedHorizontally && (bCanClimbVertical || (bCanClimbLadders && touchesLadder())))
+            Climbing = true;
+        else if (onGround)
+            Climbing = false;
         if (!IsDead)
         {
             if (IsInWater() || IsInLava())
@@ -526,6 +533,15 @@ public class Entity2 : Entity
             else
                 motion.y = (motion.y - 0.08f) * 0.98f;
         }
+    }
+
+    /// <summary>
+    /// Moved by this machine although marked remote (the local player, whose controller marks it
+    /// so at its spawn).
+    /// </summary>
+    protected virtual bool isDrivenHere()
+    {
+        return false;
     }
 
     private void updateLiving()
@@ -563,6 +579,8 @@ public class Entity2 : Entity
         motion.x += (_mStrafe * c + _mForward * s) * len;
         motion.z += (_mForward * c - _mStrafe * s) * len;
     }
+
+    public void MoveRelative(float _mStrafe, float _mForward, float _factor) => MoveWithFactor(_mStrafe, _mForward, _factor);
 
     /// <summary>
     /// One tick of movement by the input: a push on the ground or in the air, the move, then
@@ -621,6 +639,49 @@ public class Entity2 : Entity
         if (dz != _move.z)
             motion.z = 0f;
         SetPosition(new Vector3(bb.center.x, bb.min.y, bb.center.z));
+        touchBlocks(groundHit);
+    }
+
+    private Vector3i lastStoodOn = new Vector3i(0, -1, 0);
+
+    /// <summary>
+    /// The blocks the box is in learn that the entity is inside (damage, webs); the block it lands
+    /// or steps on, that it stands on it (pads, charges, farmland, weak ground).
+    /// </summary>
+    private void touchBlocks(bool _bOnGround)
+    {
+        Bounds bb = boundingBox;
+        for (int x = GameUtils.Floor(bb.min.x); x <= GameUtils.Floor(bb.max.x - 0.001f); x++)
+            for (int y = GameUtils.Floor(bb.min.y); y <= GameUtils.Floor(bb.max.y - 0.001f); y++)
+                for (int z = GameUtils.Floor(bb.min.z); z <= GameUtils.Floor(bb.max.z - 0.001f); z++)
+                {
+                    BlockValue bv = world.GetBlock(x, y, z);
+                    if (bv.type != 0)
+                        Block.Blocks[bv.type].OnEntityInside(world, x, y, z, bv, this);
+                }
+        Vector3i below = World.WorldToBlockPos(new Vector3(bb.center.x, bb.min.y - 0.01f, bb.center.z));
+        BlockValue ground = world.GetBlock(below);
+        if (_bOnGround && !below.Equals(lastStoodOn) && ground.type != 0)
+            Block.Blocks[ground.type].ApplyGravity(world, below.x, below.y, below.z, ground, this);
+        lastStoodOn = _bOnGround ? below : new Vector3i(0, -1, 0);
+    }
+
+    /// <summary>
+    /// A ladder (a block the path finder climbs) touches the box's sides.
+    /// </summary>
+    private bool touchesLadder()
+    {
+        Bounds bb = boundingBox;
+        bb.Expand(new Vector3(0.2f, -0.1f, 0.2f));
+        for (int x = GameUtils.Floor(bb.min.x); x <= GameUtils.Floor(bb.max.x); x++)
+            for (int y = GameUtils.Floor(bb.min.y); y <= GameUtils.Floor(bb.max.y); y++)
+                for (int z = GameUtils.Floor(bb.min.z); z <= GameUtils.Floor(bb.max.z); z++)
+                {
+                    BlockValue bv = world.GetBlock(x, y, z);
+                    if (bv.type != 0 && Block.Blocks[bv.type].IsRandomlyTicked())
+                        return true;
+                }
+        return false;
     }
 
     private List<Bounds> solidBoxes(Bounds _bb, Vector3 _move)
@@ -635,7 +696,7 @@ public class Entity2 : Entity
                 for (int z = GameUtils.Floor(sweep.min.z); z <= GameUtils.Floor(sweep.max.z); z++)
                 {
                     BlockValue bv = world.GetBlock(x, y, z);
-                    if (bv.type != 0 && Block.Blocks[bv.type].IsBlockedOnFace(bv, (BlockFace)Block.NoFace))
+                    if (bv.type != 0 && !Block.Blocks[bv.type].Material.IsLiquid && Block.Blocks[bv.type].IsBlockedOnFace(bv, (BlockFace)Block.NoFace))
                         list.Add(BoundsUtil.FromMinMax(x, y, z, x + 1, y + 1, z + 1));
                 }
         return list;

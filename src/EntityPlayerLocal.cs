@@ -126,19 +126,11 @@ public class EntityPlayerLocal : EntityPlayer
 	}
 
 	/// <summary>
-	/// The player's controller (PlayerMoveController) runs the respawn.
-	/// </summary>
-	public void Respawn(RespawnType _type)
-	{
-		SendMessage("Respawn", _type, SendMessageOptions.DontRequireReceiver);
-	}
-
-	/// <summary>
 	/// The player's controller takes or ignores the controls.
 	/// </summary>
 	public void SetControllable(bool _b)
 	{
-		SendMessage("SetControllable", _b, SendMessageOptions.DontRequireReceiver);
+		GetComponent<PlayerMoveController>().SetControllable(_b);
 	}
 
 	public void EnableCamera(bool _b)
@@ -160,6 +152,11 @@ public class EntityPlayerLocal : EntityPlayer
 		cameraAttached = _b;
 		if (_b && cameraTransform != null)
 			cameraTransform.localPosition = new Vector3(0f, GetEyeHeight(), 0f);
+	}
+
+	protected override bool isDrivenHere()
+	{
+		return true;
 	}
 
 	/// <summary>

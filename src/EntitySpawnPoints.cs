@@ -10,9 +10,11 @@ public class EntitySpawnPoints : List<Vector3i>
 		return ToArray();
 	}
 
+	/// <summary>Takes the points over; null (a package without points) means none.</summary>
 	public void Set(Vector3i[] _points)
 	{
 		Clear();
-		AddRange(_points);
+		if (_points != null)
+			AddRange(_points);
 	}
 }

@@ -22,11 +22,19 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
     private WorldFileHeader worldHeader;
 
     public World World { get { return world; } }
+
+    /// <summary>
+    /// The world is being edited, not played.
+    /// </summary>
+    public bool IsEditMode() => world != null && world.IsEditor();
+
+    public bool ᙓᙂ() => IsEditMode();
     public GameStatsManager gameStatsManager = new GameStatsManager();
 
     protected void Awake()
     {
         IsDedicatedServer = GamePrefs.GetBool(EnumGamePrefs.DedicatedServer);
+        registerWindows();
     }
 
     protected void Start()
@@ -184,6 +192,10 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         item.transform.rotation = Quaternion.Euler(_rotation);
         item.SetPosition(_pos + new Vector3(Random.Range(-_randomPosAdd.x, _randomPosAdd.x), Random.Range(-_randomPosAdd.y, _randomPosAdd.y), Random.Range(-_randomPosAdd.z, _randomPosAdd.z)));
         world.SpawnEntityInWorld(item, false);
+        // Dropped from a slot: the slot gives up what was dropped.
+        Entity2 dropper = world.GetEntity(_entityId) as Entity2;
+        if (dropper != null && _slot >= 0)
+            dropper.inventory.DecItem(_slot, _count);
     }
 
     /// <summary>
@@ -272,6 +284,35 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         LootContainerSetEmptyServer(_x, _y, _z);
     }
 
+    private LootManager lootManager;
+
+    /// <summary>
+    /// A player opens the loot container of a block (or of an entity, by its id): the first open
+    /// fills it from its loot list.
+    /// </summary>
+    public void LootContainerOpenedServer(int _x, int _y, int _z, int _entityId, int _clientId)
+    {
+        LootContainer2 container = (_entityId != -1 ? world.GetTileEntity(_entityId) : world.GetTileEntity(new Vector3i(_x, _y, _z))) as LootContainer2;
+        if (container != null)
+            (lootManager ?? (lootManager = new LootManager(this))).LootContainerOpened(container, Network.isServer);
+        if (container != null && _clientId == ss.localClientId)
+        {
+            CraftingWindow wdw = (CraftingWindow)windowManager.GetWindow(CraftingWindow.WindowName);
+            wdw.SetLootContainer(Localization.Localize(_entityId != -1 ? world.GetEntity(_entityId).name : Block.Blocks[world.GetBlock(new Vector3i(_x, _y, _z)).type].GetBlockName()), container);
+            windowManager.Open(wdw, true);
+        }
+    }
+
+    /// <summary>
+    /// A loot container closes; one whose loot list says so is destroyed with its block.
+    /// </summary>
+    public void LootContainerClosedServer(int _x, int _y, int _z, int _entityId)
+    {
+        LootContainer2 container = (_entityId != -1 ? world.GetTileEntity(_entityId) : world.GetTileEntity(new Vector3i(_x, _y, _z))) as LootContainer2;
+        if (_entityId == -1 && container != null && LootContainer.lootList[container.lootListIndex].bDestroyOnClose && container.IsEmpty())
+            world.SetBlockRPC(container.ToWorldPos(), BlockValue.Air);
+    }
+
     /// <summary>
     /// A spawn point block is gone: no player spawns there any more.
     /// </summary>
@@ -346,6 +387,8 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         {
             Vector2i min = world.ChunkMinPos, max = world.ChunkMaxPos;
             spawnObserver = new GameObject("SpawnObserver").AddComponent<Entity>();
+            // An id no client has, so that no client is sent the spawn area's chunks.
+            spawnObserver.entityId = int.MinValue;
             spawnObserver.SetPosition(new Vector3((min.x + max.x) / 2 * WorldAccess.ChunkBlockXDim, WorldAccess.WaterLevel, (min.y + max.y) / 2 * WorldAccess.ChunkBlockZDim));
             observedEntities.Add(spawnObserver.entityId, spawnObserver);
             m_ChunkManager.AddObservedEntity(spawnObserver, false, GamePrefs.GetInt(EnumGamePrefs.OptionsChunksViewDim));
@@ -359,7 +402,8 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         if (chunkLoadingThread != null)
             chunkLoadingThread.Join();
         m_ChunkManager.StopThreads();
-        Debug.Log("Chunk streaming stopped with " + world.ChunkCache.Count() + " chunks loaded, " + m_ChunkManager.GetDisplayedGameObjects().Count + " shown");
+        int lit = System.Array.FindAll(world.ChunkCache.GetChunkArray(), c => !c.NeedsDecoration).Length;
+        Debug.Log("Chunk streaming stopped with " + world.ChunkCache.Count() + " chunks loaded, " + lit + " lit, " + m_ChunkManager.GetDisplayedGameObjects().Count + " shown");
         PathFinderThread.Cleanup();
     }
 
@@ -372,7 +416,9 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         if (!IsGameStarted)
             return;
         updateObservers();
-        m_ChunkManager.UpdateObservedChunks(false);
+        bool bCalculated = m_ChunkManager.UpdateObservedChunks(false);
+        if (Network.isServer)
+            m_ChunkManager.SendChunksToClients(bCalculated, ConnectionManager.Instance.GetNetServer());
         m_ChunkManager.SignalRegeneration();
         m_ChunkManager.CopyChunkStep();
         world.ᡦᙃ.Advance();
@@ -380,6 +426,9 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         {
             world.worldTime++;
             world.GetWBT().Tick(m_ChunkManager.GetChunksAroundPlayers(), world.GetLocalPlayer());
+            foreach (Chunk c in world.ChunkCache.GetChunkArray())
+                foreach (TileEntity te in c.GetTileEntities())
+                    te.UpdateTick(world);
         }
         tickEntities();
         if (worldEnvironment != null)
@@ -556,8 +605,8 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
     private bool bNewGame;
 
     /// <summary>
-    /// Entities come alive: paths are found on their own thread, a server keeps one spawner of
-    /// each kind, and a client gets its player.
+    /// Entities come alive: paths are found on their own thread, a server starts its game mode's
+    /// first round and keeps one spawner of each kind, and a client gets its player.
     /// </summary>
     private void startEntities()
     {
@@ -565,6 +614,15 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         PathFinderThread.Instance.StartWorkerThread();
         if (!world.IsRemote())
         {
+            string mode = GameMode.GetTypeName(GamePrefs.GetString(EnumGamePrefs.GameMode));
+            foreach (GameMode gm in GameMode.AvailGameModes)
+            {
+                if (gm.GetType().Name == mode)
+                {
+                    gm.Init();
+                    gm.StartRound(0);
+                }
+            }
             foreach (string name in EntitySpawnerClass.list.Keys)
                 entitySpawners.Add(new EntitySpawner(name));
         }
@@ -589,6 +647,7 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         world.localPlayer = player;
         world.localPlayerId = player.entityId;
         ss.iz = player;
+        AudioManager.currentLocalAudioSource = player.GetComponent<AudioSource>() ?? player.gameObject.AddComponent<AudioSource>();
         world.SpawnEntityInWorld(player, false);
         player.Respawn(world.IsRemote() ? RespawnType.EnterMultiplayer : (bNewGame ? RespawnType.NewGame : RespawnType.LoadedGame));
         return player;
@@ -614,4 +673,60 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
     }
 
     private int entityTickCount;
+
+    public GUIWindowManager windowManager;
+    public Texture2D MapTexture;
+    public GameSessionState playerSpawnManager => ss;
+    public GameSessionState localPlayerData => ss;
+    public EntityPlayerLocal myPlayer => ss.iz;
+
+    /// <summary>
+    /// The in-game windows that the player's keys and clicks open, and the map's (blank) texture.
+    /// </summary>
+    private void registerWindows()
+    {
+        windowManager = GetComponent<GUIWindowManager>() ?? (GUIWindowManager)FindObjectOfType(typeof(GUIWindowManager));
+        if (windowManager == null)
+            return;
+        GUIWindow[] windows = { new CraftingWindow(this), new CraftingWindow2(this), new CreativeMenuWindow(this), new TileEntityEditWindow(this), new DecalWindow(this),
+            new ScoreboardWindow(this), new SpawnWindow(), new InventoryWindow(), new NGuiWindowPanel(EnumNGUIWindow.Map), new NGuiWindowPanel(EnumNGUIWindow.ScoreBoard),
+            new OptionsWindow(), new ConsoleWindow(this), new DebugWindow(this) };
+        foreach (GUIWindow w in windows)
+            windowManager.Add(w.id, w);
+        MapTexture = new Texture2D(512, 512);
+    }
+
+    public void DropEntityItemServer(int _itemRawData, int _count, Vector3 _pos, Vector3 _rotation, Vector3 _randomPosAdd, float _lifetime, EntityPlayer _player, int _slot)
+        => DropEntityItemServer(_itemRawData, _count, _pos, _rotation, _randomPosAdd, _lifetime, _player.entityId, _slot);
+
+    public void PlaySoundAtEntity(Entity _entity, string _audioClip, bool _bLocalOnly) => PlaySoundAtEntity(_entity.entityId, _audioClip, _bLocalOnly);
+
+    public Texture2D CrosshairTexture = new Texture2D(16, 16);
+    public Texture2D CrosshairAiming = new Texture2D(16, 16);
+    private IBlockTool activeBlockTool;
+    private DynamicPrefabDecorator dynamicPrefabDecorator;
+
+    /// <summary>
+    /// The editor's block tool in use (none when no tool is picked).
+    /// </summary>
+    public IBlockTool GetActiveBlockTool() => activeBlockTool;
+
+    /// <summary>
+    /// The prefabs of an edited world (none in a game).
+    /// </summary>
+    public DynamicPrefabDecorator GetDynamicPrefabDecorator() => dynamicPrefabDecorator;
+
+    /// <summary>
+    /// The player picks up the item: its stack goes into the bag (_bToBag) or the toolbelt, and
+    /// the item leaves the world; gone or full, nothing happens.
+    /// </summary>
+    public void CollectEntityServer(int _entityId, Vector3 _pos, int _playerId, bool _bToBag)
+    {
+        EntityItem item = world.GetEntity(_entityId) as EntityItem;
+        Entity2 player = world.GetEntity(_playerId) as Entity2;
+        if (item == null || player == null)
+            return;
+        if (_bToBag ? player.bag.AddItem(item.itemStack) : player.inventory.AddItem(item.itemStack))
+            world.RemoveEntity(_entityId);
+    }
 }

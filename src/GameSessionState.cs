@@ -11,4 +11,12 @@ public class GameSessionState
 	public int localClientId;
 
 	public EntityPlayerLocal playerState => iz;
+
+	public EntityPlayerLocal ControlledPlayer => iz;
+
+	public EntityPlayerLocal ControlledEntity => iz;
+
+	public EntityPlayerLocal viewEntity => iz;
+
+	public EntityPlayerLocal entityPlayer => iz;
 }

@@ -7,4 +7,14 @@ public class GameStatsManager
 	{
 		return GameManager.IsGameStarted;
 	}
+
+	/// <summary>The localized name of the game mode of the GameMode setting.</summary>
+	public string GetModeName()
+	{
+		string typeName = GameMode.GetTypeName(GamePrefs.GetString(EnumGamePrefs.GameMode));
+		foreach (GameMode gm in GameMode.AvailGameModes)
+			if (gm.GetType().Name == typeName)
+				return Localization.Localize(gm.GetName());
+		return typeName;
+	}
 }

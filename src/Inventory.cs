@@ -47,9 +47,59 @@ public class Inventory
 
 	public ItemStack holdingItemStack => slots[holdingItemIdx];
 
+	public int holdingCount => slots[holdingItemIdx].count;
+
+	/// <summary>
+	/// Takes _count from the slot; an emptied slot holds nothing.
+	/// </summary>
+	public void DecItem(int _idx, int _count)
+	{
+		slots[_idx].count -= _count;
+		if (slots[_idx].count <= 0)
+			slots[_idx] = ItemStack.Empty;
+	}
+
+	public void DecHoldingItem(int _count) => DecItem(holdingItemIdx, _count);
+
+	/// <summary>
+	/// The whole stack fits onto a stack or into an empty slot.
+	/// </summary>
+	public bool CanTakeItem(ItemStack _itemStack)
+	{
+		foreach (ItemStack s in slots)
+		{
+			if (s.IsEmpty() || s.CanStackWith(_itemStack))
+				return true;
+		}
+		return false;
+	}
+
+	public bool IsHoldingGun() => holdingItem.IsGun();
+
+	public ItemClass GetHoldingGun() => IsHoldingGun() ? holdingItem : null;
+
 	public void SetSlot(int _idx, ItemStack _itemStack)
 	{
 		slots[_idx] = _itemStack;
+		notifyListeners();
+	}
+
+	public void SetItem(int _idx, ItemValue _itemValue, int _count) => SetSlot(_idx, new ItemStack(_itemValue, _count));
+
+	public ItemStack[] CloneItemStack() => ItemStack.Clone(slots);
+
+	private System.Collections.Generic.List<IInventoryChangedListener> listeners = new System.Collections.Generic.List<IInventoryChangedListener>();
+
+	public void AddChangeListener(IInventoryChangedListener _listener)
+	{
+		if (!listeners.Contains(_listener))
+			listeners.Add(_listener);
+	}
+
+	private void notifyListeners()
+	{
+		foreach (IInventoryChangedListener l in listeners.ToArray())
+			l.OnInventoryChanged(this);
 	}
 
 	public void SetItem(int _idx, ItemStack _itemStack) => SetSlot(_idx, _itemStack);
@@ -78,6 +128,7 @@ public class Inventory
 			if (slots[i].CanStackWith(_itemStack))
 			{
 				slots[i].count += _itemStack.count;
+				notifyListeners();
 				return true;
 			}
 		}
@@ -86,6 +137,7 @@ public class Inventory
 			if (slots[i].IsEmpty())
 			{
 				slots[i] = _itemStack;
+				notifyListeners();
 				return true;
 			}
 		}

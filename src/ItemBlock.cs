@@ -22,6 +22,31 @@ public class ItemBlock : ItemClass
 	}
 
 	/// <summary>
+	/// On the press the block goes into the cell before the focused face, turned by its placement
+	/// rule (or the rotation the player picked), where the block may stand; one leaves the stack.
+	/// </summary>
+	public override void ExecuteUseAction(ItemInventoryData _data, bool _bReleased)
+	{
+		Entity2 player = _data.holdingEntity;
+		if (_bReleased || !_data.hitInfo.hit)
+		{
+			return;
+		}
+		Vector3i pos = _data.hitInfo.blockPosOutside;
+		BlockValue bv = _data.itemStack.itemValue.ToBlockValue();
+		Block block = Block.Blocks[bv.type];
+		bv = ChangeRotation(_data, block.RenderInfo.OnBlockPlaced(bv, player.GetPosition(), pos.ToVector3(), _data.hitInfo.blockFace));
+		if (!block.CanPlaceAt(player.world, pos, _data.hitInfo.blockFace, bv))
+		{
+			return;
+		}
+		player.world.SetBlockRPC(pos, block.UpdateBlockValue(player.world, pos, bv, player));
+		ItemStack stack = player.inventory.holdingItemStack;
+		stack.count--;
+		player.inventory.SetSlot(player.inventory.holdingItemIdx, (stack.count > 0) ? stack : ItemStack.Empty);
+	}
+
+	/// <summary>
 	/// A mesh object of the block under _parent (on _go when given), fully lit, centred on its
 	/// transform; _displacement, when given, bends the corners as the world's corners are bent.
 	/// </summary>

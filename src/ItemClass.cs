@@ -178,6 +178,65 @@ public class ItemClass
 		return bIsGun ? RenderCubeType.None : RenderCubeType.FullBlockBothSides;
 	}
 
+	/// <summary>
+	/// Tools work on the block they point into; blocks are placed in front of it.
+	/// </summary>
+	public virtual bool IsFocusBlockInside()
+	{
+		return !IsBlock();
+	}
+
+	/// <summary>
+	/// An item that uses the mouse wheel takes the turn here (true); a plain item leaves it to
+	/// the toolbelt.
+	/// </summary>
+	public virtual bool ConsumeScrollWheel(ItemInventoryData _data, float _scrollWheelInput)
+	{
+		return false;
+	}
+
+	/// <summary>
+	/// What the held item draws on the HUD at the corner (x, y); a plain item draws nothing.
+	/// </summary>
+	public virtual void OnHUD(ItemInventoryData _data, int _x, int _y)
+	{
+	}
+
+	/// <summary>
+	/// What the held item draws over the screen (a scope); a plain item draws nothing.
+	/// </summary>
+	public virtual void OnScreenOverlay(ItemInventoryData _data)
+	{
+	}
+
+	/// <summary>
+	/// A gun reloads from its attack.
+	/// </summary>
+	public virtual bool CanReload(ItemActionData _actionData)
+	{
+		return IsGun();
+	}
+
+	public virtual void ExecuteAttackAction(ItemInventoryData _data, bool _bReleased)
+	{
+		if (AttackAction != null)
+			AttackAction.ExecuteAction(_data.attackActionData, _bReleased);
+	}
+
+	public virtual void ExecuteUseAction(ItemInventoryData _data, bool _bReleased)
+	{
+		if (UseAction != null)
+			UseAction.ExecuteAction(_data.useActionData, _bReleased);
+	}
+
+	/// <summary>
+	/// The held item was activated: the holder's arm moves here and on the other clients.
+	/// </summary>
+	public virtual void OnHoldingItemActivated(ItemInventoryData _data)
+	{
+		_data.holdingEntity.world.GetGameManager().SimpleRPC(_data.holdingEntity.entityId, SimpleRPCType.OnActivateItem, false, _data.holdingEntity.world.IsEditor());
+	}
+
 	public bool CanHold()
 	{
 		return bCanHold;

@@ -186,26 +186,37 @@ public class LightProcessor : ILightProcessor
 		setArea(c);
 		int ax = x + cDim, az = z + cDim;
 		int cur = getLight(ax, y, az, type);
-		int value = type == Chunk.LIGHT_TYPE.BLOCK ? emission(c.GetBlock(x, y, z).type) : 0;
-		int op = opacity(ax, y, az);
-		if (op < 15)
-		{
-			for (int d = 0; d < 6; d++)
-			{
-				int nx = ax + dirX[d], ny = y + dirY[d], nz = az + dirZ[d];
-				if (!inArea(nx, ny, nz))
-					continue;
-				int nv = getLight(nx, ny, nz, type);
-				// Sunlight at full strength falls straight down without loss.
-				int v = (type == Chunk.LIGHT_TYPE.SUN && d == 2 && nv == 15) ? 15 - op : nv - Math.Max(1, op);
-				value = Math.Max(value, v);
-			}
-		}
+		int value = lightFromAround(ax, y, az, type);
 		if (value < cur)
+		{
 			UnspreadLight(c, x, y, z, (byte)cur, type);
+			value = lightFromAround(ax, y, az, type);
+		}
 		if (value > getLight(ax, y, az, type))
 			SpreadLight(c, x, y, z, (byte)value, type);
 		return (byte)getLight(ax, y, az, type);
+	}
+
+	/// <summary>
+	/// What the cell's own block gives and its neighbours let through to it.
+	/// </summary>
+	private int lightFromAround(int _x, int _y, int _z, Chunk.LIGHT_TYPE _type)
+	{
+		int value = _type == Chunk.LIGHT_TYPE.BLOCK ? emission(area[1, 1].GetBlock(_x & 15, _y, _z & 15).type) : 0;
+		int op = opacity(_x, _y, _z);
+		if (op >= 15)
+			return value;
+		for (int d = 0; d < 6; d++)
+		{
+			int nx = _x + dirX[d], ny = _y + dirY[d], nz = _z + dirZ[d];
+			if (!inArea(nx, ny, nz))
+				continue;
+			int nv = getLight(nx, ny, nz, _type);
+			// Sunlight at full strength falls straight down without loss.
+			int v = (_type == Chunk.LIGHT_TYPE.SUN && d == 2 && nv == 15) ? 15 - op : nv - Math.Max(1, op);
+			value = Math.Max(value, v);
+		}
+		return value;
 	}
 
 	private void spread(Chunk.LIGHT_TYPE _type)
@@ -252,6 +263,9 @@ public class LightProcessor : ILightProcessor
 		}
 	}
 
+	/// <summary>
+	/// The highest layer with blocks in the area (a missing layer is all air).
+	/// </summary>
 	private int maxHeight()
 	{
 		int max = 0;
@@ -259,8 +273,14 @@ public class LightProcessor : ILightProcessor
 		{
 			if (c == null)
 				continue;
-			for (int i = 0; i < cDim * cDim; i++)
-				max = Math.Max(max, c.GetHeight(i));
+			for (int y = WorldAccess.ChunkBlockYDimM1; y > max; y--)
+			{
+				if (c.GetBlockLayer(y) != null)
+				{
+					max = y;
+					break;
+				}
+			}
 		}
 		return max;
 	}

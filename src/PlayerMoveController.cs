@@ -285,8 +285,8 @@ public class PlayerMoveController : MonoBehaviour
 					// error height. The snap below then puts it on the terrain.
 					spawnPosition = new SpawnPosition(new Vector3i(0f, GameConstants.cSpawnErrorPos.y, 0f), 0f);
 				}
-				// The +0.5 centres the player in the chosen block column.
-				this.entityPlayer.SetRespawnPosition(new Vector3((float)spawnPosition.position.x + 0.5f, GameConstants.cSpawnErrorPos.y, (float)spawnPosition.position.z + 0.5f));
+				// The spawn position is already centred in its block column.
+				this.entityPlayer.SetRespawnPosition(new Vector3((float)spawnPosition.position.x, GameConstants.cSpawnErrorPos.y, (float)spawnPosition.position.z));
 				this.entityPlayer.SetRespawnRotation(spawnPosition.heading, 0f);
 				this.ShowSpawnWindow();
 				return;

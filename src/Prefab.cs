@@ -10,6 +10,8 @@ using UnityEngine;
 public class Prefab
 {
     public Vector3i size;
+    // Where the prefab's box stands in the world while it is edited.
+    public Vector3i boundingBoxPosition;
 
     public string filename;
 
@@ -32,6 +34,11 @@ public class Prefab
     private static int fileVersion = 4;
 
     private List<EntityCreationData> m_entities = new List<EntityCreationData>();
+
+    public void SetBoundingBoxPosition(World _world, Vector3i _pos)
+    {
+        boundingBoxPosition = _pos;
+    }
 
     public Prefab()
     {

@@ -21,7 +21,7 @@ public class RegionFile
     {
         if (!Directory.Exists(_dir))
             Directory.CreateDirectory(_dir);
-        file = new FileStream(_dir + "/r." + _regionX + "." + _regionZ + "." + RegionFileAccessMultipleChunks.regionFileExt, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read);
+        file = new FileStream(_dir + "/r." + _regionX + "." + _regionZ + "." + RegionFileAccessMultipleChunks.regionFileExt, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
         if (file.Length < cSectorSize)
         {
             file.SetLength(cSectorSize);

@@ -42,13 +42,33 @@ public class StandardTreeDecorator : TreeDecoratorBase
 	
 		protected override void CreateDecorationAt (Chunk c, int blockX, int blockY, int blockZ, System.Random random)
 		{	
-		
+				// A trunk standing on the ground cell, then a crown around its top: the crown keeps to
+				// the footprint's width and the tree to BlockSize's height.
+				int radius = BlockSize.x / 2 - 1;
+				int trunkHeight = BlockSize.y - radius - random.Next (0, 3);
+				BlockValue trunk = Block.FindBlock ("treeTrunk");
+				for (int y = blockY + 1; y <= blockY + trunkHeight; y++) {
+						c.SetBlockWithoutNotify (blockX, y, blockZ, trunk);
+				}
+				CreateSphereAt (c, blockX, blockY + trunkHeight, blockZ, radius, 0);
 		}
 		#endregion
 	
 		protected void CreateSphereAt (Chunk c, int blockX, int blockY, int blockZ, int radius, byte metadata)
 		{
-			
+				// Leaves go only into air and only inside this chunk.
+				BlockValue leaves = Block.FindBlock ("leaves");
+				leaves.meta = metadata;
+				for (int x = Math.Max (0, blockX - radius); x <= Math.Min (WorldAccess.ChunkBlockXDim - 1, blockX + radius); x++) {
+						for (int z = Math.Max (0, blockZ - radius); z <= Math.Min (WorldAccess.ChunkBlockZDim - 1, blockZ + radius); z++) {
+								for (int y = Math.Max (0, blockY - radius); y <= Math.Min (WorldAccess.ChunkBlockYDim - 1, blockY + radius); y++) {
+										int dx = x - blockX, dy = y - blockY, dz = z - blockZ;
+										if (dx * dx + dy * dy + dz * dz <= radius * radius && c.GetBlock (x, y, z).type == 0) {
+												c.SetBlockWithoutNotify (x, y, z, leaves);
+										}
+								}
+						}
+				}
 		}
 	
 		public override string ToString ()

@@ -55,6 +55,10 @@ public abstract class TileEntity
                 return MobSpawnerTileEntity.read(stream, _chunk, pos, entityId);
             case TileEntityType.Loot:
                 return LootContainer2.read(stream, _chunk, pos, entityId);
+            case TileEntityType.Music:
+                return SoundEmitterBlock.Read(stream, _chunk, pos, entityId);
+            case TileEntityType.ItemSpawner:
+                return ItemSpawnerBlock.read(stream, _chunk, pos, entityId);
             default:
                 throw new IOException("Unknown tile entity type " + type);
         }

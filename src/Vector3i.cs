@@ -53,6 +53,10 @@ public struct Vector3i : IEquatable<Vector3i>
         z = _z;
     }
 
+    public Vector3i(float _x, float _y, float _z) : this(new Vector3(_x, _y, _z))
+    {
+    }
+
     public Vector3i(Vector3 _v)
     {
         x = (int)Math.Floor(_v.x);

@@ -23,8 +23,16 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
     public Vector2i ChunkMaxPos;
 
     public Dictionary<int, Entity> Entities = new Dictionary<int, Entity>();
+
+    /// <summary>
+    /// The world's spawn positions for players.
+    /// </summary>
+    public SpawnPointList MainChunkCluster = new SpawnPointList();
     public DictionaryList<int, EntityPlayer> Players = new DictionaryList<int, EntityPlayer>();
     public EntityPlayer localPlayer;
+    /// <summary>The start points the map shows and a respawn may pick.</summary>
+    public SpawnPointList ExploredRespawnPoints = new SpawnPointList();
+    public AudioManager audioManager = new AudioManager();
     public int localPlayerId = Entity.InvalidEntityId;
 
     private GameManager gameManager;
@@ -236,8 +244,9 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
     }
 
     /// <summary>
-    /// Sets the block in its chunk; with _bNotify the old block is told it was removed, the new one
-    /// that it was added (or its value changed) and the six neighbours of the change. The chunk and
+    /// Sets the block in its chunk (the chunk tells the new block it was added); with _bNotify the
+    /// old block is told it was removed (or the block that its value changed) and the six
+    /// neighbours of the change. OnBlockAdded is the block's tick, not run here. The chunk and
     /// neighbours on its edge are rebuilt, and with _updateLight relit.
     /// </summary>
     public void SetBlock(Vector3i _pos, BlockValue _bv, bool _updateLight, bool _bNotify)
@@ -247,6 +256,8 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
             return;
         int x = toBlockXZ(_pos.x), z = toBlockXZ(_pos.z);
         BlockValue old = c.GetBlock(x, _pos.y, z);
+        if (old.Equals(_bv))
+            return;
         c.SetBlock(this, x, _pos.y, z, _bv);
         updateStability(c, x, _pos.y, z);
         c.NeedsRegeneration = true;
@@ -268,7 +279,6 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         if (old.type != _bv.type)
         {
             Block.Blocks[old.type].OnBlockRemoved(this, _pos.x, _pos.y, _pos.z, old);
-            Block.Blocks[_bv.type].OnBlockAdded(this, _pos, _bv);
         }
         else
         {
@@ -382,6 +392,15 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         Entity2 living = _entity as Entity2;
         if (living != null)
             living.OnAddedToWorld();
+    }
+
+    /// <summary>
+    /// The column's height in its chunk (0 where no chunk is loaded).
+    /// </summary>
+    public int GetHeight(int _x, int _z)
+    {
+        Chunk c = GetChunkFromWorldPos(_x, 0, _z);
+        return c == null ? 0 : c.GetHeight(toBlockXZ(_x), toBlockXZ(_z));
     }
 
     /// <summary>

@@ -74,12 +74,16 @@ public abstract class WorldAccess
         return c.GetStability(World.ToBlockXZ(_x), _y, World.ToBlockXZ(_z));
     }
 
+    /// <summary>
+    /// The brighter of sun and block light, 0..15.
+    /// </summary>
     public int GetBlockLightValue(Vector3i _pos)
     {
         Chunk c = GetChunkFromWorldPos(_pos.x, _pos.y, _pos.z);
         if (c == null || _pos.y < 0 || _pos.y >= ChunkBlockYDim)
             return 0;
-        return c.getLight(World.ToBlockXZ(_pos.x), _pos.y, World.ToBlockXZ(_pos.z), Chunk.LIGHT_TYPE.BLOCK);
+        int x = World.ToBlockXZ(_pos.x), z = World.ToBlockXZ(_pos.z);
+        return Mathf.Max(c.getLight(x, _pos.y, z, Chunk.LIGHT_TYPE.SUN), c.getLight(x, _pos.y, z, Chunk.LIGHT_TYPE.BLOCK));
     }
 
     /// <summary>

@@ -194,7 +194,7 @@ public class MeshTests
 
 		// Model meshes keep their geometry and boxes through the models file's format.
 		MeshBoundsData model = new MeshBoundsData();
-		Block.Blocks[1].Shape.renderFull(B("stone"), Vector3.one, null, new LightingAround(15, 15, 0), new MeshBuilder[] { model });
+		Block.Blocks[B("stone").type].Shape.renderFull(B("stone"), Vector3.one, null, new LightingAround(15, 15, 0), new MeshBuilder[] { model });
 		model.BoundingBoxes = new Bounds[] { Box(1f, 1f, 1f, 2f, 2f, 2f) };
 		System.IO.MemoryStream stream = new System.IO.MemoryStream();
 		model.Serialize(new System.IO.BinaryWriter(stream));

@@ -13,7 +13,7 @@ using Xunit;
 [Collection("Start")]
 public class StartTests
 {
-    static string HostCopy()
+    internal static string HostCopy()
     {
         string src = AppContext.BaseDirectory;
         string dir = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));

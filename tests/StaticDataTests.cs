@@ -90,6 +90,7 @@ public class StaticDataTests
 		BlockLoader.CreateBlocks(Xml("<blocks><block id='101' name='plain'><property name='Material' value='stone'/></block></blocks>"));
 		Assert.False(Block.Blocks[101].CanPickup);
 		Assert.Equal(typeof(Block), Block.Blocks[101].GetType());
+		Init(true);
 	}
 
 	[Fact]
@@ -104,5 +105,7 @@ public class StaticDataTests
 		Assert.Contains("nothing", e.Message);
 		e = Assert.Throws<Exception>(() => LootFromXml.LoadLootContainers(Xml("<lootcontainers><lootcontainer id='2'><item name='nothing'/></lootcontainer></lootcontainers>")));
 		Assert.Contains("nothing", e.Message);
+		// The tables go back to the data files for the tests that follow.
+		Init(true);
 	}
 }

@@ -65,6 +65,7 @@ public class TerrainTests
 	[Fact]
 	public void NewWorldGeneratesItsTerrainFromTheSeed()
 	{
+		WorldStaticData.Init(false, new Texture2D[9], new Texture2D[9], null);
 		World a = NewWorld(1234, "TerrainTestA");
 		a.ChunkProvider.GetChunk(0, 0);
 		a.ChunkProvider.GetChunk(-3, 2);
@@ -75,6 +76,7 @@ public class TerrainTests
 		other.ChunkProvider.GetChunk(0, 0);
 		WorldBiomeProvider biomes = new WorldBiomeProvider(1234);
 		bool otherDiffers = false;
+		int trunk = Block.FindBlock("treeTrunk").type, leaves = Block.FindBlock("leaves").type, trees = 0;
 		foreach (Vector2i pos in new Vector2i[] { new Vector2i(0, 0), new Vector2i(-3, 2) })
 		{
 			Chunk ca = a.GetChunk(pos.x, pos.y), cb = b.GetChunk(pos.x, pos.y), co = other.GetChunk(0, 0);
@@ -103,23 +105,30 @@ public class TerrainTests
 					Assert.NotEqual(0, ca.GetBlock(x, top, z).type);
 					for (int y = top + 1; y < 256; y++)
 						Assert.Equal(0, ca.GetBlock(x, y, z).type);
+					// Trees stand on the ground: the top soil is below their trunks and leaves.
+					int ground = height;
+					while (ca.GetBlock(x, ground, z).type == 0 || ca.GetBlock(x, ground, z).type == trunk || ca.GetBlock(x, ground, z).type == leaves)
+						ground--;
+					trees += ground < height ? 1 : 0;
 					// The top soil by biome: lava (1), water over sand (5), snow below 128 else
 					// lava (2, 4, 9); sand where the density is high.
-					if (height > 34)
+					if (ground > 34)
 					{
-						int surface = ca.GetBlock(x, height, z).type;
-						int expected = biome == 1 ? 9 : biome == 5 ? 8 : height < 128 ? 2 : 9;
+						int surface = ca.GetBlock(x, ground, z).type;
+						int expected = biome == 1 ? 9 : biome == 5 ? 8 : ground < 128 ? 2 : 9;
 						Assert.True(surface == expected || surface == 1, "biome " + biome + " surface " + surface);
 					}
 				}
 			}
 		}
 		Assert.True(otherDiffers);
+		Assert.True(trees > 0);
 	}
 
 	[Fact]
 	public void TreesTakeForestColumnsFromThreeAboveTheWaterAndCloseTheirFootprint()
 	{
+		WorldStaticData.Init(false, new Texture2D[9], new Texture2D[9], null);
 		WorldBiomeProvider biomes = new WorldBiomeProvider(7);
 		WorldDecorator decorator = new WorldDecorator(null, biomes);
 		System.Random rand = new System.Random(1);
@@ -138,6 +147,39 @@ public class TerrainTests
 				blocked.SetBlockRaw(x, 45, z, new BlockValue(1u));
 		decorator.Decorate(null, blocked, rand);
 		Assert.Equal(0, ClosedColumns(decorator));
+	}
+
+	[Fact]
+	public void AForestTreeIsATrunkUnderALeafCrownAndTheSameSeedGivesTheSameTrees()
+	{
+		WorldStaticData.Init(false, new Texture2D[9], new Texture2D[9], null);
+		WorldBiomeProvider biomes = new WorldBiomeProvider(7);
+		Chunk a = ChunkInBiome(biomes, WorldBiomeProvider.Biome.FOREST, 39), b = ChunkInBiome(biomes, WorldBiomeProvider.Biome.FOREST, 39);
+		new WorldDecorator(null, biomes).Decorate(null, a, new System.Random(5));
+		new WorldDecorator(null, biomes).Decorate(null, b, new System.Random(5));
+		int trunk = Block.FindBlock("treeTrunk").type, leaves = Block.FindBlock("leaves").type, trees = 0;
+		for (int x = 0; x < 16; x++)
+		{
+			for (int z = 0; z < 16; z++)
+			{
+				for (int y = 0; y < 256; y++)
+					Assert.Equal(a.GetBlock(x, y, z).rawData, b.GetBlock(x, y, z).rawData);
+				if (a.GetBlock(x, 40, z).type != trunk)
+					continue;
+				// A trunk of 4 to 6 on the ground, two leaves above it, all within the tree's 8 blocks.
+				trees++;
+				int top = 40;
+				while (a.GetBlock(x, top + 1, z).type == trunk)
+					top++;
+				Assert.InRange(top, 43, 45);
+				Assert.Equal(leaves, a.GetBlock(x, top + 1, z).type);
+				Assert.Equal(leaves, a.GetBlock(x, top + 2, z).type);
+				Assert.Equal(top + 2, a.HeightMap(x, z));
+				if (x > 1)
+					Assert.Equal(leaves, a.GetBlock(x - 2, top, z).type);
+			}
+		}
+		Assert.True(trees > 0);
 	}
 
 	[Fact]

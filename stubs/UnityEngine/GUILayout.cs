@@ -12,7 +12,9 @@ namespace UnityEngine
         public static void Space(float pixels) { }
         public static void Label(string text, params GUILayoutOption[] options) { }
         public static void Label(GUIContent content, params GUILayoutOption[] options) { }
-        public static string TextField(string text, params GUILayoutOption[] options) { return text; }
+        // What a host or test types: a field showing a text shows what this returns for it.
+        public static System.Func<string, string> typeText;
+        public static string TextField(string text, params GUILayoutOption[] options) { return typeText != null ? typeText(text) : text; }
         public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
         public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Pressed(text); }
 
