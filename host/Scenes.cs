@@ -79,6 +79,7 @@ public static class Scenes
         game.AddComponent<GUIWindowManager>();
         game.AddComponent<GameManager>();
         game.AddComponent<GUIInGame>();
+        game.AddComponent<SelectionBoxManager>();
         GameWindows.Build(new GameObject("UI Root"));
         // The sky, sun and moon, border box and border planes that WorldGameObject finds and
         // WorldEnvironment moves and colours; its planes are copies of a drawn plane.

@@ -90,10 +90,14 @@ public class Inventory
 
 	private System.Collections.Generic.List<IInventoryChangedListener> listeners = new System.Collections.Generic.List<IInventoryChangedListener>();
 
+	/// <summary>
+	/// The listener hears of every change from now on, starting with the slots as they are.
+	/// </summary>
 	public void AddChangeListener(IInventoryChangedListener _listener)
 	{
 		if (!listeners.Contains(_listener))
 			listeners.Add(_listener);
+		_listener.OnInventoryChanged(this);
 	}
 
 	private void notifyListeners()

@@ -132,7 +132,13 @@ public class NetConnection {
                     // Read may return fewer bytes than asked, so keep reading until the whole
                     // frame is in.
                     while (offset < receivingSize)
-                        offset += readerStream.Read(receiveBuf, offset, receivingSize - offset);
+                    {
+                        int read = readerStream.Read(receiveBuf, offset, receivingSize - offset);
+                        // A link closed within a frame ends the reader instead of reading nothing forever.
+                        if (read <= 0)
+                            throw new IOException("Connection closed within a frame");
+                        offset += read;
+                    }
 
                     onReaderStreamFinished();
                 }

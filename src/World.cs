@@ -30,8 +30,21 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
     public SpawnPointList MainChunkCluster = new SpawnPointList();
     public DictionaryList<int, EntityPlayer> Players = new DictionaryList<int, EntityPlayer>();
     public EntityPlayer localPlayer;
-    /// <summary>The start points the map shows and a respawn may pick.</summary>
-    public SpawnPointList ExploredRespawnPoints = new SpawnPointList();
+    private SpawnPointList exploredRespawnPoints = new SpawnPointList();
+
+    /// <summary>
+    /// The world's spawn positions whose chunk has been loaded here (the map shows them).
+    /// </summary>
+    public SpawnPointList ExploredRespawnPoints
+    {
+        get
+        {
+            foreach (SpawnPoint sp in MainChunkCluster)
+                if (!exploredRespawnPoints.Contains(sp) && GetChunkFromWorldPos(sp.spawnPosition.ToBlockPos()) != null)
+                    exploredRespawnPoints.Add(sp);
+            return exploredRespawnPoints;
+        }
+    }
     public AudioManager audioManager = new AudioManager();
     public int localPlayerId = Entity.InvalidEntityId;
 

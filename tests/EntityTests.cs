@@ -231,6 +231,43 @@ public class EntityTests
             Press(inputs.inputKey[3], 10);
             moved = player.GetPosition() - start;
             Assert.True(moved.x > 1f && Mathf.Abs(moved.z) < moved.x / 4f);
+
+            // The mouse turns it; number keys pick the toolbelt slot; the drop key drops one.
+            Input.SetAxis("Mouse X", 2f);
+            Player.Frame(0.05f);
+            Input.SetAxis("Mouse X", 0f);
+            Assert.Equal(2f * GamePrefs.GetInt(EnumGamePrefs.OptionsMouseSensitivity), player.rotationYaw, 3);
+            player.inventory.SetSlot(2, new ItemStack(ItemClass.GetItem("stoneAxe"), 1));
+            Press(KeyCode.Alpha3, 1);
+            Assert.Equal(2, player.inventory.holdingItemIdx);
+            Press(inputs.inputKey[9], 1);
+            Assert.True(player.inventory.GetOnInventoryPosition(2).IsEmpty());
+            Assert.Contains(gm.World.GetEntitiesInBounds(typeof(EntityItem), BoundsUtil.Expand(player.boundingBox, 2f, 2f, 2f)), e => ((EntityItem)e).itemStack.itemValue.type == ItemClass.GetItem("stoneAxe").type);
+
+            // The attack button swings the held axe at the block it looks at.
+            player.inventory.SetSlot(3, new ItemStack(ItemClass.GetItem("stoneAxe"), 1));
+            Press(KeyCode.Alpha4, 1);
+            Vector3i front = World.WorldToBlockPos(player.getHeadPosition() + player.GetLookVector());
+            Set(gm.World, front.x, front.y, front.z, B("stone"));
+            Press(KeyCode.Mouse0, 1);
+            Assert.Equal(5, gm.World.GetBlock(front).Damage);
+            // Activate on a chest in view opens its loot.
+            gm.World.SetBlock(front, B("chest"));
+            Press(inputs.inputKey[8], 1);
+            Assert.True(gm.windowManager.IsWindowOpen(CraftingWindow.WindowName));
+            gm.windowManager.Close(CraftingWindow.WindowName);
+
+            // Killed, it waits, then appears again at its last spawn with full health.
+            Vector3 spawn = player.lastSpawnPosition.position;
+            player.DamageEntity(new DamageSource(EnumDamageSourceType.DamageBlock, Vector3.zero), 1000, false);
+            Assert.True(player.IsDead);
+            Assert.False(player.Spawned);
+            Frames(400, () => gm.windowManager.IsWindowOpen(SpawnWindow.ID));
+            Press(inputs.inputKey[8], 1);
+            Assert.True(player.Spawned);
+            Assert.Equal(player.GetMaxHealth(), player.Health);
+            Assert.Equal(spawn.x, player.position.x, 3);
+            Assert.Equal(spawn.z, player.position.z, 3);
             gm.SendMessage("OnApplicationQuit");
         }
         finally

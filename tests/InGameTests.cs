@@ -95,10 +95,10 @@ public class InGameTests
         InGame(gm =>
         {
             EntityPlayerLocal player = gm.ss.iz;
+            player.inventory.SetItem(0, Stack("planks", 5));
             NGUIWindowManager.Instance.Open(EnumNGUIWindow.QuickAccess);
             gm.windowManager.Open(EnumNGUIWindow.Bag.ToString(), false);
             Frames(2);
-            player.inventory.SetItem(0, Stack("planks", 5));
             player.inventory.SetItem(1, Stack("stick", 2));
             NGuiInvGrid qa = GridOf(EnumNGUIWindow.QuickAccess, "InvGridQuickAccess");
             NGuiInvGrid bag = GridOf(EnumNGUIWindow.Bag, "InvGridBag");
@@ -277,19 +277,25 @@ public class InGameTests
     }
 
     [Fact]
-    public void MapShowsSpawnPointsAndPlayersAndTheSelectedPointIsTheSpawnPoint()
+    public void MapShowsExploredSpawnPointsAndPlayersAndTheSelectedPointIsTheSpawnPoint()
     {
         InGame(gm =>
         {
             EntityPlayerLocal player = gm.ss.iz;
-            gm.World.ExploredRespawnPoints.Add(new SpawnPoint(new Vector3i(150, 70, -120), 0f));
-            player.SpawnPoints.Add(new Vector3i(-10, 65, 5));
+            Chunk far = null;
+            foreach (Chunk c in gm.World.ChunkCache.GetChunkArray())
+                if (far == null || (c.GetWorldPos().ToVector3() - player.position).sqrMagnitude > (far.GetWorldPos().ToVector3() - player.position).sqrMagnitude)
+                    far = c;
+            Vector3i start = far.GetWorldPos() + new Vector3i(8, 70, 8);
+            gm.World.MainChunkCluster.Add(new SpawnPoint(start, 0f));
+            gm.World.MainChunkCluster.Add(new SpawnPoint(new Vector3i(5000, 70, 5000), 0f));
+            player.SpawnPoints.Add(new Vector3i(-300, 65, 200));
             gm.windowManager.SwitchVisible(EnumNGUIWindow.Map.ToString());
             Frames(2);
             Transform sprites = Wdw(EnumNGUIWindow.Map).Find("Sprites");
             NGuiMap map = Wdw(EnumNGUIWindow.Map).GetComponent<NGuiMap>();
             Assert.Equal(3, sprites.childCount);
-            Assert.Equal(new Vector3(-10f, 65f, 5f), map.GetSpawnPoint().position);
+            Assert.Equal(new Vector3(-300f, 65f, 200f), map.GetSpawnPoint().position);
 
             Vector3 p = sprites.Find("MapSpriteStartingPoint(Clone)").localPosition;
             float r = NGuiDragAndDropItemRoot.GetPixelRatioFactor(NGuiDragAndDropItemRoot.uiRoot);
@@ -297,7 +303,7 @@ public class InGameTests
             Input.SetKey(KeyCode.Mouse0, true);
             Frames(1);
             Input.SetKey(KeyCode.Mouse0, false);
-            Assert.Equal(new Vector3(150.5f, 70f, -119.5f), map.GetSpawnPoint().position);
+            Assert.Equal(start.ToVector3() + new Vector3(0.5f, 0f, 0.5f), map.GetSpawnPoint().position);
         });
     }
 

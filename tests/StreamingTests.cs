@@ -195,12 +195,15 @@ public class StreamingTests
 				Assert.Equal(new List<ulong> { due }, scheduled.Ticks);
 				Assert.True(world.worldTime >= due + 20);
 				Assert.NotEmpty(random.Ticks);
-				// The random ticks around the player light a torch's flame.
-				Vector3i torch = World.WorldToBlockPos(world.GetLocalPlayer().GetPosition());
+				// The random ticks around the player light the flame of a torch it stands by.
+				Vector3i torch = new Vector3i(4, 100, 4);
 				world.SetBlock(torch, Block.FindBlock("torch"), false, false);
 				for (int i = 0; i < 100 && !gm.HasBlockParticleEffect(torch); i++)
+				{
+					world.GetLocalPlayer().SetPosition(new Vector3(5.5f, 100f, 4.5f));
 					Player.Frame(1f);
-				Assert.True(gm.HasBlockParticleEffect(torch), torch + " " + world.GetLocalPlayer().GetPosition() + " " + world.GetBlock(torch).type + " " + Block.Blocks[world.GetBlock(torch).type].GetType());
+				}
+				Assert.True(gm.HasBlockParticleEffect(torch));
 			}
 			finally
 			{
