@@ -34,7 +34,9 @@ public class Entity : MonoBehaviour
 
     public Vector3 motion;
     public ref Vector3 Motion => ref motion;
-    public float MoveSpeed;
+    // Scales the push of the input; webs cut it, each move restores it before touching blocks.
+    public const float DefaultMoveSpeed = 10f;
+    public float MoveSpeed = DefaultMoveSpeed;
 
     // The move the editor gives an entity that stands still otherwise: a heading and a code.
     public bool IsMoving;

@@ -574,7 +574,7 @@ public class Entity2 : Entity
         float len = Mathf.Sqrt(_mStrafe * _mStrafe + _mForward * _mForward);
         if (len < 0.01f)
             return;
-        len = _factor / Mathf.Max(1f, len);
+        len = _factor * (MoveSpeed / DefaultMoveSpeed) / Mathf.Max(1f, len);
         float s = Mathf.Sin(rotationYaw * Mathf.Deg2Rad), c = Mathf.Cos(rotationYaw * Mathf.Deg2Rad);
         motion.x += (_mStrafe * c + _mForward * s) * len;
         motion.z += (_mForward * c - _mStrafe * s) * len;
@@ -650,6 +650,7 @@ public class Entity2 : Entity
     /// </summary>
     private void touchBlocks(bool _bOnGround)
     {
+        MoveSpeed = DefaultMoveSpeed;
         Bounds bb = boundingBox;
         for (int x = GameUtils.Floor(bb.min.x); x <= GameUtils.Floor(bb.max.x - 0.001f); x++)
             for (int y = GameUtils.Floor(bb.min.y); y <= GameUtils.Floor(bb.max.y - 0.001f); y++)

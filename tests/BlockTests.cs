@@ -227,19 +227,30 @@ public class BlockTests
         w.SetBlockRPC(P(4, Floor + 1, 0), B("web"));
         w.SetBlockRPC(P(8, Floor + 1, 0), B("bouncePad"));
         EntityPlayer spiked = AddPlayer(w, 0.5f, Floor + 1, 0.5f);
-        EntityPlayer webbed = AddPlayer(w, 4.5f, Floor + 1, 0.5f);
+        EntityPlayer webbed = AddPlayer(w, 3f, Floor + 1, 0.5f);
+        EntityPlayer open = AddPlayer(w, 3f, Floor + 1, 4.5f);
         EntityPlayer bounced = AddPlayer(w, 8.5f, Floor + 2.5f, 0.5f);
+        foreach (EntityPlayer walker in new[] { webbed, open })
+        {
+            walker.SetRotation(90f, 0f);
+            walker.moveForward = 1f;
+        }
         int health = spiked.Health;
-        webbed.MoveSpeed = 10f;
         w.TickEntities();
         Assert.Equal(health - 35, spiked.Health);
         Assert.Equal(B("spikesWorn").type, w.GetBlock(0, Floor + 1, 0).type);
         Assert.Equal(1, w.GetBlock(0, Floor + 1, 0).damage);
-        Assert.Equal(5f, webbed.MoveSpeed);
 
         for (int i = 0; i < 10 && bounced.Motion.y < 1f; i++)
             w.TickEntities();
         Assert.InRange(bounced.Motion.y, 2.5f, 3f);
+
+        for (int i = 0; i < 5; i++)
+            w.TickEntities();
+        float webbedX = webbed.position.x, openX = open.position.x;
+        w.TickEntities();
+        Assert.InRange(webbed.position.x, 3.5f, 5.5f);
+        Assert.InRange(webbed.position.x - webbedX, 0.05f, 0.6f * (open.position.x - openX));
     }
 
     [Fact]
