@@ -236,7 +236,7 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
         Debug.Log("Player " + _playerName + " (client " + _clientId + ") entered the game as entity " + player.entityId);
     }
 
-    /// <summary>The server gave this client's player its entity id: the local player takes it.</summary>
+    /// <summary>The server gave this client's player its entity id: the local player takes it and its game runs.</summary>
     public void PlayerEntered(int _entityId)
     {
         World world = gameManager.World;
@@ -252,6 +252,7 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
         world.localPlayer = player;
         world.localPlayerId = _entityId;
         bEnteredGame = true;
+        GameStats.Set(EnumGameStats.GameState, 1);
         Debug.Log("Entered the game as entity " + _entityId);
     }
 

@@ -79,9 +79,7 @@ public abstract class MasterServerConnection
 
 	public virtual string GetCountry()
 	{
-		// This blocking web request runs inside the constructor; without an answer the country
-		// stays empty.
-		try { return new WebClient().DownloadString("http://api.hostip.info/country.php"); }
-		catch (WebException) { return string.Empty; }
+		// This web request runs inside the constructor; without an answer the country stays empty.
+		return new WWW("http://api.hostip.info/country.php").text;
 	}
 }

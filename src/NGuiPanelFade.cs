@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Fades the panel it sits on: its alpha goes from 1 to 0 (out) or 0 to 1 (in) over fadeTime
+/// Fades the panel it sits on out: its alpha goes from 1 to 0 over fadeTime
 /// seconds, a step each frame.
 /// </summary>
 public class NGuiPanelFade : MonoBehaviour
@@ -19,12 +19,6 @@ public class NGuiPanelFade : MonoBehaviour
     {
         this.panel.alpha = 1f;
         this.direction = -1f;
-    }
-
-    public void StartFadeIn()
-    {
-        this.panel.alpha = 0f;
-        this.direction = 1f;
     }
 
     protected void Update()

@@ -19,7 +19,6 @@ public class PlayerDataSaver
         Directory.CreateDirectory(dir);
         File.WriteAllText(dir + "/" + SingletonMonoBehaviour<Authenticator>.Instance.GetSaveFileName(_playerName) + ".txt",
             _playerName + "\n" + GameConstants.VersionString + "\n" + DateTime.Now.ToString("o") + "\n");
-        sCheckVersionResult = OK;
         yield break;
     }
 }

@@ -158,14 +158,15 @@ public class RegionFileCache : WorldChunkCache
                 chunk = base.GetChunk(_key);
         }
 
-        // A chunk not in memory but still queued for saving is dropped from the queue and its
-        // stream freed, and it is then loaded from disk instead.
-        lock (chunksToBeSaved)	// check if the chunk was saved too early
-            if (chunk == null && chunksToBeSaved.ContainsKey(_key))
-            {
-                pooledMemoryStreams.FreeSync(chunksToBeSaved[_key]);
-                chunksToBeSaved.Remove(_key);
-            }
+        // A chunk not in memory but still queued for saving is loaded from disk once written.
+        bool bQueued = chunk == null;
+        while (bQueued)
+        {
+            lock (chunksToBeSaved)	// check if the chunk was saved too early
+                bQueued = (chunksToBeSaved.ContainsKey(_key) || bSaving) && saveThread.IsAlive;
+            if (bQueued)
+                Thread.Sleep(5);
+        }
         
         if (chunk == null) {
             if(containsChunkIngame(_key))
@@ -225,7 +226,8 @@ public class RegionFileCache : WorldChunkCache
             // Save chunk only if it was changed 
             if (bSaveOnChunkDrop && removeChunk.NeedsSaving)
             {
-                SaveChunk(removeChunk);
+                while (!SaveChunk(removeChunk) && this.saveDirectory != null)
+                    Thread.Sleep(10);
             }
             // RemoveChunk also drops the key from chunkOrderForRemove, so the order list stays in
             // step with the cache.

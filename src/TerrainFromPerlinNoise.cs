@@ -131,11 +131,12 @@ public class TerrainFromPerlinNoise : ITerrainGenerator
                             c.SetBlockRaw(_chunkOffset, z, m_grasstBlockValue);
                         }
 
-                        // Marks the column as started without writing the height map, so lower
-                        // solid cells no longer set it either.
+                        // The first dirt cell from the top is the column's height.
                         if (_height == -1)
                         {
                             _height = z;
+                            c.SetHeight(x, y, (byte)z);
+                            c.TerrainHeight[x, y] = (byte)z;
                         }
                     }
                 }

@@ -14,12 +14,7 @@ public class MenuTests : IDisposable
 
     public MenuTests()
     {
-        Player.Reset();
-        Scenes.RegisterAll();
-        Player.LoadScene(Scenes.SplashScene);
-        Scenes.SignInSteamAccount();
-        for (int i = 0; i < 40 && !GameObject.Find("wdwTitleMenu"); i++)
-            Player.Frame(0.25f);
+        StartTests.StartClient();
         wm = (GUIWindowManager)UnityEngine.Object.FindObjectOfType(typeof(GUIWindowManager));
         Assert.True(IsOpen(EnumNGUIWindow.TitleMenu));
     }

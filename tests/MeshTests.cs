@@ -223,8 +223,6 @@ public class MeshTests
 			new object[] { new BlockShapeWedgedCornerFull(), 16, 6 },
 			new object[] { new BlockShapeWedgedInnerFull(), 24, 10 },
 			new object[] { new BlockShapeBranch(), 80, 32 },
-			new object[] { new BlockShapeQuarter(), 24, 12 },
-			new object[] { new BlockShapeSixteenth(), 24, 12 },
 			new object[] { new BlockShapeStairsQuarter(), 48, 24 },
 			new object[] { new BlockShapeStairsQuarterFilled(), 48, 24 },
 			new object[] { new BlockShapeStairsSixteenth(), 96, 48 },

@@ -308,6 +308,7 @@ public class NetworkTests
             new PlaySoundPacket(5, "clip", EnumSoundPlayMode.Loop, 6), new SetBlocksPacket(changes), new SimpleRpcPacket(5, SimpleRPCType.OnActivateItem),
             new ChunkRemovePacket(WorldChunkCache.makeKey(-2, 3)), new LootContainerClearPacket(new Vector3i(7, 8, 9)), new ClientPingMessage(),
             new RequestToEnterGamePacket(3, "Ann"), new PlayerIdPacket(12), new ChatMessagePacket(EnumGameMessages.JoinedGame, " hi", -1, "Server"),
+            new UpdateLootSlotPacket(1, new LootContainer2(new Chunk(), new Vector3i(1, 2, 3), 9, 0, new Vector2i(2, 2))),
         };
         World world = new World(null, null, new WorldChunkCache(), null, false);
         Recorder rec = new Recorder();

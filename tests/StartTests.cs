@@ -61,6 +61,17 @@ public class StartTests
         return output.ToString();
     }
 
+    // The client's start as Program.Main runs it, frame by frame until the title menu's panel is up.
+    internal static void StartClient()
+    {
+        Player.Reset();
+        Scenes.RegisterAll();
+        Player.LoadScene(Scenes.SplashScene);
+        Scenes.SignInSteamAccount();
+        for (int i = 0; i < 40 && !GameObject.Find("wdwTitleMenu"); i++)
+            Player.Frame(0.25f);
+    }
+
     [Fact]
     public void ClientStartShowsTitleMenuAfterSplashAndSignIn()
     {
@@ -69,12 +80,7 @@ public class StartTests
         Console.SetOut(log);
         try
         {
-            Player.Reset();
-            Scenes.RegisterAll();
-            Player.LoadScene(Scenes.SplashScene);
-            Scenes.SignInSteamAccount();
-            for (int i = 0; i < 40 && !GameObject.Find("wdwTitleMenu"); i++)
-                Player.Frame(0.25f);
+            StartClient();
 
             Assert.Equal(Scenes.MenuScene, Application.loadedLevelName);
             Assert.Contains("Version: Alpha 5, OS: Windows", log.ToString());
@@ -140,9 +146,11 @@ public class StartTests
         GamePrefs.Set(EnumGamePrefs.ServerPassword, "changed");
         GamePrefs.Instance.Load();
         GamePrefs.SetPersistent(EnumGamePrefs.ServerPassword, true);
+        string password = GamePrefs.GetString(EnumGamePrefs.ServerPassword);
+        GamePrefs.Set(EnumGamePrefs.ServerPassword, string.Empty);
 
         Assert.Equal("kept", GamePrefs.GetString(EnumGamePrefs.ServerName));
-        Assert.Equal("changed", GamePrefs.GetString(EnumGamePrefs.ServerPassword));
+        Assert.Equal("changed", password);
     }
 
     class Listener : IGamePrefsChangedListener

@@ -100,10 +100,11 @@ public class TerrainTests
 					Assert.Equal(626, ca.GetBlock(x, 1, z).type);
 					for (int y = 2; y <= 32; y++)
 						Assert.NotEqual(0, ca.GetBlock(x, y, z).type);
+					// The height map is the top solid cell, dirt fill included.
 					int height = ca.HeightMap(x, z);
-					int top = Math.Max(height, 32);
-					Assert.NotEqual(0, ca.GetBlock(x, top, z).type);
-					for (int y = top + 1; y < 256; y++)
+					Assert.True(height >= 32);
+					Assert.NotEqual(0, ca.GetBlock(x, height, z).type);
+					for (int y = height + 1; y < 256; y++)
 						Assert.Equal(0, ca.GetBlock(x, y, z).type);
 					// Trees stand on the ground: the top soil is below their trunks and leaves.
 					int ground = height;

@@ -183,6 +183,30 @@ public class WorldStorageTests
         Assert.Equal(9, c.GetBlock(1, 0, 2).meta);
     }
 
+    // More chunks dropped at once than there are save streams, then chunks asked for again as soon
+    // as they are dropped.
+    [Fact]
+    public void DroppedChunksAreSavedAndReadBackBeforeTheyAreWritten()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "ws-drop-" + Guid.NewGuid().ToString("N"));
+        RegionFileCache cache = new RegionFileCache(dir, dir, 0, true);
+        for (int i = 0; i < 70; i++)
+        {
+            Chunk c = new Chunk();
+            c.X = i;
+            c.Z = -i;
+            c.SetBlockRaw(5, 10, new BlockValue(7));
+            c.NeedsSaving = true;
+            cache.AddChunk(c);
+            if (i >= 60)
+                Assert.Equal(7, cache.GetChunk(WorldChunkCache.makeKey(i, -i)).GetBlock(5, 10).type);
+        }
+        for (int i = 0; i < 60; i++)
+            Assert.Equal(7, cache.GetChunk(WorldChunkCache.makeKey(i, -i)).GetBlock(5, 10).type);
+        cache.Cleanup();
+        Directory.Delete(dir, true);
+    }
+
     [Fact]
     public void BlockValueNamesShareTheirBits()
     {

@@ -41,8 +41,6 @@ namespace ManagedSteam
 			return request;
 		}
 
-		public bool IsRefreshing(ServerListRequest request) { return request.refreshing; }
-		public int GetServerCount(ServerListRequest request) { return request.items.Count; }
 		public GameServerItem GetServerDetails(ServerListRequest request, int server) { return request.items[server]; }
 
 		// Cancels a running query and frees the handle.

@@ -53,6 +53,5 @@ namespace ManagedSteam.SteamTypes
 		public SteamID SteamID;
 		public AppID AppID;
 		public Dictionary<string, string> Rules;
-		public string GetConnectionAddressString() { return (IP >> 24) + "." + ((IP >> 16) & 255) + "." + ((IP >> 8) & 255) + "." + (IP & 255) + ":" + ConnectionPort; }
 	}
 }

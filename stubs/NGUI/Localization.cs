@@ -7,13 +7,6 @@ public static class Localization
 	static Dictionary<string, string> mDictionary;
 	static string mLanguage;
 
-	// Chosen language; loads Resources/<language> and remembers the choice in PlayerPrefs "Language".
-	public static string currentLanguage
-	{
-		get { if (mLanguage == null) Load(PlayerPrefs.GetString("Language", "English")); return mLanguage; }
-		set { Load(value); PlayerPrefs.SetString("Language", value); }
-	}
-
 	static void Load(string language)
 	{
 		mLanguage = language;

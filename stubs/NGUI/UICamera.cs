@@ -3,7 +3,6 @@ using UnityEngine;
 
 public class UICamera : MonoBehaviour
 {
-	public static Camera currentCamera;
 	public static int currentTouchID = -1;
 	public static RaycastHit lastHit;
 	public static GameObject hoveredObject;

@@ -7,9 +7,7 @@ public class UILabel : UIWidget
 
 	public UIFont font;
 	public int lineWidth;
-	public bool multiLine = true;
 	public Effect effectStyle = Effect.None;
-	public Color effectColor = Color.black;
 	string mText = "";
 
 	public string text { get { return mText; } set { mText = value ?? ""; } }

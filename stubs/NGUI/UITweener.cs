@@ -9,7 +9,6 @@ public abstract class UITweener : MonoBehaviour
 	public float duration = 1f;
 	float mFactor, mDirection = 1f;
 
-	public float tweenFactor { get { return mFactor; } }
 
 	protected void Update()
 	{

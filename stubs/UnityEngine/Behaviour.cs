@@ -15,6 +15,5 @@ namespace UnityEngine
 				if (this is MonoBehaviour mb) Player.EnabledChanged(mb);
 			}
 		}
-		public bool isActiveAndEnabled { get { return enabledField && go != null && go.activeInHierarchy; } }
 	}
 }

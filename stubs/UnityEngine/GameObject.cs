@@ -170,16 +170,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
-		}
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Player.LiveObjects().FindAll(g => g.tag == tag && g.activeInHierarchy).ToArray();
-		}
 
 		// Copies this object, its components and children (not yet in the scene); references inside the copy are pointed at the copies.
 		internal GameObject CloneTree(Dictionary<Object, Object> map)

@@ -1,4 +1,4 @@
-// Stand-in for the engine's Material: a shader plus named properties (textures, colours, floats, vectors, texture scale/offset), kept as set.
+// Stand-in for the engine's Material: a shader plus named properties (textures, colours, floats, texture scale), kept as set.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,9 +10,7 @@ namespace UnityEngine
         private Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         private Dictionary<string, Color> colors = new Dictionary<string, Color>();
         private Dictionary<string, float> floats = new Dictionary<string, float>();
-        private Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
         private Dictionary<string, Vector2> scales = new Dictionary<string, Vector2>();
-        private Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
 
         public Material(Shader shader) { this.shader = shader; name = shader == null ? "" : shader.name; }
         public Material(Material source)
@@ -23,15 +21,12 @@ namespace UnityEngine
             textures = new Dictionary<string, Texture>(source.textures);
             colors = new Dictionary<string, Color>(source.colors);
             floats = new Dictionary<string, float>(source.floats);
-            vectors = new Dictionary<string, Vector4>(source.vectors);
             scales = new Dictionary<string, Vector2>(source.scales);
-            offsets = new Dictionary<string, Vector2>(source.offsets);
         }
 
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-        public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 
         public void SetTexture(string propertyName, Texture texture) { textures[propertyName] = texture; }
         public Texture GetTexture(string propertyName) { Texture t; return textures.TryGetValue(propertyName, out t) ? t : null; }
@@ -39,16 +34,7 @@ namespace UnityEngine
         public Color GetColor(string propertyName) { Color c; return colors.TryGetValue(propertyName, out c) ? c : new Color(0f, 0f, 0f, 0f); }
         public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
         public float GetFloat(string propertyName) { float f; return floats.TryGetValue(propertyName, out f) ? f : 0f; }
-        public void SetVector(string propertyName, Vector4 vector) { vectors[propertyName] = vector; }
-        public Vector4 GetVector(string propertyName) { Vector4 v; return vectors.TryGetValue(propertyName, out v) ? v : Vector4.zero; }
         public void SetTextureScale(string propertyName, Vector2 scale) { scales[propertyName] = scale; }
         public Vector2 GetTextureScale(string propertyName) { Vector2 s; return scales.TryGetValue(propertyName, out s) ? s : Vector2.one; }
-        public void SetTextureOffset(string propertyName, Vector2 offset) { offsets[propertyName] = offset; }
-        public Vector2 GetTextureOffset(string propertyName) { Vector2 o; return offsets.TryGetValue(propertyName, out o) ? o : Vector2.zero; }
-
-        public bool HasProperty(string propertyName)
-        {
-            return textures.ContainsKey(propertyName) || colors.ContainsKey(propertyName) || floats.ContainsKey(propertyName) || vectors.ContainsKey(propertyName);
-        }
     }
 }

@@ -24,7 +24,6 @@ namespace UnityEngine
         public Vector2[] uv1 { get { return uv2; } set { uv2 = value; } }
         public Vector2[] uv2 { get { return Copy(mUv2); } set { mUv2 = Copy(value); } }
         public Color[] colors { get { return Copy(mColors); } set { mColors = Copy(value); } }
-        public Color32[] colors32 { get { return Array.ConvertAll(mColors, c => (Color32)c); } set { mColors = value == null ? new Color[0] : Array.ConvertAll(value, c => (Color)c); } }
         public BoneWeight[] boneWeights { get { return Copy(mBoneWeights); } set { mBoneWeights = Copy(value); } }
         public Matrix4x4[] bindposes { get { return Copy(mBindposes); } set { mBindposes = Copy(value); } }
         public int vertexCount { get { return mVertices.Length; } }
@@ -47,13 +46,6 @@ namespace UnityEngine
             set { subMeshes = new List<int[]> { Copy(value) }; RecalculateBounds(); }
         }
 
-        public int[] GetTriangles(int submesh) { return Copy(subMeshes[submesh]); }
-        public void SetTriangles(int[] triangles, int submesh)
-        {
-            if (submesh >= subMeshes.Count) subMeshCount = submesh + 1;
-            subMeshes[submesh] = Copy(triangles);
-            RecalculateBounds();
-        }
 
         public void Clear() { Clear(true); }
         public void Clear(bool keepVertexLayout)
@@ -87,8 +79,6 @@ namespace UnityEngine
             mNormals = n;
         }
 
-        public void MarkDynamic() { }
-        public void Optimize() { }
 
         public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }
@@ -141,7 +131,6 @@ namespace UnityEngine
     public struct BoneWeight
     {
         public int boneIndex0, boneIndex1, boneIndex2, boneIndex3;
-        public float weight0, weight1, weight2, weight3;
     }
 
     public struct CombineInstance

@@ -9,7 +9,6 @@ namespace UnityEngine
 	{
 		internal bool awoken, started, enabledCalled;
 
-		public bool useGUILayout { get; set; } = true;
 		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Player.StartCoroutine(this, routine, null); }
@@ -23,7 +22,6 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName) { Player.StopCoroutines(this, c => c.methodName == methodName); }
 		public void StopCoroutine(IEnumerator routine) { Player.StopCoroutines(this, c => c.routine == routine); }
 		public void StopCoroutine(Coroutine routine) { Player.StopCoroutines(this, c => c == routine); }
-		public void StopAllCoroutines() { Player.StopCoroutines(this, c => true); }
 
 		// A copy of a script is a fresh instance (field initialisers run); the serialised fields are copied afterwards.
 		internal override Object CloneObject(Dictionary<Object, Object> map)

@@ -66,8 +66,6 @@ namespace UnityEngine
 		public NetworkPlayer(string ip, int port) : this(0, ip, port) { }
 		public string ipAddress { get; private set; }
 		public int port { get; private set; }
-		public string externalIP { get { return ipAddress; } }
-		public int externalPort { get { return port; } }
 		public string guid { get { return "guid-" + index; } }
 		public override string ToString() { return index.ToString(); }
 		public bool Equals(NetworkPlayer other) { return index == other.index; }
@@ -81,7 +79,6 @@ namespace UnityEngine
 	{
 		internal readonly int id;
 		internal NetworkViewID(int id) { this.id = id; }
-		public static NetworkViewID unassigned { get { return new NetworkViewID(0); } }
 		public bool isMine { get { return true; } }
 		public NetworkPlayer owner { get { return Network.player; } }
 		public override string ToString() { return "AllocatedID: " + id; }
@@ -105,7 +102,6 @@ namespace UnityEngine
 	public enum RPCMode { Server = 0, Others = 1, OthersBuffered = 5, All = 2, AllBuffered = 6 }
 	public enum NetworkPeerType { Disconnected = 0, Server = 1, Client = 2, Connecting = 3 }
 	public enum NetworkDisconnection { LostConnection = 20, Disconnected = 19 }
-	public enum NetworkStateSynchronization { Off = 0, ReliableDeltaCompressed = 1, Unreliable = 2 }
 	public enum NetworkConnectionError
 	{
 		InternalDirectConnectFailed = -5, EmptyConnectTarget = -4, IncorrectParameters = -3, CreateSocketOrThreadFailure = -2,

@@ -11,7 +11,6 @@ namespace UnityEngine
 
 		public NetworkViewID viewID { get; set; } = new NetworkViewID(System.Threading.Interlocked.Increment(ref lastId));
 		public Component observed { get; set; }
-		public NetworkStateSynchronization stateSynchronization { get; set; } = NetworkStateSynchronization.ReliableDeltaCompressed;
 		public int group { get; set; }
 		public NetworkPlayer owner { get { return Network.player; } }
 		public bool isMine { get { return true; } }

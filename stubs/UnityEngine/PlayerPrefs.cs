@@ -25,15 +25,8 @@ namespace UnityEngine
 		public static bool HasKey(string key) { lock (gate) return Values.ContainsKey(key); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { lock (gate) return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { lock (gate) return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
-		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { lock (gate) return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
 		public static void SetInt(string key, int value) { lock (gate) Values[key] = value; }
-		public static void SetFloat(string key, float value) { lock (gate) Values[key] = value; }
-		public static void SetString(string key, string value) { lock (gate) Values[key] = value ?? ""; }
-		public static void DeleteKey(string key) { lock (gate) Values.Remove(key); }
-		public static void DeleteAll() { lock (gate) Values.Clear(); }
 
 		// One line per key: type letter, key and value separated by tabs (tab, newline and backslash escaped).
 		public static void Save()

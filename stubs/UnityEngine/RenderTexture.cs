@@ -5,12 +5,9 @@ namespace UnityEngine
     {
         public static RenderTexture active;
         public int depth;
-        private bool created;
 
         public RenderTexture(int width, int height, int depth) { texWidth = width; texHeight = height; this.depth = depth; }
 
-        public bool Create() { created = true; return true; }
-        public void Release() { created = false; }
-        public bool IsCreated() { return created; }
+        public bool Create() { return true; }
     }
 }

@@ -51,7 +51,6 @@ namespace UnityEngine
 		public int cullingMask { get; set; } = -1;
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public RenderTexture targetTexture { get; set; }
 
 		// The first active camera tagged MainCamera, else the first active camera.

@@ -23,16 +23,7 @@ namespace UnityEngine
         public static void SetGlobalColor(string propertyName, Color color) { SetGlobal(propertyName, color); }
         public static void SetGlobalVector(string propertyName, Vector4 vec) { SetGlobal(propertyName, vec); }
         public static void SetGlobalFloat(string propertyName, float value) { SetGlobal(propertyName, value); }
-        public static void SetGlobalTexture(string propertyName, Texture tex) { SetGlobal(propertyName, tex); }
-        public static Color GetGlobalColor(string propertyName) { return GetGlobal(propertyName, new Color(0f, 0f, 0f, 0f)); }
-        public static Vector4 GetGlobalVector(string propertyName) { return GetGlobal(propertyName, Vector4.zero); }
-        public static float GetGlobalFloat(string propertyName) { return GetGlobal(propertyName, 0f); }
-        public static Texture GetGlobalTexture(string propertyName) { return GetGlobal<Texture>(propertyName, null); }
 
         private static void SetGlobal(string propertyName, object value) { lock (globals) globals[propertyName] = value; }
-        private static T GetGlobal<T>(string propertyName, T fallback)
-        {
-            lock (globals) { object v; return globals.TryGetValue(propertyName, out v) && v is T ? (T)v : fallback; }
-        }
     }
 }

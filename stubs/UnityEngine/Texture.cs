@@ -9,8 +9,6 @@ namespace UnityEngine
         public virtual int height { get { return texHeight; } set { texHeight = value; } }
         public FilterMode filterMode = FilterMode.Bilinear;
         public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-        public int anisoLevel = 1;
-        public float mipMapBias;
     }
 
     public enum FilterMode { Point, Bilinear, Trilinear }

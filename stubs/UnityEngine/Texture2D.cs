@@ -62,8 +62,6 @@ namespace UnityEngine
             for (int j = 0; j < blockHeight; j++)
                 Array.Copy(colors, j * blockWidth, pixels, (y + j) * texWidth + x, blockWidth);
         }
-        public Color32[] GetPixels32() { return Array.ConvertAll(pixels, c => (Color32)c); }
-        public void SetPixels32(Color32[] colors) { SetPixels(Array.ConvertAll(colors, c => (Color)c)); }
 
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
