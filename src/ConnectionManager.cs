@@ -197,6 +197,56 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
         }
     }
 
+    /// <summary>
+    /// Clients make entities from their class: players and items (no class) are not sent.
+    /// </summary>
+    private static bool isSentToClients(Entity _entity)
+    {
+        return !(_entity is EntityPlayer) && EntityClass.list.ContainsKey(_entity.entityClass);
+    }
+
+    /// <summary>An entity's spawn, move or removal, to the clients in the game.</summary>
+    public void SendEntityPackage(Entity _entity, NetPackage _package)
+    {
+        if (!isSentToClients(_entity))
+            return;
+        foreach (ClientInfo ci in ᤒ())
+        {
+            if (ci.entityId != Entity.InvalidEntityId)
+                ci.netConnection.EnqueuePackage(_package);
+        }
+    }
+
+    /// <summary>
+    /// Each tick, the entities that moved or turned: a step within a byte (in 1/32 blocks) goes
+    /// with the rotation, a longer one as the position, a turn alone as the rotation.
+    /// </summary>
+    public void SendEntityMoves(World _world)
+    {
+        lock (clients)
+            if (clients.Count == 0)
+                return;
+        List<Entity> list;
+        lock (_world.Entities)
+            list = new List<Entity>(_world.Entities.Values);
+        foreach (Entity e in list)
+        {
+            Vector3i pos = new Vector3i(e.position * 32f), d = pos - e.serverPos;
+            int yaw = (int)(e.rotationYaw * 256f / 360f), pitch = (int)(e.rotationPitch * 256f / 360f);
+            if (d == Vector3i.zero && yaw == e.serverYaw && pitch == e.serverPitch)
+                continue;
+            if (System.Math.Abs(d.x) > 127 || System.Math.Abs(d.y) > 127 || System.Math.Abs(d.z) > 127)
+                SendEntityPackage(e, new EntityPositionPacket(e));
+            else if (d == Vector3i.zero)
+                SendEntityPackage(e, new EntityRotationPackage(e.entityId, yaw, pitch));
+            else
+                SendEntityPackage(e, new EntityRelPosAndRotationPackage(e.entityId, d, yaw, pitch, e.onGround));
+            e.serverPos = pos;
+            e.serverYaw = yaw;
+            e.serverPitch = pitch;
+        }
+    }
+
     public void SendToServer(NetPackage _package)
     {
         if (connectionToServer != null)
@@ -231,6 +281,10 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
         gameManager.World.SpawnEntityInWorld(player, true);
         ci.entityId = player.entityId;
         ci.netConnection.EnqueuePackage(new PlayerIdPacket(player.entityId));
+        lock (gameManager.World.Entities)
+            foreach (Entity e in gameManager.World.Entities.Values)
+                if (isSentToClients(e))
+                    ci.netConnection.EnqueuePackage(new EntitySpawnPackage(new EntityCreationData(e) { pos = e.serverPos.ToVector3() / 32f }));
         if (masterServer != null)
             masterServer.IncrementPlayerCount();
         Debug.Log("Player " + _playerName + " (client " + _clientId + ") entered the game as entity " + player.entityId);

@@ -88,6 +88,8 @@ public class Entity : MonoBehaviour
     /// The position as last sent over the network, in 1/32 blocks.
     /// </summary>
     public Vector3i serverPos;
+    // The rotation as last sent, in 1/256 turns.
+    public int serverYaw, serverPitch;
 
     public float GetDistanceSq(Vector3 _pos)
     {

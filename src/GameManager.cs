@@ -669,6 +669,8 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
                 foreach (EntitySpawner spawner in entitySpawners)
                     spawner.Spawn(world);
             }
+            if (Network.isServer)
+                ConnectionManager.Instance.SendEntityMoves(world);
         }
     }
 

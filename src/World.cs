@@ -395,6 +395,7 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         if (_entity.entityId == Entity.InvalidEntityId)
             _entity.entityId = EntityFactory.nextEntityID++;
         _entity.world = this;
+        _entity.serverPos = new Vector3i(_entity.position * 32f);
         if (_bFromNetwork)
             _entity.isEntityRemote = true;
         lock (Entities)
@@ -405,6 +406,8 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         Entity2 living = _entity as Entity2;
         if (living != null)
             living.OnAddedToWorld();
+        if (gameManager != null && Network.isServer)
+            ConnectionManager.Instance.SendEntityPackage(_entity, new EntitySpawnPackage(new EntityCreationData(_entity)));
     }
 
     /// <summary>
@@ -512,5 +515,7 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         Players.Remove(_entityId);
         if (e != null)
             UnityEngine.Object.Destroy(e.gameObject);
+        if (e != null && gameManager != null && Network.isServer)
+            ConnectionManager.Instance.SendEntityPackage(e, new EntityDestroyPackage(_entityId));
     }
 }

@@ -168,6 +168,10 @@ public class NetworkTests
         GameManager gm = StartServer(out int port, out int _);
         try
         {
+            // Zombies on the server, held still (no AI, no fall): one there before the client enters.
+            Func<float, Entity> zombie = x => { Entity e = EntityFactory.CreateEntity(new EntityCreationData { entityClass = EntityClass.FromString("zombie01"), pos = new Vector3(x, 150f, 2.5f) });
+                e.isEntityRemote = true; gm.World.SpawnEntityInWorld(e, false); return e; };
+            Entity before = zombie(-4.5f);
             List<NetPackage> got = new List<NetPackage>();
             NetConnection c = Join(port, 7, "John Doe");
             PlayerIdPacket id = Receive<PlayerIdPacket>(c, got);
@@ -192,6 +196,21 @@ public class NetworkTests
             Assert.True(FramesUntil(() => onServer.bPlayerStatsChanged));
             Assert.Equal(42, onServer.Health);
             Assert.Equal(5, onServer.Score);
+
+            // The zombies appear, move and go on the client's world.
+            World client = new World(null, null, new WorldChunkCache(), null, false);
+            Func<Entity, Vector3, bool> seen = (e, pos) => FramesUntil(() => { foreach (NetPackage p in got.Concat(c.TakeReceivedPackages())) if (p.GetType().Name.StartsWith("Entity")) p.Process(client, null);
+                got.Clear(); client.TickEntities(); Entity copy = client.GetEntity(e.entityId); return copy != null && copy.position == pos; });
+            Assert.True(seen(before, new Vector3(-4.5f, 150f, 2.5f)));
+            Entity z = zombie(2.5f);
+            Assert.True(seen(z, new Vector3(2.5f, 150f, 2.5f)));
+            before.SetPosition(new Vector3(-3.5f, 150f, 2.25f));
+            Assert.True(seen(before, before.position));
+            before.SetPosition(new Vector3(20.5f, 140f, 2.25f));
+            Assert.True(seen(before, before.position));
+            gm.World.RemoveEntity(z.entityId);
+            Assert.True(FramesUntil(() => { foreach (NetPackage p in c.TakeReceivedPackages()) if (p is EntityDestroyPackage) p.Process(client, null); return client.GetEntity(z.entityId) == null; }));
+            gm.World.RemoveEntity(before.entityId);
 
             c.Stop();
             Assert.True(FramesUntil(() => ConnectionManager.Instance.ᤒ().Count == 0));
