@@ -13,6 +13,16 @@ public class DoorBlock : Block
 		return (_blockValue.Meta2 & StateBit1) != 0;
 	}
 
+	/// <summary>
+	/// Activated, a shut door opens and an open one shuts, as a block change every player gets.
+	/// </summary>
+	public override bool OnPickedUp(WorldAccess _world, Vector3i _blockPos, BlockValue _blockValue, Entity2 _player)
+	{
+		_blockValue.Meta2 = (byte)(_blockValue.Meta2 ^ StateBit1);
+		_world.SetBlockRPC(_blockPos, _blockValue);
+		return true;
+	}
+
 	public override bool IsBlockedOnFace(BlockValue _blockDef, BlockFace _face)
 	{
 		return !IsOpen(_blockDef) && base.IsBlockedOnFace(_blockDef, _face);

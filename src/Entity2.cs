@@ -141,7 +141,7 @@ public class Entity2 : Entity
         }
     }
 
-    private static void readProperty(DynamicProperties _p, string _name, ref float _value)
+    internal static void readProperty(DynamicProperties _p, string _name, ref float _value)
     {
         if (_p.Values.ContainsKey(_name))
             float.TryParse(_p.Values[_name], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _value);

@@ -29,7 +29,19 @@ public class EntityFactory
 		{
 			throw new Exception("Entity class " + _data.entityClass + " has no entity type to create");
 		}
-		Entity entity = (Entity)new GameObject(entityClass.entityClassName).AddComponent(entityClass.classname);
+		GameObject go = new GameObject(entityClass.entityClassName);
+		if (typeof(Entity2).IsAssignableFrom(entityClass.classname))
+		{
+			// As a creature's prefab has them: its tag and a box collider of its class's size.
+			go.tag = typeof(EntityPlayer).IsAssignableFrom(entityClass.classname) ? Tags.Player : (typeof(EntityZombie).IsAssignableFrom(entityClass.classname) ? Tags.Enemy : Tags.Animal);
+			float width = 0.6f, height = 1.8f;
+			Entity2.readProperty(entityClass.Properties, "Width", ref width);
+			Entity2.readProperty(entityClass.Properties, "Height", ref height);
+			BoxCollider box = go.AddComponent<BoxCollider>();
+			box.center = new Vector3(0f, height / 2f, 0f);
+			box.size = new Vector3(width, height, width);
+		}
+		Entity entity = (Entity)go.AddComponent(entityClass.classname);
 		entity.entityClass = _data.entityClass;
 		entity.entityId = (_data.id != Entity.InvalidEntityId) ? _data.id : nextEntityID++;
 		entity.transform.eulerAngles = _data.rot;

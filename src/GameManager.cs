@@ -187,6 +187,12 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
     public void DropEntityItemServer(int _itemRawData, int _count, Vector3 _pos, Vector3 _rotation, Vector3 _randomPosAdd, float _lifetime, int _entityId, int _slot)
     {
         EntityItem item = new GameObject("Item").AddComponent<EntityItem>();
+        // As the item's prefab has them: the tag and layer the crosshair looks for, and a collider.
+        item.gameObject.tag = "Item";
+        item.gameObject.layer = GameConstants.BitIndexD;
+        BoxCollider box = item.gameObject.AddComponent<BoxCollider>();
+        box.center = new Vector3(0f, 0.25f, 0f);
+        box.size = new Vector3(0.5f, 0.5f, 0.5f);
         item.itemStack = new ItemStack(new ItemValue(_itemRawData), _count);
         item.lifetime = _lifetime;
         item.transform.rotation = Quaternion.Euler(_rotation);

@@ -1,4 +1,6 @@
-// Stand-in for the engine's physics: colliders and rigidbodies hold their settings; with no physics engine, queries hit nothing.
+// Stand-in for the engine's physics: colliders and rigidbodies hold their settings; no simulation, but Raycast and OverlapSphere meet the enabled box, sphere and capsule colliders of the scene's active objects, each taken as its world bounds.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public class Collider : Component
@@ -70,9 +72,74 @@ namespace UnityEngine
 	{
 		public const int DefaultRaycastLayers = -5;
 
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { hitInfo = new RaycastHit(); return false; }
-		public static Collider[] OverlapSphere(Vector3 position, float radius) { return new Collider[0]; }
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask) { return new Collider[0]; }
+		// The nearest collider on the mask that the ray meets within the distance; as in the engine, one the ray starts inside is not met.
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
+		{
+			hitInfo = new RaycastHit();
+			float best = float.PositiveInfinity;
+			foreach (Collider c in colliders(layerMask))
+			{
+				Bounds b = worldBounds(c);
+				float d;
+				if (b.Contains(ray.origin) || !b.IntersectRay(ray, out d) || d > distance || d >= best) continue;
+				best = d;
+				Vector3 p = ray.GetPoint(d), n = Vector3.zero;
+				// The normal is that of the face the point lies on.
+				float gap = float.PositiveInfinity;
+				for (int i = 0; i < 3; i++)
+				{
+					float toMin = Mathf.Abs(p[i] - b.min[i]), toMax = Mathf.Abs(p[i] - b.max[i]);
+					if (Mathf.Min(toMin, toMax) < gap) { gap = Mathf.Min(toMin, toMax); n = Vector3.zero; n[i] = toMin < toMax ? -1f : 1f; }
+				}
+				hitInfo = new RaycastHit { point = p, normal = n, distance = d, collider = c };
+			}
+			return hitInfo.collider != null;
+		}
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers); }
+
+		// The colliders on the mask whose bounds come within the radius of the position.
+		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
+		{
+			List<Collider> found = new List<Collider>();
+			foreach (Collider c in colliders(layerMask))
+			{
+				Bounds b = worldBounds(c);
+				if ((Vector3.Max(b.min, Vector3.Min(position, b.max)) - position).sqrMagnitude <= radius * radius) found.Add(c);
+			}
+			return found.ToArray();
+		}
+		public static Collider[] OverlapSphere(Vector3 position, float radius) { return OverlapSphere(position, radius, AllLayers); }
+
+		const int AllLayers = -1;
+
+		static IEnumerable<Collider> colliders(int layerMask)
+		{
+			foreach (GameObject g in Player.LiveObjects())
+			{
+				if (!g.activeInHierarchy || (layerMask & (1 << g.layer)) == 0) continue;
+				foreach (Collider c in g.GetComponents<Collider>())
+					if (c.enabled && (c is BoxCollider || c is SphereCollider || c is CapsuleCollider)) yield return c;
+			}
+		}
+
+		// The box around the collider's shape as its transform places it.
+		static Bounds worldBounds(Collider c)
+		{
+			Vector3 center, size;
+			if (c is BoxCollider box) { center = box.center; size = box.size; }
+			else if (c is SphereCollider sphere) { center = sphere.center; size = Vector3.one * (2f * sphere.radius); }
+			else
+			{
+				CapsuleCollider capsule = (CapsuleCollider)c;
+				center = capsule.center;
+				size = Vector3.one * (2f * capsule.radius);
+				size[capsule.direction] = Mathf.Max(capsule.height, 2f * capsule.radius);
+			}
+			Transform t = c.transform;
+			Bounds b = new Bounds(t.TransformPoint(center), Vector3.zero);
+			for (int i = 0; i < 8; i++)
+				b.Encapsulate(t.TransformPoint(center + Vector3.Scale(size * 0.5f, new Vector3((i & 1) == 0 ? -1f : 1f, (i & 2) == 0 ? -1f : 1f, (i & 4) == 0 ? -1f : 1f))));
+			return b;
+		}
 	}
 }
