@@ -697,7 +697,8 @@ public class Entity2 : Entity
                 for (int z = GameUtils.Floor(sweep.min.z); z <= GameUtils.Floor(sweep.max.z); z++)
                 {
                     BlockValue bv = world.GetBlock(x, y, z);
-                    if (bv.type != 0 && !Block.Blocks[bv.type].Material.IsLiquid && Block.Blocks[bv.type].IsBlockedOnFace(bv, (BlockFace)Block.NoFace))
+                    // An explosive blocks no path, but bears what steps onto it and so sets it off.
+                    if (bv.type != 0 && !Block.Blocks[bv.type].Material.IsLiquid && (Block.Blocks[bv.type].IsBlockedOnFace(bv, (BlockFace)Block.NoFace) || Block.Blocks[bv.type] is ExplosiveBlock))
                         list.Add(BoundsUtil.FromMinMax(x, y, z, x + 1, y + 1, z + 1));
                 }
         return list;

@@ -1,4 +1,4 @@
-// Stand-in for the engine's physics: colliders and rigidbodies hold their settings; no simulation, but Raycast and OverlapSphere meet the enabled box, sphere and capsule colliders of the scene's active objects, each taken as its world bounds.
+// Stand-in for the engine's physics: colliders and rigidbodies hold their settings; no simulation, but Raycast and OverlapSphere meet the enabled box, sphere and capsule colliders of the scene's active objects, each taken as an upright box at its object's position and scale.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -122,7 +122,7 @@ namespace UnityEngine
 			}
 		}
 
-		// The box around the collider's shape as its transform places it.
+		// The collider's shape as an upright box at its object's position and scale (an entity turning or looking up keeps its box).
 		static Bounds worldBounds(Collider c)
 		{
 			Vector3 center, size;
@@ -135,11 +135,9 @@ namespace UnityEngine
 				size = Vector3.one * (2f * capsule.radius);
 				size[capsule.direction] = Mathf.Max(capsule.height, 2f * capsule.radius);
 			}
-			Transform t = c.transform;
-			Bounds b = new Bounds(t.TransformPoint(center), Vector3.zero);
-			for (int i = 0; i < 8; i++)
-				b.Encapsulate(t.TransformPoint(center + Vector3.Scale(size * 0.5f, new Vector3((i & 1) == 0 ? -1f : 1f, (i & 2) == 0 ? -1f : 1f, (i & 4) == 0 ? -1f : 1f))));
-			return b;
+			Vector3 scale = c.transform.lossyScale;
+			scale = new Vector3(Mathf.Abs(scale.x), Mathf.Abs(scale.y), Mathf.Abs(scale.z));
+			return new Bounds(c.transform.position + Vector3.Scale(scale, center), Vector3.Scale(scale, size));
 		}
 	}
 }
