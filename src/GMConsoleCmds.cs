@@ -13,6 +13,8 @@ public class GameOverCommand : ConsoleCommand
     }
     public override void Execute(string[] _params)
     {
+        this.m_Console.Output("Setting game state to GameOver");
+        this.gameManager.EndRound();
     }
     public override string GetDescription()
     {

@@ -167,6 +167,7 @@ public class GameConstants
     public static float cWelcomeScreenDuration = 3f;
     public static float cDeathTimeDelay = GameConstants.RespawnDelay;
     public static float cRepositionTimeDelay = 1f;
+    public const int cNextRoundDelay = 10;
     public static float cBlockInteractDistance = 4f;
     public static float cEntityInteractDistance = 4f;
     public static Color[] TeamColors = GameConstants.PlayerTeamColors;

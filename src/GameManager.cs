@@ -415,6 +415,10 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
     {
         if (!IsGameStarted)
             return;
+        if (gameMode != null)
+            updateRound();
+        if (!IsDedicatedServer)
+            updateScoreboard();
         updateObservers();
         bool bCalculated = m_ChunkManager.UpdateObservedChunks(false);
         if (Network.isServer)
@@ -619,8 +623,10 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
             {
                 if (gm.GetType().Name == mode)
                 {
+                    gameMode = gm;
                     gm.Init();
                     gm.StartRound(0);
+                    nextRoundSecond = Time.time + 1f;
                 }
             }
             foreach (string name in EntitySpawnerClass.list.Keys)
@@ -675,6 +681,91 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
     }
 
     private int entityTickCount;
+
+    private GameMode gameMode;
+    private int roundIdx;
+    private float nextRoundSecond;
+    private int lastGameState;
+
+    /// <summary>
+    /// Once a second on the server: a round with a time limit counts it down and ends at 0; after
+    /// a round the pause counts down, then the next round starts (after the last, the first
+    /// again). The clients are sent the state and the time.
+    /// </summary>
+    private void updateRound()
+    {
+        if (Time.time < nextRoundSecond)
+        {
+            return;
+        }
+        nextRoundSecond = Time.time + 1f;
+        int time = GameStats.GetInt(EnumGameStats.TimeLimitThisRound);
+        if (GameStats.GetInt(EnumGameStats.GameState) == (int)EnumGameState.Running && time > 0)
+        {
+            GameStats.Set(EnumGameStats.TimeLimitThisRound, time - 1);
+            if (time - 1 == 0)
+            {
+                EndRound();
+            }
+        }
+        else if (GameStats.GetInt(EnumGameStats.GameState) == (int)EnumGameState.Over)
+        {
+            if (time > 0)
+            {
+                GameStats.Set(EnumGameStats.TimeLimitThisRound, time - 1);
+            }
+            else
+            {
+                roundIdx = (roundIdx + 1) % gameMode.GetRoundCount();
+                gameMode.StartRound(roundIdx);
+                Debug.Log("Round " + (roundIdx + 1) + " started");
+            }
+        }
+        sendGameStats();
+    }
+
+    /// <summary>
+    /// The game mode ends the round (the state becomes Over) and the pause before the next round
+    /// begins.
+    /// </summary>
+    public void EndRound()
+    {
+        gameMode.EndRound(roundIdx);
+        GameStats.Set(EnumGameStats.TimeLimitThisRound, GameConstants.cNextRoundDelay);
+        nextRoundSecond = Time.time + 1f;
+        Debug.Log("Round " + (roundIdx + 1) + " over");
+        sendGameStats();
+    }
+
+    private void sendGameStats()
+    {
+        if (Network.isServer)
+        {
+            ConnectionManager.Instance.SendToConnectedClients(Entity.InvalidEntityId, 1, new GameStatsPacket(GameStats.GetInt(EnumGameStats.GameState), GameStats.GetInt(EnumGameStats.TimeLimitThisRound)));
+        }
+    }
+
+    /// <summary>
+    /// The scoreboard opens on the player's screen when the round is over and closes when the
+    /// next one starts.
+    /// </summary>
+    private void updateScoreboard()
+    {
+        int state = GameStats.GetInt(EnumGameStats.GameState);
+        if (state == lastGameState || windowManager == null)
+        {
+            return;
+        }
+        lastGameState = state;
+        if (state == (int)EnumGameState.Over)
+        {
+            windowManager.Open(EnumNGUIWindow.ScoreBoard.ToString(), false);
+        }
+        else if (state == (int)EnumGameState.Running)
+        {
+            windowManager.Close(EnumNGUIWindow.ScoreBoard.ToString());
+        }
+    }
 
     public GUIWindowManager windowManager;
     public Texture2D MapTexture;

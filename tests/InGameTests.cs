@@ -39,7 +39,7 @@ public class InGameTests
         return (GameManager)UnityEngine.Object.FindObjectOfType(typeof(GameManager));
     }
 
-    static void InGame(Action<GameManager> _test)
+    internal static void InGame(Action<GameManager> _test)
     {
         GameManager gm = StartClientGame();
         string dir = WorldUtils.GetSaveGameDir();

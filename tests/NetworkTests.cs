@@ -37,7 +37,7 @@ public class NetworkTests
     }
 
     // Frames until the client link holds a package of the type (collected into _got).
-    static T Receive<T>(NetConnection _c, List<NetPackage> _got) where T : NetPackage
+    internal static T Receive<T>(NetConnection _c, List<NetPackage> _got) where T : NetPackage
     {
         FramesUntil(() => { _got.AddRange(_c.TakeReceivedPackages()); return _got.OfType<T>().Any(); });
         T p = _got.OfType<T>().FirstOrDefault();
@@ -45,7 +45,7 @@ public class NetworkTests
         return p;
     }
 
-    static NetConnection Join(int _port, int _clientId, string _name)
+    internal static NetConnection Join(int _port, int _clientId, string _name)
     {
         NetConnection c = new ClientConnection("127.0.0.1", _port, _clientId, 1);
         Assert.True(c.StartThreads());
@@ -67,7 +67,7 @@ public class NetworkTests
     }
 
     // A dedicated server of this process: the game scene, its world, the link and the console.
-    static GameManager StartServer(out int _port, out int _telnetPort)
+    internal static GameManager StartServer(out int _port, out int _telnetPort)
     {
         Player.Reset();
         Scenes.RegisterAll();
@@ -87,7 +87,7 @@ public class NetworkTests
         return (GameManager)UnityEngine.Object.FindObjectOfType(typeof(GameManager));
     }
 
-    static void StopServer()
+    internal static void StopServer()
     {
         Application.Quit();
         Player.Frame(0.05f);
@@ -222,7 +222,7 @@ public class NetworkTests
         }
     }
 
-    static string ReadUntil(NetworkStream _s, string _text)
+    internal static string ReadUntil(NetworkStream _s, string _text)
     {
         StringBuilder sb = new StringBuilder();
         Stopwatch sw = Stopwatch.StartNew();
