@@ -357,13 +357,6 @@ public class Chunk : IMemoryPoolableObject
             vertexYOffsets[vertexKey(_x, _y, _z)] = _offsetY;
     }
 
-    public float GetVertexYOffset(int _x, int _y, int _z)
-    {
-        float v;
-        lock (vertexYOffsets)
-            return vertexYOffsets.TryGetValue(vertexKey(_x, _y, _z), out v) ? v : 0f;
-    }
-
     private static int vertexKey(int _x, int _y, int _z)
     {
         return _x + (_z << 5) + (_y << 10);

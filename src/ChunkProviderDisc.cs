@@ -69,11 +69,6 @@ public class ChunkProviderDisc : IChunkProvider
         return bDecorationsEnabled;
     }
 
-    public void SetDecorationsEnabled(bool _bEnabled)
-    {
-        bDecorationsEnabled = _bEnabled;
-    }
-
     public virtual EnumChunkProviderId GetProviderId()
     {
         return EnumChunkProviderId.Disc;

@@ -72,9 +72,4 @@ public class DamageSource
 	{
 		return -1;
 	}
-
-	public bool IsIgnoreArmor()
-	{
-		return bIgnoreArmor;
-	}
 }

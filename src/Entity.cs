@@ -219,11 +219,6 @@ public class Entity : MonoBehaviour
         markedToUnload = true;
     }
 
-    public bool IsMarkedForUnload()
-    {
-        return markedToUnload;
-    }
-
     /// <summary>
     /// One tick of the entity, run by the world.
     /// </summary>

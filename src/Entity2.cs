@@ -153,8 +153,6 @@ public class Entity2 : Entity
     public EntityJumpHelper GetJumpHelper() => jumpHelper;
     public System.Random GetRandom() => rand;
     public System.Random ᥗ() => rand;
-    public AITaskScheduler GetTargetTasks() => targetTasks;
-    public AITaskScheduler GetTasks() => tasks;
 
     public bool IsAlive()
     {
@@ -320,12 +318,6 @@ public class Entity2 : Entity
     public override void OnNoiseNearby(Vector3 _pos, NoiseManager.Noise _noise)
     {
         noisySpot = _pos;
-    }
-
-    public void SetHomePosition(int _x, int _y, int _z, int _maxDistance)
-    {
-        homePosition = new BlockPosition(_x, _y, _z);
-        maxHomeDistance = _maxDistance;
     }
 
     public BlockPosition GetHomePosition() => homePosition;

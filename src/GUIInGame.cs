@@ -12,11 +12,6 @@ public class GUIInGame : MonoBehaviour
 		return bHUDEnabled;
 	}
 
-	public void SetHUDEnabled(bool _b)
-	{
-		bHUDEnabled = _b;
-	}
-
 	protected void Update()
 	{
 		if (Input.GetKeyDown(KeyCode.F1))

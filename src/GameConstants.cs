@@ -149,7 +149,7 @@ public class GameConstants
     public static int cDefaultPort = GameConstants.ServerPort;
     public static string cCmdServer = GameConstants.DedicatedServerArgument;
     public static string BatchModeArgument = "-batchmode";
-    public static bool IsDedicatedServer = false;
+    public static bool IsDedicatedServer { get { return GameManager.IsDedicatedServer; } }
     public static string cWebsite = "http://www.example.com";
     public static string cWikiDownloads = "http://www.example.com/wiki/downloads";
     public static int TicksPerSecond = 20;

@@ -90,7 +90,6 @@ public class GamePrefs
         persistent[(int)EnumGamePrefs.DedicatedServer] = false;
     }
 
-    public static object GetObject(EnumGamePrefs _e) { return values[(int)_e]; }
     public static string GetString(EnumGamePrefs _e) { return (string)values[(int)_e]; }
     public static int GetInt(EnumGamePrefs _e) { return (int)values[(int)_e]; }
     public static float GetFloat(EnumGamePrefs _e) { return (float)values[(int)_e]; }

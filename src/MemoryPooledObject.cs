@@ -42,10 +42,4 @@ public class MemoryPooledObject<T> where T : class, IMemoryPoolableObject, new()
             free.Push(_t);
         }
     }
-
-    public int GetInUseCount()
-    {
-        lock (free)
-            return inUse;
-    }
 }

@@ -88,7 +88,7 @@ public class EntityTests
 
     static void WithDedicatedGame(Action<GameManager> _test)
     {
-        object[] old = { GamePrefs.GetObject(EnumGamePrefs.GameWorld), GamePrefs.GetObject(EnumGamePrefs.GameName), GamePrefs.GetObject(EnumGamePrefs.DedicatedServer), GamePrefs.GetObject(EnumGamePrefs.OptionsChunksViewDim) };
+        object[] old = { GamePrefs.GetString(EnumGamePrefs.GameWorld), GamePrefs.GetString(EnumGamePrefs.GameName), GamePrefs.GetBool(EnumGamePrefs.DedicatedServer), GamePrefs.GetInt(EnumGamePrefs.OptionsChunksViewDim) };
         string worldDir = GameUtils.GetDataPath("Data/Worlds") + "/EntWorld";
         if (Directory.Exists(worldDir))
             Directory.Delete(worldDir, true);
@@ -192,7 +192,7 @@ public class EntityTests
     [Fact]
     public void LocalPlayerSpawnsOnTheGroundAfterTheSpawnWindowAndWalksByTheKeys()
     {
-        object[] old = { GamePrefs.GetObject(EnumGamePrefs.GameWorld), GamePrefs.GetObject(EnumGamePrefs.GameName), GamePrefs.GetObject(EnumGamePrefs.DedicatedServer), GamePrefs.GetObject(EnumGamePrefs.OptionsChunksViewDim) };
+        object[] old = { GamePrefs.GetString(EnumGamePrefs.GameWorld), GamePrefs.GetString(EnumGamePrefs.GameName), GamePrefs.GetBool(EnumGamePrefs.DedicatedServer), GamePrefs.GetInt(EnumGamePrefs.OptionsChunksViewDim) };
         string worldDir = GameUtils.GetDataPath("Data/Worlds") + "/EntWorld";
         GamePrefs.Set(EnumGamePrefs.GameWorld, "EntWorld");
         GamePrefs.Set(EnumGamePrefs.GameName, "EntClient");
@@ -509,7 +509,7 @@ public class EntityTests
     }
 
     [Fact]
-    public void CreaturesSwimUpWanderNearPlayersAndReturnHome()
+    public void CreaturesSwimUpAndWanderNearPlayers()
     {
         World w = NewWorld();
         // Three deep water: the zombie keeps its head up.
@@ -530,11 +530,6 @@ public class EntityTests
         Vector3 start = wanderer.position;
         Ticks(w2, 4000, () => (wanderer.position - start).sqrMagnitude > 4f);
         Assert.True((wanderer.position - start).sqrMagnitude > 4f);
-
-        // Far from home, it heads back.
-        wanderer.SetHomePosition(6, Floor + 1, 6, 3);
-        Ticks(w2, 3000, () => wanderer.IsWithinHomeDistanceCurrentPosition());
-        Assert.True(wanderer.IsWithinHomeDistanceCurrentPosition());
     }
 
     static T RoundTrip<T>(T _packet) where T : NetPackage

@@ -553,7 +553,7 @@ public class InGameTests
     public void MusicFadesInOutsideRoundsOutDuringThemAndFollowsTheVolumeSetting()
     {
         Player.Reset();
-        object[] old = { GamePrefs.GetObject(EnumGamePrefs.OptionsMusicVolumeLevel), GameStats.GetInt(EnumGameStats.GameState), GamePrefs.GetObject(EnumGamePrefs.DedicatedServer) };
+        object[] old = { GamePrefs.GetFloat(EnumGamePrefs.OptionsMusicVolumeLevel), GameStats.GetInt(EnumGameStats.GameState), GamePrefs.GetBool(EnumGamePrefs.DedicatedServer) };
         try
         {
             GamePrefs.Set(EnumGamePrefs.DedicatedServer, false);

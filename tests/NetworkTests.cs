@@ -402,13 +402,13 @@ public class NetworkTests
         GamePrefs.Set(EnumGamePrefs.BanFileName, "ban-" + Guid.NewGuid().ToString("N") + ".txt");
         string path = GameUtils.gq() + "/" + GamePrefs.GetString(EnumGamePrefs.BanFileName);
         BanFile bans = new BanFile();
-        bans.Add("zed", "10.0.0.1", DateTime.Now.AddHours(1));
-        bans.Add("old", "10.0.0.2", DateTime.Now.AddMinutes(-1));
+        bans.Add("zed", "127.0.0.1", DateTime.Now.AddHours(1));
+        bans.Add("old", "127.0.0.2", DateTime.Now.AddMinutes(-1));
         bans.Close();
         BanFile loaded = new BanFile();
         Assert.True(loaded.IsBanned("zed", "other", out DateTime _));
-        Assert.True(loaded.IsBanned("x", "10.0.0.1", out DateTime _));
-        Assert.False(loaded.IsBanned("old", "10.0.0.2", out DateTime _));
+        Assert.True(loaded.IsBanned("x", "127.0.0.1", out DateTime _));
+        Assert.False(loaded.IsBanned("old", "127.0.0.2", out DateTime _));
         loaded.CleanupBans();
         Assert.Single(File.ReadAllLines(path));
         File.Delete(path);
@@ -416,7 +416,7 @@ public class NetworkTests
 
     static GameServerInfo Info(string _name, string _host, string _ip)
     {
-        return new GameServerInfo { GameType = "7DTD", GameName = _name, GameHost = _host, LevelName = "Default", GameMode = "Survival", Version = "Alpha 5", IP = _ip, Port = 26900, CountryCode = "", GUID = "g" };
+        return new GameServerInfo { GameType = "TestGame", GameName = _name, GameHost = _host, LevelName = "Default", GameMode = "Survival", Version = "Alpha 5", IP = _ip, Port = 26900, CountryCode = "", GUID = "g" };
     }
 
     static string Row(MonoGameBrowserServerList _list, int _row)
@@ -435,7 +435,7 @@ public class NetworkTests
             Scenes.SignInSteamAccount();
             Assert.True(FramesUntil(() => GameObject.Find("wdwTitleMenu")));
             GamePrefs.Set(EnumGamePrefs.DedicatedServer, false);
-            GamePrefs.Set(EnumGamePrefs.FavoriteServersList, Info("Alpha", "Zed", "10.0.0.1") + ";" + Info("Beta", "Amy", "10.0.0.2"));
+            GamePrefs.Set(EnumGamePrefs.FavoriteServersList, Info("Alpha", "Zed", "127.0.0.1") + ";" + Info("Beta", "Amy", "127.0.0.2"));
             GamePrefs.Set(EnumGamePrefs.GameName, "Self");
             MonoBehaviour mono = (MonoBehaviour)UnityEngine.Object.FindObjectOfType(typeof(MainMenuMono));
             SteamMasterServer self = new SteamMasterServer();
@@ -464,14 +464,14 @@ public class NetworkTests
             Player.Frame(0.05f);
             Assert.Equal(new[] { "Alpha", "" }, new[] { Row(favs, 0), Row(favs, 1) });
 
-            GameServerInfo led = new GameServerInfo("lead:" + Info("A:B", "H", "1.1.1.1"));
-            Assert.Equal(new[] { "A:B", "1.1.1.1" }, new[] { led.GameName, led.IP });
+            GameServerInfo led = new GameServerInfo("lead:" + Info("A:B", "H", "127.0.0.3"));
+            Assert.Equal(new[] { "A:B", "127.0.0.3" }, new[] { led.GameName, led.IP });
             Assert.Null(new GameServerInfo("too:short").GameName);
-            GameServerInfo cached = Info("P", "H", "1.2.3.4");
+            GameServerInfo cached = Info("P", "H", "127.0.0.4");
             cached.Port = 5;
             cached.SavePassword("secret");
             Assert.Equal("secret", new GameServerInfo(cached.ToString()).GetPassword());
-            Assert.StartsWith("1659277779:", GamePrefs.GetString(EnumGamePrefs.ServerPasswordCache));
+            Assert.StartsWith("-1111742957:", GamePrefs.GetString(EnumGamePrefs.ServerPasswordCache));
             self.Disconnect();
         }
         finally

@@ -35,7 +35,7 @@ public class StreamingTests
 	static void InGame(bool _bDedicated, int _viewDim, Action<GameManager, World> _test)
 	{
 		EnumGamePrefs[] prefs = { EnumGamePrefs.DedicatedServer, EnumGamePrefs.GameWorld, EnumGamePrefs.GameName, EnumGamePrefs.OptionsChunksViewDim, EnumGamePrefs.DayNightLength, EnumGamePrefs.ServerPort, EnumGamePrefs.ControlPanelPort };
-		object[] old = Array.ConvertAll(prefs, GamePrefs.GetObject);
+		object[] old = { GamePrefs.GetBool(prefs[0]), GamePrefs.GetString(prefs[1]), GamePrefs.GetString(prefs[2]), GamePrefs.GetInt(prefs[3]), GamePrefs.GetInt(prefs[4]), GamePrefs.GetInt(prefs[5]), GamePrefs.GetInt(prefs[6]) };
 		GameManager gm = StartGame(_bDedicated, _viewDim);
 		try
 		{
@@ -127,6 +127,7 @@ public class StreamingTests
 	{
 		InGame(true, 2, (gm, world) =>
 		{
+			Assert.True(GameConstants.IsDedicatedServer);
 			// Rings 0..3 around the spawn chunk load; rings 0..2 have all neighbours and get lit.
 			FramesUntil(() => world.ChunkCache.Count() == 49 && Lit(world, 2, -2) && Lit(world, -2, 2));
 			Assert.False(Lit(world, 3, 0));

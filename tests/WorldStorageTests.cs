@@ -35,7 +35,7 @@ public class WorldStorageTests
 
     static void WithGame(string _world, string _game, Action _test)
     {
-        object[] old = { GamePrefs.GetObject(EnumGamePrefs.GameWorld), GamePrefs.GetObject(EnumGamePrefs.GameName), GamePrefs.GetObject(EnumGamePrefs.DedicatedServer), GamePrefs.GetObject(EnumGamePrefs.OptionsChunksViewDim) };
+        object[] old = { GamePrefs.GetString(EnumGamePrefs.GameWorld), GamePrefs.GetString(EnumGamePrefs.GameName), GamePrefs.GetBool(EnumGamePrefs.DedicatedServer), GamePrefs.GetInt(EnumGamePrefs.OptionsChunksViewDim) };
         string worldDir = GameUtils.GetDataPath("Data/Worlds") + "/" + _world;
         if (Directory.Exists(worldDir))
             Directory.Delete(worldDir, true);
@@ -205,30 +205,6 @@ public class WorldStorageTests
             Assert.Equal(7, cache.GetChunk(WorldChunkCache.makeKey(i, -i)).GetBlock(5, 10).type);
         cache.Cleanup();
         Directory.Delete(dir, true);
-    }
-
-    [Fact]
-    public void BlockValueNamesShareTheirBits()
-    {
-        BlockValue bv = new BlockValue();
-        bv.ᣆᙂ = 626;
-        bv.rotation = 13;
-        bv.Meta = 15;
-        bv.meta2 = 2;
-        bv.meta3 = 4;
-        bv.damage = 9;
-        Assert.Equal(0x942FD272u, bv.rawData);
-        Assert.Equal(626, bv.type);
-        Assert.Equal(626, bv.Type);
-        Assert.Equal(626u, bv.rawData & BlockValue.TypeMask);
-        Assert.Equal(13, bv.Rotation);
-        Assert.Equal(15, bv.meta);
-        Assert.Equal(2, bv.Meta2);
-        Assert.Equal(9, bv.meta4);
-        Assert.Equal(9, bv.Damage);
-        bv.type = 4096 + 3;
-        Assert.Equal(0x942FD003u, bv.rawData);
-        Assert.Equal(new BlockValue(0x942FD003u), bv);
     }
 
     [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UICamera: the UI event state (touch id, selection, hover, last hit) and the events it sends; Click/DoubleClick/Key/Notify let a host or test act as the player.
+// Stand-in for NGUI's UICamera: the UI event state (touch id, selection, hover, last hit) and the events it sends; Click/Key/Notify let a host or test act as the player.
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
@@ -50,14 +50,6 @@ public class UICamera : MonoBehaviour
 		selectedObject = go;
 		Notify(go, "OnPress", false);
 		Notify(go, "OnClick", null);
-		return true;
-	}
-
-	// Two clicks in quick succession: the second click is followed by OnDoubleClick.
-	public static bool DoubleClick(GameObject go)
-	{
-		if (!Click(go) || !Click(go)) return false;
-		Notify(go, "OnDoubleClick", null);
 		return true;
 	}
 

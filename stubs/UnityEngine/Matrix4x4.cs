@@ -1,10 +1,9 @@
 // Stand-in for the engine's Matrix4x4: a column-major 4x4 float matrix (transforms, bind poses).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
-    public struct Matrix4x4 : IEquatable<Matrix4x4>
+    public struct Matrix4x4
     {
         public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
 
@@ -40,10 +39,7 @@ namespace UnityEngine
             }
         }
 
-        public static Matrix4x4 zero { get { return new Matrix4x4(); } }
         public static Matrix4x4 identity { get { Matrix4x4 m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1f; return m; } }
-
-        public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
 
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
@@ -90,7 +86,7 @@ namespace UnityEngine
             get
             {
                 float det = determinant;
-                if (det == 0f) return zero;
+                if (det == 0f) return new Matrix4x4();
                 Matrix4x4 r = new Matrix4x4();
                 for (int i = 0; i < 4; i++)
                     for (int j = 0; j < 4; j++)
@@ -107,22 +103,6 @@ namespace UnityEngine
                         - this[r0, c1] * (this[r1, c0] * this[r2, c2] - this[r1, c2] * this[r2, c0])
                         + this[r0, c2] * (this[r1, c0] * this[r2, c1] - this[r1, c1] * this[r2, c0]);
             return ((row + col) & 1) == 0 ? minor : -minor;
-        }
-
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { return a.Equals(b); }
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !a.Equals(b); }
-        public override bool Equals(object other) { return other is Matrix4x4 && Equals((Matrix4x4)other); }
-        public bool Equals(Matrix4x4 other)
-        {
-            for (int i = 0; i < 16; i++) if (!this[i].Equals(other[i])) return false;
-            return true;
-        }
-        public override int GetHashCode() { return GetColumn(0).GetHashCode() ^ GetColumn(1).GetHashCode() << 2 ^ GetColumn(2).GetHashCode() >> 2 ^ GetColumn(3).GetHashCode() >> 1; }
-        public override string ToString()
-        {
-            string s = "";
-            for (int i = 0; i < 4; i++) s += this[i, 0].ToString("F5", CultureInfo.InvariantCulture) + "\t" + this[i, 1].ToString("F5", CultureInfo.InvariantCulture) + "\t" + this[i, 2].ToString("F5", CultureInfo.InvariantCulture) + "\t" + this[i, 3].ToString("F5", CultureInfo.InvariantCulture) + "\n";
-            return s;
         }
     }
 }

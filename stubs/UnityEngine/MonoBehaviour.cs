@@ -1,4 +1,4 @@
-// Stand-in for the engine's MonoBehaviour: the base of game scripts; coroutines, print. The frame loop (Player) sends its messages.
+// Stand-in for the engine's MonoBehaviour: the base of game scripts; coroutines. The frame loop (Player) sends its messages.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,8 +8,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool awoken, started, enabledCalled;
-
-		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Player.StartCoroutine(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }

@@ -25,22 +25,11 @@ namespace UnityEngine
             pixels = new Color[texWidth * texHeight];
         }
 
-        public bool Resize(int width, int height) { SetSize(width, height); return true; }
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { this.format = format; mipmap = hasMipMap; return Resize(width, height); }
-
-        // Outside coordinates repeat or clamp by wrapMode, as the engine does.
+        // Outside coordinates repeat, as the engine's default wrap mode does.
         private int Index(int x, int y)
         {
-            if (wrapMode == TextureWrapMode.Clamp)
-            {
-                x = Mathf.Clamp(x, 0, texWidth - 1);
-                y = Mathf.Clamp(y, 0, texHeight - 1);
-            }
-            else
-            {
-                x = ((x % texWidth) + texWidth) % texWidth;
-                y = ((y % texHeight) + texHeight) % texHeight;
-            }
+            x = ((x % texWidth) + texWidth) % texWidth;
+            y = ((y % texHeight) + texHeight) % texHeight;
             return y * texWidth + x;
         }
 
@@ -48,13 +37,6 @@ namespace UnityEngine
         public void SetPixel(int x, int y, Color color) { if (pixels.Length > 0) pixels[Index(x, y)] = color; }
 
         public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            Color[] block = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++)
-                Array.Copy(pixels, (y + j) * texWidth + x, block, j * blockWidth, blockWidth);
-            return block;
-        }
         public void SetPixels(Color[] colors) { SetPixels(0, 0, texWidth, texHeight, colors); }
         public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
         {
@@ -64,8 +46,6 @@ namespace UnityEngine
         }
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         // Nothing is ever rendered, so the read area comes back blank.
         public void ReadPixels(Rect source, int destX, int destY) { ReadPixels(source, destX, destY, true); }
@@ -77,7 +57,7 @@ namespace UnityEngine
                     pixels[(destY + y) * texWidth + destX + x] = Color.clear;
         }
 
-        // A PNG is decoded; a JPEG gives its size with blank pixels (no JPEG decoder).
+        // A PNG is decoded; anything else is not loaded.
         public bool LoadImage(byte[] data)
         {
             int w, h;
@@ -103,27 +83,12 @@ namespace UnityEngine
                 h = d[20] << 24 | d[21] << 16 | d[22] << 8 | d[23];
                 return true;
             }
-            if (d[0] != 0xFF || d[1] != 0xD8) return false;
-            for (int i = 2; i + 8 < d.Length; )
-            {
-                if (d[i] != 0xFF) return false;
-                int marker = d[i + 1], len = d[i + 2] << 8 | d[i + 3];
-                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-                {
-                    h = d[i + 5] << 8 | d[i + 6];
-                    w = d[i + 7] << 8 | d[i + 8];
-                    return true;
-                }
-                i += 2 + len;
-            }
             return false;
         }
 
         // Shelf packing, tallest first, into the smallest power-of-two atlas that holds all (no down-scaling);
         // returns each texture's rect in 0..1 UV, in input order.
-        public Rect[] PackTextures(Texture2D[] textures, int padding) { return PackTextures(textures, padding, 2048, false); }
-        public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize) { return PackTextures(textures, padding, maximumAtlasSize, false); }
-        public Rect[] PackTextures(Texture2D[] textures, int padding, int maximumAtlasSize, bool makeNoLongerReadable)
+        public Rect[] PackTextures(Texture2D[] textures, int padding)
         {
             int n = textures.Length;
             int[] order = new int[n], px = new int[n], py = new int[n];

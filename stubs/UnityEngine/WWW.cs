@@ -26,7 +26,7 @@ namespace UnityEngine
         public byte[] bytes { get { return data; } }
         public string text { get { return Encoding.UTF8.GetString(data); } }
 
-        // A PNG or JPEG gives a texture of its size (blank pixels); anything else an 8x8 blank one.
+        // A PNG gives its decoded texture; anything else an 8x8 blank one.
         public Texture2D texture
         {
             get
