@@ -13,9 +13,21 @@ public class AtlasRegistry
 
 	public static AtlasRegistry[] Layers;
 
-	public static AtlasRegistry[] Meshes => Layers;
+	public static AtlasRegistry[] Meshes
+	{
+		get
+		{
+			return Layers;
+		}
+	}
 
-	public TextureAtlas vt => TextureAtlas;
+	public TextureAtlas vt
+	{
+		get
+		{
+			return TextureAtlas;
+		}
+	}
 
 	public string MeshName;
 

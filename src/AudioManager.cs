@@ -164,6 +164,7 @@ public class AudioManager
         // picked.
         return array[UnityEngine.Random.Range(0, array.Length)];
     }
+
     private Dictionary<Vector3i, AudioSource> soundsAtPosition = new Dictionary<Vector3i, AudioSource>();
 
     /// <summary>

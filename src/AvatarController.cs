@@ -49,21 +49,80 @@ public class AvatarController : MonoBehaviour, IAvatarController
 		bMale = _bMale;
 	}
 
-	public bool IsAnimationAttackPlaying() => playing("Attack");
-	public void StartAnimationAttack() => start("Attack");
-	public bool IsAnimationUsePlaying() => playing("Use");
-	public void StartAnimationUse() => start("Use");
-	public bool IsAnimationSpecialAttackPlaying() => playing("SpecialAttack");
-	public void StartAnimationSpecialAttack() => start("SpecialAttack");
-	public bool IsAnimationSpecialAttack2Playing() => playing("SpecialAttack2");
-	public void StartAnimationSpecialAttack2() => start("SpecialAttack2");
-	public bool IsAnimationRagingPlaying() => playing("Raging");
-	public void StartAnimationRaging() => start("Raging");
-	public void StartAnimationReloading() => start("Reloading");
-	public void StartAnimationJumping() => start("Jumping");
-	public void StartAnimationFiring() => start("Firing");
-	public void StartAnimationHit(bool _bHead, int _dir, int _hitDamage) => start("Hit");
-	public bool IsAnimationHitRunning() => playing("Hit");
+	public bool IsAnimationAttackPlaying()
+	{
+		return playing("Attack");
+	}
+
+	public void StartAnimationAttack()
+	{
+		start("Attack");
+	}
+
+	public bool IsAnimationUsePlaying()
+	{
+		return playing("Use");
+	}
+
+	public void StartAnimationUse()
+	{
+		start("Use");
+	}
+
+	public bool IsAnimationSpecialAttackPlaying()
+	{
+		return playing("SpecialAttack");
+	}
+
+	public void StartAnimationSpecialAttack()
+	{
+		start("SpecialAttack");
+	}
+
+	public bool IsAnimationSpecialAttack2Playing()
+	{
+		return playing("SpecialAttack2");
+	}
+
+	public void StartAnimationSpecialAttack2()
+	{
+		start("SpecialAttack2");
+	}
+
+	public bool IsAnimationRagingPlaying()
+	{
+		return playing("Raging");
+	}
+
+	public void StartAnimationRaging()
+	{
+		start("Raging");
+	}
+
+	public void StartAnimationReloading()
+	{
+		start("Reloading");
+	}
+
+	public void StartAnimationJumping()
+	{
+		start("Jumping");
+	}
+
+	public void StartAnimationFiring()
+	{
+		start("Firing");
+	}
+
+	public void StartAnimationHit(bool _bHead, int _dir, int _hitDamage)
+	{
+		start("Hit");
+	}
+
+	public bool IsAnimationHitRunning()
+	{
+		return playing("Hit");
+	}
 
 	public void StartDeathAnimation()
 	{
@@ -77,7 +136,10 @@ public class AvatarController : MonoBehaviour, IAvatarController
 		animationEnd.Clear();
 	}
 
-	public Texture2D GetTexture() => texture;
+	public Texture2D GetTexture()
+	{
+		return texture;
+	}
 
 	public Texture2D SetSkinTexture(Texture2D _newTexture, bool _bMakeACopy)
 	{
@@ -85,7 +147,10 @@ public class AvatarController : MonoBehaviour, IAvatarController
 		return texture;
 	}
 
-	public void SetWalkingSpeed(float _f) => walkingSpeed = _f;
+	public void SetWalkingSpeed(float _f)
+	{
+		walkingSpeed = _f;
+	}
 
 	public void SetHeadAngles(float _nick, float _yaw)
 	{
@@ -99,10 +164,25 @@ public class AvatarController : MonoBehaviour, IAvatarController
 		leftArmAngle = _leftArmAngle;
 	}
 
-	public void SetAiming(bool _bEnable) => aiming = _bEnable;
-	public void SetCrouching(bool _bEnable) => crouching = _bEnable;
-	public void SetVisible(bool _b) => visible = _b;
-	public void SetRagdollEnabled(bool _b) => ragdollEnabled = _b;
+	public void SetAiming(bool _bEnable)
+	{
+		aiming = _bEnable;
+	}
+
+	public void SetCrouching(bool _bEnable)
+	{
+		crouching = _bEnable;
+	}
+
+	public void SetVisible(bool _b)
+	{
+		visible = _b;
+	}
+
+	public void SetRagdollEnabled(bool _b)
+	{
+		ragdollEnabled = _b;
+	}
 
 	public void SetInRightHand(Transform _transform)
 	{
@@ -111,9 +191,18 @@ public class AvatarController : MonoBehaviour, IAvatarController
 			_transform.parent = transform;
 	}
 
-	public Transform GetRightHandTransform() => rightHandItem;
+	public Transform GetRightHandTransform()
+	{
+		return rightHandItem;
+	}
 
-	public Transform GetHead() => transform;
+	public Transform GetHead()
+	{
+		return transform;
+	}
 
-	public void SetLookPosition(Vector3 _pos) => lookPosition = _pos;
+	public void SetLookPosition(Vector3 _pos)
+	{
+		lookPosition = _pos;
+	}
 }

@@ -329,7 +329,10 @@ public class Block {
         return GetUvRect(_meshIndex, _side, (_vertices == null) ? Vector3.zero : _vertices[0], _blockValue);
     }
 
-    public Rect GetUvSideTextureInfo (int _meshIndex, BlockFace _side, Vector3[] _vertices, BlockValue _blockValue) => GetUvRect(_meshIndex, _side, _vertices, _blockValue);
+    public Rect GetUvSideTextureInfo(int _meshIndex, BlockFace _side, Vector3[] _vertices, BlockValue _blockValue)
+    {
+        return GetUvRect(_meshIndex, _side, _vertices, _blockValue);
+    }
 
     public virtual Rect GetUvRect (int _meshIndex, BlockFace _side, Vector3 _vertex, BlockValue _blockValue) {
         int textureId = GetTextureId(_blockValue, _side);

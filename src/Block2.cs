@@ -26,7 +26,9 @@ public class Block2 {
     public bool IsLiquid;
     public bool IsPlant;
     public int Mass;
+
     public bool ឤᙃ { get { return IsLiquid; } }
+
     public int ឧᙃ { get { return Mass; } }
 
     public Block2() {

@@ -279,15 +279,33 @@ public class BlockShape
 		return l;
 	}
 
-	public Lighting lightTop(byte _rotation, LightingAround _lightingAround) => lightOf(BlockFace.Top, _rotation, _lightingAround);
+	public Lighting lightTop(byte _rotation, LightingAround _lightingAround)
+	{
+		return lightOf(BlockFace.Top, _rotation, _lightingAround);
+	}
 
-	public Lighting lightBottom(byte _rotation, LightingAround _lightingAround) => lightOf(BlockFace.Bottom, _rotation, _lightingAround);
+	public Lighting lightBottom(byte _rotation, LightingAround _lightingAround)
+	{
+		return lightOf(BlockFace.Bottom, _rotation, _lightingAround);
+	}
 
-	public Lighting lightNorth(byte _rotation, LightingAround _lightingAround) => lightOf(BlockFace.North, _rotation, _lightingAround);
+	public Lighting lightNorth(byte _rotation, LightingAround _lightingAround)
+	{
+		return lightOf(BlockFace.North, _rotation, _lightingAround);
+	}
 
-	public Lighting lightSouth(byte _rotation, LightingAround _lightingAround) => lightOf(BlockFace.South, _rotation, _lightingAround);
+	public Lighting lightSouth(byte _rotation, LightingAround _lightingAround)
+	{
+		return lightOf(BlockFace.South, _rotation, _lightingAround);
+	}
 
-	public Lighting lightEast(byte _rotation, LightingAround _lightingAround) => lightOf(BlockFace.East, _rotation, _lightingAround);
+	public Lighting lightEast(byte _rotation, LightingAround _lightingAround)
+	{
+		return lightOf(BlockFace.East, _rotation, _lightingAround);
+	}
 
-	public Lighting lightWest(byte _rotation, LightingAround _lightingAround) => lightOf(BlockFace.West, _rotation, _lightingAround);
+	public Lighting lightWest(byte _rotation, LightingAround _lightingAround)
+	{
+		return lightOf(BlockFace.West, _rotation, _lightingAround);
+	}
 }

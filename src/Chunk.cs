@@ -21,8 +21,11 @@ public class Chunk : IMemoryPoolableObject
     }
 
     public static MemoryPooledObject<Chunk> Pool = new MemoryPooledObject<Chunk>(100000);
+
     public static MemoryPooledObject<Chunk> Cache { get { return Pool; } }
+
     public static MemoryPooledObject<Chunk> ChunkPoolManager { get { return Pool; } }
+
     public static MemoryPooledObject<Chunk> ᣡᙂ { get { return Pool; } }
 
     private static MemoryPooledObject<ChunkBlockStore> layerPool = new MemoryPooledObject<ChunkBlockStore>(1000000);
@@ -60,9 +63,13 @@ public class Chunk : IMemoryPoolableObject
     public volatile bool ᣚᙂ;
 
     public bool ᣀᙂ { get { return NeedsDecoration; } set { NeedsDecoration = value; } }
+
     public bool ᣞᙂ { get { return NeedsRegeneration; } set { NeedsRegeneration = value; } }
+
     public bool bNeedsRegeneration { get { return NeedsRegeneration; } set { NeedsRegeneration = value; } }
+
     public bool ᣙᙂ { get { return NeedsLightCalculation; } set { NeedsLightCalculation = value; } }
+
     public bool needsSaving { get { return NeedsSaving; } set { NeedsSaving = value; } }
 
     /// <summary>

@@ -922,7 +922,10 @@ public class ChunkManager
 		return this.chunkGameObjectByKey.Values;
 	}
 
-	public ICollection ᣰ() => GetDisplayedGameObjects();
+	public ICollection ᣰ()
+	{
+		return GetDisplayedGameObjects();
+	}
 
 	public ICollection GetUnusedGameObjects()
 	{

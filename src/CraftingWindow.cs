@@ -3,7 +3,14 @@ using UnityEngine;
 public class CraftingWindow : GUIWindow
 {
     public static string WindowName = typeof(CraftingWindow).Name;
-    public static string ID => WindowName;
+
+    public static string ID
+    {
+        get
+        {
+            return WindowName;
+        }
+    }
 
     private LootContainer2 te;
 

@@ -34,11 +34,20 @@ public class DamageSource
 
 	protected bool bIgnoreConsecutiveDamages;
 
-	public EnumDamageSourceType GetName() => GetDamageType();
+	public EnumDamageSourceType GetName()
+	{
+		return GetDamageType();
+	}
 
-	public Vector3 GetSourcePosition() => GetDirection();
+	public Vector3 GetSourcePosition()
+	{
+		return GetDirection();
+	}
 
-	public string GetSourceName() => GetBodyPartName();
+	public string GetSourceName()
+	{
+		return GetBodyPartName();
+	}
 
 	public virtual Vector2 GetKnockback()
 	{

@@ -6,8 +6,11 @@ using UnityEngine;
 public class Entity : MonoBehaviour
 {
     public const int InvalidEntityId = -1;
+
     public static int InvalidId { get { return InvalidEntityId; } }
+
     public static int ᙯᙃ { get { return InvalidEntityId; } }
+
     public const int DefaultHealth = 100;
 
     public int entityId = InvalidEntityId;
@@ -26,6 +29,7 @@ public class Entity : MonoBehaviour
     public int lerpTicks;
 
     public int EntityId { get { return entityId; } set { entityId = value; } }
+
     public ref int entityClassId => ref entityClass;
     public ref int jn => ref entityId;
     public ref Vector3 ᣧᙂ => ref position;
@@ -101,9 +105,15 @@ public class Entity : MonoBehaviour
         return GetDistanceSq(_other.position);
     }
 
-    public float ke(Vector3 _pos) => GetDistanceSq(_pos);
+    public float ke(Vector3 _pos)
+    {
+        return GetDistanceSq(_pos);
+    }
 
-    public float ke(Entity _other) => GetDistanceSq(_other.position);
+    public float ke(Entity _other)
+    {
+        return GetDistanceSq(_other.position);
+    }
 
     /// <summary>
     /// A noise was made near the entity; creatures that hear override this.
@@ -189,10 +199,25 @@ public class Entity : MonoBehaviour
     /// True for an entity that a client steers (a player).
     /// </summary>
     /// <summary>Whether the map shows the entity, and with which sprite, layer and blinking.</summary>
-    public virtual bool IsDrawMapIcon() => false;
-    public virtual string GetMapIcon() => GetType().Name;
-    public virtual int GetLayerForMapIcon() => 2;
-    public virtual bool IsMapIconBlinking() => false;
+    public virtual bool IsDrawMapIcon()
+    {
+        return false;
+    }
+
+    public virtual string GetMapIcon()
+    {
+        return GetType().Name;
+    }
+
+    public virtual int GetLayerForMapIcon()
+    {
+        return 2;
+    }
+
+    public virtual bool IsMapIconBlinking()
+    {
+        return false;
+    }
 
     public virtual bool IsClientControlled()
     {

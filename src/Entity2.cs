@@ -49,10 +49,38 @@ public class Entity2 : Entity
     public ref float jz => ref moveForward;
     public ref float ᝀᙃ => ref moveStrafe;
     public ref int ᙬᙃ => ref entityClass;
-    public World jm => world;
-    public bool IsCollidedHorizontally => isCollidedHorizontally;
-    public bool ᝆᙃ => IsDead;
-    public bool ᝇᙃ => isEntityRemote;
+
+    public World jm
+    {
+        get
+        {
+            return world;
+        }
+    }
+
+    public bool IsCollidedHorizontally
+    {
+        get
+        {
+            return isCollidedHorizontally;
+        }
+    }
+
+    public bool ᝆᙃ
+    {
+        get
+        {
+            return IsDead;
+        }
+    }
+
+    public bool ᝇᙃ
+    {
+        get
+        {
+            return isEntityRemote;
+        }
+    }
 
     protected AITaskScheduler targetTasks = new AITaskScheduler();
     protected AITaskScheduler tasks = new AITaskScheduler();
@@ -83,6 +111,7 @@ public class Entity2 : Entity
     {
         return position + new Vector3(0f, height * 0.5f, 0f);
     }
+
     public float BlockStepsInputX;
     public float BlockStepsInputY;
 
@@ -147,12 +176,35 @@ public class Entity2 : Entity
             float.TryParse(_p.Values[_name], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _value);
     }
 
-    public PathNavigator GetNavigator() => navigator;
-    public PathNavigator ᥖ() => navigator;
-    public EntityMoveHelper GetMoveHelper() => moveHelper;
-    public EntityJumpHelper GetJumpHelper() => jumpHelper;
-    public System.Random GetRandom() => rand;
-    public System.Random ᥗ() => rand;
+    public PathNavigator GetNavigator()
+    {
+        return navigator;
+    }
+
+    public PathNavigator ᥖ()
+    {
+        return navigator;
+    }
+
+    public EntityMoveHelper GetMoveHelper()
+    {
+        return moveHelper;
+    }
+
+    public EntityJumpHelper GetJumpHelper()
+    {
+        return jumpHelper;
+    }
+
+    public System.Random GetRandom()
+    {
+        return rand;
+    }
+
+    public System.Random ᥗ()
+    {
+        return rand;
+    }
 
     public bool IsAlive()
     {
@@ -164,8 +216,15 @@ public class Entity2 : Entity
         return maxHealth;
     }
 
-    public Entity2 GetAttackTarget() => attackTarget;
-    public Entity2 mw() => attackTarget;
+    public Entity2 GetAttackTarget()
+    {
+        return attackTarget;
+    }
+
+    public Entity2 mw()
+    {
+        return attackTarget;
+    }
 
     /// <summary>
     /// The entity to attack, held for at least _ticks ticks (null drops it).
@@ -176,7 +235,10 @@ public class Entity2 : Entity
         attackTargetTime = _ticks;
     }
 
-    public Entity2 GetRevengeTarget() => revengeTarget;
+    public Entity2 GetRevengeTarget()
+    {
+        return revengeTarget;
+    }
 
     public void SetRevengeTarget(Entity2 _attacker)
     {
@@ -184,7 +246,10 @@ public class Entity2 : Entity
         revengeTimer = _attacker != null ? 100 : 0;
     }
 
-    public float GetMaxViewAngle() => maxViewAngle;
+    public float GetMaxViewAngle()
+    {
+        return maxViewAngle;
+    }
 
     public void SetMaxViewAngle(float _angle)
     {
@@ -250,7 +315,10 @@ public class Entity2 : Entity
             avatarController.SetLookPosition(_pos);
     }
 
-    public Vector3 GetLookPosition() => lookPosition;
+    public Vector3 GetLookPosition()
+    {
+        return lookPosition;
+    }
 
     public virtual Vector3 GetLookVector()
     {
@@ -307,31 +375,70 @@ public class Entity2 : Entity
         return onGround || IsInWater();
     }
 
-    public virtual float GetWanderSpeed() => speedWander;
-    public virtual float GetApproachSpeed() => speedApproach;
-    public virtual float GetPanicSpeed() => speedPanic;
+    public virtual float GetWanderSpeed()
+    {
+        return speedWander;
+    }
 
-    public int GetTicksNoPlayerAdjacent() => ticksNoPlayerAdjacent;
+    public virtual float GetApproachSpeed()
+    {
+        return speedApproach;
+    }
 
-    public Vector3 GetNoisySpot() => noisySpot;
+    public virtual float GetPanicSpeed()
+    {
+        return speedPanic;
+    }
+
+    public int GetTicksNoPlayerAdjacent()
+    {
+        return ticksNoPlayerAdjacent;
+    }
+
+    public Vector3 GetNoisySpot()
+    {
+        return noisySpot;
+    }
 
     public override void OnNoiseNearby(Vector3 _pos, NoiseManager.Noise _noise)
     {
         noisySpot = _pos;
     }
 
-    public BlockPosition GetHomePosition() => homePosition;
-    public BlockPosition mv() => homePosition;
-    public int GetMaximumHomeDistance() => maxHomeDistance;
-    public int ᥔ() => maxHomeDistance;
-    public bool ᥚ() => maxHomeDistance >= 0;
+    public BlockPosition GetHomePosition()
+    {
+        return homePosition;
+    }
+
+    public BlockPosition mv()
+    {
+        return homePosition;
+    }
+
+    public int GetMaximumHomeDistance()
+    {
+        return maxHomeDistance;
+    }
+
+    public int ᥔ()
+    {
+        return maxHomeDistance;
+    }
+
+    public bool ᥚ()
+    {
+        return maxHomeDistance >= 0;
+    }
 
     public bool IsWithinHomeDistance(int _x, int _y, int _z)
     {
         return maxHomeDistance < 0 || homePosition.DistanceSquaredTo(_x, _y, _z) < (float)maxHomeDistance * maxHomeDistance;
     }
 
-    public bool ᥙ(int _x, int _y, int _z) => IsWithinHomeDistance(_x, _y, _z);
+    public bool ᥙ(int _x, int _y, int _z)
+    {
+        return IsWithinHomeDistance(_x, _y, _z);
+    }
 
     public bool IsWithinHomeDistanceCurrentPosition()
     {
@@ -357,8 +464,15 @@ public class Entity2 : Entity
         return m != null && m.IsLiquid && m == Block2.Lava;
     }
 
-    public bool kd() => IsInWater();
-    public bool kg() => IsInLava();
+    public bool kd()
+    {
+        return IsInWater();
+    }
+
+    public bool kg()
+    {
+        return IsInLava();
+    }
 
     public bool IsInOtherLiquid()
     {
@@ -572,7 +686,10 @@ public class Entity2 : Entity
         motion.z += (_mForward * c - _mStrafe * s) * len;
     }
 
-    public void MoveRelative(float _mStrafe, float _mForward, float _factor) => MoveWithFactor(_mStrafe, _mForward, _factor);
+    public void MoveRelative(float _mStrafe, float _mForward, float _factor)
+    {
+        MoveWithFactor(_mStrafe, _mForward, _factor);
+    }
 
     /// <summary>
     /// One tick of movement by the input: a push on the ground or in the air, the move, then

@@ -5,6 +5,7 @@ public class EntityItem : Entity
 {
     public ItemStack itemStack;
     public float lifetime;
+
     public WorldAccess jm { get { return world; } }
 
     /// <summary>

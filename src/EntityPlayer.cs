@@ -12,7 +12,10 @@ public class EntityPlayer : Entity2
         speedWander = speedApproach = 1f;
     }
 
-    public UnityEngine.Vector3 GetCameraLook(float _partialTicks) => GetLookVector();
+    public UnityEngine.Vector3 GetCameraLook(float _partialTicks)
+    {
+        return GetLookVector();
+    }
 
     /// <summary>
     /// The spawn point picked on the map, -1 for none.
@@ -52,7 +55,10 @@ public class EntityPlayer : Entity2
         return TeamNumber == 1 ? UnityEngine.Color.red : (TeamNumber == 2 ? UnityEngine.Color.blue : UnityEngine.Color.white);
     }
 
-    public override bool IsDrawMapIcon() => true;
+    public override bool IsDrawMapIcon()
+    {
+        return true;
+    }
 
     public override bool IsClientControlled()
     {

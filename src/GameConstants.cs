@@ -149,12 +149,16 @@ public class GameConstants
     public static int cDefaultPort = GameConstants.ServerPort;
     public static string cCmdServer = GameConstants.DedicatedServerArgument;
     public static string BatchModeArgument = "-batchmode";
+
     public static bool IsDedicatedServer { get { return GameManager.IsDedicatedServer; } }
+
     public static string cWebsite = "http://www.example.com";
     public static string cWikiDownloads = "http://www.example.com/wiki/downloads";
     public static int TicksPerSecond = 20;
     public static int MaxBlockDamage = 15;
+
     public static int BlockMaxDamage { get { return MaxBlockDamage; } }
+
     public static int FullBlockDamage = 8;
     public static bool sinkBillboards = true;
     public static bool ᤂᙂ = true;

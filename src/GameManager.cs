@@ -26,9 +26,16 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
     /// <summary>
     /// The world is being edited, not played.
     /// </summary>
-    public bool IsEditMode() => world != null && world.IsEditor();
+    public bool IsEditMode()
+    {
+        return world != null && world.IsEditor();
+    }
 
-    public bool ᙓᙂ() => IsEditMode();
+    public bool ᙓᙂ()
+    {
+        return IsEditMode();
+    }
+
     public GameStatsManager gameStatsManager = new GameStatsManager();
 
     protected void Awake()
@@ -678,9 +685,30 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
 
     public GUIWindowManager windowManager;
     public Texture2D MapTexture;
-    public GameSessionState playerSpawnManager => ss;
-    public GameSessionState localPlayerData => ss;
-    public EntityPlayerLocal myPlayer => ss.iz;
+
+    public GameSessionState playerSpawnManager
+    {
+        get
+        {
+            return ss;
+        }
+    }
+
+    public GameSessionState localPlayerData
+    {
+        get
+        {
+            return ss;
+        }
+    }
+
+    public EntityPlayerLocal myPlayer
+    {
+        get
+        {
+            return ss.iz;
+        }
+    }
 
     /// <summary>
     /// The in-game windows that the player's keys and clicks open, and the map's (blank) texture.
@@ -699,9 +727,14 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
     }
 
     public void DropEntityItemServer(int _itemRawData, int _count, Vector3 _pos, Vector3 _rotation, Vector3 _randomPosAdd, float _lifetime, EntityPlayer _player, int _slot)
-        => DropEntityItemServer(_itemRawData, _count, _pos, _rotation, _randomPosAdd, _lifetime, _player.entityId, _slot);
+    {
+        DropEntityItemServer(_itemRawData, _count, _pos, _rotation, _randomPosAdd, _lifetime, _player.entityId, _slot);
+    }
 
-    public void PlaySoundAtEntity(Entity _entity, string _audioClip, bool _bLocalOnly) => PlaySoundAtEntity(_entity.entityId, _audioClip, _bLocalOnly);
+    public void PlaySoundAtEntity(Entity _entity, string _audioClip, bool _bLocalOnly)
+    {
+        PlaySoundAtEntity(_entity.entityId, _audioClip, _bLocalOnly);
+    }
 
     public Texture2D CrosshairTexture = new Texture2D(16, 16);
     public Texture2D CrosshairAiming = new Texture2D(16, 16);
@@ -711,12 +744,18 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
     /// <summary>
     /// The editor's block tool in use (none when no tool is picked).
     /// </summary>
-    public IBlockTool GetActiveBlockTool() => activeBlockTool;
+    public IBlockTool GetActiveBlockTool()
+    {
+        return activeBlockTool;
+    }
 
     /// <summary>
     /// The prefabs of an edited world (none in a game).
     /// </summary>
-    public DynamicPrefabDecorator GetDynamicPrefabDecorator() => dynamicPrefabDecorator;
+    public DynamicPrefabDecorator GetDynamicPrefabDecorator()
+    {
+        return dynamicPrefabDecorator;
+    }
 
     /// <summary>
     /// The player picks up the item: its stack goes into the bag (_bToBag) or the toolbelt, and

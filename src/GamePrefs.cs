@@ -91,8 +91,11 @@ public class GamePrefs
     }
 
     public static string GetString(EnumGamePrefs _e) { return (string)values[(int)_e]; }
+
     public static int GetInt(EnumGamePrefs _e) { return (int)values[(int)_e]; }
+
     public static float GetFloat(EnumGamePrefs _e) { return (float)values[(int)_e]; }
+
     public static bool GetBool(EnumGamePrefs _e) { return (bool)values[(int)_e]; }
 
     private static Type GetPrefType(EnumGamePrefs _e) { return values[(int)_e].GetType(); }

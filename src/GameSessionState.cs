@@ -10,13 +10,43 @@ public class GameSessionState
 
 	public int localClientId;
 
-	public EntityPlayerLocal playerState => iz;
+	public EntityPlayerLocal playerState
+	{
+		get
+		{
+			return iz;
+		}
+	}
 
-	public EntityPlayerLocal ControlledPlayer => iz;
+	public EntityPlayerLocal ControlledPlayer
+	{
+		get
+		{
+			return iz;
+		}
+	}
 
-	public EntityPlayerLocal ControlledEntity => iz;
+	public EntityPlayerLocal ControlledEntity
+	{
+		get
+		{
+			return iz;
+		}
+	}
 
-	public EntityPlayerLocal viewEntity => iz;
+	public EntityPlayerLocal viewEntity
+	{
+		get
+		{
+			return iz;
+		}
+	}
 
-	public EntityPlayerLocal entityPlayer => iz;
+	public EntityPlayerLocal entityPlayer
+	{
+		get
+		{
+			return iz;
+		}
+	}
 }

@@ -27,7 +27,9 @@ public class GameUtils
     }
 
     public static string GetGamePath(string _relPath) { return GetDataPath(_relPath); }
+
     public static string GetGameDir(string _relPath) { return GetDataPath(_relPath); }
+
     public static string gp(string _relPath) { return GetDataPath(_relPath); }
 
     /// <summary>The data folder itself (the ban file lives there).</summary>
@@ -49,7 +51,9 @@ public class GameUtils
     }
 
     public static bool FileExists(string _path) { return File.Exists(_path); }
+
     public static bool fl(string _path) { return File.Exists(_path); }
+
     public static byte[] ReadAllBytes(string _path) { return File.ReadAllBytes(_path); }
 
     /// <summary>The files of a folder that match the pattern, as FileInfo; none if it doesn't exist.</summary>
@@ -68,6 +72,7 @@ public class GameUtils
     }
 
     public static float ParseFloat(string _s) { return float.Parse(_s, CultureInfo.InvariantCulture); }
+
     public static float fj(string _s) { return ParseFloat(_s); }
 
     /// <summary>"x,y,z" to a vector.</summary>
@@ -78,22 +83,34 @@ public class GameUtils
     }
 
     public static int Fastfloor(float _f) { int i = (int)_f; return (_f < i) ? i - 1 : i; }
+
     public static int fz(float _f) { return Fastfloor(_f); }
+
     public static int Floor(float _f) { return Fastfloor(_f); }
+
     public static int Floor(double _d) { return (int)Math.Floor(_d); }
+
     public static int FloorToInt(float _f) { return Fastfloor(_f); }
+
     public static int ToBlock(float _f) { return Fastfloor(_f); }
 
     /// <summary>Remainder that is never negative: Mod(-1, 16) is 15.</summary>
     public static int Mod(int _v, int _m) { int r = _v % _m; return r < 0 ? r + _m : r; }
+
     public static int Mod(float _v, int _m) { return Mod(Fastfloor(_v), _m); }
 
     public static int Min(int _a, int _b) { return _a < _b ? _a : _b; }
+
     public static float Min(float _a, float _b) { return _a < _b ? _a : _b; }
+
     public static int Max(int _a, int _b) { return _a > _b ? _a : _b; }
+
     public static float Max(float _a, float _b) { return _a > _b ? _a : _b; }
+
     public static int ga(int _a, int _b) { return Max(_a, _b); }
+
     public static float FastMin(float _a, float _b) { return _a < _b ? _a : _b; }
+
     public static float FastClamp(float _v, float _min, float _max) { return _v < _min ? _min : (_v > _max ? _max : _v); }
 
     /// <summary>From 0 to _value by _t.</summary>

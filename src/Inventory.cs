@@ -19,9 +19,21 @@ public class Inventory
 
 	private ItemInventoryData[] slotData = new ItemInventoryData[SlotCount];
 
-	public ItemValue holdingItemItemValue => slots[holdingItemIdx].itemValue;
+	public ItemValue holdingItemItemValue
+	{
+		get
+		{
+			return slots[holdingItemIdx].itemValue;
+		}
+	}
 
-	public ItemClass holdingItem => ItemClass.list[holdingItemItemValue.type];
+	public ItemClass holdingItem
+	{
+		get
+		{
+			return ItemClass.list[holdingItemItemValue.type];
+		}
+	}
 
 	/// <summary>
 	/// The held item's data, made anew when the slot's item changed.
@@ -45,9 +57,21 @@ public class Inventory
 
 	public ItemStack itemOnBack;
 
-	public ItemStack holdingItemStack => slots[holdingItemIdx];
+	public ItemStack holdingItemStack
+	{
+		get
+		{
+			return slots[holdingItemIdx];
+		}
+	}
 
-	public int holdingCount => slots[holdingItemIdx].count;
+	public int holdingCount
+	{
+		get
+		{
+			return slots[holdingItemIdx].count;
+		}
+	}
 
 	/// <summary>
 	/// Takes _count from the slot; an emptied slot holds nothing.
@@ -59,7 +83,10 @@ public class Inventory
 			slots[_idx] = ItemStack.Empty;
 	}
 
-	public void DecHoldingItem(int _count) => DecItem(holdingItemIdx, _count);
+	public void DecHoldingItem(int _count)
+	{
+		DecItem(holdingItemIdx, _count);
+	}
 
 	/// <summary>
 	/// The whole stack fits onto a stack or into an empty slot.
@@ -74,9 +101,15 @@ public class Inventory
 		return false;
 	}
 
-	public bool IsHoldingGun() => holdingItem.IsGun();
+	public bool IsHoldingGun()
+	{
+		return holdingItem.IsGun();
+	}
 
-	public ItemClass GetHoldingGun() => IsHoldingGun() ? holdingItem : null;
+	public ItemClass GetHoldingGun()
+	{
+		return IsHoldingGun() ? holdingItem : null;
+	}
 
 	public void SetSlot(int _idx, ItemStack _itemStack)
 	{
@@ -84,9 +117,15 @@ public class Inventory
 		notifyListeners();
 	}
 
-	public void SetItem(int _idx, ItemValue _itemValue, int _count) => SetSlot(_idx, new ItemStack(_itemValue, _count));
+	public void SetItem(int _idx, ItemValue _itemValue, int _count)
+	{
+		SetSlot(_idx, new ItemStack(_itemValue, _count));
+	}
 
-	public ItemStack[] CloneItemStack() => ItemStack.Clone(slots);
+	public ItemStack[] CloneItemStack()
+	{
+		return ItemStack.Clone(slots);
+	}
 
 	private System.Collections.Generic.List<IInventoryChangedListener> listeners = new System.Collections.Generic.List<IInventoryChangedListener>();
 
@@ -106,7 +145,10 @@ public class Inventory
 			l.OnInventoryChanged(this);
 	}
 
-	public void SetItem(int _idx, ItemStack _itemStack) => SetSlot(_idx, _itemStack);
+	public void SetItem(int _idx, ItemStack _itemStack)
+	{
+		SetSlot(_idx, _itemStack);
+	}
 
 	public ItemStack GetOnInventoryPosition(int _idx)
 	{

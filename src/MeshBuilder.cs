@@ -229,7 +229,10 @@ public class MeshBuilder
 		addTriangle(_v0, _uv0, _c0, _v1, _uv1, _c1, _v2, _uv2, _c2, _uv, _uvDamage, Vector3.zero);
 	}
 
-	public void AddSingleSidedTriangle(Vector3 _v0, Vector2 _uv0, Color _c0, Vector3 _v1, Vector2 _uv1, Color _c1, Vector3 _v2, Vector2 _uv2, Color _c2, Rect _uv, Rect _uvDamage) => AddTriangle(_v0, _uv0, _c0, _v1, _uv1, _c1, _v2, _uv2, _c2, _uv, _uvDamage);
+	public void AddSingleSidedTriangle(Vector3 _v0, Vector2 _uv0, Color _c0, Vector3 _v1, Vector2 _uv1, Color _c1, Vector3 _v2, Vector2 _uv2, Color _c2, Rect _uv, Rect _uvDamage)
+	{
+		AddTriangle(_v0, _uv0, _c0, _v1, _uv1, _c1, _v2, _uv2, _c2, _uv, _uvDamage);
+	}
 
 	/// <summary>
 	/// Quad with a texture corner and a colour per vertex.
@@ -239,11 +242,20 @@ public class MeshBuilder
 		addQuad(_v0, _uv0, _c0, _v1, _uv1, _c1, _v2, _uv2, _c2, _v3, _uv3, _c3, _uv, _uvDamage, Vector3.zero, Vector4.zero);
 	}
 
-	public void AddSingleSidedQuad(Vector3 _v0, Vector2 _uv0, Color _c0, Vector3 _v1, Vector2 _uv1, Color _c1, Vector3 _v2, Vector2 _uv2, Color _c2, Vector3 _v3, Vector2 _uv3, Color _c3, Rect _uv, Rect _uvDamage) => AddQuad(_v0, _uv0, _c0, _v1, _uv1, _c1, _v2, _uv2, _c2, _v3, _uv3, _c3, _uv, _uvDamage);
+	public void AddSingleSidedQuad(Vector3 _v0, Vector2 _uv0, Color _c0, Vector3 _v1, Vector2 _uv1, Color _c1, Vector3 _v2, Vector2 _uv2, Color _c2, Vector3 _v3, Vector2 _uv3, Color _c3, Rect _uv, Rect _uvDamage)
+	{
+		AddQuad(_v0, _uv0, _c0, _v1, _uv1, _c1, _v2, _uv2, _c2, _v3, _uv3, _c3, _uv, _uvDamage);
+	}
 
-	public void AddTriangle(Vector3 _v0, Color _c0, Vector3 _v1, Color _c1, Vector3 _v2, Color _c2, Rect _uv, Rect _uvDamage) => AddTriangleWithFlip(_v0, _c0, _v1, _c1, _v2, _c2, _uv, _uvDamage, false);
+	public void AddTriangle(Vector3 _v0, Color _c0, Vector3 _v1, Color _c1, Vector3 _v2, Color _c2, Rect _uv, Rect _uvDamage)
+	{
+		AddTriangleWithFlip(_v0, _c0, _v1, _c1, _v2, _c2, _uv, _uvDamage, false);
+	}
 
-	public void AddQuad(Vector3 _v0, Color _c0, Vector3 _v1, Color _c1, Vector3 _v2, Color _c2, Rect _uv, Rect _uvDamage, bool _bFlip) => AddTriangleWithFlip(_v0, _c0, _v1, _c1, _v2, _c2, _uv, _uvDamage, _bFlip);
+	public void AddQuad(Vector3 _v0, Color _c0, Vector3 _v1, Color _c1, Vector3 _v2, Color _c2, Rect _uv, Rect _uvDamage, bool _bFlip)
+	{
+		AddTriangleWithFlip(_v0, _c0, _v1, _c1, _v2, _c2, _uv, _uvDamage, _bFlip);
+	}
 
 	/// <summary>
 	/// Triangle on a block face: each corner's texture position is its place within the unit face,
@@ -276,7 +288,10 @@ public class MeshBuilder
 		addBlockQuad(_v0, _v1, _v2, _v3, _blockValue, _face, _sun, _block, _meshIndex, _normal, Vector4.zero);
 	}
 
-	public void AddQuad(Vector3 _v0, Vector3 _v1, Vector3 _v2, Vector3 _v3, BlockValue _blockValue, Vector3 _normal, BlockFace _face, byte _sun, byte _block, int _meshIndex) => AddFace(_v0, _v1, _v2, _v3, _blockValue, _normal, _face, _sun, _block, _meshIndex);
+	public void AddQuad(Vector3 _v0, Vector3 _v1, Vector3 _v2, Vector3 _v3, BlockValue _blockValue, Vector3 _normal, BlockFace _face, byte _sun, byte _block, int _meshIndex)
+	{
+		AddFace(_v0, _v1, _v2, _v3, _blockValue, _normal, _face, _sun, _block, _meshIndex);
+	}
 
 	public void AddDoubleSidedTriangle(Vector3 _v0, Vector3 _v1, Vector3 _v2, Vector3 _v3, BlockValue _blockValue, Vector4 _tangent, BlockFace _face, byte _sun, byte _block, int _meshIndex)
 	{

@@ -163,11 +163,20 @@ public class PathNavigator
         return currentPath;
     }
 
-    public NodeCursor លᙂ() => GetPath();
+    public NodeCursor លᙂ()
+    {
+        return GetPath();
+    }
 
-    public bool ហᙂ() => IsPathDone();
+    public bool ហᙂ()
+    {
+        return IsPathDone();
+    }
 
-    public void ឳᙂ() => ClearPath();
+    public void ឳᙂ()
+    {
+        ClearPath();
+    }
 
     public void UpdateNavigation()
     {

@@ -100,7 +100,10 @@ public class PathNode
 		return dx * dx + dy * dy + dz * dz;
 	}
 
-	public float adb(int _x, int _y, int _z) => SqrDistanceTo(_x, _y, _z);
+	public float adb(int _x, int _y, int _z)
+	{
+		return SqrDistanceTo(_x, _y, _z);
+	}
 
 	public Vector3 GetWorldPosition(Entity entity)
 	{

@@ -14,8 +14,11 @@ public class SoundEmitterBlock : TileEntity {
     public int rangeXZ;
     public int rangeYMinus;
     public int rangeYPlus;
+
     public int dXZ { get { return rangeXZ; } set { rangeXZ = value; } }
+
     public int dYm { get { return rangeYMinus; } set { rangeYMinus = value; } }
+
     public int dYp { get { return rangeYPlus; } set { rangeYPlus = value; } }
 
     public SoundEmitterBlock (Chunk _chunk, Vector3i _pos, int _entityId, int _audioClip, int _dXZ, int _dYm, int _dYp) : base (_chunk, _pos, _entityId) {

@@ -28,11 +28,20 @@ public class WanderHelper
 		return FindPosition(_entity, _xzd, _yd, vec);
 	}
 
-	public static Vector3 FindRandomTarget(Entity2 _entity, int _xd, int _zd) => FindRandomPosition(_entity, _xd, _zd);
+	public static Vector3 FindRandomTarget(Entity2 _entity, int _xd, int _zd)
+	{
+		return FindRandomPosition(_entity, _xd, _zd);
+	}
 
-	public static Vector3 FindRandomTargetTowards(Entity2 _entity, int _xzd, int _yd, Vector3 _vec) => FindPositionTowards(_entity, _xzd, _yd, _vec);
+	public static Vector3 FindRandomTargetTowards(Entity2 _entity, int _xzd, int _yd, Vector3 _vec)
+	{
+		return FindPositionTowards(_entity, _xzd, _yd, _vec);
+	}
 
-	public static Vector3 FindRandomTargetAwayFrom(Entity2 _entity, int _xzd, int _yd, Vector3 _vec) => FindPositionAway(_entity, _xzd, _yd, _vec);
+	public static Vector3 FindRandomTargetAwayFrom(Entity2 _entity, int _xzd, int _yd, Vector3 _vec)
+	{
+		return FindPositionAway(_entity, _xzd, _yd, _vec);
+	}
 
 	private static Vector3 FindPosition(Entity2 entity, int horizontalRange, int verticalRange, Vector3 direction)
 	{

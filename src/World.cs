@@ -45,6 +45,7 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
             return exploredRespawnPoints;
         }
     }
+
     public AudioManager audioManager = new AudioManager();
     public int localPlayerId = Entity.InvalidEntityId;
 
@@ -77,6 +78,7 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
     public ref Vector2i ᡀᙃ => ref ChunkMaxPos;
     public ref Vector2i ᡣᙃ => ref ChunkMinPos;
     public ref Vector2i ᡢᙃ => ref ChunkMaxPos;
+
     public DictionaryList<int, EntityPlayer> ᡡᙃ { get { return Players; } }
 
     public static Vector3i WorldToBlockPos(Vector3 _pos)
@@ -84,9 +86,15 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         return new Vector3i(Mathf.FloorToInt(_pos.x), Mathf.FloorToInt(_pos.y), Mathf.FloorToInt(_pos.z));
     }
 
-    public static Vector3i worldToBlockPos(Vector3 _pos) => WorldToBlockPos(_pos);
+    public static Vector3i worldToBlockPos(Vector3 _pos)
+    {
+        return WorldToBlockPos(_pos);
+    }
 
-    public static Vector3i ᡑᙂ(Vector3 _pos) => WorldToBlockPos(_pos);
+    public static Vector3i ᡑᙂ(Vector3 _pos)
+    {
+        return WorldToBlockPos(_pos);
+    }
 
     /// <summary>
     /// The chunk coordinate of a block coordinate (floored, so -1 is in chunk -1).
@@ -96,7 +104,10 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         return _v >> WorldAccess.ChunkBlockXPow;
     }
 
-    public static int ᡏᙂ(int _v) => toChunkXZ(_v);
+    public static int ᡏᙂ(int _v)
+    {
+        return toChunkXZ(_v);
+    }
 
     /// <summary>
     /// The coordinate inside its chunk of a block coordinate.
@@ -106,16 +117,25 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         return _v & WorldAccess.ChunkBlockXMask;
     }
 
-    public static int ToBlockXZ(int _v) => toBlockXZ(_v);
+    public static int ToBlockXZ(int _v)
+    {
+        return toBlockXZ(_v);
+    }
 
-    public static int ᡍᙂ(int _v) => toBlockXZ(_v);
+    public static int ᡍᙂ(int _v)
+    {
+        return toBlockXZ(_v);
+    }
 
     public static int ToBlockY(int _v)
     {
         return _v & WorldAccess.ChunkBlockYDimM1;
     }
 
-    public static int ᡎᙂ(int _v) => ToBlockY(_v);
+    public static int ᡎᙂ(int _v)
+    {
+        return ToBlockY(_v);
+    }
 
     /// <summary>
     /// The bottom centre of a block.
@@ -125,11 +145,20 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         return new Vector3(_pos.x + 0.5f, _pos.y, _pos.z + 0.5f);
     }
 
-    public override bool IsRemote() => isRemote;
+    public override bool IsRemote()
+    {
+        return isRemote;
+    }
 
-    public override bool IsEditor() => isEditor;
+    public override bool IsEditor()
+    {
+        return isEditor;
+    }
 
-    public override System.Random GetRand() => rand;
+    public override System.Random GetRand()
+    {
+        return rand;
+    }
 
     public void SetSeed(int _seed)
     {
@@ -137,9 +166,15 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         rand = new System.Random(_seed);
     }
 
-    public override GameManager GetGameManager() => gameManager;
+    public override GameManager GetGameManager()
+    {
+        return gameManager;
+    }
 
-    public override BlockTickManager GetWBT() => blockTickManager;
+    public override BlockTickManager GetWBT()
+    {
+        return blockTickManager;
+    }
 
     /// <summary>
     /// Sky brightness 0..1 from the sun's height: full from well before noon to well after, none

@@ -13,7 +13,13 @@ public class at : EntityMovement
 
 	private string currentModelName;
 
-	public Vector3 lookAtPosition => GetLookPosition();
+	public Vector3 lookAtPosition
+	{
+		get
+		{
+			return GetLookPosition();
+		}
+	}
 
 	protected virtual void Awake()
 	{
