@@ -90,10 +90,12 @@ public class GamePrefs
         persistent[(int)EnumGamePrefs.DedicatedServer] = false;
     }
 
-    public static object GetObject(EnumGamePrefs _e) { return values[(int)_e]; }
     public static string GetString(EnumGamePrefs _e) { return (string)values[(int)_e]; }
+
     public static int GetInt(EnumGamePrefs _e) { return (int)values[(int)_e]; }
+
     public static float GetFloat(EnumGamePrefs _e) { return (float)values[(int)_e]; }
+
     public static bool GetBool(EnumGamePrefs _e) { return (bool)values[(int)_e]; }
 
     private static Type GetPrefType(EnumGamePrefs _e) { return values[(int)_e].GetType(); }
