@@ -28,7 +28,7 @@ public class RoundTests
     // The game mode setting (and the match length) for the test, restored afterwards.
     static void WithMode(string _mode, Action _test)
     {
-        object[] old = { GamePrefs.GetObject(EnumGamePrefs.GameMode), GamePrefs.GetObject(EnumGamePrefs.MatchLength), GameStats.GetInt(EnumGameStats.GameState) };
+        object[] old = { GamePrefs.GetString(EnumGamePrefs.GameMode), GamePrefs.GetInt(EnumGamePrefs.MatchLength), GameStats.GetInt(EnumGameStats.GameState) };
         GamePrefs.Set(EnumGamePrefs.GameMode, _mode);
         try
         {
