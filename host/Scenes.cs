@@ -43,7 +43,7 @@ public static class Scenes
         Persistent<Authenticator>();
         Persistent<ConnectionManager>();
         Persistent<CustomInputs>();
-        Persistent<BackgroundMusicMono>();
+        Persistent<BackgroundMusicMono>().backgroundMusicClip = Resources.Load<AudioClip>("Sounds/Music/backgroundmusic");
     }
 
     /// <summary>The menu: MainMenuMono, both window managers, one hidden panel per window, the labels.</summary>
@@ -67,6 +67,11 @@ public static class Scenes
             }
             panel.SetActive(false);
         }
+        // The credits: a placeholder text, and a back button that loads the menu again, whose
+        // start opens the title menu.
+        GameObject credits = root.transform.Find("wdw" + EnumNGUIWindow.Credits).gameObject;
+        Child(credits, "lblCredits", "UILabel").GetComponent<UILabel>().text = "Credits";
+        Child(credits, "btnBack", "UnityEngine.BoxCollider", "LoadLevelOnClick").GetComponent<LoadLevelOnClick>().levelName = MenuScene;
         Child(root, "lblCopyright", "UILabel");
         Child(root, "lblVersion", "UILabel");
         MenuWindows.Build(root);
@@ -113,9 +118,11 @@ public static class Scenes
         return go;
     }
 
-    static void Persistent<T>() where T : SingletonMonoBehaviour<T>
+    static T Persistent<T>() where T : SingletonMonoBehaviour<T>
     {
-        new GameObject(typeof(T).Name).AddComponent<T>().IsPersistant = true;
+        T t = new GameObject(typeof(T).Name).AddComponent<T>();
+        t.IsPersistant = true;
+        return t;
     }
 
     internal static void Widget(GameObject _panel, string _path)

@@ -150,8 +150,13 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         Application.Quit();
     }
 
+    /// <summary>
+    /// Quitting from a game keeps the settings and the player's record as quitting from the menu does.
+    /// </summary>
     protected void OnApplicationQuit()
     {
+        GamePrefs.Instance.Save();
+        StartCoroutine(PlayerDataSaver.SavePlayerData(GamePrefs.GetString(EnumGamePrefs.PlayerName)));
         saveAndCleanup();
     }
 
@@ -328,7 +333,8 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
     }
 
     /// <summary>
-    /// The sound plays from the entity's object; a dedicated server plays nothing.
+    /// The sound (its clip, or one of its numbered variants, as the world's AudioManager finds it)
+    /// plays from the entity's object; a dedicated server plays nothing.
     /// </summary>
     public void PlaySoundAtEntity(int _entityId, string _audioClip, bool _bLocalOnly)
     {
@@ -336,7 +342,7 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         if (IsDedicatedServer || entity == null)
             return;
         AudioSource source = entity.GetComponent<AudioSource>() ?? entity.gameObject.AddComponent<AudioSource>();
-        source.PlayOneShot(Resources.Load<AudioClip>("Sounds/" + _audioClip));
+        source.PlayOneShot(world.audioManager.GetAudioClip(_audioClip));
     }
 
     /// <summary>

@@ -151,6 +151,7 @@ public class NGuiList : MonoBehaviour
 
 	public void UnSelectAll()
 	{
+		SelectedListIndex = -1;
 		for (int i = 0; i < uiGridGameObject.transform.childCount; i++)
 		{
 			Transform child = uiGridGameObject.transform.GetChild(i);

@@ -139,12 +139,13 @@ public class NGuiListItemGroup : NGuiList
 	}
 
 	/// <summary>
-	/// Groups change only while AddBlocks is checked and a loaded group is selected.
+	/// Groups change only while AddBlocks is checked and a loaded group's row is selected; a search
+	/// unselects it, so its results are taken as from "[All]".
 	/// </summary>
 	public void OnItemRemoved(int _idx)
 	{
 		if (this.checkAddBlocks.isChecked
-			&& (activeGroupIdx >= 0) && (activeGroupIdx < this.groups.Count))
+			&& (activeGroupIdx >= 0) && (activeGroupIdx + 3 == SelectedListIndex))
 		{
 			//remove item
 			groups[activeGroupIdx].AddBlock(ItemStack.Empty.itemValue, _idx);
@@ -154,7 +155,7 @@ public class NGuiListItemGroup : NGuiList
 	public void OnItemAdded(int _idx, ItemStack _itemStack)
 	{
 		if (this.checkAddBlocks.isChecked
-			&& (activeGroupIdx >= 0) && (activeGroupIdx < this.groups.Count))
+			&& (activeGroupIdx >= 0) && (activeGroupIdx + 3 == SelectedListIndex))
 		{
 			//add item
 			groups[activeGroupIdx].AddBlock(_itemStack.itemValue, _idx);

@@ -10,7 +10,7 @@ using Xunit;
 [Collection("Start")]
 public class InGameTests
 {
-    static GameManager StartClientGame()
+    internal static GameManager StartClientGame()
     {
         Player.Reset();
         Scenes.RegisterAll();
@@ -39,7 +39,7 @@ public class InGameTests
         return (GameManager)UnityEngine.Object.FindObjectOfType(typeof(GameManager));
     }
 
-    static void InGame(Action<GameManager> _test)
+    internal static void InGame(Action<GameManager> _test)
     {
         GameManager gm = StartClientGame();
         string dir = WorldUtils.GetSaveGameDir();

@@ -195,13 +195,17 @@ public class MenuTests : IDisposable
         try
         {
             Press(old.ToString());
-            Event.current.type = EventType.KeyDown;
-            Event.current.keyCode = KeyCode.UpArrow;
+            Input.SetKey(KeyCode.UpArrow, true);
             Player.Frame(0.02f);
-            Event.current.type = EventType.Repaint;
+            Input.SetKey(KeyCode.UpArrow, false);
             Press("Done");
             Assert.True(IsOpen(EnumNGUIWindow.OptionsControls));
             Assert.Equal((int)KeyCode.UpArrow, PlayerPrefs.GetInt("Input " + CustomInputs.InputNames[0]));
+            // The next start binds it: held, it is the Forward input.
+            StartTests.StartClient();
+            Input.SetKey(KeyCode.UpArrow, true);
+            Player.Frame(0.02f);
+            Assert.True(CustomInputs.Instance.isInput[0]);
         }
         finally
         {

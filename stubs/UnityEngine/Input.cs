@@ -1,4 +1,4 @@
-// Stand-in for the engine's Input: no key is held and no axis moves unless a test sets it; a key is "down"/"up" only in the frame of the change.
+// Stand-in for the engine's Input: no key is held and no axis moves unless a test sets it; a key is "down"/"up" only in the frame of the change, and a key that goes down is also the next OnGUI pass's KeyDown event.
 using System;
 using System.Collections.Generic;
 
@@ -22,14 +22,14 @@ namespace UnityEngine
 		// Test setters.
 		public static void SetKey(KeyCode key, bool pressed)
 		{
-			if (pressed && held.Add(key)) down.Add(key);
+			if (pressed && held.Add(key)) { down.Add(key); Event.KeyWentDown(key); }
 			if (!pressed && held.Remove(key)) up.Add(key);
 		}
 		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 		public static void SetMousePosition(Vector3 position) { mousePosition = position; }
 
 		internal static void EndFrame() { down.Clear(); up.Clear(); }
-		internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); mousePosition = Vector3.zero; }
+		internal static void Reset() { Event.Reset(); held.Clear(); down.Clear(); up.Clear(); axes.Clear(); mousePosition = Vector3.zero; }
 
 		// The engine's key names: "a", "1", "[1]", "space", "left shift", "mouse 0", "f1", "up", "enter".
 		static KeyCode KeyByName(string name)

@@ -85,7 +85,9 @@ namespace UnityEngine
 			Each("Update");
 			StepCoroutines(false);
 			Each("LateUpdate");
+			Event.BeginGUI();
 			Each("OnGUI");
+			Event.EndGUI();
 			StepCoroutines(true);
 			RunDestroys();
 			RunLevelLoads();
