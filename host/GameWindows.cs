@@ -23,24 +23,24 @@ public static class GameWindows
         _root.AddComponent<NGUIWindowManager>();
         GameObject prefabs = Scenes.Child(_root, "Prefabs");
         prefabs.SetActive(false);
-        slotPrefab = Scenes.Child(prefabs, "Slot", "UnityEngine.BoxCollider", "NGuiDragAndDropContainer").transform;
-        Scenes.Child(slotPrefab.gameObject, "Background", "UISprite");
-        Scenes.Child(slotPrefab.gameObject, "Highlight", "UISprite");
-        itemPrefab = Scenes.Child(prefabs, "Item", "UnityEngine.BoxCollider", "NGuiDragAndDropItem").transform;
+        slotPrefab = Scenes.Child(prefabs, "Slot", typeof(BoxCollider), typeof(NGuiDragAndDropContainer)).transform;
+        Scenes.Child(slotPrefab.gameObject, "Background", typeof(UISprite));
+        Scenes.Child(slotPrefab.gameObject, "Highlight", typeof(UISprite));
+        itemPrefab = Scenes.Child(prefabs, "Item", typeof(BoxCollider), typeof(NGuiDragAndDropItem)).transform;
         foreach (string l in new[] { "Name", "Count", "Id" })
             MenuWindows.Label(itemPrefab.gameObject, l);
         foreach (string s in new[] { "Icon", "Health", "HealthBackground" })
-            Scenes.Child(itemPrefab.gameObject, s, "UISprite");
+            Scenes.Child(itemPrefab.gameObject, s, typeof(UISprite));
         GameObject listItem = MenuWindows.ListItem(prefabs);
 
-        Scenes.Child(_root, "DropInWorld", "UnityEngine.BoxCollider", "NGuiDropDraggedItemInWorld");
+        Scenes.Child(_root, "DropInWorld", typeof(BoxCollider), typeof(NGuiDropDraggedItemInWorld));
         foreach (EnumNGUIWindow w in Enum.GetValues(typeof(EnumNGUIWindow)))
-            Scenes.Child(_root, "wdw" + w, "UIPanel", Array.IndexOf(LabelWindows, w) >= 0 ? "UILabel" : null, w == EnumNGUIWindow.Overlay ? "NGuiPanelFade" : null).SetActive(false);
+            Scenes.Child(_root, "wdw" + w, typeof(UIPanel), Array.IndexOf(LabelWindows, w) >= 0 ? typeof(UILabel) : null, w == EnumNGUIWindow.Overlay ? typeof(NGuiPanelFade) : null).SetActive(false);
 
         NGuiInvGrid bag = Grid<NGuiInvGrid>(Panel(_root, EnumNGUIWindow.Bag), "InvGridBag", 4, 8);
         GameObject qaPanel = Panel(_root, EnumNGUIWindow.QuickAccess);
         NGuiInvGridQuickAccess qa = Grid<NGuiInvGridQuickAccess>(qaPanel, "InvGridQuickAccess", 1, Inventory.SlotCount);
-        qa.TransformHighlightSlot = Scenes.Child(qaPanel, "Highlight", "UISprite").transform;
+        qa.TransformHighlightSlot = Scenes.Child(qaPanel, "Highlight", typeof(UISprite)).transform;
         bag.InvGridQuickDrop = qa.transform;
         qa.InvGridQuickDrop = bag.transform;
 
@@ -48,7 +48,7 @@ public static class GameWindows
         NGuiInvGridLootContainer lootGrid = Grid<NGuiInvGridLootContainer>(loot, "InvGridLootContainer", 4, 4);
         lootGrid.InvGridQuickDrop = bag.transform;
         MenuWindows.Label(Scenes.Child(loot, "Title"), "UILabel");
-        Scenes.Child(loot, "btnTakeAll", "UnityEngine.BoxCollider").AddComponent<NGuiButtonTakeAllLoot>().InvGridLootContainer = lootGrid.transform;
+        Scenes.Child(loot, "btnTakeAll", typeof(BoxCollider)).AddComponent<NGuiButtonTakeAllLoot>().InvGridLootContainer = lootGrid.transform;
         _root.GetComponent<NGUIWindowManager>().NGuiInvGridLootContainer = lootGrid.transform;
 
         GameObject crafting = Panel(_root, EnumNGUIWindow.Crafting);
@@ -76,10 +76,10 @@ public static class GameWindows
         for (int i = 0; i < items.PageButtons.Length; i++)
             items.PageButtons[i] = Button(creative, "btnPage" + i).transform;
         for (int i = -1; i <= 1; i += 2)
-            Scenes.Child(creative, i < 0 ? "btnPageUp" : "btnPageDown", "UnityEngine.BoxCollider").AddComponent<NGuiInvGridPageButton>().PageAdd = i;
-        Scenes.Child(creative, "cbxAddBlocks", "UICheckbox");
+            Scenes.Child(creative, i < 0 ? "btnPageUp" : "btnPageDown", typeof(BoxCollider)).AddComponent<NGuiInvGridPageButton>().PageAdd = i;
+        Scenes.Child(creative, "cbxAddBlocks", typeof(UICheckbox));
         NGuiListItemGroup groups = MenuWindows.List<NGuiListItemGroup>(creative, "ListGroups", listItem);
-        NGuiEdtItemFulltextSearch search = Scenes.Child(creative, "edtSearch", "UIInput").AddComponent<NGuiEdtItemFulltextSearch>();
+        NGuiEdtItemFulltextSearch search = Scenes.Child(creative, "edtSearch", typeof(UIInput)).AddComponent<NGuiEdtItemFulltextSearch>();
         search.invGridCreativeMenu = items.transform;
         search.lstGroups = groups.transform;
 
@@ -97,14 +97,14 @@ public static class GameWindows
 
     static GameObject Button(GameObject _parent, string _name)
     {
-        return Scenes.Child(_parent, _name, "UnityEngine.BoxCollider", "NGuiButtonOnClickHandler");
+        return Scenes.Child(_parent, _name, typeof(BoxCollider), typeof(NGuiButtonOnClickHandler));
     }
 
     /// <summary>An inventory grid of _rows x _cols slots.</summary>
     static T Grid<T>(GameObject _parent, string _name, int _rows, int _cols) where T : NGuiInvGrid
     {
         GameObject go = Scenes.Child(_parent, _name);
-        Scenes.Child(Scenes.Child(go, "GridPanel"), "UIGrid", "UIGrid");
+        Scenes.Child(Scenes.Child(go, "GridPanel"), "UIGrid", typeof(UIGrid));
         T grid = go.AddComponent<T>();
         grid.row = _rows;
         grid.col = _cols;
@@ -120,14 +120,14 @@ public static class GameWindows
         NGuiMap map = _wdw.AddComponent<NGuiMap>();
         map.MaskTexture = new Texture2D(1, 1);
         map.transformSpritesParent = Scenes.Child(_wdw, "Sprites").transform;
-        map.spriteSelected = Scenes.Child(_wdw, "Selected", "UISprite").transform;
+        map.spriteSelected = Scenes.Child(_wdw, "Selected", typeof(UISprite)).transform;
         map.btnZoomIn = Button(_wdw, "btnZoomIn").transform;
         map.btnZoomOut = Button(_wdw, "btnZoomOut").transform;
-        map.prefabMapSprite = Scenes.Child(_prefabs, "MapSprite", "UISprite", "TweenAlpha").transform;
-        map.prefabMapSpriteSleepingBagPlayer = Scenes.Child(_prefabs, "MapSpriteSleepingBagPlayer", "UISprite").transform;
-        map.prefabMapSpriteSleepingBagOther = Scenes.Child(_prefabs, "MapSpriteSleepingBagOther", "UISprite").transform;
-        map.prefabMapSpriteStartingPoint = Scenes.Child(_prefabs, "MapSpriteStartingPoint", "UISprite").transform;
-        map.NGUICamera = Scenes.Child(_wdw.transform.parent.gameObject, "UICamera", "UnityEngine.Camera").transform;
+        map.prefabMapSprite = Scenes.Child(_prefabs, "MapSprite", typeof(UISprite), typeof(TweenAlpha)).transform;
+        map.prefabMapSpriteSleepingBagPlayer = Scenes.Child(_prefabs, "MapSpriteSleepingBagPlayer", typeof(UISprite)).transform;
+        map.prefabMapSpriteSleepingBagOther = Scenes.Child(_prefabs, "MapSpriteSleepingBagOther", typeof(UISprite)).transform;
+        map.prefabMapSpriteStartingPoint = Scenes.Child(_prefabs, "MapSpriteStartingPoint", typeof(UISprite)).transform;
+        map.NGUICamera = Scenes.Child(_wdw.transform.parent.gameObject, "UICamera", typeof(Camera)).transform;
         map.NGUICamera.localPosition = new Vector3(0f, 0f, -10f);
     }
 
@@ -140,7 +140,7 @@ public static class GameWindows
         foreach (string l in new[] { "Name", "Number", "PlayersKilled", "ZombiesKilled", "Deaths", "Score", "Ping" })
             MenuWindows.Label(row, l);
         row.AddComponent<ScoreRowMono>();
-        Scenes.Child(_wdw, "ScoreList", "UIGrid").AddComponent<ScoreListMono>().PlayerScoreRow = row;
+        Scenes.Child(_wdw, "ScoreList", typeof(UIGrid)).AddComponent<ScoreListMono>().PlayerScoreRow = row;
         _wdw.AddComponent<AudioSource>();
         _wdw.AddComponent<NGuiWdwScoreBoard>();
     }

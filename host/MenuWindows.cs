@@ -89,7 +89,7 @@ public static class MenuWindows
     internal static T List<T>(GameObject _parent, string _name, GameObject _item) where T : NGuiList
     {
         GameObject list = Scenes.Child(_parent, _name);
-        Scenes.Child(Scenes.Child(list, "GridPanel"), "UIGrid", "UIGrid");
+        Scenes.Child(Scenes.Child(list, "GridPanel"), "UIGrid", typeof(UIGrid));
         T l = list.AddComponent<T>();
         l.prefabListItem = _item.transform;
         return l;
@@ -98,9 +98,9 @@ public static class MenuWindows
     /// <summary>A list entry: a checkbox row with its sprites and label.</summary>
     internal static GameObject ListItem(GameObject _prefabs)
     {
-        GameObject item = Scenes.Child(_prefabs, "ListItem", "UICheckbox", "UnityEngine.BoxCollider");
-        Scenes.Child(item, "Background", "UISprite");
-        Scenes.Child(item, "Checkmark", "UISprite");
+        GameObject item = Scenes.Child(_prefabs, "ListItem", typeof(UICheckbox), typeof(BoxCollider));
+        Scenes.Child(item, "Background", typeof(UISprite));
+        Scenes.Child(item, "Checkmark", typeof(UISprite));
         Label(item, "Label");
         return item;
     }
@@ -114,7 +114,7 @@ public static class MenuWindows
         row.ValueLocalizationKeys = new string[0];
         if (_textBox)
         {
-            GameObject input = Scenes.Child(Scenes.Child(go, "TextBox"), "Input", "UIInput", "GameOptionRecursiveInputMono");
+            GameObject input = Scenes.Child(Scenes.Child(go, "TextBox"), "Input", typeof(UIInput), typeof(GameOptionRecursiveInputMono));
             Label(input, "Label");
             row.textBox = input.GetComponent<UIInput>();
         }
@@ -132,9 +132,9 @@ public static class MenuWindows
     static GameObject LevelListItem(GameObject _prefabs)
     {
         GameObject item = Scenes.Child(_prefabs, "LevelListItem");
-        GameObject label = Scenes.Child(item, "Label", "UILabel", "UIButtonColor", "UIButtonMessage", "UIDraggablePanelMouseScroll");
+        GameObject label = Scenes.Child(item, "Label", typeof(UILabel), typeof(UIButtonColor), typeof(UIButtonMessage), typeof(UIDraggablePanelMouseScroll));
         label.GetComponent<UIButtonMessage>().functionName = "LevelChanged";
-        Scenes.Child(item, "Highlight", "UISprite");
+        Scenes.Child(item, "Highlight", typeof(UISprite));
         return item;
     }
 
@@ -142,7 +142,7 @@ public static class MenuWindows
     {
         GameObject item = Scenes.Child(_prefabs, "SaveGameListItem");
         SaveGameRowMono row = item.AddComponent<SaveGameRowMono>();
-        Scenes.Child(item, "Sprite", "UISprite", "UIButtonMessage", "UIDraggablePanelMouseScroll");
+        Scenes.Child(item, "Sprite", typeof(UISprite), typeof(UIButtonMessage), typeof(UIDraggablePanelMouseScroll));
         row.GameName = Label(item, "GameName");
         row.GameDate = Label(item, "GameDate");
         row.GameLevel = Label(item, "GameLevel");
@@ -162,7 +162,7 @@ public static class MenuWindows
         p.GameOption = _row;
         p.LevelListItem = _levelItem;
         p.SaveGameListItem = _saveItem;
-        Scenes.Child(go, "GameOptionsList", "UIGrid");
+        Scenes.Child(go, "GameOptionsList", typeof(UIGrid));
 
         p.GameModeList = Scenes.Child(go, "popGameMode").AddComponent<UIPopupList>();
         p.GameModeList.eventReceiver = go;
@@ -181,19 +181,19 @@ public static class MenuWindows
         p.GameNameOption = StaticRow(section, "GameNameOption", EnumGamePrefs.GameName, "goGameName", true, p);
         p.GameWorldOption = StaticRow(section, "GameWorldOption", EnumGamePrefs.GameWorld, "goGameWorld", false, p);
         GameObject levelSelect = Scenes.Child(section, "LevelSelect");
-        GameObject popupButton = Scenes.Child(levelSelect, "Popup Button", "UIButtonMessage");
+        GameObject popupButton = Scenes.Child(levelSelect, "Popup Button", typeof(UIButtonMessage));
         popupButton.GetComponent<UIButtonMessage>().target = go;
         popupButton.GetComponent<UIButtonMessage>().functionName = "ToggleLevelList";
         Label(popupButton, "Label");
         GameObject box = Scenes.Child(levelSelect, "LevelListBox");
         Scenes.Child(box, "Background");
-        p.LevelList = Scenes.Child(Scenes.Child(box, "LevelListPanel", "UIPanel"), "LevelList", "UIGrid").transform;
+        p.LevelList = Scenes.Child(Scenes.Child(box, "LevelListPanel", typeof(UIPanel)), "LevelList", typeof(UIGrid)).transform;
         box.SetActive(false);
         p.DuplicateGameName = Label(section, "lblDuplicateGameName").transform;
 
         section = Scenes.Child(go, "ContinueSection");
         p.ContinueSection = section.transform;
-        p.SaveGameList = Scenes.Child(Scenes.Child(section, "SaveGamesPanel", "UIPanel"), "SaveGameList", "UIGrid").transform;
+        p.SaveGameList = Scenes.Child(Scenes.Child(section, "SaveGamesPanel", typeof(UIPanel)), "SaveGameList", typeof(UIGrid)).transform;
     }
 
     /// <summary>A row of the panel itself: the game's mode, name or world, with a text box only for the name.</summary>

@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// The game's scenes, as the engine's scene files would hold them: each is a method that creates
-/// the scene's objects. Components are named by type and added when the build holds them.
+/// the scene's objects.
 /// </summary>
 public static class Scenes
 {
@@ -24,6 +24,14 @@ public static class Scenes
         { EnumNGUIWindow.CheckingVersion, new[] { "btnStart", "btnWebsite", "lblText" } },
     };
 
+    /// <summary>The controller of each of those windows.</summary>
+    static readonly Dictionary<EnumNGUIWindow, Type> WindowControllers = new Dictionary<EnumNGUIWindow, Type>
+    {
+        { EnumNGUIWindow.TitleMenu, typeof(NGuiWdwTitleMenu) },
+        { EnumNGUIWindow.AccountSteam, typeof(NGuiWdwAccountSteam) },
+        { EnumNGUIWindow.CheckingVersion, typeof(NGuiWdwCheckingVersion) },
+    };
+
     public static void RegisterAll()
     {
         Player.RegisterScene(SplashScene, BuildSplash);
@@ -35,8 +43,8 @@ public static class Scenes
     public static void BuildSplash()
     {
         GameObject root = new GameObject("UI Root");
-        GameObject panel = Child(root, "wdwSplashScreen", "UIPanel", "NGuiPanelFade");
-        Child(panel, "lblSplash", "UILabel");
+        GameObject panel = Child(root, "wdwSplashScreen", typeof(UIPanel), typeof(NGuiPanelFade));
+        Child(panel, "lblSplash", typeof(UILabel));
         new GameObject("SplashScreen").AddComponent<SplashScreenScript>().wdwSplashScreen = panel.transform;
 
         Persistent<SteamInterface>();
@@ -57,23 +65,23 @@ public static class Scenes
         root.AddComponent<NGUIWindowManager>();
         foreach (EnumNGUIWindow w in Enum.GetValues(typeof(EnumNGUIWindow)))
         {
-            GameObject panel = Child(root, "wdw" + w, "UIPanel");
+            GameObject panel = Child(root, "wdw" + w, typeof(UIPanel));
             string[] children;
             if (WindowChildren.TryGetValue(w, out children))
             {
                 foreach (string c in children)
                     Widget(panel, c);
-                Add(panel, "NGuiWdw" + w);
+                panel.AddComponent(WindowControllers[w]);
             }
             panel.SetActive(false);
         }
         // The credits: a placeholder text, and a back button that loads the menu again, whose
         // start opens the title menu.
         GameObject credits = root.transform.Find("wdw" + EnumNGUIWindow.Credits).gameObject;
-        Child(credits, "lblCredits", "UILabel").GetComponent<UILabel>().text = "Credits";
-        Child(credits, "btnBack", "UnityEngine.BoxCollider", "LoadLevelOnClick").GetComponent<LoadLevelOnClick>().levelName = MenuScene;
-        Child(root, "lblCopyright", "UILabel");
-        Child(root, "lblVersion", "UILabel");
+        Child(credits, "lblCredits", typeof(UILabel)).GetComponent<UILabel>().text = "Credits";
+        Child(credits, "btnBack", typeof(BoxCollider), typeof(LoadLevelOnClick)).GetComponent<LoadLevelOnClick>().levelName = MenuScene;
+        Child(root, "lblCopyright", typeof(UILabel));
+        Child(root, "lblVersion", typeof(UILabel));
         MenuWindows.Build(root);
     }
 
@@ -92,22 +100,17 @@ public static class Scenes
         Drawn(sunAndMoon, "PlaneMoon");
         Drawn(sunAndMoon, "PlaneSun");
         GameObject lights = new GameObject("SunAndMoonLight");
-        Child(lights, "LightSun", "UnityEngine.Light");
-        Child(lights, "LightMoon", "UnityEngine.Light");
+        Child(lights, "LightSun", typeof(Light));
+        Child(lights, "LightMoon", typeof(Light));
         GameObject sky = new GameObject("Sky");
         Drawn(sky, "Clouds");
         Drawn(sky, "Horizon");
-        Add(Drawn(null, "BorderCube"), "RenderCube");
+        Drawn(null, "BorderCube").AddComponent<RenderCube>();
         new GameObject("BorderPlanes");
-        Type wgoType = T("WorldGameObject");
-        if (wgoType == null)
-            return;
-        Component wgo = game.AddComponent(wgoType);
-        Transform plane = Drawn(null, "Plane").transform;
-        foreach (string f in new[] { "prefabWorldPlane", "prefabSkyPlane" })
-            wgoType.GetField(f).SetValue(wgo, plane);
-        foreach (string f in new[] { "materialWaterPlane", "materialGroundPlane" })
-            wgoType.GetField(f).SetValue(wgo, new Material(Shader.Find("Diffuse")));
+        WorldGameObject wgo = game.AddComponent<WorldGameObject>();
+        wgo.prefabWorldPlane = wgo.prefabSkyPlane = Drawn(null, "Plane").transform;
+        wgo.materialWaterPlane = new Material(Shader.Find("Diffuse"));
+        wgo.materialGroundPlane = new Material(Shader.Find("Diffuse"));
     }
 
     static GameObject Drawn(GameObject _parent, string _name)
@@ -137,36 +140,24 @@ public static class Scenes
         string name = parts[parts.Length - 1];
         switch (name.Substring(0, 3))
         {
-            case "btn": Child(parent, name, "NGuiButtonOnClickHandler", name == "btnWebsite" ? "NGuiButtonWWW" : null); break;
-            case "lbl": Child(parent, name, "UILabel"); break;
-            case "sld": Child(parent, name, "UISlider"); break;
-            case "cbx": Child(parent, name, "UICheckbox"); break;
-            case "pop": Child(parent, name, "UIPopupList"); break;
-            case "edt": Child(parent, name, "UIInput"); break;
+            case "btn": Child(parent, name, typeof(NGuiButtonOnClickHandler), name == "btnWebsite" ? typeof(NGuiButtonWWW) : null); break;
+            case "lbl": Child(parent, name, typeof(UILabel)); break;
+            case "sld": Child(parent, name, typeof(UISlider)); break;
+            case "cbx": Child(parent, name, typeof(UICheckbox)); break;
+            case "pop": Child(parent, name, typeof(UIPopupList)); break;
+            case "edt": Child(parent, name, typeof(UIInput)); break;
             default: Child(parent, name); break;
         }
     }
 
-    internal static GameObject Child(GameObject _parent, string _name, params string[] _components)
+    internal static GameObject Child(GameObject _parent, string _name, params Type[] _components)
     {
         GameObject go = new GameObject(_name);
         go.transform.parent = _parent.transform;
-        foreach (string c in _components)
-            Add(go, c);
+        foreach (Type c in _components)
+            if (c != null)
+                go.AddComponent(c);
         return go;
-    }
-
-    /// <summary>Adds the component of that type name when the build holds the type.</summary>
-    static void Add(GameObject _go, string _typeName)
-    {
-        Type t = T(_typeName);
-        if (t != null)
-            _go.AddComponent(t);
-    }
-
-    static Type T(string _typeName)
-    {
-        return _typeName == null ? null : (typeof(MainMenuMono).Assembly.GetType(_typeName) ?? typeof(GameObject).Assembly.GetType(_typeName));
     }
 
     /// <summary>The Steam stand-in's account is the one of the player name setting.</summary>

@@ -18,7 +18,7 @@ public static class ServerBrowserWindow
             Scenes.Widget(wdw, c);
         GameObject refresh = wdw.transform.Find("btnRefresh").gameObject;
         refresh.AddComponent<BoxCollider>();
-        Scenes.Child(refresh, "Background", "UISprite");
+        Scenes.Child(refresh, "Background", typeof(UISprite));
         UIInput search = wdw.transform.Find("edtSearch").GetComponent<UIInput>();
         search.eventReceiver = wdw;
         search.functionName = "OnSearch";
@@ -30,18 +30,18 @@ public static class ServerBrowserWindow
     static void List(GameObject _wdw, string _name, MonoGameBrowserServerList.ServerListType _type)
     {
         GameObject go = Scenes.Child(_wdw, _name);
-        GameObject grid = Scenes.Child(go, "ServerGrid", "NGUIServerGrid");
+        GameObject grid = Scenes.Child(go, "ServerGrid", typeof(NGUIServerGrid));
         for (int i = 0; i < RowsPerPage; i++)
             Row(grid, "Row" + i);
         MonoGameBrowserServerList list = go.AddComponent<MonoGameBrowserServerList>();
         list.listType = _type;
         list.maxRowsPerPage = RowsPerPage;
         list.ServerListTransform = grid.transform;
-        list.PageUiLabel = Scenes.Child(go, "lblPage", "UILabel").GetComponent<UILabel>();
-        list.TotalServers = Scenes.Child(go, "lblTotalServers", "UILabel").GetComponent<UILabel>();
+        list.PageUiLabel = Scenes.Child(go, "lblPage", typeof(UILabel)).GetComponent<UILabel>();
+        list.TotalServers = Scenes.Child(go, "lblTotalServers", typeof(UILabel)).GetComponent<UILabel>();
         foreach (MonoGameBrowserServerList.ServerRowColumns col in System.Enum.GetValues(typeof(MonoGameBrowserServerList.ServerRowColumns)))
         {
-            MonoGameBrowserHeaderSort h = Scenes.Child(go, "hdr" + col, "UnityEngine.BoxCollider").AddComponent<MonoGameBrowserHeaderSort>();
+            MonoGameBrowserHeaderSort h = Scenes.Child(go, "hdr" + col, typeof(BoxCollider)).AddComponent<MonoGameBrowserHeaderSort>();
             h.serverListController = list;
             h.columnName = col;
         }
@@ -49,13 +49,13 @@ public static class ServerBrowserWindow
 
     static void Row(GameObject _grid, string _name)
     {
-        GameObject go = Scenes.Child(_grid, _name, "UnityEngine.BoxCollider");
-        Scenes.Child(go, "Background", "UISprite");
+        GameObject go = Scenes.Child(_grid, _name, typeof(BoxCollider));
+        Scenes.Child(go, "Background", typeof(UISprite));
         MonoGameBrowserServerRow row = go.AddComponent<MonoGameBrowserServerRow>();
         foreach (string l in rowLabels)
-            typeof(MonoGameBrowserServerRow).GetField(l).SetValue(row, Scenes.Child(go, l, "UILabel").GetComponent<UILabel>());
-        row.texLock = Scenes.Child(go, "texLock", "UITexture").GetComponent<UITexture>();
-        GameObject star = Scenes.Child(Scenes.Child(go, "Favorite"), "texStar", "UITexture", "UnityEngine.BoxCollider");
+            typeof(MonoGameBrowserServerRow).GetField(l).SetValue(row, Scenes.Child(go, l, typeof(UILabel)).GetComponent<UILabel>());
+        row.texLock = Scenes.Child(go, "texLock", typeof(UITexture)).GetComponent<UITexture>();
+        GameObject star = Scenes.Child(Scenes.Child(go, "Favorite"), "texStar", typeof(UITexture), typeof(BoxCollider));
         row.texStar = star.GetComponent<UITexture>();
         star.AddComponent<MonoGameBrowserFavoritesIcon>();
     }
