@@ -10,7 +10,7 @@ using Xunit;
 [Collection("Start")]
 public class InGameTests
 {
-    static GameManager StartClientGame()
+    internal static GameManager StartClientGame()
     {
         Player.Reset();
         Scenes.RegisterAll();
