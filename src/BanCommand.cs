@@ -46,11 +46,11 @@ public class BanCommand : ConsoleCommand {
                 foreach (ClientInfo clientInfo in SingletonMonoBehaviour<ConnectionManager>.Instance.ᤒ()) {
                     if (player.jn == SingletonMonoBehaviour<ConnectionManager>.Instance.ᤔ(clientInfo.clientId)) {
                         // Read before the client is disconnected on the next line.
-                        NetworkView networkView = clientInfo.networkView;
+                        NetworkPlayer networkPlayer = clientInfo.networkPlayer;
                         SingletonMonoBehaviour<ConnectionManager>.Instance.qp(clientInfo.clientId, false);
                         // The ban is stored only for a matching connected client. Without one the
                         // player is still sent the kick, but no ban is saved.
-                        gameManager.banFile.Add(SingletonMonoBehaviour<Authenticator>.Instance.GetSaveFileName(player.EntityName), networkView.owner.ipAddress, unbanTime);
+                        gameManager.banFile.Add(SingletonMonoBehaviour<Authenticator>.Instance.GetSaveFileName(player.EntityName), networkPlayer.ipAddress, unbanTime);
                     }
                 }
             } else {

@@ -12,4 +12,7 @@ public class ClientInfo
     public int entityId = Entity.InvalidEntityId;
     public string playerName;
     public bool bStatsSeen;
+    // The chunk where the player's position was last logged.
+    public bool bChunkLogged;
+    public Vector3i chunkLogged;
 }

@@ -29,6 +29,8 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
     private float nextPingTime;
     private int chunkCount;
     private bool bEnteredGame;
+    // Where a joined player enters the world, on the server and (as its last sent position) on the client.
+    private static readonly Vector3 cEntryPos = new Vector3(0f, WorldAccess.ChunkBlockYDim / 2, 0f);
 
     public void Connect(string _ip, int _port, string _password)
     {
@@ -67,6 +69,22 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
         }
         Debug.Log("Connected to server, loading " + GameConstants.cGameSceneName);
         LevelLoadOperation = Application.LoadLevelAsync(GameConstants.cGameSceneName);
+    }
+
+    /// <summary>
+    /// The engine could not connect (nothing listens, refused, wrong password): no game loads and
+    /// the menu's message box shows the error.
+    /// </summary>
+    protected void OnFailedToConnect(NetworkConnectionError _error)
+    {
+        Debug.Log("Error connecting to server " + serverIp + ":" + serverPort + ": " + _error);
+        GUIWindowManager windowManager = (GUIWindowManager)FindObjectOfType(typeof(GUIWindowManager));
+        MainMenuWindow window = windowManager != null ? windowManager.GetWindow(MainMenuWindow.ID) as MainMenuWindow : null;
+        if (window == null)
+            return;
+        window.str = "Error connecting to server: ";
+        window.info = string.Empty + _error;
+        windowManager.Open(window, true);
     }
 
     /// <summary>
@@ -116,7 +134,8 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
             ClientInfo ci = new ClientInfo();
             ci.clientId = _clientId;
             ci.networkView = GetNetworkView();
-            ci.networkPlayer = ci.networkView.owner;
+            ServerConnection sc = _connection as ServerConnection;
+            ci.networkPlayer = sc != null ? new NetworkPlayer(sc.remoteEndPoint.Address.ToString(), sc.remoteEndPoint.Port) : ci.networkView.owner;
             ci.netConnection = _connection;
             clients[_clientId] = ci;
         }
@@ -198,28 +217,28 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
     }
 
     /// <summary>
-    /// Clients make entities from their class: players and items (no class) are not sent.
+    /// Clients make entities from their class: the local player and items (no class) are not sent.
     /// </summary>
     private static bool isSentToClients(Entity _entity)
     {
-        return !(_entity is EntityPlayer) && EntityClass.list.ContainsKey(_entity.entityClass);
+        return !(_entity is EntityPlayerLocal) && EntityClass.list.ContainsKey(_entity.entityClass);
     }
 
-    /// <summary>An entity's spawn, move or removal, to the clients in the game.</summary>
+    /// <summary>An entity's spawn, move or removal, to the clients in the game but the entity's own.</summary>
     public void SendEntityPackage(Entity _entity, NetPackage _package)
     {
         if (!isSentToClients(_entity))
             return;
         foreach (ClientInfo ci in ᤒ())
         {
-            if (ci.entityId != Entity.InvalidEntityId)
+            if (ci.entityId != Entity.InvalidEntityId && ci.entityId != _entity.entityId)
                 ci.netConnection.EnqueuePackage(_package);
         }
     }
 
     /// <summary>
-    /// Each tick, the entities that moved or turned: a step within a byte (in 1/32 blocks) goes
-    /// with the rotation, a longer one as the position, a turn alone as the rotation.
+    /// Each tick, the entities that moved or turned (a joined player's moves come from its client
+    /// and are passed on as they come).
     /// </summary>
     public void SendEntityMoves(World _world)
     {
@@ -231,20 +250,41 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
             list = new List<Entity>(_world.Entities.Values);
         foreach (Entity e in list)
         {
-            Vector3i pos = new Vector3i(e.position * 32f), d = pos - e.serverPos;
-            int yaw = (int)(e.rotationYaw * 256f / 360f), pitch = (int)(e.rotationPitch * 256f / 360f);
-            if (d == Vector3i.zero && yaw == e.serverYaw && pitch == e.serverPitch)
-                continue;
-            if (System.Math.Abs(d.x) > 127 || System.Math.Abs(d.y) > 127 || System.Math.Abs(d.z) > 127)
-                SendEntityPackage(e, new EntityPositionPacket(e));
-            else if (d == Vector3i.zero)
-                SendEntityPackage(e, new EntityRotationPackage(e.entityId, yaw, pitch));
-            else
-                SendEntityPackage(e, new EntityRelPosAndRotationPackage(e.entityId, d, yaw, pitch, e.onGround));
-            e.serverPos = pos;
-            e.serverYaw = yaw;
-            e.serverPitch = pitch;
+            NetPackage move = e is EntityPlayer && e.isEntityRemote ? null : moveOf(e);
+            if (move != null)
+                SendEntityPackage(e, move);
         }
+    }
+
+    /// <summary>Each tick on a client, its own player's move to the server.</summary>
+    public void SendPlayerMove(World _world)
+    {
+        NetPackage move = bEnteredGame && _world.localPlayer != null ? moveOf(_world.localPlayer) : null;
+        if (move != null)
+            SendToServer(move);
+    }
+
+    /// <summary>
+    /// The entity's move since it was last sent, or null: a step within a byte (in 1/32 blocks)
+    /// goes with the rotation, a longer one as the position, a turn alone as the rotation.
+    /// </summary>
+    private static NetPackage moveOf(Entity e)
+    {
+        Vector3i pos = new Vector3i(e.position * 32f), d = pos - e.serverPos;
+        int yaw = (int)(e.rotationYaw * 256f / 360f), pitch = (int)(e.rotationPitch * 256f / 360f);
+        if (d == Vector3i.zero && yaw == e.serverYaw && pitch == e.serverPitch)
+            return null;
+        NetPackage move;
+        if (System.Math.Abs(d.x) > 127 || System.Math.Abs(d.y) > 127 || System.Math.Abs(d.z) > 127)
+            move = new EntityPositionPacket(e);
+        else if (d == Vector3i.zero)
+            move = new EntityRotationPackage(e.entityId, yaw, pitch);
+        else
+            move = new EntityRelPosAndRotationPackage(e.entityId, d, yaw, pitch, e.onGround);
+        e.serverPos = pos;
+        e.serverYaw = yaw;
+        e.serverPitch = pitch;
+        return move;
     }
 
     public void SendToServer(NetPackage _package)
@@ -267,7 +307,7 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
         }
         ci.playerName = _playerName;
         System.DateTime until;
-        if (gameManager.banFile != null && gameManager.banFile.IsBanned(SingletonMonoBehaviour<Authenticator>.Instance.GetSaveFileName(_playerName), ci.networkView.owner.ipAddress, out until))
+        if (gameManager.banFile != null && gameManager.banFile.IsBanned(SingletonMonoBehaviour<Authenticator>.Instance.GetSaveFileName(_playerName), ci.networkPlayer.ipAddress, out until))
         {
             Debug.Log("Player " + _playerName + " is banned until " + until);
             ci.netConnection.EnqueuePackage(new KickPackage("Banned until " + until));
@@ -277,13 +317,15 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
         EntityPlayer player = new GameObject("Player " + _playerName).AddComponent<EntityPlayer>();
         player.EntityName = _playerName;
         player.isEntityRemote = true;
-        player.SetPosition(new Vector3(0f, WorldAccess.ChunkBlockYDim / 2, 0f));
+        player.entityClass = EntityClass.FromString("player");
+        player.SetPosition(cEntryPos);
         gameManager.World.SpawnEntityInWorld(player, true);
         ci.entityId = player.entityId;
         ci.netConnection.EnqueuePackage(new PlayerIdPacket(player.entityId));
+        ci.netConnection.EnqueuePackage(new NetPackageWorldInfo(gameManager.World.worldTime, GamePrefs.GetInt(EnumGamePrefs.DayNightLength)));
         lock (gameManager.World.Entities)
             foreach (Entity e in gameManager.World.Entities.Values)
-                if (isSentToClients(e))
+                if (isSentToClients(e) && e != player)
                     ci.netConnection.EnqueuePackage(new EntitySpawnPackage(new EntityCreationData(e) { pos = e.serverPos.ToVector3() / 32f }));
         if (masterServer != null)
             masterServer.IncrementPlayerCount();
@@ -303,6 +345,7 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
         player.entityId = _entityId;
         player.EntityName = GamePrefs.GetString(EnumGamePrefs.PlayerName);
         world.SpawnEntityInWorld(player, true);
+        player.serverPos = new Vector3i(cEntryPos * 32f);
         world.localPlayer = player;
         world.localPlayerId = _entityId;
         bEnteredGame = true;
@@ -406,12 +449,24 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
                 continue;
             }
             foreach (NetPackage p in ci.netConnection.TakeReceivedPackages())
+            {
                 p.Process(world, gameManager);
+                if (world != null && (p is EntityRelPosAndRotationPackage || p is EntityPositionPacket || p is EntityRotationPackage) && world.GetEntity(ci.entityId) != null)
+                    SendEntityPackage(world.GetEntity(ci.entityId), p);
+            }
             Entity2 player = world != null ? world.GetEntity(ci.entityId) as Entity2 : null;
             if (player != null && player.bPlayerStatsChanged && !ci.bStatsSeen)
             {
                 ci.bStatsSeen = true;
                 Debug.Log("Player stats of " + player.EntityName + ": health " + player.Health + ", score " + player.Score + ", team " + player.TeamNumber);
+            }
+            Vector3i chunk = player != null ? World.WorldToBlockPos(player.position) : Vector3i.zero;
+            chunk = new Vector3i(World.toChunkXZ(chunk.x), 0, World.toChunkXZ(chunk.z));
+            if (player != null && (!ci.bChunkLogged || chunk != ci.chunkLogged))
+            {
+                ci.bChunkLogged = true;
+                ci.chunkLogged = chunk;
+                Debug.Log("Player " + player.EntityName + " at " + player.position + " in chunk " + chunk.x + "," + chunk.z + ", " + world.ChunkCache.Count() + " chunks loaded");
             }
             ci.netConnection.WakeWriterIfQueued();
         }

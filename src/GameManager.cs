@@ -671,6 +671,8 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
             }
             if (Network.isServer)
                 ConnectionManager.Instance.SendEntityMoves(world);
+            else if (ConnectionManager.Instance != null)
+                ConnectionManager.Instance.SendPlayerMove(world);
         }
     }
 

@@ -34,6 +34,7 @@ public abstract class NetPackage
 		NetPackage.packageTypeMap.Add(NetPacketType.LootContainerSetEmpty, typeof(LootContainerClearPacket));
 		NetPackage.packageTypeMap.Add(NetPacketType.ClientInfo, typeof(ClientPingMessage));
 		NetPackage.packageTypeMap.Add(NetPacketType.ChatMessage, typeof(ChatMessagePacket));
+		NetPackage.packageTypeMap.Add(NetPacketType.WorldInfo, typeof(NetPackageWorldInfo));
 	}
 
 	public static NetPackage CreatePacket(NetPacketType _type)

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
@@ -7,10 +8,14 @@ public class ServerConnection : NetConnection
 {
 	private NetServer server;
 
+	/// <summary>The client's end of the link: its address is the client's NetworkPlayer.ipAddress.</summary>
+	public IPEndPoint remoteEndPoint;
+
 	public ServerConnection(int _channel, NetServer _server, TcpClient _tcpClient)
 		: base(0, _channel, true)
 	{
 		server = _server;
+		remoteEndPoint = (IPEndPoint)_tcpClient.Client.RemoteEndPoint;
 		Thread thread = ThreadMaster.Create("thread_CommReader: " + _tcpClient.Client.RemoteEndPoint, mythread_CommReader);
 		thread.Priority = ((channel == 1) ? System.Threading.ThreadPriority.AboveNormal : System.Threading.ThreadPriority.Lowest);
 		thread.Start(_tcpClient.GetStream());
@@ -23,6 +28,14 @@ public class ServerConnection : NetConnection
 	{
 		Stream stream = (Stream)_stream;
 		ClientId = NetworkUtils.readInt(stream);
+		if (ClientId == 0)
+		{
+			// The engine's connect (Network.Connect) asks for the password on a link of its own,
+			// which the writer closes once stopped.
+			Network.AnswerConnect(stream, remoteEndPoint.Address.ToString());
+			Stop();
+			return;
+		}
 		if (!SingletonMonoBehaviour<ConnectionManager>.Instance.SetNetConnection(ClientId, channel, this))
 		{
 			Debug.Log("Closing connection with unknown client id: " + ClientId);

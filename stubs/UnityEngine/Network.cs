@@ -1,5 +1,9 @@
-// Stand-in for the engine's legacy networking: a server or client of this process that always starts; its messages (OnServerInitialized, OnConnectedToServer, OnDisconnectedFromServer) reach the scene's scripts on the next frame.
+// Stand-in for the engine's legacy networking: a server fails where its port is taken; a client's connect asks the server over the game's own TCP link (its password against incomingPassword); the messages (OnServerInitialized, OnConnectedToServer, OnFailedToConnect, OnDisconnectedFromServer) reach the scene's scripts on the next frame.
 using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -21,6 +25,17 @@ namespace UnityEngine
 		public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat)
 		{
 			if (peerType != NetworkPeerType.Disconnected) return NetworkConnectionError.AlreadyConnectedToAnotherServer;
+			try
+			{
+				TcpListener probe = new TcpListener(IPAddress.Any, listenPort);
+				probe.Start();
+				probe.Stop();
+			}
+			catch (SocketException e)
+			{
+				Debug.Log("Network.InitializeServer: port " + listenPort + ": " + e.Message);
+				return NetworkConnectionError.CreateSocketOrThreadFailure;
+			}
 			peerType = NetworkPeerType.Server;
 			maxConnections = connections;
 			Network.listenPort = listenPort;
@@ -33,10 +48,67 @@ namespace UnityEngine
 		public static NetworkConnectionError Connect(string IP, int remotePort, string password)
 		{
 			if (peerType != NetworkPeerType.Disconnected) return NetworkConnectionError.AlreadyConnectedToAnotherServer;
-			peerType = NetworkPeerType.Client;
-			player = new NetworkPlayer(1, "127.0.0.1", 0);
-			Player.Post(() => Player.Broadcast("OnConnectedToServer"));
+			peerType = NetworkPeerType.Connecting;
+			new Thread(() => ConnectOnLink(IP, remotePort, password ?? "")) { IsBackground = true, Name = "Network.Connect" }.Start();
 			return NetworkConnectionError.NoError;
+		}
+
+		// The link's first int is a client id; 0, which no client takes, carries the password. The server answers with the error (NoError or InvalidPassword) and the address it sees.
+		static void ConnectOnLink(string ip, int port, string password)
+		{
+			NetworkConnectionError error = NetworkConnectionError.ConnectionFailed;
+			string address = null;
+			int localPort = 0;
+			try
+			{
+				using (TcpClient c = new TcpClient())
+				{
+					if (!c.ConnectAsync(ip, port).Wait(5000)) throw new TimeoutException("no answer");
+					c.ReceiveTimeout = 5000;
+					localPort = ((IPEndPoint)c.Client.LocalEndPoint).Port;
+					BinaryWriter w = new BinaryWriter(c.GetStream());
+					w.Write(0);
+					w.Write(password);
+					w.Flush();
+					BinaryReader r = new BinaryReader(c.GetStream());
+					error = (NetworkConnectionError)r.ReadInt32();
+					address = r.ReadString();
+				}
+			}
+			catch (Exception e)
+			{
+				Debug.Log("Network.Connect to " + ip + ":" + port + ": " + (e.InnerException ?? e).Message);
+			}
+			Player.Post(() =>
+			{
+				if (peerType != NetworkPeerType.Connecting) return;
+				if (error != NetworkConnectionError.NoError)
+				{
+					peerType = NetworkPeerType.Disconnected;
+					Player.Broadcast("OnFailedToConnect", error);
+					return;
+				}
+				peerType = NetworkPeerType.Client;
+				player = new NetworkPlayer(1, address, localPort);
+				Player.Broadcast("OnConnectedToServer");
+			});
+		}
+
+		// The server's side of a connect that came on the game's link (after the id 0): the password against incomingPassword.
+		public static void AnswerConnect(Stream stream, string address)
+		{
+			try
+			{
+				string password = new BinaryReader(stream).ReadString();
+				BinaryWriter w = new BinaryWriter(stream);
+				w.Write((int)(password == incomingPassword ? NetworkConnectionError.NoError : NetworkConnectionError.InvalidPassword));
+				w.Write(address);
+				w.Flush();
+			}
+			catch (IOException e)
+			{
+				Debug.Log("Network: a connect from " + address + " broke off: " + e.Message);
+			}
 		}
 
 		public static void Disconnect() { Disconnect(200); }
