@@ -13,7 +13,7 @@ using Xunit;
 // The game's link, its packets, the server console and the server browser, as ConnectionManager
 // and GameConsole join them; servers and clients on 127.0.0.1 and free ports, waits bounded.
 [Collection("Start")]
-public class NetworkTests
+public partial class NetworkTests
 {
     static int FreePort()
     {
