@@ -460,13 +460,15 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
                 ci.bStatsSeen = true;
                 Debug.Log("Player stats of " + player.EntityName + ": health " + player.Health + ", score " + player.Score + ", team " + player.TeamNumber);
             }
-            Vector3i chunk = player != null ? World.WorldToBlockPos(player.position) : Vector3i.zero;
-            chunk = new Vector3i(World.toChunkXZ(chunk.x), 0, World.toChunkXZ(chunk.z));
-            if (player != null && (!ci.bChunkLogged || chunk != ci.chunkLogged))
+            if (player != null)
             {
-                ci.bChunkLogged = true;
-                ci.chunkLogged = chunk;
-                Debug.Log("Player " + player.EntityName + " at " + player.position + " in chunk " + chunk.x + "," + chunk.z + ", " + world.ChunkCache.Count() + " chunks loaded");
+                Vector3i pos = World.WorldToBlockPos(player.position), chunk = new Vector3i(World.toChunkXZ(pos.x), 0, World.toChunkXZ(pos.z));
+                if (!ci.bChunkLogged || chunk != ci.chunkLogged)
+                {
+                    ci.bChunkLogged = true;
+                    ci.chunkLogged = chunk;
+                    Debug.Log("Player " + player.EntityName + " at " + player.position + " in chunk " + chunk.x + "," + chunk.z + ", " + world.ChunkCache.Count() + " chunks loaded");
+                }
             }
             ci.netConnection.WakeWriterIfQueued();
         }
