@@ -449,6 +449,19 @@ public class Chunk : IMemoryPoolableObject
             entityStubs.Add(_ecd);
     }
 
+    /// <summary>
+    /// The entity stubs, handed over once: the chunk keeps none of them.
+    /// </summary>
+    public List<EntityCreationData> TakeEntityStubs()
+    {
+        lock (entityStubs)
+        {
+            List<EntityCreationData> list = new List<EntityCreationData>(entityStubs);
+            entityStubs.Clear();
+            return list;
+        }
+    }
+
     public void GetEntitiesInBounds(Type _type, Bounds _bb, List<Entity> _list)
     {
         int min = Mathf.Clamp((int)_bb.min.y >> 4, 0, ᣔᙂ.Length - 1);

@@ -24,6 +24,8 @@ public class Entity : MonoBehaviour
     public float fallDistance;
     public bool isEntityRemote;
     public int lerpTicks;
+    // The list of its chunk's slice that the world keeps the entity in.
+    public System.Collections.Generic.List<Entity> chunkEntities;
 
     public int EntityId { get { return entityId; } set { entityId = value; } }
     public ref int entityClassId => ref entityClass;
@@ -72,11 +74,12 @@ public class Entity : MonoBehaviour
     public float weight = 70f;
 
     /// <summary>
-    /// The entity is kept in its level's entities.xml; players are saved with their own data.
+    /// The living creature is kept in its level's entities.xml; players are saved with their own
+    /// data, and what EntityCreationData can't make again (an item's stack) is not kept.
     /// </summary>
     public virtual bool IsSavedToFile()
     {
-        return !(this is EntityPlayer);
+        return this is Entity2 && !(this is EntityPlayer) && !IsDead;
     }
 
     public virtual float GetWeight()

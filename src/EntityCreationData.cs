@@ -2,7 +2,8 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// What it takes to create an entity again: its class, id, position and rotation.
+/// What it takes to create an entity again: its class, id, position, rotation and health (0: as
+/// its class gives it).
 /// </summary>
 public class EntityCreationData
 {
@@ -10,6 +11,7 @@ public class EntityCreationData
     public int id = Entity.InvalidEntityId;
     public Vector3 pos;
     public Vector3 rot;
+    public int health;
 
     public EntityCreationData()
     {
@@ -21,10 +23,12 @@ public class EntityCreationData
         id = _entity.entityId;
         pos = _entity.GetPosition();
         rot = _entity.transform.eulerAngles;
+        if (_entity is Entity2)
+            health = ((Entity2)_entity).Health;
     }
 
     /// <summary>
-    /// An entity of a level's entities.xml: class, id, pos and rot attributes.
+    /// An entity of a level's entities.xml: class, id, pos, rot and health attributes.
     /// </summary>
     public EntityCreationData(System.Xml.XmlElement _element)
     {
@@ -33,12 +37,14 @@ public class EntityCreationData
             id = int.Parse(_element.GetAttribute("id"));
         pos = GameUtils.ParseVector3(_element.GetAttribute("pos"));
         rot = GameUtils.ParseVector3(_element.GetAttribute("rot"));
+        if (_element.HasAttribute("health"))
+            health = int.Parse(_element.GetAttribute("health"));
     }
 
     public void writeXml(StreamWriter _sw)
     {
         System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.InvariantCulture;
-        _sw.WriteLine(string.Format(ci, "  <entity class=\"{0}\" id=\"{1}\" pos=\"{2},{3},{4}\" rot=\"{5},{6},{7}\"/>", entityClass, id, pos.x, pos.y, pos.z, rot.x, rot.y, rot.z));
+        _sw.WriteLine(string.Format(ci, "  <entity class=\"{0}\" id=\"{1}\" pos=\"{2},{3},{4}\" rot=\"{5},{6},{7}\" health=\"{8}\"/>", entityClass, id, pos.x, pos.y, pos.z, rot.x, rot.y, rot.z, health));
     }
 
     public EntityCreationData Clone()

@@ -20,6 +20,7 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
 
     private IChunkProvider chunkProvider;
     private WorldFileHeader worldHeader;
+    private DynamicEntityDecorator entityDecorator;
 
     public World World { get { return world; } }
 
@@ -68,6 +69,8 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
             chunkProvider = provider;
             world.ChunkProvider = chunkProvider;
             chunkProvider.Init(world);
+            entityDecorator = new DynamicEntityDecorator(world);
+            entityDecorator.Load(getSavesDir(), GamePrefs.GetString(EnumGamePrefs.GameName));
             loadSpawnChunks();
             Debug.Log("World '" + worldName + "' started with " + world.ChunkCache.Count() + " chunks (" + provider.ChunksLoaded + " loaded, " + provider.ChunksGenerated + " generated), seed " + world.Seed);
         }
@@ -125,7 +128,36 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         worldHeader.SetFrom(world, chunkProvider);
         worldHeader.Save(WorldUtils.GetSaveGameDir() + "/main.ttw");
         chunkProvider.SaveAll();
+        entityDecorator.Save(getSavesDir(), GamePrefs.GetString(EnumGamePrefs.GameName));
+        using (BinaryWriter bw = new BinaryWriter(File.Create(WorldUtils.GetSaveGameDir() + "/" + GameConstants.EntitySpawnersFile)))
+            entitySpawners.Write(bw);
         Debug.Log("World saved to " + WorldUtils.GetSaveGameDir());
+    }
+
+    /// <summary>
+    /// The folder of the world's saved games: each game's entities.xml lies in its own folder there.
+    /// </summary>
+    private static string getSavesDir()
+    {
+        return GameUtils.GetDataPath("Data/Worlds") + "/" + GamePrefs.GetString(EnumGamePrefs.GameWorld) + "/Saves";
+    }
+
+    /// <summary>
+    /// The saved entities of each loaded chunk come alive there with their ids and health.
+    /// </summary>
+    private void spawnSavedEntities()
+    {
+        foreach (Chunk c in world.ChunkCache.GetChunkArray())
+        {
+            entityDecorator.DecorateChunk(world, c, null, null);
+            foreach (EntityCreationData ecd in c.TakeEntityStubs())
+            {
+                Entity entity = EntityFactory.CreateEntity(ecd);
+                world.SpawnEntityInWorld(entity, false);
+                if (entity is Entity2 && ecd.health > 0)
+                    ((Entity2)entity).Health = ecd.health;
+            }
+        }
     }
 
     private void saveAndCleanup()
@@ -416,6 +448,8 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         if (!IsGameStarted)
             return;
         updateObservers();
+        if (entityDecorator != null)
+            spawnSavedEntities();
         bool bCalculated = m_ChunkManager.UpdateObservedChunks(false);
         if (Network.isServer)
             m_ChunkManager.SendChunksToClients(bCalculated, ConnectionManager.Instance.GetNetServer());
@@ -623,8 +657,17 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
                     gm.StartRound(0);
                 }
             }
+            string spawnersPath = WorldUtils.GetSaveGameDir() + "/" + GameConstants.EntitySpawnersFile;
+            if (File.Exists(spawnersPath))
+            {
+                using (BinaryReader br = new BinaryReader(File.OpenRead(spawnersPath)))
+                    entitySpawners.Read(br);
+            }
             foreach (string name in EntitySpawnerClass.list.Keys)
-                entitySpawners.Add(new EntitySpawner(name));
+            {
+                if (!entitySpawners.Exists(s => s.entitySpawnerClassName == name))
+                    entitySpawners.Add(new EntitySpawner(name));
+            }
         }
         if (!IsDedicatedServer)
             CreateLocalPlayer();
@@ -655,7 +698,8 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
 
     /// <summary>
     /// The entity ticks due by now (TicksPerSecond a second): the paths found since reach their
-    /// entities, each entity runs a tick, and once a second a server's spawners fill up.
+    /// entities, each entity runs a tick, and once a second a server's spawners fill up when enemy
+    /// spawning is on.
     /// </summary>
     private void tickEntities()
     {
@@ -664,7 +708,7 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         {
             PathFinderThread.Instance.Update();
             world.TickEntities();
-            if (++entityTickCount % GameConstants.TicksPerSecond == 0)
+            if (++entityTickCount % GameConstants.TicksPerSecond == 0 && GamePrefs.GetBool(EnumGamePrefs.EnemySpawning))
             {
                 foreach (EntitySpawner spawner in entitySpawners)
                     spawner.Spawn(world);

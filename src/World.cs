@@ -400,6 +400,7 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
             _entity.isEntityRemote = true;
         lock (Entities)
             Entities[_entity.entityId] = _entity;
+        updateEntityChunk(_entity);
         EntityPlayer player = _entity as EntityPlayer;
         if (player != null)
             Players.Add(_entity.entityId, player);
@@ -430,8 +431,28 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         foreach (Entity e in list)
         {
             if (e != null && e.world == this)
+            {
                 e.OnUpdateEntity();
+                updateEntityChunk(e);
+            }
         }
+    }
+
+    /// <summary>
+    /// The entity stands in its chunk's list of the 16-block slice it is in (in none where no chunk
+    /// is loaded), where the chunk's entities are found and saved.
+    /// </summary>
+    private void updateEntityChunk(Entity _e)
+    {
+        Chunk c = _e.world == this ? GetChunkFromWorldPos(WorldToBlockPos(_e.position)) : null;
+        List<Entity> list = c == null ? null : c.ᣔᙂ[Mathf.Clamp((int)_e.position.y >> 4, 0, c.ᣔᙂ.Length - 1)];
+        if (list == _e.chunkEntities && (list == null || list.Contains(_e)))
+            return;
+        if (_e.chunkEntities != null)
+            _e.chunkEntities.Remove(_e);
+        _e.chunkEntities = list;
+        if (list != null)
+            list.Add(_e);
     }
 
     /// <summary>
@@ -513,6 +534,8 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
             Entities.Remove(_entityId);
         }
         Players.Remove(_entityId);
+        if (e != null && e.chunkEntities != null)
+            e.chunkEntities.Remove(e);
         if (e != null)
             UnityEngine.Object.Destroy(e.gameObject);
         if (e != null && gameManager != null && Network.isServer)

@@ -171,7 +171,7 @@ public class EntityTests
             foreach (Entity e in list)
             {
                 Assert.NotNull(w.GetChunkFromWorldPos(World.WorldToBlockPos(e.GetPosition())));
-                Assert.Equal(EntityClass.FromString("zombie01"), e.entityClass);
+                Assert.Contains(EntityGroups.list["ZombiesAll"], g => g.entityClassId == e.entityClass);
             }
             ((Entity2)list[0]).kh();
             Frames(200, () => zombies().Count == 5 && !zombies().Contains(list[0]));

@@ -34,7 +34,7 @@ public class StaticDataTests
 		Assert.Contains(CraftingManager.GetRecipes(), r => r.GetName() == "planks" && r.count == 4);
 		Assert.Equal(2, LootContainer.lootList[1].minCount);
 		Assert.Equal("zombie01", EntityClass.list[1].entityClassName);
-		Assert.Single(EntityGroups.list["ZombiesAll"]);
+		Assert.Equal(3, EntityGroups.list["ZombiesAll"].Count);
 
 		// A second Init without force keeps what is loaded and says so.
 		Block stone = Block.Blocks[1];
