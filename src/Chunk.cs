@@ -480,6 +480,19 @@ public class Chunk : IMemoryPoolableObject
     {
         foreach (TileEntity te in GetTileEntities())
             te.OnUnload(_world);
+        // Its creatures leave the world with it, kept as stubs until it is loaded again: left
+        // behind without their ground they would fall for ever.
+        for (int i = 0; i < ᣔᙂ.Length; i++)
+        {
+            foreach (Entity e in ᣔᙂ[i].ToArray())
+            {
+                if (e.IsSavedToFile())
+                {
+                    AddEntityStub(new EntityCreationData(e));
+                    _world.RemoveEntity(e.entityId);
+                }
+            }
+        }
     }
 
     /// <summary>
