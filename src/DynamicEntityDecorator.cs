@@ -147,6 +147,15 @@ public class DynamicEntityDecorator : IChunkCallback, IDynamicDecorator
         }
     }
 
+    /// <summary>
+    /// The entity waits, as its creation data, until the chunk at its position is decorated.
+    /// </summary>
+    public void AddPendingEntity(EntityCreationData _ecd)
+    {
+        lock (this.pendingEntities)
+            this.pendingEntities.Add(_ecd);
+    }
+
     public static UnityEngine.Color colNormal = new UnityEngine.Color(0.0f, 0.4f, 0.0f, 0.7f);
     public static UnityEngine.Color colActive = new UnityEngine.Color(0.6f, 1f, 0.0f, 0.5f);
 

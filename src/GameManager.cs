@@ -20,7 +20,7 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
 
     private IChunkProvider chunkProvider;
     private WorldFileHeader worldHeader;
-    private DynamicEntityDecorator entityDecorator;
+    public DynamicEntityDecorator entityDecorator;
 
     public World World { get { return world; } }
 

@@ -439,12 +439,19 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
     }
 
     /// <summary>
-    /// The entity stands in its chunk's list of the 16-block slice it is in (in none where no chunk
-    /// is loaded), where the chunk's entities are found and saved.
+    /// The entity stands in its chunk's list of the 16-block slice it is in, where the chunk's
+    /// entities are found, saved and unloaded. A saved one that steps from its chunk to where none
+    /// is loaded waits with the level's pending entities until that chunk loads.
     /// </summary>
     private void updateEntityChunk(Entity _e)
     {
         Chunk c = _e.world == this ? GetChunkFromWorldPos(WorldToBlockPos(_e.position)) : null;
+        if (c == null && _e.chunkEntities != null && _e.IsSavedToFile() && gameManager != null && gameManager.entityDecorator != null)
+        {
+            gameManager.entityDecorator.AddPendingEntity(new EntityCreationData(_e));
+            RemoveEntity(_e.entityId);
+            return;
+        }
         List<Entity> list = c == null ? null : c.ᣔᙂ[Mathf.Clamp((int)_e.position.y >> 4, 0, c.ᣔᙂ.Length - 1)];
         if (list == _e.chunkEntities && (list == null || list.Contains(_e)))
             return;

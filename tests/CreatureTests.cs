@@ -115,6 +115,38 @@ public class CreatureTests
     }
 
     [Fact]
+    public void ACreatureThatStepsWhereNoChunkIsLoadedWaitsForItWithTheSavedEntities()
+    {
+        InWorld(() =>
+        {
+            GameManager gm = StartDedicated(false);
+            int count = -1;
+            SlowFrames(2000, () =>
+            {
+                bool settled = count == gm.World.ChunkCache.Count();
+                count = gm.World.ChunkCache.Count();
+                return settled;
+            });
+            Chunk edge = null;
+            foreach (Chunk c in gm.World.ChunkCache.GetChunkArray())
+            {
+                if (gm.World.ChunkCache.GetChunk(c.X + 1, c.Z) == null && (edge == null || c.X > edge.X))
+                    edge = c;
+            }
+            int x = edge.X * 16 + 15, z = edge.Z * 16 + 8;
+            Entity2 zombie = (Entity2)EntityFactory.CreateEntity(new EntityCreationData { entityClass = EntityClass.FromString("zombie01"), pos = new Vector3(x + 0.5f, gm.World.GetHeight(x, z) + 1, z + 0.5f) });
+            gm.World.SpawnEntityInWorld(zombie, false);
+            int id = zombie.entityId;
+            zombie.motion = new Vector3(1f, 0f, 0f);
+            Frames(20, () => gm.World.GetEntity(id) == null);
+            Assert.Null(gm.World.GetEntity(id));
+            Stop(gm);
+            string saved = File.ReadAllText(GameUtils.GetDataPath("Data/Worlds") + "/" + WorldName + "/Saves/CreatureGame/entities.xml");
+            Assert.Contains("id=\"" + id + "\"", saved);
+        });
+    }
+
+    [Fact]
     public void EnemySpawningOffSpawnsNoCreatureAndOnSpawnsThem()
     {
         InWorld(() =>
