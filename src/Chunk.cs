@@ -449,6 +449,19 @@ public class Chunk : IMemoryPoolableObject
             entityStubs.Add(_ecd);
     }
 
+    /// <summary>
+    /// The entity stubs, handed over once: the chunk keeps none of them.
+    /// </summary>
+    public List<EntityCreationData> TakeEntityStubs()
+    {
+        lock (entityStubs)
+        {
+            List<EntityCreationData> list = new List<EntityCreationData>(entityStubs);
+            entityStubs.Clear();
+            return list;
+        }
+    }
+
     public void GetEntitiesInBounds(Type _type, Bounds _bb, List<Entity> _list)
     {
         int min = Mathf.Clamp((int)_bb.min.y >> 4, 0, ᣔᙂ.Length - 1);
@@ -467,6 +480,19 @@ public class Chunk : IMemoryPoolableObject
     {
         foreach (TileEntity te in GetTileEntities())
             te.OnUnload(_world);
+        // Its creatures leave the world with it, kept as stubs until it is loaded again: left
+        // behind without their ground they would fall for ever.
+        for (int i = 0; i < ᣔᙂ.Length; i++)
+        {
+            foreach (Entity e in ᣔᙂ[i].ToArray())
+            {
+                if (e.IsSavedToFile())
+                {
+                    AddEntityStub(new EntityCreationData(e));
+                    _world.RemoveEntity(e.entityId);
+                }
+            }
+        }
     }
 
     /// <summary>

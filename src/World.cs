@@ -435,6 +435,7 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
             _entity.isEntityRemote = true;
         lock (Entities)
             Entities[_entity.entityId] = _entity;
+        updateEntityChunk(_entity);
         EntityPlayer player = _entity as EntityPlayer;
         if (player != null)
             Players.Add(_entity.entityId, player);
@@ -465,8 +466,35 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         foreach (Entity e in list)
         {
             if (e != null && e.world == this)
+            {
                 e.OnUpdateEntity();
+                updateEntityChunk(e);
+            }
         }
+    }
+
+    /// <summary>
+    /// The entity stands in its chunk's list of the 16-block slice it is in, where the chunk's
+    /// entities are found, saved and unloaded. A saved one that steps from its chunk to where none
+    /// is loaded waits with the level's pending entities until that chunk loads.
+    /// </summary>
+    private void updateEntityChunk(Entity _e)
+    {
+        Chunk c = _e.world == this ? GetChunkFromWorldPos(WorldToBlockPos(_e.position)) : null;
+        if (c == null && _e.chunkEntities != null && _e.IsSavedToFile() && gameManager != null && gameManager.entityDecorator != null)
+        {
+            gameManager.entityDecorator.AddPendingEntity(new EntityCreationData(_e));
+            RemoveEntity(_e.entityId);
+            return;
+        }
+        List<Entity> list = c == null ? null : c.ᣔᙂ[Mathf.Clamp((int)_e.position.y >> 4, 0, c.ᣔᙂ.Length - 1)];
+        if (list == _e.chunkEntities && (list == null || list.Contains(_e)))
+            return;
+        if (_e.chunkEntities != null)
+            _e.chunkEntities.Remove(_e);
+        _e.chunkEntities = list;
+        if (list != null)
+            list.Add(_e);
     }
 
     /// <summary>
@@ -548,6 +576,8 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
             Entities.Remove(_entityId);
         }
         Players.Remove(_entityId);
+        if (e != null && e.chunkEntities != null)
+            e.chunkEntities.Remove(e);
         if (e != null)
             UnityEngine.Object.Destroy(e.gameObject);
         if (e != null && gameManager != null && Network.isServer)
