@@ -35,7 +35,7 @@ public class CreatureTests
     static void InWorld(Action _test)
     {
         EnumGamePrefs[] prefs = { EnumGamePrefs.GameWorld, EnumGamePrefs.GameName, EnumGamePrefs.DedicatedServer, EnumGamePrefs.OptionsChunksViewDim, EnumGamePrefs.EnemySpawning };
-        object[] old = Array.ConvertAll(prefs, p => GamePrefs.GetObject(p));
+        object[] old = { GamePrefs.GetString(prefs[0]), GamePrefs.GetString(prefs[1]), GamePrefs.GetBool(prefs[2]), GamePrefs.GetInt(prefs[3]), GamePrefs.GetBool(prefs[4]) };
         string worldDir = GameUtils.GetDataPath("Data/Worlds") + "/" + WorldName;
         try
         {
@@ -268,7 +268,7 @@ public class CreatureTests
             EntityPlayerLocal player = gm.myPlayer;
             player.inventory.SetSlot(4, new ItemStack(ItemClass.GetItem("sleepingBag"), 1));
             Press(KeyCode.Alpha5);
-            Input.SetAxis("Mouse Y", -5f);
+            Input.SetAxis("Mouse Y", GamePrefs.GetBool(EnumGamePrefs.OptionsInvertMouse) ? 5f : -5f);
             Player.Frame(0.05f);
             Input.SetAxis("Mouse Y", 0f);
             Player.Frame(0.05f);
