@@ -15,7 +15,7 @@ using Xunit;
 [Collection("Start")]
 public partial class NetworkTests
 {
-    static int FreePort()
+    internal static int FreePort()
     {
         TcpListener l = new TcpListener(IPAddress.Loopback, 0);
         l.Start();

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
@@ -37,19 +35,10 @@ public class WorldInteractionTests
         Player.Frame(0.02f);
     }
 
-    static int FreePort()
-    {
-        TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
-    }
-
     // Title menu, New game on the Default world, Start; the spawn window's activate key spawns.
     void Play(Action _test)
     {
-        GamePrefs.Set(EnumGamePrefs.ControlPanelPort, FreePort());
+        GamePrefs.Set(EnumGamePrefs.ControlPanelPort, NetworkTests.FreePort());
         StartTests.StartClient();
         Transform newGame = NGUIWindowManager.Instance.GetWindow(EnumNGUIWindow.NewGame);
         Click(NGUIWindowManager.Instance.GetWindow(EnumNGUIWindow.TitleMenu).Find("btnNewGame"));
@@ -58,7 +47,7 @@ public class WorldInteractionTests
         UIInput name = newGame.Find("GameOptionsPanel/NewSection/GameNameOption/TextBox/Input").GetComponent<UIInput>();
         name.text = string.Empty;
         name.Insert("Interact" + Guid.NewGuid().ToString("N").Substring(0, 8));
-        GamePrefs.Set(EnumGamePrefs.ServerPort, FreePort());
+        GamePrefs.Set(EnumGamePrefs.ServerPort, NetworkTests.FreePort());
         Click(newGame.Find("btnStart"));
         string dir = WorldUtils.GetSaveGameDir();
         try
