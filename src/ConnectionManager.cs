@@ -217,11 +217,11 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
     }
 
     /// <summary>
-    /// Clients make entities from their class: the local player and items (no class) are not sent.
+    /// Clients make entities from their class: items (no class) are not sent.
     /// </summary>
     private static bool isSentToClients(Entity _entity)
     {
-        return !(_entity is EntityPlayerLocal) && EntityClass.list.ContainsKey(_entity.entityClass);
+        return EntityClass.list.ContainsKey(_entity.entityClass);
     }
 
     /// <summary>An entity's spawn, move or removal, to the clients in the game but the entity's own.</summary>
@@ -237,8 +237,8 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
     }
 
     /// <summary>
-    /// Each tick, the entities that moved or turned (a joined player's moves come from its client
-    /// and are passed on as they come).
+    /// Each tick, the entities that moved or turned, the host's own player too (a joined player's
+    /// moves come from its client and are passed on as they come).
     /// </summary>
     public void SendEntityMoves(World _world)
     {
@@ -250,7 +250,7 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
             list = new List<Entity>(_world.Entities.Values);
         foreach (Entity e in list)
         {
-            NetPackage move = e is EntityPlayer && e.isEntityRemote ? null : moveOf(e);
+            NetPackage move = e is EntityPlayer && !(e is EntityPlayerLocal) && e.isEntityRemote ? null : moveOf(e);
             if (move != null)
                 SendEntityPackage(e, move);
         }
@@ -323,6 +323,7 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
         ci.entityId = player.entityId;
         ci.netConnection.EnqueuePackage(new PlayerIdPacket(player.entityId));
         ci.netConnection.EnqueuePackage(new NetPackageWorldInfo(gameManager.World.worldTime, GamePrefs.GetInt(EnumGamePrefs.DayNightLength)));
+        ci.netConnection.EnqueuePackage(new GameStatsPacket(GameStats.GetInt(EnumGameStats.GameState), GameStats.GetInt(EnumGameStats.TimeLimitThisRound), GameStats.GetBool(EnumGameStats.IsCheatMode)));
         lock (gameManager.World.Entities)
             foreach (Entity e in gameManager.World.Entities.Values)
                 if (isSentToClients(e) && e != player)
@@ -451,7 +452,7 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
             foreach (NetPackage p in ci.netConnection.TakeReceivedPackages())
             {
                 p.Process(world, gameManager);
-                if (world != null && (p is EntityRelPosAndRotationPackage || p is EntityPositionPacket || p is EntityRotationPackage) && world.GetEntity(ci.entityId) != null)
+                if (world != null && (p is EntityRelPosAndRotationPackage || p is EntityPositionPacket || p is EntityRotationPackage || p is PlayerStatsPackage) && world.GetEntity(ci.entityId) != null)
                     SendEntityPackage(world.GetEntity(ci.entityId), p);
             }
             Entity2 player = world != null ? world.GetEntity(ci.entityId) as Entity2 : null;

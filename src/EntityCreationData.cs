@@ -2,8 +2,8 @@ using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// What it takes to create an entity again: its class, id, position, rotation and health (0: as
-/// its class gives it).
+/// What it takes to create an entity again: its class (the local player's is the remote player's
+/// class, "player"), id, position, rotation and health (0: as its class gives it).
 /// </summary>
 public class EntityCreationData
 {
@@ -19,7 +19,7 @@ public class EntityCreationData
 
     public EntityCreationData(Entity _entity)
     {
-        entityClass = _entity.entityClass;
+        entityClass = _entity is EntityPlayerLocal ? EntityClass.FromString("player") : _entity.entityClass;
         id = _entity.entityId;
         pos = _entity.GetPosition();
         rot = _entity.transform.eulerAngles;

@@ -806,7 +806,7 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
     {
         if (Network.isServer)
         {
-            ConnectionManager.Instance.SendToConnectedClients(Entity.InvalidEntityId, 1, new GameStatsPacket(GameStats.GetInt(EnumGameStats.GameState), GameStats.GetInt(EnumGameStats.TimeLimitThisRound)));
+            ConnectionManager.Instance.SendToConnectedClients(Entity.InvalidEntityId, 1, new GameStatsPacket(GameStats.GetInt(EnumGameStats.GameState), GameStats.GetInt(EnumGameStats.TimeLimitThisRound), GameStats.GetBool(EnumGameStats.IsCheatMode)));
         }
     }
 

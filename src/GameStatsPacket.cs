@@ -1,8 +1,8 @@
 using System.IO;
 
 /// <summary>
-/// The server's game state and the seconds left of its round (or of the pause after it), so
-/// that a client's scoreboard, music and controls follow the server's.
+/// The server's game state, the seconds left of its round (or of the pause after it) and whether
+/// building is free (cheat mode), so that a client's scoreboard, music and controls follow the server's.
 /// </summary>
 public class GameStatsPacket : NetPackage
 {
@@ -10,10 +10,11 @@ public class GameStatsPacket : NetPackage
 	{
 	}
 
-	public GameStatsPacket(int _gameState, int _timeLimitThisRound)
+	public GameStatsPacket(int _gameState, int _timeLimitThisRound, bool _cheatMode)
 	{
 		this.gameState = _gameState;
 		this.timeLimitThisRound = _timeLimitThisRound;
+		this.cheatMode = _cheatMode;
 	}
 
 	public override NetPacketType GetPacketId()
@@ -25,6 +26,7 @@ public class GameStatsPacket : NetPackage
 	{
 		this.gameState = (int)_reader.ReadSByte();
 		this.timeLimitThisRound = _reader.ReadInt32();
+		this.cheatMode = _reader.ReadBoolean();
 	}
 
 	public override void Write(BinaryWriter _writer)
@@ -32,19 +34,22 @@ public class GameStatsPacket : NetPackage
 		base.Write(_writer);
 		_writer.Write((sbyte)this.gameState);
 		_writer.Write(this.timeLimitThisRound);
+		_writer.Write(this.cheatMode);
 	}
 
 	public override void Process(World _world, INetConnectionCallbacks _netConnectionCallback)
 	{
 		GameStats.Set(EnumGameStats.GameState, this.gameState);
 		GameStats.Set(EnumGameStats.TimeLimitThisRound, this.timeLimitThisRound);
+		GameStats.Set(EnumGameStats.IsCheatMode, this.cheatMode);
 	}
 
 	public override int GetSizeInBytes()
 	{
-		return 9;
+		return 10;
 	}
 
 	public int gameState;
 	public int timeLimitThisRound;
+	public bool cheatMode;
 }

@@ -64,6 +64,101 @@ public partial class NetworkTests
     }
 
     [Fact]
+    public void AJoinedPlayerBuildsFreelyAsTheServerSaysAndItsBlockChangesReachTheServerAndTheOthers()
+    {
+        bool build = GamePrefs.GetBool(EnumGamePrefs.BuildCreate), cheat = GameStats.GetBool(EnumGameStats.IsCheatMode);
+        GamePrefs.Set(EnumGamePrefs.BuildCreate, true);
+        GameManager gm = StartServer(out int port, out int _);
+        try
+        {
+            List<NetPackage> gotA = new List<NetPackage>(), gotB = new List<NetPackage>();
+            NetConnection a = Join(port, 31, "Ann"), b = Join(port, 32, "Ben");
+            GameStatsPacket stats = Receive<GameStatsPacket>(a, gotA);
+            GameStats.Set(EnumGameStats.IsCheatMode, false);
+            stats.Process(null, null);
+            Assert.True(GameStats.GetBool(EnumGameStats.IsCheatMode));
+            Receive<PlayerIdPacket>(b, gotB);
+
+            // Ann's block change (as her client's SetBlockRPC sends it) lands in the server's world and reaches Ben.
+            SetBlocksPacket placed = new SetBlocksPacket(new List<BlockPosType> { new BlockPosType(new Vector3i(5, 200, 5), Block.FindBlock("planks"), true) });
+            a.EnqueuePackage(placed);
+            a.WakeWriterIfQueued();
+            Assert.True(FramesUntil(() => gm.World.GetBlock(5, 200, 5).type == Block.FindBlock("planks").type));
+            Assert.Equal(Bytes(placed), Bytes(Receive<SetBlocksPacket>(b, gotB)));
+            a.Stop();
+            b.Stop();
+        }
+        finally
+        {
+            GamePrefs.Set(EnumGamePrefs.BuildCreate, build);
+            GameStats.Set(EnumGameStats.IsCheatMode, cheat);
+            StopServer();
+        }
+    }
+
+    [Fact]
+    public void AListenHostsOwnPlayerIsSpawnedOnAJoinedClientAndItsMovesFollow()
+    {
+        GameManager gm = StartServer(out int port, out int _, false);
+        try
+        {
+            Assert.True(FramesUntil(() => gm.windowManager != null && gm.windowManager.IsWindowOpen(SpawnWindow.ID)));
+            Input.SetKey(CustomInputs.Instance.inputKey[8], true);
+            Player.Frame(0.05f);
+            Input.SetKey(CustomInputs.Instance.inputKey[8], false);
+            EntityPlayerLocal host = gm.myPlayer;
+            Assert.True(FramesUntil(() => host.Spawned));
+            List<NetPackage> got = new List<NetPackage>();
+            NetConnection a = Join(port, 33, "Ann");
+            World annWorld = new World(null, null, new WorldChunkCache(), null, false);
+            EntitySpawnPackage spawn = ReceiveWhere<EntitySpawnPackage>(a, got, p => p.CreationData.id == host.entityId);
+            Assert.Equal(EntityClass.FromString("player"), spawn.CreationData.entityClass);
+            spawn.Process(annWorld, null);
+            host.SetPosition(host.position + new Vector3(40f, 0f, 0f));
+            Assert.True(FramesUntil(() => { foreach (NetPackage p in got.Concat(a.TakeReceivedPackages())) if (p is EntityPositionPacket || p is EntityRelPosAndRotationPackage) p.Process(annWorld, null);
+                got.Clear(); annWorld.TickEntities(); return (annWorld.GetEntity(host.entityId).position - host.position).sqrMagnitude < 1f; }));
+            a.Stop();
+        }
+        finally
+        {
+            StopServer();
+        }
+    }
+
+    [Fact]
+    public void AJoinedPlayersNameAndScoreReachTheOtherClientsForTheirScoreboard()
+    {
+        GameManager gm = StartServer(out int port, out int _);
+        try
+        {
+            List<NetPackage> gotA = new List<NetPackage>(), gotB = new List<NetPackage>();
+            NetConnection a = Join(port, 34, "Ann");
+            Receive<PlayerIdPacket>(a, gotA);
+            NetConnection b = Join(port, 35, "Ben");
+            int ben = Receive<PlayerIdPacket>(b, gotB).entityId;
+            World annWorld = new World(null, null, new WorldChunkCache(), null, false);
+            ReceiveWhere<EntitySpawnPackage>(a, gotA, p => p.CreationData.id == ben).Process(annWorld, null);
+            EntityPlayer mine = new GameObject("Mine").AddComponent<EntityPlayer>();
+            mine.entityId = ben;
+            mine.EntityName = "Ben";
+            mine.Score = 7;
+            b.EnqueuePackage(new PlayerStatsPackage(mine));
+            b.WakeWriterIfQueued();
+            ReceiveWhere<PlayerStatsPackage>(a, gotA, p => true).Process(annWorld, null);
+            // The scoreboard lists the world's players by name and score.
+            EntityPlayer shown = annWorld.Players.dict[ben];
+            Assert.Equal("Ben", shown.EntityName);
+            Assert.Equal(7, shown.Score);
+            a.Stop();
+            b.Stop();
+        }
+        finally
+        {
+            StopServer();
+        }
+    }
+
+    [Fact]
     public void WorldInfoReadsBackAndSetsTheClientsClock()
     {
         MemoryStream ms = new MemoryStream();

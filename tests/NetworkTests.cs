@@ -66,8 +66,8 @@ public partial class NetworkTests
         return cm;
     }
 
-    // A dedicated server of this process: the game scene, its world, the link and the console.
-    internal static GameManager StartServer(out int _port, out int _telnetPort)
+    // A dedicated (or listen) server of this process: the game scene, its world, the link and the console.
+    internal static GameManager StartServer(out int _port, out int _telnetPort, bool _dedicated = true)
     {
         Player.Reset();
         Scenes.RegisterAll();
@@ -79,9 +79,17 @@ public partial class NetworkTests
         GamePrefs.Set(EnumGamePrefs.ServerMaxPlayerCount, 4);
         GamePrefs.Set(EnumGamePrefs.GameWorld, "Default");
         GamePrefs.Set(EnumGamePrefs.GameName, "NetTest");
-        GamePrefs.Set(EnumGamePrefs.DedicatedServer, true);
+        GamePrefs.Set(EnumGamePrefs.DedicatedServer, _dedicated);
         GamePrefs.Set(EnumGamePrefs.BanFileName, "ban-" + Guid.NewGuid().ToString("N") + ".txt");
         NewConnectionManager();
+        // A listen host came through the menu, so it has the splash scene's key bindings.
+        if (!_dedicated)
+        {
+            GameObject inputs = new GameObject("CustomInputs");
+            inputs.SetActive(false);
+            inputs.AddComponent<CustomInputs>().IsPersistant = true;
+            inputs.SetActive(true);
+        }
         Network.InitializeServer(4, _port, false);
         Assert.True(FramesUntil(() => GameManager.IsGameStarted && ConnectionManager.Instance.GetNetServer() != null));
         return (GameManager)UnityEngine.Object.FindObjectOfType(typeof(GameManager));

@@ -191,13 +191,14 @@ public class RoundTests
     }
 
     [Fact]
-    public void GameStatsPacketCarriesTheStateAndTimeAndSetsThemWhereItArrives()
+    public void GameStatsPacketCarriesTheStateTimeAndCheatModeAndSetsThemWhereItArrives()
     {
         int state = State();
+        bool cheat = GameStats.GetBool(EnumGameStats.IsCheatMode);
         try
         {
             MemoryStream ms = new MemoryStream();
-            new GameStatsPacket(2, 7).Write(new BinaryWriter(ms));
+            new GameStatsPacket(2, 7, !cheat).Write(new BinaryWriter(ms));
             ms.Position = 0;
             BinaryReader reader = new BinaryReader(ms);
             NetPackage p = NetPackage.CreatePacket(NetPackage.ReadPacketId(reader));
@@ -206,9 +207,11 @@ public class RoundTests
             GameStats.Set(EnumGameStats.GameState, 1);
             p.Process(null, null);
             Assert.Equal(new[] { 2, 7 }, new[] { State(), TimeLeft() });
+            Assert.Equal(!cheat, GameStats.GetBool(EnumGameStats.IsCheatMode));
         }
         finally
         {
+            GameStats.Set(EnumGameStats.IsCheatMode, cheat);
             GameStats.Set(EnumGameStats.GameState, state);
             GameStats.Set(EnumGameStats.TimeLimitThisRound, 0);
         }
