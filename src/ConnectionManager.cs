@@ -314,11 +314,9 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
             qp(_clientId, false);
             return;
         }
-        EntityPlayer player = new GameObject("Player " + _playerName).AddComponent<EntityPlayer>();
+        EntityPlayer player = (EntityPlayer)EntityFactory.CreateEntity(new EntityCreationData { entityClass = EntityClass.FromString("player"), pos = cEntryPos });
         player.EntityName = _playerName;
         player.isEntityRemote = true;
-        player.entityClass = EntityClass.FromString("player");
-        player.SetPosition(cEntryPos);
         gameManager.World.SpawnEntityInWorld(player, true);
         ci.entityId = player.entityId;
         ci.netConnection.EnqueuePackage(new PlayerIdPacket(player.entityId));

@@ -64,6 +64,24 @@ public partial class NetworkTests
     }
 
     [Fact]
+    public void AJoinedPlayerIsReachedByTheServersExplosions()
+    {
+        GameManager gm = StartServer(out int port, out int _);
+        try
+        {
+            NetConnection a = Join(port, 13, "Ann");
+            Entity2 onServer = (Entity2)gm.World.GetEntity(Receive<PlayerIdPacket>(a, new List<NetPackage>()).entityId);
+            gm.ExplosionServer(onServer.getBellyPosition() + new Vector3(2f, 0f, 0f), Quaternion.identity, 0, 0, 4, -1, 0f);
+            Assert.True(FramesUntil(() => onServer.Health < Entity2.DefaultHealth));
+            a.Stop();
+        }
+        finally
+        {
+            StopServer();
+        }
+    }
+
+    [Fact]
     public void AJoinedPlayerBuildsFreelyAsTheServerSaysAndItsBlockChangesReachTheServerAndTheOthers()
     {
         bool build = GamePrefs.GetBool(EnumGamePrefs.BuildCreate), cheat = GameStats.GetBool(EnumGameStats.IsCheatMode);
