@@ -7,7 +7,7 @@ using UnityEngine;
 /// The game scene's manager: starts the world (static data, world, chunk provider) and saves it
 /// when the game ends.
 /// </summary>
-public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator, INetConnectionCallbacks
+public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator, INetConnectionCallbacks, IChunkCallback
 {
     public static bool IsDedicatedServer;
     public static bool IsPhysicsEnabled = true;
@@ -77,6 +77,7 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
             world.ChunkProvider = chunkProvider;
             chunkProvider.Init(world);
             entityDecorator = new DynamicEntityDecorator(world);
+            world.ChunkCache.AddChunkCallback(this);
             entityDecorator.Load(getSavesDir(), GamePrefs.GetString(EnumGamePrefs.GameName));
             loadSpawnChunks();
             Debug.Log("World '" + worldName + "' started with " + world.ChunkCache.Count() + " chunks (" + provider.ChunksLoaded + " loaded, " + provider.ChunksGenerated + " generated), seed " + world.Seed);
@@ -149,13 +150,38 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         return GameUtils.GetDataPath("Data/Worlds") + "/" + GamePrefs.GetString(EnumGamePrefs.GameWorld) + "/Saves";
     }
 
+    private Queue<Chunk> chunksAdded = new Queue<Chunk>();
+
     /// <summary>
-    /// The saved entities of each loaded chunk come alive there with their ids and health.
+    /// A chunk that comes into the world (on the thread that loads it) waits for the next frame,
+    /// where its saved entities come alive.
+    /// </summary>
+    public void OnChunkAdded(Chunk _c)
+    {
+        lock (chunksAdded)
+            chunksAdded.Enqueue(_c);
+    }
+
+    public void OnChunkRemoved(Chunk _c)
+    {
+    }
+
+    /// <summary>
+    /// The saved entities of each chunk added since the last frame, and still there, come alive
+    /// there with their ids and health.
     /// </summary>
     private void spawnSavedEntities()
     {
-        foreach (Chunk c in world.ChunkCache.GetChunkArray())
+        Chunk[] added;
+        lock (chunksAdded)
         {
+            added = chunksAdded.ToArray();
+            chunksAdded.Clear();
+        }
+        foreach (Chunk c in added)
+        {
+            if (world.ChunkCache.GetChunkSync(WorldChunkCache.makeKey(c.X, c.Z)) != c)
+                continue;
             entityDecorator.DecorateChunk(world, c, null, null);
             foreach (EntityCreationData ecd in c.TakeEntityStubs())
             {
