@@ -4,7 +4,7 @@ using UnityEngine;
 /// The player of this machine: its controls come from PlayerMoveController through
 /// movementInput, it carries the camera, and it keeps its spawn state.
 /// </summary>
-public class EntityPlayerLocal : EntityPlayer
+public class EntityPlayerLocal : EntityPlayer, IGUIWindowManagerEnableMouseCallback
 {
 	public const float WalkSpeed = 1f;
 
@@ -54,7 +54,11 @@ public class EntityPlayerLocal : EntityPlayer
 		Crouching = movementInput.down;
 		isSwimming = IsInWater();
 		if (!movementInput.bAltCameraMove)
+		{
+			// The yaw is kept within one circle, so the controller's clamp to ±360 never stops a turn.
+			movementInput.rotationX = movementInput.cameraRotationX = Mathf.DeltaAngle(0f, movementInput.rotationX);
 			SetRotation(movementInput.rotationX, -movementInput.rotationY);
+		}
 		if (cameraTransform != null && cameraAttached)
 			cameraTransform.localEulerAngles = new Vector3(-movementInput.cameraRotationY, movementInput.bAltCameraMove ? movementInput.cameraRotationX - rotationYaw : 0f, 0f);
 	}
@@ -131,6 +135,18 @@ public class EntityPlayerLocal : EntityPlayer
 	public void SetControllable(bool _b)
 	{
 		GetComponent<PlayerMoveController>().SetControllable(_b);
+	}
+
+	/// <summary>
+	/// A modal window takes the player's control; when the last one shuts, a spawned, living
+	/// player gets it back (one waiting to respawn gets it from the respawn).
+	/// </summary>
+	public void OnGUIWindowManagerMouseEnabled(bool _bEnabled)
+	{
+		if (_bEnabled)
+			SetControllable(false);
+		else if (Spawned && !IsDead)
+			SetControllable(true);
 	}
 
 	public void EnableCamera(bool _b)

@@ -12,6 +12,11 @@ public class GUIWindowManager : MonoBehaviour
     private readonly Dictionary<string, GUIWindow> windows = new Dictionary<string, GUIWindow>();
     private readonly List<GUIWindow> openWindows = new List<GUIWindow>();
 
+    /// <summary>Told after the frame's updates when the first modal window has opened (true) or the last one has shut (false).</summary>
+    public IGUIWindowManagerEnableMouseCallback enableMouseCallback;
+
+    private bool mouseEnabled;
+
     public static GUIStyle DefaultGUIStyle
     {
         get
@@ -114,6 +119,14 @@ public class GUIWindowManager : MonoBehaviour
             w.HandleInput();
             w.CloseIfUnderAttack();
         }
+    }
+
+    protected void LateUpdate()
+    {
+        bool modal = this.IsModalWindowOpen();
+        if (modal != this.mouseEnabled && this.enableMouseCallback != null)
+            this.enableMouseCallback.OnGUIWindowManagerMouseEnabled(modal);
+        this.mouseEnabled = modal;
     }
 
     protected void OnGUI()

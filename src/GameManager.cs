@@ -738,6 +738,7 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         }
         EntityPlayerLocal player = (EntityPlayerLocal)EntityFactory.CreateEntity(new EntityCreationData { entityClass = classId, pos = GameConstants.cSpawnErrorPos });
         player.gameObject.AddComponent("PlayerMoveController");
+        windowManager.enableMouseCallback = player;
         world.localPlayer = player;
         world.localPlayerId = player.entityId;
         ss.iz = player;

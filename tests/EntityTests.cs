@@ -86,26 +86,24 @@ public class EntityTests
         }
     }
 
-    static void WithDedicatedGame(Action<GameManager> _test)
+    // A test game on a new world "EntWorld", its prefs put back and the world removed after it.
+    static void WithGamePrefs(string _gameName, bool _dedicated, Action _test)
     {
         object[] old = { GamePrefs.GetString(EnumGamePrefs.GameWorld), GamePrefs.GetString(EnumGamePrefs.GameName), GamePrefs.GetBool(EnumGamePrefs.DedicatedServer), GamePrefs.GetInt(EnumGamePrefs.OptionsChunksViewDim) };
         string worldDir = GameUtils.GetDataPath("Data/Worlds") + "/EntWorld";
         if (Directory.Exists(worldDir))
             Directory.Delete(worldDir, true);
         GamePrefs.Set(EnumGamePrefs.GameWorld, "EntWorld");
-        GamePrefs.Set(EnumGamePrefs.GameName, "EntGame");
-        GamePrefs.Set(EnumGamePrefs.DedicatedServer, true);
+        GamePrefs.Set(EnumGamePrefs.GameName, _gameName);
+        GamePrefs.Set(EnumGamePrefs.DedicatedServer, _dedicated);
         GamePrefs.Set(EnumGamePrefs.OptionsChunksViewDim, 2);
         Player.Reset();
-        GameManager gm = new GameObject("GameManager").AddComponent<GameManager>();
         try
         {
-            gm.StartGame();
-            _test(gm);
+            _test();
         }
         finally
         {
-            gm.SendMessage("OnApplicationQuit");
             Player.Reset();
             GamePrefs.Set(EnumGamePrefs.GameWorld, old[0]);
             GamePrefs.Set(EnumGamePrefs.GameName, old[1]);
@@ -114,6 +112,23 @@ public class EntityTests
             if (Directory.Exists(worldDir))
                 Directory.Delete(worldDir, true);
         }
+    }
+
+    static void WithDedicatedGame(Action<GameManager> _test)
+    {
+        WithGamePrefs("EntGame", true, () =>
+        {
+            GameManager gm = new GameObject("GameManager").AddComponent<GameManager>();
+            try
+            {
+                gm.StartGame();
+                _test(gm);
+            }
+            finally
+            {
+                gm.SendMessage("OnApplicationQuit");
+            }
+        });
     }
 
     static void Frames(int _n, Func<bool> _until)
@@ -189,17 +204,10 @@ public class EntityTests
         Player.Frame(0.05f);
     }
 
-    [Fact]
-    public void LocalPlayerSpawnsOnTheGroundAfterTheSpawnWindowAndWalksByTheKeys()
+    // A client game: the local player spawned through the spawn window, on level ground.
+    static void WithLocalPlayer(Action<GameManager, EntityPlayerLocal, CustomInputs> _test)
     {
-        object[] old = { GamePrefs.GetString(EnumGamePrefs.GameWorld), GamePrefs.GetString(EnumGamePrefs.GameName), GamePrefs.GetBool(EnumGamePrefs.DedicatedServer), GamePrefs.GetInt(EnumGamePrefs.OptionsChunksViewDim) };
-        string worldDir = GameUtils.GetDataPath("Data/Worlds") + "/EntWorld";
-        GamePrefs.Set(EnumGamePrefs.GameWorld, "EntWorld");
-        GamePrefs.Set(EnumGamePrefs.GameName, "EntClient");
-        GamePrefs.Set(EnumGamePrefs.DedicatedServer, false);
-        GamePrefs.Set(EnumGamePrefs.OptionsChunksViewDim, 2);
-        Player.Reset();
-        try
+        WithGamePrefs("EntClient", false, () =>
         {
             CustomInputs inputs = new GameObject("CustomInputs").AddComponent<CustomInputs>();
             Scenes.BuildGame();
@@ -215,7 +223,6 @@ public class EntityTests
             Vector3i p = World.WorldToBlockPos(player.GetPosition());
             Assert.Equal(gm.World.GetHeight(p.x, p.z) + 1.25f, player.GetPosition().y);
             Assert.Equal(new Vector2(0.5f, 0.5f), new Vector2(player.position.x, player.position.z));
-            // Level ground around it, then forward (+z at yaw 0) and strafe right (+x).
             for (int x = -4; x <= 4; x++)
                 for (int z = -4; z <= 4; z++)
                 {
@@ -223,6 +230,17 @@ public class EntityTests
                     for (int y = p.y; y < p.y + 4; y++)
                         Set(gm.World, p.x + x, y, p.z + z, BlockValue.Air);
                 }
+            _test(gm, player, inputs);
+            gm.SendMessage("OnApplicationQuit");
+        });
+    }
+
+    [Fact]
+    public void LocalPlayerSpawnsOnTheGroundAfterTheSpawnWindowAndWalksByTheKeys()
+    {
+        WithLocalPlayer((gm, player, inputs) =>
+        {
+            // Forward (+z at yaw 0) and strafe right (+x).
             Vector3 start = player.GetPosition();
             Press(inputs.inputKey[0], 10);
             Vector3 moved = player.GetPosition() - start;
@@ -268,18 +286,81 @@ public class EntityTests
             Assert.Equal(player.GetMaxHealth(), player.Health);
             Assert.Equal(spawn.x, player.position.x, 3);
             Assert.Equal(spawn.z, player.position.z, 3);
-            gm.SendMessage("OnApplicationQuit");
-        }
-        finally
+        });
+    }
+
+    [Fact]
+    public void ActivateFacingTheChestShutsItsLootWindowAndItStaysShut()
+    {
+        WithLocalPlayer((gm, player, inputs) =>
         {
-            Player.Reset();
-            GamePrefs.Set(EnumGamePrefs.GameWorld, old[0]);
-            GamePrefs.Set(EnumGamePrefs.GameName, old[1]);
-            GamePrefs.Set(EnumGamePrefs.DedicatedServer, old[2]);
-            GamePrefs.Set(EnumGamePrefs.OptionsChunksViewDim, old[3]);
-            if (Directory.Exists(worldDir))
-                Directory.Delete(worldDir, true);
-        }
+            Vector3i front = World.WorldToBlockPos(player.getHeadPosition() + player.GetLookVector());
+            gm.World.SetBlock(front, B("chest"));
+            Press(inputs.inputKey[8], 1);
+            Assert.True(gm.windowManager.IsWindowOpen(CraftingWindow.WindowName));
+            Press(inputs.inputKey[8], 1);
+            Assert.False(gm.windowManager.IsWindowOpen(CraftingWindow.WindowName));
+            Press(inputs.inputKey[8], 1);
+            Assert.True(gm.windowManager.IsWindowOpen(CraftingWindow.WindowName));
+        });
+    }
+
+    [Fact]
+    public void AModalWindowWithholdsWalkLookAndAttackUntilItShutsAlsoAcrossARespawn()
+    {
+        WithLocalPlayer((gm, player, inputs) =>
+        {
+            player.inventory.SetSlot(0, new ItemStack(ItemClass.GetItem("stoneAxe"), 1));
+            Press(KeyCode.Alpha1, 1);
+            // Walks, turns, then swings at a stone in view: whether each took effect.
+            Func<bool[]> act = () =>
+            {
+                Vector3 start = player.GetPosition();
+                Press(inputs.inputKey[0], 5);
+                float yaw = player.rotationYaw;
+                Input.SetAxis("Mouse X", 2f);
+                Player.Frame(0.05f);
+                Input.SetAxis("Mouse X", 0f);
+                Vector3i front = World.WorldToBlockPos(player.getHeadPosition() + player.GetLookVector());
+                Set(gm.World, front.x, front.y, front.z, B("stone"));
+                Press(KeyCode.Mouse0, 1);
+                bool hit = gm.World.GetBlock(front).Damage > 0;
+                Set(gm.World, front.x, front.y, front.z, BlockValue.Air);
+                return new[] { Vector3.Scale(player.GetPosition() - start, new Vector3(1f, 0f, 1f)).magnitude > 0.2f, player.rotationYaw != yaw, hit };
+            };
+            // The crafting key opens crafting with the bag beside it, and shuts them.
+            Press(inputs.inputKey[10], 1);
+            Assert.Equal(new[] { false, false, false }, act());
+            Press(inputs.inputKey[10], 1);
+            Assert.Equal(new[] { true, true, true }, act());
+
+            Press(inputs.inputKey[10], 1);
+            player.DamageEntity(new DamageSource(EnumDamageSourceType.DamageBlock, Vector3.zero), 1000, false);
+            Frames(400, () => gm.windowManager.IsWindowOpen(SpawnWindow.ID));
+            Press(inputs.inputKey[8], 1);
+            Assert.True(player.Spawned);
+            Assert.Equal(new[] { false, false, false }, act());
+            Press(inputs.inputKey[10], 1);
+            Assert.Equal(new[] { true, true, true }, act());
+        });
+    }
+
+    [Fact]
+    public void TheMouseTurnsThePlayerOnPastAFullCircle()
+    {
+        WithLocalPlayer((gm, player, inputs) =>
+        {
+            Input.SetAxis("Mouse X", 30f / GamePrefs.GetInt(EnumGamePrefs.OptionsMouseSensitivity));
+            float turned = 0f;
+            for (int i = 0; i < 13; i++)
+            {
+                float yaw = player.rotationYaw;
+                Player.Frame(0.05f);
+                turned += Mathf.DeltaAngle(yaw, player.rotationYaw);
+            }
+            Input.SetAxis("Mouse X", 0f);
+            Assert.Equal(390f, turned, 1);
+        });
     }
 
     // ---- Rules ----
