@@ -25,8 +25,12 @@ public class BanFile
 			while (!reader.EndOfStream) {
 				string[] banLine = reader.ReadLine().Split('#');
 				// Each line must hold name, IP and date separated by '#'; a short line or bad date
-				// aborts loading and the remaining lines are skipped.
-				Add(banLine[0], banLine[1], Convert.ToDateTime(banLine[2]));
+				// is skipped and loading continues with the next line.
+				DateTime lineDate;
+				if (banLine.Length >= 3 && DateTime.TryParse(banLine[2], out lineDate))
+					Add(banLine[0], banLine[1], lineDate);
+				else
+					Debug.LogWarning("Skipping invalid line in ban file " + fileName);
 			}
 		}
 		catch (Exception ex) {
@@ -99,7 +103,7 @@ public class BanFile
 
 			StreamWriter writer = new StreamWriter(stream);
 			for (int i = 0; i < banList.Count; i++) {
-				// The date uses the current culture's format, and Convert.ToDateTime reads it back
+				// The date uses the current culture's format, and DateTime.TryParse reads it back
 				// with the same culture.
 				writer.WriteLine(String.Concat(new string[] { banList[i].PlayerName, "#", banList[i].IP, "#", banList[i].unBanDate.ToString() }));
 			}
