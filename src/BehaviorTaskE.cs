@@ -114,7 +114,7 @@ public class BehaviorTaskE : AITask
 		}
 		// Squared distance to the target's feet against squared range, so no square root is
 		// needed; range 2 compares against 4.
-		if ((float)Entity.ke(new Vector3(target.ᣧᙂ.x, target.ᙧᙃ.min.y, target.ᣧᙂ.z)) <= Entity.inventory.holdingItem.AttackAction.Range * Entity.inventory.holdingItem.AttackAction.Range)
+		if (Entity.inventory.holdingItem.AttackAction != null && (float)Entity.ke(new Vector3(target.ᣧᙂ.x, target.ᙧᙃ.min.y, target.ᣧᙂ.z)) <= Entity.inventory.holdingItem.AttackAction.Range * Entity.inventory.holdingItem.AttackAction.Range)
 		{
 			Entity.SetLookPosition(canSeeTarget ? target.getHeadPosition() : Vector3.zero);
 			Entity.ᥟ(target, 30f, 30f);
