@@ -34,9 +34,9 @@ public class BlockShapeBillboardCross : BlockShapeBillboardAbstract
         if(_vertices != null) {
 	        // Each base height is the midpoint of one cell edge, e.g. corner heights 0 and 1 give
 	        // 0.5 minus yPosSubtract.
-	        _y0 = _vertices[0].y + (_vertices[3].y - _vertices[0].y) * 0.5f - this.yPosSubtract;
+	        _y0 = _vertices[0].y + (_vertices[4].y - _vertices[0].y) * 0.5f - this.yPosSubtract;
 	        _y1 = _vertices[3].y + (_vertices[7].y - _vertices[3].y) * 0.5f - this.yPosSubtract;
-	        _y2 = _vertices[0].y + (_vertices[4].y - _vertices[0].y) * 0.5f - this.yPosSubtract;
+	        _y2 = _vertices[0].y + (_vertices[3].y - _vertices[0].y) * 0.5f - this.yPosSubtract;
 	        _y3 = _vertices[4].y + (_vertices[7].y - _vertices[4].y) * 0.5f - this.yPosSubtract;
         }
         // Base
