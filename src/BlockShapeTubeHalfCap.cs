@@ -32,10 +32,13 @@ public class BlockShapeTubeHalfCap : BlockShape {
     }
 
     public override bool isRenderFace(BlockValue _blockValue, BlockFace _face, BlockValue _adjBlockValue) {
-        // Only the caps can be culled. A cap is hidden when the neighbour draws an outer face, or
-        // when it is another block of this same shape instance, so stacked caps do not show their
-        // internal faces.
-        if (_face == BlockFace.Top || _face == BlockFace.Bottom) {
+        // Only the bottom cap can be culled; the top cap sits at 0.6, below the block top, and is
+        // always drawn. The bottom cap is hidden when the neighbour draws an outer face, or
+        // when it is another block of this same shape instance.
+        if (_face == BlockFace.Top) {
+            return true;
+        }
+        if (_face == BlockFace.Bottom) {
             if (Block.Blocks[_adjBlockValue.type].Shape.drawOuterFace) {
                 return false;
             }
