@@ -32,8 +32,8 @@ public class BlockShapeWedgedInnerFull : BlockShapeWedgedCornerFull
         Color r_top = this.lightTop(rotation, _lightingAround).ToColor();
         // These three-vertex AddQuad calls take an explicit colour and the damage UV rect.
         // Together they cover vertices 1, 2, 5 and 6, textured and lit as the top.
-        MESH_OPAQUE.AddQuad(vertices[6], r_top, vertices[1], r_top, vertices[2], r_top, WorldAccess.MapBlockToUVRect(_blockValue, BlockFace.Top), uvrect, false);
-        MESH_OPAQUE.AddQuad(vertices[6], r_top, vertices[5], r_top, vertices[1], r_top, WorldAccess.MapBlockToUVRect(_blockValue, BlockFace.Top), uvrect, false);
+        MESH_OPAQUE.AddQuad(vertices[5], r_top, vertices[1], r_top, vertices[2], r_top, WorldAccess.MapBlockToUVRect(_blockValue, BlockFace.Top), uvrect, false);
+        MESH_OPAQUE.AddQuad(vertices[6], r_top, vertices[5], r_top, vertices[2], r_top, WorldAccess.MapBlockToUVRect(_blockValue, BlockFace.Top), uvrect, false);
         // The three faces lying on the x=0, y=0 and z=0 planes stay full squares.
         MESH_OPAQUE.AddQuad(vertices[0], vertices[4], vertices[6], vertices[3], _blockValue, BlockFace.Bottom, this.lightBottom(rotation, _lightingAround), this.meshIndex);
         MESH_OPAQUE.AddQuad(vertices[1], vertices[5], vertices[4], vertices[0], _blockValue, BlockFace.West, this.lightWest(rotation, _lightingAround), this.meshIndex);
