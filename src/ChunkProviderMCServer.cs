@@ -136,7 +136,13 @@ public class ChunkProviderMCServer : ChunkProviderDisc
             {
                 // Read can return fewer bytes than requested, so it loops until the full count has
                 // arrived.
-                read += stream.Read(blocks, read, _CHUNK_SIZE - read);
+                int n = stream.Read(blocks, read, _CHUNK_SIZE - read);
+                if (n == 0)
+                {
+                    Debug.Log("MCServerCommThread: connection closed");
+                    return;
+                }
+                read += n;
             }
 
             read = 0;
@@ -145,20 +151,38 @@ public class ChunkProviderMCServer : ChunkProviderDisc
             SmartArray skyLightData = new SmartArray(4, 8, 4);
             while (read < skyLightData._halfSize)
             {
-                read += stream.Read(skyLightData._array, read, skyLightData._halfSize - read);
+                int n = stream.Read(skyLightData._array, read, skyLightData._halfSize - read);
+                if (n == 0)
+                {
+                    Debug.Log("MCServerCommThread: connection closed");
+                    return;
+                }
+                read += n;
             }
             read = 0;
             SmartArray blockLightData = new SmartArray(4, 8, 4);
             while (read < blockLightData._halfSize)
             {
-                read += stream.Read(blockLightData._array, read, blockLightData._halfSize - read);
+                int n = stream.Read(blockLightData._array, read, blockLightData._halfSize - read);
+                if (n == 0)
+                {
+                    Debug.Log("MCServerCommThread: connection closed");
+                    return;
+                }
+                read += n;
             }
 
             read = 0;
             SmartArray blockData = new SmartArray(4, 8, 4);
             while (read < blockData._halfSize)
             {
-                read += stream.Read(blockData._array, read, blockData._halfSize - read);
+                int n = stream.Read(blockData._array, read, blockData._halfSize - read);
+                if (n == 0)
+                {
+                    Debug.Log("MCServerCommThread: connection closed");
+                    return;
+                }
+                read += n;
             }
 
             for (int x = 0; x < 16; x++)
