@@ -143,7 +143,7 @@ public class FlowingLiquidBlock : MetaBlockBase
 		}
 		// Falling takes priority: liquid drops into a displaceable cell below and does not spread
 		// sideways this update.
-		if (LiquidCanDisplaceBlock(_world, x, y - 1, z, belowBlock))
+		if (level >= 0 && LiquidCanDisplaceBlock(_world, x, y - 1, z, belowBlock))
 		{
 			if (level >= 8)
 			{
