@@ -28,8 +28,8 @@ static class IEnumerableExtensions
 
     static int RandomOrderKey<T>(T item)
     {
-        // Range(0, 2) with an exclusive upper bound gives 0 or 1, so each key is -1 or 0.
-        return XRandom.Range(0, 2) - 1;
+        // Range(0, int.MaxValue) gives a wide spread of keys, so ties are rare.
+        return XRandom.Range(0, int.MaxValue);
     }
 
     static string ItemToString<T>(T item)
