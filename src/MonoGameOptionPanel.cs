@@ -316,6 +316,8 @@ public class MonoGameOptionPanel : MonoBehaviour
 					levelInfo.CustName = properties.Values["Name"];
 				if(properties.Values.ContainsKey("Modes"))
 					levelInfo.GameModes = properties.Values["Modes"].Replace(" ",string.Empty).Split(new char[]{','});
+				else
+					levelInfo.GameModes = new string[]{"Creative"};
 				if(properties.Values.ContainsKey("Description"))
 					levelInfo.Description = properties.Values["Description"];
 				_levelList.Add(levelInfo.RealName, levelInfo);
