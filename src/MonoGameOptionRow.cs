@@ -275,7 +275,10 @@ public class MonoGameOptionRow : MonoBehaviour
 	{
 		if (this.textBox == null)
 		{
-			base.gameObject.SendMessage("OnInput", text, SendMessageOptions.DontRequireReceiver);
+			if (this.dropdownList != null)
+			{
+				this.dropdownList.gameObject.SendMessage("OnInput", text, SendMessageOptions.DontRequireReceiver);
+			}
 			return;
 		}
 		if (this.ValueType == GOValueType.Int)
@@ -311,7 +314,7 @@ public class MonoGameOptionRow : MonoBehaviour
 		}
 		if (this.textBox == null)
 		{
-			base.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			this.dropdownList.gameObject.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 			return;
 		}
 		if (this.GameOption == EnumGamePrefs.GameName)
