@@ -228,10 +228,10 @@ public class NGuiDragAndDropItem : MonoBehaviour
         int targetStackSize = 0;
         int stayOnSourceStackSize = 0;
 
-        // A left click, or a source grid that is not droppable, takes the whole stack. A right
-        // click splits it. Any other touch id leaves both sizes at zero, so the dragged stack's
-        // count becomes zero.
-        if (UICamera.currentTouchID == -1 || isDroppable == false)
+        // A left click, a source grid that is not droppable, or a missing source container takes
+        // the whole stack. A right click splits it. Any other touch id leaves both sizes at zero,
+        // so the dragged stack's count becomes zero.
+        if (UICamera.currentTouchID == -1 || isDroppable == false || sourceContainer == null)
         {
             targetStackSize = itemStack.count;
             stayOnSourceStackSize = 0;
