@@ -79,7 +79,7 @@ public class NGuiInvGridCrafting : NGuiInvGrid, IInvGridChangedListener
 
 			// This is the number of crafts taken. Taking 8 of a recipe that yields 4 removes
 			// ingredients twice. A yield of 0 counts as one craft.
-			int craftCount = candidateRecipe != null ? (candidateRecipe.count > 0 ? _itemStack.count / candidateRecipe.count : 1) : 0;
+			int craftCount = candidateRecipe != null ? (candidateRecipe.count > 0 ? (_itemStack.count + candidateRecipe.count - 1) / candidateRecipe.count : 1) : 0;
 
 			CraftingGrid grid = new CraftingGrid(items, col, row);
 			grid.Remove(candidateRecipe, craftCount);
