@@ -128,19 +128,28 @@ public class NGuiListCraftableItems : NGuiList, IInvGridChangedListener
 		}
 	}
 
-	private void AddCraftingResult()
+	private bool AddCraftingResult()
 	{
+		ItemStack[] bagBefore = ItemStack.CloneItemStack(grid.GetItemStack());
+		ItemStack[] qaBefore = ItemStack.CloneItemStack(quickAccess.GetItemStack());
+
 		foreach (ItemStack itemstack in crafting.GetItemStack())
 		{
 			// Each stack goes to the bag first, then to the quick-access bar. The views refresh
 			// once at the end.
-			if (grid.AddItemStackNoUpdate(itemstack) != -1) continue;
+			if (itemstack.IsEmpty() || grid.AddItemStackNoUpdate(itemstack) != -1) continue;
 			if (quickAccess.AddItemStackNoUpdate(itemstack) != -1) continue;
+
+			// No room anywhere: restore both grids and keep the crafting grid as it is.
+			grid.SetContent(bagBefore);
+			quickAccess.SetContent(qaBefore);
+			return false;
 		}
 
 		crafting.ClearItemStack();
 		grid.UpdateContent();
 		quickAccess.UpdateContent(); ;
+		return true;
 	}
 
 	protected override void OnSelected(int _idx, string _text)
@@ -177,8 +186,8 @@ public class NGuiListCraftableItems : NGuiList, IInvGridChangedListener
 		}
 
 		//	ok place items on grid
-		if (!alreadyPresent)
-			AddCraftingResult();
+		if (!alreadyPresent && !AddCraftingResult())
+			return;
 
 		ItemStack[] bag = grid.GetItemStack();
 		ItemStack[] qa = quickAccess.GetItemStack();
