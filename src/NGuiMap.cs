@@ -66,9 +66,9 @@ public class NGuiMap : MonoBehaviour, INGuiButtonOnClick {
             Vector3 screenSpacePosition = this.convertMouseToScreenSpace(Input.mousePosition);
             foreach (long key in this.sprites.Keys) {
                 Vector3 localPosition = this.sprites[key].sprite.transform.localPosition;
-                // A click selects the first sprite within 20 units on both axes. Clicking the one
+                // A click selects the first spawn marker within 20 units on both axes. Clicking the one
                 // already selected clears the selection instead.
-                if ((double) Mathf.Abs(localPosition.x - screenSpacePosition.x) < 20.0 && (double) Mathf.Abs(localPosition.y - screenSpacePosition.y) < 20.0) {
+                if (this.sprites[key].type != MapSpriteType.Player && (double) Mathf.Abs(localPosition.x - screenSpacePosition.x) < 20.0 && (double) Mathf.Abs(localPosition.y - screenSpacePosition.y) < 20.0) {
                     if (this.localPlayer.selectedSpawnPointKey == key) {
                         this.localPlayer.selectedSpawnPointKey = -1L;
                     } else {
