@@ -137,8 +137,8 @@ public class NGuiWdwCreateWorld : MonoBehaviour, INGuiButtonOnClick, IGamePrefsC
 
     public void OnGamePrefChanged(EnumGamePrefs _gamePrefEnum)
     {
-        // Only a GameWorld or CreateLevelDim change switches the dialog to create-empty mode.
-        if (_gamePrefEnum == EnumGamePrefs.GameWorld || _gamePrefEnum == EnumGamePrefs.CreateLevelDim)
+        // Only a GameWorld, CreateLevelName or CreateLevelDim change switches the dialog to create-empty mode.
+        if (_gamePrefEnum == EnumGamePrefs.GameWorld || _gamePrefEnum == EnumGamePrefs.CreateLevelName || _gamePrefEnum == EnumGamePrefs.CreateLevelDim)
         {
             if (!cbxCreateEmpty.isChecked)
                 cbxCreateEmpty.isChecked = true;
