@@ -288,12 +288,12 @@ public class Prefab
                 // Uses size from before the swap below. Example: with size x=4 and z=6, a left
                 // turn moves an entity at x=1, z=2 to x=4, z=1.
                 entityCreationData.pos = new Vector3((float)this.size.z - entityCreationData.pos.z, entityCreationData.pos.y, entityCreationData.pos.x);
-                entityCreationData.rot = new Vector3(entityCreationData.rot.x - 90f, entityCreationData.rot.y, entityCreationData.rot.z);
+                entityCreationData.rot = new Vector3(entityCreationData.rot.x, entityCreationData.rot.y - 90f, entityCreationData.rot.z);
             }
             else
             {
                 entityCreationData.pos = new Vector3(entityCreationData.pos.z, entityCreationData.pos.y, (float)this.size.x - entityCreationData.pos.x);
-                entityCreationData.rot = new Vector3(entityCreationData.rot.x + 90f, entityCreationData.rot.y, entityCreationData.rot.z);
+                entityCreationData.rot = new Vector3(entityCreationData.rot.x, entityCreationData.rot.y + 90f, entityCreationData.rot.z);
             }
         }
         // The swap must come last, because the entity remap above reads the old size.
@@ -339,14 +339,14 @@ public class Prefab
         int num5 = (_relPos.z <= 0) ? 0 : _relPos.z;
         int num6 = (_relPos.z >= 0) ? 0 : (-_relPos.z);
         int num7 = 0;
-        // The loop runs over the smaller size on each axis. The offset does not shorten it.
-        while (num7 < Math.Min(_other.size.y, this.size.y))
+        // The loop runs over the smaller size on each axis, less the offset on that side.
+        while (num7 < Math.Min(_other.size.y - num4, this.size.y - num3))
         {
             int num8 = 0;
-            while (num8 < Math.Min(_other.size.x, this.size.x))
+            while (num8 < Math.Min(_other.size.x - num2, this.size.x - num))
             {
                 int num9 = 0;
-                while (num9 < Math.Min(_other.size.z, this.size.z))
+                while (num9 < Math.Min(_other.size.z - num6, this.size.z - num5))
                 {
                     this.SetBlock(num8 + num, num7 + num3, num9 + num5, _other.GetBlock(num8 + num2, num7 + num4, num9 + num6));
                     num9++;
