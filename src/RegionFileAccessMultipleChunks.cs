@@ -224,7 +224,6 @@ public class RegionFileAccessMultipleChunks : RegionFileAccessSingleChunks
 			byte[] _buf = new byte[bufLength];
 			fs.Read(_buf, 0, bufLength);
 			fs.Close();
-			fi.Delete();
 			regions[regionPos].WriteChunk(chunkX, chunkZ, bufLength, 0, _buf, false);
 			++currentFile;
 			if (_callback != null)
@@ -238,6 +237,11 @@ public class RegionFileAccessMultipleChunks : RegionFileAccessSingleChunks
 		{
 			r.Save();
 			r.Close();
+		}
+		// Old chunk files are removed only once their data is stored in the saved regions.
+		foreach (FileInfo fi in ttcs)
+		{
+			fi.Delete();
 		}
 	}
 	#endregion PublicMethods
