@@ -68,6 +68,7 @@ public class RenderChunkMeshToTexture
 		BlockShape block = Block.Blocks[(int)_blockValue.type].Shape;
 		this.rotationRenderMesh.transform.localRotation = block.GetPreviewRotation();
 		this.rotationRenderMesh.transform.position = block.GetPreviewPosition();
+		this.rotationRenderMesh.transform.localScale = Vector3.one;
 		// DropScale scales the preview evenly and lowers it by half the scale, e.g. 0.5 shrinks it
 		// to half and drops it 0.25.
 		if (Block.Blocks[(int)_blockValue.type].Properties.Values.ContainsKey("DropScale"))
