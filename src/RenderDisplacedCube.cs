@@ -295,7 +295,7 @@ public class RenderDisplacedCube
                 {
                     // Rebuild when there is no mesh, the focus moved, the held block changed, or
                     // the held item would now apply a different rotation.
-                    bool flag = false | this.previewMesh == null | !this.previewPosition.Equals(_focusPosition) | !this.previewBlock.Equals(_player.inventory.holdingItemItemValue.ToBlockValue()) | (this.previewBlock.rotation != ((ItemBlock)_player.inventory.holdingItem).ChangeRotation(_player.inventory.holdingItemData, this.previewBlock).rotation);
+                    bool flag = false | this.previewMesh == null | !this.previewPosition.Equals(_focusPosition) | (this.previewBlock.type != _player.inventory.holdingItemItemValue.ToBlockValue().type) | (this.previewBlock.rotation != ((ItemBlock)_player.inventory.holdingItem).ChangeRotation(_player.inventory.holdingItemData, this.previewBlock).rotation);
                     // The Unity bool conversion also treats a destroyed object as absent.
                     if (flag && (bool)this.previewMesh)
                     {
