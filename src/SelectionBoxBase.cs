@@ -42,8 +42,8 @@ public abstract class SelectionBoxBase : GUIWindow
 		GUILayout.Space(10f);
 		foreach (SelectionCategory selectionCategory in SelectionBoxManager.Instance.GetCategories().Values)
 		{
-			// Rows are filtered by CanSetInvisible, whatever getProp returns.
-			if (selectionCategory.callback != null && selectionCategory.callback.OnSelectionBoxIsAvailable(selectionCategory.name, EnumSelectionBoxAvailabilities.CanSetInvisible))
+			// Rows are filtered by the availability that getProp returns.
+			if (selectionCategory.callback != null && selectionCategory.callback.OnSelectionBoxIsAvailable(selectionCategory.name, this.getProp()))
 			{
 				GUILayout.BeginHorizontal(new GUILayoutOption[0]);
 				GUILayout.Space(20f);
