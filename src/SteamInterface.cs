@@ -4,6 +4,7 @@ using UnityEngine;
 using ManagedSteam;
 using ManagedSteam.CallbackStructures;
 using ManagedSteam.Exceptions;
+using ManagedSteam.SteamTypes;
 
 /// <summary>
 /// Bridge to the platform service. It starts the service once, forwards friend invites to server or
@@ -103,6 +104,11 @@ public class SteamInterface : SingletonMonoBehaviour<SteamInterface>
     {
         // The lobby's "gameinfo" data is parsed into server info. The member count comes live from
         // the lobby rather than from that stored string.
+        if (ioFailure || value.ChatRoomEnterResponse != ChatRoomEnterResponse.Success)
+        {
+            Debug.LogError("Lobby enter failed: " + value.ChatRoomEnterResponse);
+            return;
+        }
         string info = Steam.Instance.Matchmaking.GetLobbyData(value.SteamIDLobby, "gameinfo");
         GameServerInfo gameServerInfo = new GameServerInfo(info);
         gameServerInfo.CurrentPlayers = Steam.Instance.Matchmaking.GetNumLobbyMembers(value.SteamIDLobby);
