@@ -99,6 +99,14 @@ public class SkinnedMeshCombiner : MonoBehaviour
             {
                 textures.Add(renderer.renderer.material.mainTexture as Texture2D);
             }
+            else
+            {
+                // Keeps one atlas rect per mesh so the UV loop below stays aligned.
+                Texture2D blank = new Texture2D(1, 1);
+                blank.SetPixel(0, 0, Color.white);
+                blank.Apply();
+                textures.Add(blank);
+            }
 
             CombineInstance ci = new CombineInstance();
             ci.mesh = renderer.sharedMesh;
