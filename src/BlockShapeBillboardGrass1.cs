@@ -31,9 +31,9 @@ public class BlockShapeBillboardGrass1 : BlockShapeBillboardAbstract
         // Base heights are cell-edge midpoints lowered by yPosSubtract. This needs at least eight
         // corner vertices.
         if(_vertices != null) {
-	        _y0 = _vertices[0].y + (_vertices[3].y - _vertices[0].y) * 0.5f - this.yPosSubtract;
+	        _y0 = _vertices[0].y + (_vertices[4].y - _vertices[0].y) * 0.5f - this.yPosSubtract;
 	        _y1 = _vertices[3].y + (_vertices[7].y - _vertices[3].y) * 0.5f - this.yPosSubtract;
-	        _y2 = _vertices[0].y + (_vertices[4].y - _vertices[0].y) * 0.5f - this.yPosSubtract;
+	        _y2 = _vertices[0].y + (_vertices[3].y - _vertices[0].y) * 0.5f - this.yPosSubtract;
 	        _y3 = _vertices[4].y + (_vertices[7].y - _vertices[4].y) * 0.5f - this.yPosSubtract;
         }
         // Base
