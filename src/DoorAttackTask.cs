@@ -38,7 +38,7 @@ public class DoorAttackTask : DoorTaskBase
 	{
 		base.OnUpdate();
 		// About one swing per 20 updates on average.
-		if (Entity.GetRandom().Next(20) == 0)
+		if (Entity.GetRandom().Next(20) == 0 && Entity.inventory.holdingItem.AttackAction != null)
 		{
 			Entity.inventory.holdingItem.AttackAction.ExecuteAction(Entity.inventory.holdingItemData.attackActionData, false);
 		}
