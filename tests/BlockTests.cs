@@ -459,6 +459,16 @@ public class BlockTests
         Assert.Equal(9, w.GetBlock(5, Floor, 4).Meta);
         Assert.Equal(0, w.GetBlock(3, Floor + 1, 4).type);
         Assert.Equal(0, w.GetBlock(4, Floor + 1, 5).type);
+
+        // A flowing cell with no source dries out, and nothing falls from it into the hole below.
+        BlockValue lone = B("waterMoving");
+        lone.Meta = 3;
+        w.SetBlockRPC(P(20, Floor, 20), BlockValue.Air);
+        w.SetBlockRPC(P(20, Floor + 1, 20), lone);
+        for (int i = 0; i < 200 && w.GetBlock(20, Floor + 1, 20).type != 0; i++)
+            Ticks(w, 1);
+        Assert.Equal(0, w.GetBlock(20, Floor + 1, 20).type);
+        Assert.Equal(0, w.GetBlock(20, Floor, 20).type);
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -159,6 +160,14 @@ public class InGameTests
             UICamera.Click(Slot(bag, 1).gameObject, -1);
             Assert.Equal(Stack("planks", 4), bag.GetItemStack()[1]);
             Assert.Equal(new[] { "planks", "stick" }, Texts(list));
+
+            // With the bag and toolbelt full, picking a recipe leaves what lies on the crafting grid.
+            NGuiInvGrid qa = GridOf(EnumNGUIWindow.QuickAccess, "InvGridQuickAccess");
+            bag.SetContent(Enumerable.Repeat(Stack("stone", ItemClass.list[ItemClass.GetItem("stone").type].StackNumber), bag.GetItemStack().Length).ToArray());
+            qa.SetContent(Enumerable.Repeat(Stack("wood", ItemClass.list[ItemClass.GetItem("wood").type].StackNumber), qa.GetItemStack().Length).ToArray());
+            grid.AddItemStack(Stack("torch", 1));
+            Assert.True(UICamera.Click(Row(list, "planks")));
+            Assert.Contains(Stack("torch", 1), grid.GetItemStack());
             gm.windowManager.SwitchVisible(CraftingWindow2.CraftingWindowName);
             Assert.False(gm.windowManager.IsWindowOpen(EnumNGUIWindow.Bag.ToString()));
         });
@@ -287,22 +296,31 @@ public class InGameTests
                 if (far == null || (c.GetWorldPos().ToVector3() - player.position).sqrMagnitude > (far.GetWorldPos().ToVector3() - player.position).sqrMagnitude)
                     far = c;
             Vector3i start = far.GetWorldPos() + new Vector3i(8, 70, 8);
-            gm.World.MainChunkCluster.Add(new SpawnPoint(start, 0f));
-            gm.World.MainChunkCluster.Add(new SpawnPoint(new Vector3i(5000, 70, 5000), 0f));
             player.SpawnPoints.Add(new Vector3i(-300, 65, 200));
             gm.windowManager.SwitchVisible(EnumNGUIWindow.Map.ToString());
             Frames(2);
             Transform sprites = Wdw(EnumNGUIWindow.Map).Find("Sprites");
             NGuiMap map = Wdw(EnumNGUIWindow.Map).GetComponent<NGuiMap>();
-            Assert.Equal(3, sprites.childCount);
+            float r = NGuiDragAndDropItemRoot.GetPixelRatioFactor(NGuiDragAndDropItemRoot.uiRoot);
+            Action<string> click = icon =>
+            {
+                Vector3 p = sprites.Find(icon).localPosition;
+                Input.SetMousePosition(new Vector3(p.x / r + Screen.width / 2f, p.y / r + Screen.height / 2f, 0f));
+                Input.SetKey(KeyCode.Mouse0, true);
+                Frames(1);
+                Input.SetKey(KeyCode.Mouse0, false);
+                Frames(1);
+            };
+            // A click on the player's own icon selects no spawn point.
+            click("MapSprite(Clone)");
             Assert.Equal(new Vector3(-300f, 65f, 200f), map.GetSpawnPoint().position);
 
-            Vector3 p = sprites.Find("MapSpriteStartingPoint(Clone)").localPosition;
-            float r = NGuiDragAndDropItemRoot.GetPixelRatioFactor(NGuiDragAndDropItemRoot.uiRoot);
-            Input.SetMousePosition(new Vector3(p.x / r + Screen.width / 2f, p.y / r + Screen.height / 2f, 0f));
-            Input.SetKey(KeyCode.Mouse0, true);
+            gm.World.MainChunkCluster.Add(new SpawnPoint(start, 0f));
+            gm.World.MainChunkCluster.Add(new SpawnPoint(new Vector3i(5000, 70, 5000), 0f));
             Frames(1);
-            Input.SetKey(KeyCode.Mouse0, false);
+            Assert.Equal(3, sprites.childCount);
+            Assert.Equal(new Vector3(-300f, 65f, 200f), map.GetSpawnPoint().position);
+            click("MapSpriteStartingPoint(Clone)");
             Assert.Equal(start.ToVector3() + new Vector3(0.5f, 0f, 0.5f), map.GetSpawnPoint().position);
         });
     }

@@ -405,7 +405,7 @@ public partial class NetworkTests
     }
 
     [Fact]
-    public void BanFileKeepsActiveBansAcrossLoadsAndDropsExpiredOnes()
+    public void BanFileKeepsActiveBansAcrossLoadsSkipsBrokenLinesAndDropsExpiredOnes()
     {
         GamePrefs.Set(EnumGamePrefs.BanFileName, "ban-" + Guid.NewGuid().ToString("N") + ".txt");
         string path = GameUtils.gq() + "/" + GamePrefs.GetString(EnumGamePrefs.BanFileName);
@@ -413,6 +413,7 @@ public partial class NetworkTests
         bans.Add("zed", "127.0.0.1", DateTime.Now.AddHours(1));
         bans.Add("old", "127.0.0.2", DateTime.Now.AddMinutes(-1));
         bans.Close();
+        File.WriteAllText(path, "broken\n" + File.ReadAllText(path));
         BanFile loaded = new BanFile();
         Assert.True(loaded.IsBanned("zed", "other", out DateTime _));
         Assert.True(loaded.IsBanned("x", "127.0.0.1", out DateTime _));
