@@ -25,7 +25,7 @@ public class BanCommand : ConsoleCommand {
             string timeunit = _params[2];
 
             List<EntityPlayer> playersFound = new List<EntityPlayer>();
-            foreach (EntityPlayer player in gameManager.World.ᡡᙃ.Values) {
+            foreach (EntityPlayer player in gameManager.World.Players.Values) {
                 // Prefix match, so "jo" can hit several players. Only a single hit is banned;
                 // several hits are listed instead.
                 if (player.EntityName.Replace(" ", string.Empty).ToLower().StartsWith(username.Replace(" ", string.Empty).ToLower())) {
@@ -34,33 +34,33 @@ public class BanCommand : ConsoleCommand {
             }
 
             if (playersFound.Count == 0) {
-                m_Console.ᝉᙂ("No players found starting with '" + username + "'");
+                m_Console.Output("No players found starting with '" + username + "'");
 
             } else if (playersFound.Count == 1) {
                 EntityPlayer player = playersFound[0];
                 DateTime unbanTime = GetUnbanTime(timeamount, timeunit);
 
-                m_Console.ᝉᙂ(string.Format("Banning Player {0}", username));
-                SingletonMonoBehaviour<ConnectionManager>.Instance.SendToConnectedClients(player.jn, 1, new KickPackage("Banned"));
+                m_Console.Output(string.Format("Banning Player {0}", username));
+                SingletonMonoBehaviour<ConnectionManager>.Instance.SendToConnectedClients(player.entityId, 1, new KickPackage("Banned"));
 
-                foreach (ClientInfo clientInfo in SingletonMonoBehaviour<ConnectionManager>.Instance.ᤒ()) {
-                    if (player.jn == SingletonMonoBehaviour<ConnectionManager>.Instance.ᤔ(clientInfo.clientId)) {
+                foreach (ClientInfo clientInfo in SingletonMonoBehaviour<ConnectionManager>.Instance.GetClients()) {
+                    if (player.entityId == SingletonMonoBehaviour<ConnectionManager>.Instance.GetEntityIdOfClient(clientInfo.clientId)) {
                         // Read before the client is disconnected on the next line.
                         NetworkPlayer networkPlayer = clientInfo.networkPlayer;
-                        SingletonMonoBehaviour<ConnectionManager>.Instance.qp(clientInfo.clientId, false);
+                        SingletonMonoBehaviour<ConnectionManager>.Instance.DisconnectClient(clientInfo.clientId, false);
                         // The ban is stored only for a matching connected client. Without one the
                         // player is still sent the kick, but no ban is saved.
                         gameManager.banFile.Add(SingletonMonoBehaviour<Authenticator>.Instance.GetSaveFileName(player.EntityName), networkPlayer.ipAddress, unbanTime);
                     }
                 }
             } else {
-                m_Console.ᝉᙂ(string.Format("{0} players found starting with '{1}' please refine search:", playersFound.Count, username));
+                m_Console.Output(string.Format("{0} players found starting with '{1}' please refine search:", playersFound.Count, username));
                 for (int i = 0; i < playersFound.Count; i++) {
-                    m_Console.ᝉᙂ(playersFound[i].EntityName);
+                    m_Console.Output(playersFound[i].EntityName);
                 }
             }
         } else {
-            m_Console.ᝉᙂ("Invalid syntax. " + GetHelp());
+            m_Console.Output("Invalid syntax. " + GetHelp());
         }
     }
 

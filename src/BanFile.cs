@@ -14,7 +14,7 @@ public class BanFile
 	public BanFile() {
 		// The file stays open from construction until Close, which rewrites it in place; one line
 		// per ban, fields joined by '#'.
-		string fileName = GameUtils.gq() + "/" + GamePrefs.GetString(EnumGamePrefs.BanFileName);
+		string fileName = GameUtils.GetDataDir() + "/" + GamePrefs.GetString(EnumGamePrefs.BanFileName);
 		try {
 			stream = File.Open(fileName, FileMode.OpenOrCreate);
 			banList = new List<BanEntry>();

@@ -33,8 +33,8 @@ public class BehaviorTaskC : AITask
 	/// </summary>
 	private static bool IsBlockingBlock(Entity2 entity, int x, int y, int z, out BlockValue blockValue)
 	{
-		blockValue = entity.jm.GetBlock(x, y, z);
-		int type = blockValue.ᣆᙂ;
+		blockValue = entity.world.GetBlock(x, y, z);
+		int type = blockValue.type;
 		BlockFaceFlag blockFaceFlag = BlockFaceFlags.FrontSidesFromPosition(new Vector3i(x, y, z), entity.GetPosition());
 		return type > 0 && Block.Blocks[type].GetMinStepHeight(blockValue, blockFaceFlag) > 0.5f;
 	}
@@ -44,7 +44,7 @@ public class BehaviorTaskC : AITask
 		float num;
 		Vector3i vector3i;
 		BlockValue blockValue;
-		return BehaviorTaskC.CanAttackTarget(theEntity, theEntity.YawForTarget(theEntity.mw()), out num, out vector3i, out blockValue);
+		return BehaviorTaskC.CanAttackTarget(theEntity, theEntity.YawForTarget(theEntity.GetAttackTarget()), out num, out vector3i, out blockValue);
 	}
 
 	/// <summary>
@@ -54,9 +54,9 @@ public class BehaviorTaskC : AITask
 	/// </summary>
 	public static bool CanAttackTarget(Entity2 theEntity, float yawAngle, out float attackAngle, out Vector3i attackAddPos, out BlockValue attackBlockValue)
 	{
-		int num = GameUtils.fz(theEntity.ᣧᙂ.x);
-		int num2 = GameUtils.fz(theEntity.ᣧᙂ.y + 0.5f);
-		int num3 = GameUtils.fz(theEntity.ᣧᙂ.z);
+		int num = GameUtils.Fastfloor(theEntity.position.x);
+		int num2 = GameUtils.Fastfloor(theEntity.position.y + 0.5f);
+		int num3 = GameUtils.Fastfloor(theEntity.position.z);
 		attackAddPos = new Vector3i(0, 1, 0);
 		bool flag = BehaviorTaskC.IsBlockingBlock(theEntity, num, num2 + 1, num3, out attackBlockValue);
 		attackAngle = 0f;
@@ -111,22 +111,22 @@ public class BehaviorTaskC : AITask
 
 	public override bool CanStart()
 	{
-		if (Entity.mw() == null)
+		if (Entity.GetAttackTarget() == null)
 		{
 			return false;
 		}
-		NodeCursor cursor = Entity.ᥖ().លᙂ();
-		// Only acts when stuck: no path, path finished, or ᝄᙃ set.
-		if (cursor != null && !cursor.IsAtEnd() && !Entity.ᝄᙃ)
+		NodeCursor cursor = Entity.GetNavigator().GetPath();
+		// Only acts when stuck: no path, path finished, or isCollidedHorizontally set.
+		if (cursor != null && !cursor.IsAtEnd() && !Entity.isCollidedHorizontally)
 		{
 			return false;
 		}
-		if (Entity.kd())
+		if (Entity.IsInWater())
 		{
 			return false;
 		}
-		// Both jz and ᝀᙃ must be near zero.
-		if (Mathf.Abs(Entity.jz) > 0.01f || Mathf.Abs(Entity.ᝀᙃ) > 0.01f)
+		// Both moveForward and moveStrafe must be near zero.
+		if (Mathf.Abs(Entity.moveForward) > 0.01f || Mathf.Abs(Entity.moveStrafe) > 0.01f)
 		{
 			return false;
 		}
@@ -137,7 +137,7 @@ public class BehaviorTaskC : AITask
 			return false;
 		}
 		checkDelay = 10;
-		float yaw = Entity.YawForTarget(Entity.mw());
+		float yaw = Entity.YawForTarget(Entity.GetAttackTarget());
 		bool flag = BehaviorTaskC.CanAttackTarget(Entity, yaw, out this.attackAngle, out this.attackOffset, out this.attackBlockValue);
 		if (flag)
 		{
@@ -168,27 +168,27 @@ public class BehaviorTaskC : AITask
 		{
 			return;
 		}
-		// The probe's angle (0, -45 or -65) goes into jq before the swing.
-		Entity.jq = attackAngle;
+		// The probe's angle (0, -45 or -65) goes into attackPitchOffset before the swing.
+		Entity.attackPitchOffset = attackAngle;
 		Entity.Attack(false);
 		Entity.Attack(true);
 	}
 
 	public override bool IsPathAcceptable(NodeCursor _path)
 	{
-		Entity2 target = Entity.mw();
+		Entity2 target = Entity.GetAttackTarget();
 		if (target == null)
 		{
 			return false;
 		}
 		// 225 is 15 squared, so paths are judged only within 15 units of the target.
-		if (Entity.ke(target) > 225f)
+		if (Entity.GetDistanceSq(target) > 225f)
 		{
 			return false;
 		}
 		Vector3i blockPosition = target.GetBlockPosition();
-		// The path's last node must score adb of at least 0.5 against the target's block.
-		return _path.GetLastNode().adb(blockPosition.x, blockPosition.y, blockPosition.z) >= 0.5;
+		// The path's last node must lie at a squared distance (SqrDistanceTo) of at least 0.5 against the target's block.
+		return _path.GetLastNode().SqrDistanceTo(blockPosition.x, blockPosition.y, blockPosition.z) >= 0.5;
 	}
 
 	public virtual string Describe()

@@ -39,7 +39,7 @@ public class BehaviorTaskE : AITask
 
 	public override bool CanStart()
 	{
-		target = Entity.mw();
+		target = Entity.GetAttackTarget();
 		if (target == null)
 		{
 			return false;
@@ -48,11 +48,11 @@ public class BehaviorTaskE : AITask
 		{
 			return false;
 		}
-		// Starts at once when ហᙂ holds, otherwise only after pathTimer runs out; the timer is then
+		// Starts at once when IsPathDone holds, otherwise only after pathTimer runs out; the timer is then
 		// reset to 10–29 ticks.
-		if (Entity.ᥖ().ហᙂ() || --pathTimer < 0)
+		if (Entity.GetNavigator().IsPathDone() || --pathTimer < 0)
 		{
-			pathTimer = 10 + Entity.ᥗ().Next(20);
+			pathTimer = 10 + Entity.GetRandom().Next(20);
 			return true;
 		}
 		return false;
@@ -60,7 +60,7 @@ public class BehaviorTaskE : AITask
 
 	public override bool CanContinue()
 	{
-		target = Entity.mw();
+		target = Entity.GetAttackTarget();
 		if (target == null)
 		{
 			return false;
@@ -71,9 +71,9 @@ public class BehaviorTaskE : AITask
 		}
 		if (!checkWithinRange)
 		{
-			return !Entity.ᥖ().ហᙂ();
+			return !Entity.GetNavigator().IsPathDone();
 		}
-		return Entity.ᥙ(GameUtils.fz(target.ᣧᙂ.x), GameUtils.fz(target.ᣧᙂ.y), GameUtils.fz(target.ᣧᙂ.z));
+		return Entity.IsWithinHomeDistance(GameUtils.Fastfloor(target.position.x), GameUtils.Fastfloor(target.position.y), GameUtils.Fastfloor(target.position.z));
 	}
 
 	public override void OnStart()
@@ -86,7 +86,7 @@ public class BehaviorTaskE : AITask
 	public override void OnStop()
 	{
 		target = null;
-		Entity.ᥖ().ឳᙂ();
+		Entity.GetNavigator().ClearPath();
 	}
 
 	public override void OnUpdate()
@@ -98,7 +98,7 @@ public class BehaviorTaskE : AITask
 		// Re-paths every 10–24 ticks while chasing.
 		if (--pathTimer <= 0)
 		{
-			pathTimer = 10 + Entity.ᥗ().Next(15);
+			pathTimer = 10 + Entity.GetRandom().Next(15);
 			PathFinderThread.Instance.FindPath(Entity, target.GetPosition() + Vector3.up, Entity.GetApproachSpeed(), this);
 		}
 		// While climbing there is no looking or attacking, but path refresh above still runs.
@@ -108,22 +108,22 @@ public class BehaviorTaskE : AITask
 		}
 		canSeeTarget = Entity.CanSee(target);
 		bool flag = false;
-		if (Entity.ᥖ().លᙂ() == null || Entity.ᥖ().លᙂ().IsAtEnd())
+		if (Entity.GetNavigator().GetPath() == null || Entity.GetNavigator().GetPath().IsAtEnd())
 		{
 			flag = true;
 		}
 		// Squared distance to the target's feet against squared range, so no square root is
 		// needed; range 2 compares against 4.
-		if (Entity.inventory.holdingItem.AttackAction != null && (float)Entity.ke(new Vector3(target.ᣧᙂ.x, target.ᙧᙃ.min.y, target.ᣧᙂ.z)) <= Entity.inventory.holdingItem.AttackAction.Range * Entity.inventory.holdingItem.AttackAction.Range)
+		if (Entity.inventory.holdingItem.AttackAction != null && (float)Entity.GetDistanceSq(new Vector3(target.position.x, target.boundingBox.min.y, target.position.z)) <= Entity.inventory.holdingItem.AttackAction.Range * Entity.inventory.holdingItem.AttackAction.Range)
 		{
 			Entity.SetLookPosition(canSeeTarget ? target.getHeadPosition() : Vector3.zero);
-			Entity.ᥟ(target, 30f, 30f);
+			Entity.FaceTowards(target, 30f, 30f);
 			if (Entity.inventory.holdingItem.AttackAction == null)
 			{
 				return;
 			}
 			// A swing only happens once the timeout has run down to zero.
-			attackTimeout = GameUtils.ga(attackTimeout - 1, 0);
+			attackTimeout = GameUtils.Max(attackTimeout - 1, 0);
 			if (attackTimeout > 0)
 			{
 				return;

@@ -38,9 +38,9 @@ public class BehaviorTaskF : AITask
 	{
 		Entity.SetLookPosition(noisePosition);
 		// With no path or at its end, turn straight toward the noise.
-		if (Entity.ᥖ().លᙂ() == null || Entity.ᥖ().លᙂ().IsAtEnd())
+		if (Entity.GetNavigator().GetPath() == null || Entity.GetNavigator().GetPath().IsAtEnd())
 		{
-			Entity.ᥟ(noisePosition.x, noisePosition.y, noisePosition.z, 30f, 0f);
+			Entity.FaceTowards(noisePosition.x, noisePosition.y, noisePosition.z, 30f, 0f);
 		}
 		if (--pathTimer <= 0)
 		{
@@ -51,14 +51,14 @@ public class BehaviorTaskF : AITask
 	private void UpdatePath()
 	{
 		// Re-paths every 10–24 ticks.
-		pathTimer = 10 + Entity.ᥗ().Next(15);
+		pathTimer = 10 + Entity.GetRandom().Next(15);
 		PathFinderThread.Instance.FindPath(Entity, noisePosition, Entity.GetApproachSpeed(), this);
 	}
 
 	public override void OnStop()
 	{
 		noisePosition = Vector3.zero;
-		Entity.ᥖ().ឳᙂ();
+		Entity.GetNavigator().ClearPath();
 		Entity.SetLookPosition(Vector3.zero);
 	}
 

@@ -27,10 +27,6 @@ public class Block2 {
     public bool IsPlant;
     public int Mass;
 
-    public bool ឤᙃ { get { return IsLiquid; } }
-
-    public int ឧᙃ { get { return Mass; } }
-
     public Block2() {
     }
 

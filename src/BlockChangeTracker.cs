@@ -20,15 +20,15 @@ public class BlockChangeTracker
 	/// <summary>
 	/// The block at the position was removed.
 	/// </summary>
-	public void ᢦ(Vector3i _pos)
+	public void RecordRemoval(Vector3i _pos)
 	{
-		ᢥ(_pos, BlockValue.Air);
+		RecordChange(_pos, BlockValue.Air);
 	}
 
 	/// <summary>
 	/// The block at the position became _blockValue.
 	/// </summary>
-	public void ᢥ(Vector3i _pos, BlockValue _blockValue)
+	public void RecordChange(Vector3i _pos, BlockValue _blockValue)
 	{
 		lock (changes)
 		{

@@ -38,11 +38,6 @@ public class BlockPosition
         return Math.Sqrt(num1 * num1 + num2 * num2 + num3 * num3);
     }
 
-    public double ᣩ(int _x, int _y, int _z)
-    {
-        return DistanceTo(_x, _y, _z);
-    }
-
     public float DistanceSquaredTo(int _x, int _y, int _z)
     {
         var num1 = Position.x - _x;

@@ -48,7 +48,7 @@ public class BlockShape
 	/// <summary>
 	/// Cells of a shape with this set are left out of the chunk pass.
 	/// </summary>
-	public bool ᢠᙂ;
+	public bool isSkippedInMesh;
 
 	public bool isComplexMesh;
 
@@ -253,27 +253,27 @@ public class BlockShape
 		{
 		case BlockFace.Top:
 			l = _lightingAround[LightingAround.Pos.Yp1];
-			l.side = MeshBuilder.ᡊᙃ;
+			l.side = MeshBuilder.lightFactorTop;
 			break;
 		case BlockFace.Bottom:
 			l = _lightingAround[LightingAround.Pos.Ym1];
-			l.side = MeshBuilder.ᡆᙃ;
+			l.side = MeshBuilder.lightFactorBottom;
 			break;
 		case BlockFace.North:
 			l = _lightingAround[LightingAround.Pos.Zp1];
-			l.side = MeshBuilder.ᡈᙃ;
+			l.side = MeshBuilder.lightFactorNorth;
 			break;
 		case BlockFace.South:
 			l = _lightingAround[LightingAround.Pos.Zm1];
-			l.side = MeshBuilder.ᡉᙃ;
+			l.side = MeshBuilder.lightFactorSouth;
 			break;
 		case BlockFace.East:
 			l = _lightingAround[LightingAround.Pos.Xp1];
-			l.side = MeshBuilder.ᡇᙃ;
+			l.side = MeshBuilder.lightFactorEast;
 			break;
 		default:
 			l = _lightingAround[LightingAround.Pos.Xm1];
-			l.side = MeshBuilder.ᡋᙃ;
+			l.side = MeshBuilder.lightFactorWest;
 			break;
 		}
 		return l;

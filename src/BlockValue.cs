@@ -33,8 +33,6 @@ public struct BlockValue : IEquatable<BlockValue>
         set { set(0, TypeMask, (uint)value); }
     }
 
-    public int ᣆᙂ { get { return type; } set { type = value; } }
-
     public int Type { get { return type; } set { type = value; } }
 
     public byte rotation
@@ -125,7 +123,7 @@ public struct BlockValue : IEquatable<BlockValue>
     /// <summary>
     /// Joint strength between this block and a neighbour: the weaker of the two materials.
     /// </summary>
-    public int ᢈ(BlockValue _other)
+    public int GetJointStrength(BlockValue _other)
     {
         return Math.Min(Block.Blocks[type].Material.Durability, Block.Blocks[_other.type].Material.Durability);
     }

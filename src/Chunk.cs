@@ -26,19 +26,11 @@ public class Chunk : IMemoryPoolableObject
 
     public static MemoryPooledObject<Chunk> ChunkPoolManager { get { return Pool; } }
 
-    public static MemoryPooledObject<Chunk> ᣡᙂ { get { return Pool; } }
-
     private static MemoryPooledObject<ChunkBlockStore> layerPool = new MemoryPooledObject<ChunkBlockStore>(1000000);
 
     public int X;
     public int Y;
     public int Z;
-    public ref int ᣤᙂ => ref X;
-    public ref int ᣥᙂ => ref Y;
-    public ref int ᣦᙂ => ref Z;
-    public ref int cx => ref X;
-    public ref int cy => ref Y;
-    public ref int cz => ref Z;
 
     public volatile bool NeedsDecoration;
     public volatile bool NeedsRegeneration;
@@ -60,15 +52,9 @@ public class Chunk : IMemoryPoolableObject
     /// <summary>
     /// Set once the meshes have been rebuilt from the blocks, cleared with them.
     /// </summary>
-    public volatile bool ᣚᙂ;
-
-    public bool ᣀᙂ { get { return NeedsDecoration; } set { NeedsDecoration = value; } }
-
-    public bool ᣞᙂ { get { return NeedsRegeneration; } set { NeedsRegeneration = value; } }
+    public volatile bool IsMeshBuilt;
 
     public bool bNeedsRegeneration { get { return NeedsRegeneration; } set { NeedsRegeneration = value; } }
-
-    public bool ᣙᙂ { get { return NeedsLightCalculation; } set { NeedsLightCalculation = value; } }
 
     public bool needsSaving { get { return NeedsSaving; } set { NeedsSaving = value; } }
 
@@ -77,7 +63,7 @@ public class Chunk : IMemoryPoolableObject
     /// </summary>
     public bool IsAvailable
     {
-        get { return ᣚᙂ && !IsDisposed; }
+        get { return IsMeshBuilt && !IsDisposed; }
     }
 
     private ChunkBlockStore[] layers = new ChunkBlockStore[WorldAccess.ChunkBlockYDim];
@@ -89,7 +75,7 @@ public class Chunk : IMemoryPoolableObject
     /// <summary>
     /// Entities by vertical slice of 16 blocks.
     /// </summary>
-    public List<Entity>[] ᣔᙂ = new List<Entity>[WorldAccess.ChunkBlockYDim / 16];
+    public List<Entity>[] entityLists = new List<Entity>[WorldAccess.ChunkBlockYDim / 16];
     private Dictionary<Vector3i, TileEntity> tileEntities = new Dictionary<Vector3i, TileEntity>();
     private List<EntityCreationData> entityStubs = new List<EntityCreationData>();
     private Dictionary<int, Vector3> vertexOffsets = new Dictionary<int, Vector3>();
@@ -98,8 +84,8 @@ public class Chunk : IMemoryPoolableObject
 
     public Chunk()
     {
-        for (int i = 0; i < ᣔᙂ.Length; i++)
-            ᣔᙂ[i] = new List<Entity>();
+        for (int i = 0; i < entityLists.Length; i++)
+            entityLists[i] = new List<Entity>();
         Reset();
     }
 
@@ -116,8 +102,8 @@ public class Chunk : IMemoryPoolableObject
         Array.Clear(heightMap, 0, heightMap.Length);
         Array.Clear(biomeIds, 0, biomeIds.Length);
         Array.Clear(TerrainHeight, 0, TerrainHeight.Length);
-        for (int i = 0; i < ᣔᙂ.Length; i++)
-            ᣔᙂ[i].Clear();
+        for (int i = 0; i < entityLists.Length; i++)
+            entityLists[i].Clear();
         tileEntities.Clear();
         entityStubs.Clear();
         vertexOffsets.Clear();
@@ -125,7 +111,7 @@ public class Chunk : IMemoryPoolableObject
         NeedsDecoration = true;
         NeedsLightCalculation = true;
         NeedsRegeneration = NeedsCopying = NeedsDistortion = NeedsSaving = isModified = false;
-        IsLocked = IsDisposed = InMeshRecreation = ᣚᙂ = false;
+        IsLocked = IsDisposed = InMeshRecreation = IsMeshBuilt = false;
         CSCopyingStatus = CSDistortionStatus = CSLightingStatus = CSLightRegenerationStatus = false;
     }
 
@@ -384,7 +370,7 @@ public class Chunk : IMemoryPoolableObject
     {
         foreach (MeshBuilder m in GetMeshes())
             m.ConditionalClear();
-        ᣚᙂ = false;
+        IsMeshBuilt = false;
     }
 
     public int GetTris()
@@ -464,11 +450,11 @@ public class Chunk : IMemoryPoolableObject
 
     public void GetEntitiesInBounds(Type _type, Bounds _bb, List<Entity> _list)
     {
-        int min = Mathf.Clamp((int)_bb.min.y >> 4, 0, ᣔᙂ.Length - 1);
-        int max = Mathf.Clamp((int)_bb.max.y >> 4, 0, ᣔᙂ.Length - 1);
+        int min = Mathf.Clamp((int)_bb.min.y >> 4, 0, entityLists.Length - 1);
+        int max = Mathf.Clamp((int)_bb.max.y >> 4, 0, entityLists.Length - 1);
         for (int i = min; i <= max; i++)
         {
-            foreach (Entity e in ᣔᙂ[i])
+            foreach (Entity e in entityLists[i])
             {
                 if (_type.IsAssignableFrom(e.GetType()) && _bb.Contains(e.GetPosition()))
                     _list.Add(e);
@@ -482,9 +468,9 @@ public class Chunk : IMemoryPoolableObject
             te.OnUnload(_world);
         // Its creatures leave the world with it, kept as stubs until it is loaded again: left
         // behind without their ground they would fall for ever.
-        for (int i = 0; i < ᣔᙂ.Length; i++)
+        for (int i = 0; i < entityLists.Length; i++)
         {
-            foreach (Entity e in ᣔᙂ[i].ToArray())
+            foreach (Entity e in entityLists[i].ToArray())
             {
                 if (e.IsSavedToFile())
                 {

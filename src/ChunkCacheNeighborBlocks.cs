@@ -39,8 +39,8 @@ public class ChunkCacheNeighborBlocks
     /// </summary>
     public void Init(WorldAccess _world, int _worldX, int _worldZ)
     {
-        int blockX = World.ᡍᙂ(_worldX);
-        int z = World.ᡍᙂ(_worldZ);
+        int blockX = World.toBlockXZ(_worldX);
+        int z = World.toBlockXZ(_worldZ);
         this.InitBlockIndices(blockX, z);
         this.nChunks[1, 1] = _world.GetChunkFromWorldPos(_worldX, 0, _worldZ);
         this.nChunks[2, 1] = blockX < WorldAccess.ChunkBlockXDim - 1

@@ -12,35 +12,35 @@ public class ChunkCacheNeighborChunks
     public bool Init(Chunk _chunk)
     {
         this[0, 0] = _chunk;
-        this[-1, 0] = this.chunkAccess.GetChunk(_chunk.ᣤᙂ - 1, _chunk.ᣥᙂ, _chunk.ᣦᙂ);
+        this[-1, 0] = this.chunkAccess.GetChunk(_chunk.X - 1, _chunk.Y, _chunk.Z);
 
         if (this[-1, 0] == null)
             return false;
-        this[1, 0] = this.chunkAccess.GetChunk(_chunk.ᣤᙂ + 1, _chunk.ᣥᙂ, _chunk.ᣦᙂ);
+        this[1, 0] = this.chunkAccess.GetChunk(_chunk.X + 1, _chunk.Y, _chunk.Z);
 
         if (this[1, 0] == null)
             return false;
-        this[0, -1] = this.chunkAccess.GetChunk(_chunk.ᣤᙂ, _chunk.ᣥᙂ, _chunk.ᣦᙂ - 1);
+        this[0, -1] = this.chunkAccess.GetChunk(_chunk.X, _chunk.Y, _chunk.Z - 1);
 
         if (this[0, -1] == null)
             return false;
-        this[0, 1] = this.chunkAccess.GetChunk(_chunk.ᣤᙂ, _chunk.ᣥᙂ, _chunk.ᣦᙂ + 1);
+        this[0, 1] = this.chunkAccess.GetChunk(_chunk.X, _chunk.Y, _chunk.Z + 1);
 
         if (this[0, 1] == null)
             return false;
-        this[-1, -1] = this.chunkAccess.GetChunk(_chunk.ᣤᙂ - 1, _chunk.ᣥᙂ, _chunk.ᣦᙂ - 1);
+        this[-1, -1] = this.chunkAccess.GetChunk(_chunk.X - 1, _chunk.Y, _chunk.Z - 1);
 
         if (this[-1, -1] == null)
             return false;
-        this[1, -1] = this.chunkAccess.GetChunk(_chunk.ᣤᙂ + 1, _chunk.ᣥᙂ, _chunk.ᣦᙂ - 1);
+        this[1, -1] = this.chunkAccess.GetChunk(_chunk.X + 1, _chunk.Y, _chunk.Z - 1);
 
         if (this[1, -1] == null)
             return false;
-        this[-1, 1] = this.chunkAccess.GetChunk(_chunk.ᣤᙂ - 1, _chunk.ᣥᙂ, _chunk.ᣦᙂ + 1);
+        this[-1, 1] = this.chunkAccess.GetChunk(_chunk.X - 1, _chunk.Y, _chunk.Z + 1);
 
         if (this[-1, 1] == null)
             return false;
-        this[1, 1] = this.chunkAccess.GetChunk(_chunk.ᣤᙂ + 1, _chunk.ᣥᙂ, _chunk.ᣦᙂ + 1);
+        this[1, 1] = this.chunkAccess.GetChunk(_chunk.X + 1, _chunk.Y, _chunk.Z + 1);
 
         if (this[1, 1] == null)
             return false;

@@ -922,11 +922,6 @@ public class ChunkManager
 		return this.chunkGameObjectByKey.Values;
 	}
 
-	public ICollection ᣰ()
-	{
-		return GetDisplayedGameObjects();
-	}
-
 	public ICollection GetUnusedGameObjects()
 	{
 		return this.chunkGameObject_reuseQueue;

@@ -45,7 +45,7 @@ public class ChunkMeshBuilder
 	{
 		chunk.ClearMeshes();
 		BuildMeshes(Vector3.zero, chunk, _meshes, Vector3i.zero, new Vector3i(WorldAccess.ChunkBlockXDimM1, WorldAccess.ChunkBlockYDimM1, WorldAccess.ChunkBlockZDimM1), _bVerticesOnly: false, _bCalcAmbientLight: true);
-		chunk.ᣚᙂ = true;
+		chunk.IsMeshBuilt = true;
 	}
 
 	/// <summary>
@@ -56,7 +56,7 @@ public class ChunkMeshBuilder
 	{
 		// Start is the minimum corner of the region; a radius of 2 gives a 5x5x5 block region
 		// starting 2 blocks below the centre on each axis.
-		Vector3i startPos = World.ᡑᙂ(_worldPos) - new Vector3i(_radius, _radius, _radius);
+		Vector3i startPos = World.WorldToBlockPos(_worldPos) - new Vector3i(_radius, _radius, _radius);
 		Chunk chunk = chunkAccess.GetChunkFromWorldPos(startPos);
 		// If any chunk the region touches is not loaded, the rest of the region is skipped.
 		if (chunk == null)
@@ -83,7 +83,7 @@ public class ChunkMeshBuilder
 				{
 					return;
 				}
-				fromPos = new Vector3i(World.ᡍᙂ(blockWorldPos.x), World.ᡎᙂ(blockWorldPos.y), World.ᡍᙂ(blockWorldPos.z));
+				fromPos = new Vector3i(World.toBlockXZ(blockWorldPos.x), World.ToBlockY(blockWorldPos.y), World.toBlockXZ(blockWorldPos.z));
 				// Clamps the span to this chunk's edge, so the next step of j or i picks up the
 				// remainder in the neighbouring chunk.
 				toPos = new Vector3i(Math.Min(fromPos.x + (size - j) - 1, WorldAccess.ChunkBlockXDimM1), Math.Min(fromPos.y + _radius * 2 + 1 - 1, WorldAccess.ChunkBlockYDimM1), Math.Min(fromPos.z + (size - i) - 1, WorldAccess.ChunkBlockZDimM1));
@@ -120,7 +120,7 @@ public class ChunkMeshBuilder
 	/// </summary>
 	private void CalcCubeVertices(ChunkCacheNeighborChunks _chunks, ChunkCacheNeighborBlocks _blocks, Vector3 _worldPos, Vector3 _drawPos, Vector3i _localPos, Vector3[] _vertices)
 	{
-		if (GameConstants.ᤂᙂ)
+		if (GameConstants.smoothTerrain)
 		{
 			Vector3 _offset;
 			float offsetYSum = 0f;
@@ -129,20 +129,20 @@ public class ChunkMeshBuilder
 			// chunk.
 			if (_localPos.x == 0 || _localPos.z == 0 || !_chunks[0, 0].GetVertexOffset(_localPos.x, _localPos.y, _localPos.z, out _offset))
 			{
-				_offset = VertexOffsetHelper.afo(_blocks, _worldPos, BlockShapeCube.Cube[0]);
+				_offset = VertexOffsetHelper.GetCornerOffset(_blocks, _worldPos, BlockShapeCube.Cube[0]);
 				_chunks[0, 0].SetVertexOffset(_localPos.x, _localPos.y, _localPos.z, _offset);
 			}
 			offsetYSum += _offset.y;
 			_vertices[0] = BlockShapeCube.Cube[0] + _offset + _drawPos;
 			if (_localPos.x == 0 || _localPos.z == 0 || !_chunks[0, 0].GetVertexOffset(_localPos.x, _localPos.y + 1, _localPos.z, out _offset))
 			{
-				_offset = VertexOffsetHelper.afo(_blocks, _worldPos, BlockShapeCube.Cube[1]);
+				_offset = VertexOffsetHelper.GetCornerOffset(_blocks, _worldPos, BlockShapeCube.Cube[1]);
 				_chunks[0, 0].SetVertexOffset(_localPos.x, _localPos.y + 1, _localPos.z, _offset);
 			}
 			_vertices[1] = BlockShapeCube.Cube[1] + _offset + _drawPos;
 			if (_localPos.x >= WorldAccess.ChunkBlockXDimM1 || _localPos.z == 0 || !_chunks[0, 0].GetVertexOffset(_localPos.x + 1, _localPos.y + 1, _localPos.z, out _offset))
 			{
-				_offset = VertexOffsetHelper.afo(_blocks, _worldPos, BlockShapeCube.Cube[2]);
+				_offset = VertexOffsetHelper.GetCornerOffset(_blocks, _worldPos, BlockShapeCube.Cube[2]);
 				// A corner at x + 1 past the chunk's last column belongs to the next chunk, so it
 				// is computed but not stored here.
 				if (_localPos.x < WorldAccess.ChunkBlockXDimM1)
@@ -153,7 +153,7 @@ public class ChunkMeshBuilder
 			_vertices[2] = BlockShapeCube.Cube[2] + _offset + _drawPos;
 			if (_localPos.x >= WorldAccess.ChunkBlockXDimM1 || _localPos.z == 0 || !_chunks[0, 0].GetVertexOffset(_localPos.x + 1, _localPos.y, _localPos.z, out _offset))
 			{
-				_offset = VertexOffsetHelper.afo(_blocks, _worldPos, BlockShapeCube.Cube[3]);
+				_offset = VertexOffsetHelper.GetCornerOffset(_blocks, _worldPos, BlockShapeCube.Cube[3]);
 				if (_localPos.x < WorldAccess.ChunkBlockXDimM1)
 				{
 					_chunks[0, 0].SetVertexOffset(_localPos.x + 1, _localPos.y, _localPos.z, _offset);
@@ -163,7 +163,7 @@ public class ChunkMeshBuilder
 			_vertices[3] = BlockShapeCube.Cube[3] + _offset + _drawPos;
 			if (_localPos.x == 0 || _localPos.z >= WorldAccess.ChunkBlockZDimM1 || !_chunks[0, 0].GetVertexOffset(_localPos.x, _localPos.y, _localPos.z + 1, out _offset))
 			{
-				_offset = VertexOffsetHelper.afo(_blocks, _worldPos, BlockShapeCube.Cube[4]);
+				_offset = VertexOffsetHelper.GetCornerOffset(_blocks, _worldPos, BlockShapeCube.Cube[4]);
 				if (_localPos.z < WorldAccess.ChunkBlockZDimM1)
 				{
 					_chunks[0, 0].SetVertexOffset(_localPos.x, _localPos.y, _localPos.z + 1, _offset);
@@ -173,7 +173,7 @@ public class ChunkMeshBuilder
 			_vertices[4] = BlockShapeCube.Cube[4] + _offset + _drawPos;
 			if (_localPos.x == 0 || _localPos.z >= WorldAccess.ChunkBlockZDimM1 || !_chunks[0, 0].GetVertexOffset(_localPos.x, _localPos.y + 1, _localPos.z + 1, out _offset))
 			{
-				_offset = VertexOffsetHelper.afo(_blocks, _worldPos, BlockShapeCube.Cube[5]);
+				_offset = VertexOffsetHelper.GetCornerOffset(_blocks, _worldPos, BlockShapeCube.Cube[5]);
 				if (_localPos.z < WorldAccess.ChunkBlockZDimM1)
 				{
 					_chunks[0, 0].SetVertexOffset(_localPos.x, _localPos.y + 1, _localPos.z + 1, _offset);
@@ -182,7 +182,7 @@ public class ChunkMeshBuilder
 			_vertices[5] = BlockShapeCube.Cube[5] + _offset + _drawPos;
 			if (_localPos.x >= WorldAccess.ChunkBlockXDimM1 || _localPos.z >= WorldAccess.ChunkBlockZDimM1 || !_chunks[0, 0].GetVertexOffset(_localPos.x + 1, _localPos.y + 1, _localPos.z + 1, out _offset))
 			{
-				_offset = VertexOffsetHelper.afo(_blocks, _worldPos, BlockShapeCube.Cube[6]);
+				_offset = VertexOffsetHelper.GetCornerOffset(_blocks, _worldPos, BlockShapeCube.Cube[6]);
 				if (_localPos.x < WorldAccess.ChunkBlockXDimM1 && _localPos.z < WorldAccess.ChunkBlockZDimM1)
 				{
 					_chunks[0, 0].SetVertexOffset(_localPos.x + 1, _localPos.y + 1, _localPos.z + 1, _offset);
@@ -191,7 +191,7 @@ public class ChunkMeshBuilder
 			_vertices[6] = BlockShapeCube.Cube[6] + _offset + _drawPos;
 			if (_localPos.x >= WorldAccess.ChunkBlockXDimM1 || _localPos.z >= WorldAccess.ChunkBlockZDimM1 || !_chunks[0, 0].GetVertexOffset(_localPos.x + 1, _localPos.y, _localPos.z + 1, out _offset))
 			{
-				_offset = VertexOffsetHelper.afo(_blocks, _worldPos, BlockShapeCube.Cube[7]);
+				_offset = VertexOffsetHelper.GetCornerOffset(_blocks, _worldPos, BlockShapeCube.Cube[7]);
 				if (_localPos.x < WorldAccess.ChunkBlockXDimM1 && _localPos.z < WorldAccess.ChunkBlockZDimM1)
 				{
 					_chunks[0, 0].SetVertexOffset(_localPos.x + 1, _localPos.y, _localPos.z + 1, _offset);
@@ -227,7 +227,7 @@ public class ChunkMeshBuilder
 			return;
 		}
 		lightingArray.SetEnabled(_bCalcAmbientLight);
-		Vector3 chunkWorldOrigin = new Vector3((float)(_chunk.ᣤᙂ << WorldAccess.ChunkBlockXPow), (float)(_chunk.ᣥᙂ << WorldAccess.ChunkBlockYPow), (float)(_chunk.ᣦᙂ << WorldAccess.ChunkBlockZPow));
+		Vector3 chunkWorldOrigin = new Vector3((float)(_chunk.X << WorldAccess.ChunkBlockXPow), (float)(_chunk.Y << WorldAccess.ChunkBlockYPow), (float)(_chunk.Z << WorldAccess.ChunkBlockZPow));
 		Vector3 drawPos = Vector3.zero;
 		Vector3i localPos = Vector3i.zero;
 		Vector3 blockWorldPos = Vector3.zero;
@@ -259,7 +259,7 @@ public class ChunkMeshBuilder
 				for (int y = maxY; y >= minY; y--)
 				{
 					BlockValue blockValue = neighborBlocks[0, y, 0];
-					if (blockValue.ᣆᙂ != 0)
+					if (blockValue.type != 0)
 					{
 						foundSolid = true;
 					}
@@ -267,14 +267,14 @@ public class ChunkMeshBuilder
 					{
 						height = y;
 					}
-					Block block = Block.Blocks[blockValue.ᣆᙂ];
+					Block block = Block.Blocks[blockValue.type];
 					// Blocks whose shape sets this flag are skipped entirely: no corners, no
 					// faces, no decorations.
-					if (block.Shape.ᢠᙂ)
+					if (block.Shape.isSkippedInMesh)
 					{
 						continue;
 					}
-					if (block.Material.ឤᙃ)
+					if (block.Material.IsLiquid)
 					{
 						materialFlag = true;
 					}
@@ -303,16 +303,16 @@ public class ChunkMeshBuilder
 					if ((facesDrawnFullBitfield & 8) == 0)
 					{
 						BlockValue northValue = neighborBlocks[0, y, -1];
-						Block northBlock = Block.Blocks[northValue.ᣆᙂ];
+						Block northBlock = Block.Blocks[northValue.type];
 						if (northBlock.Shape.isRenderFace(northValue, BlockFace.North, blockValue))
 						{
 							// A light-emitting neighbour is drawn full white and ignores the
 							// averaged lighting.
-							bool northFullBright = Block.LightValues[northValue.ᣆᙂ] > 0;
-							float _stabilityIncline = (northFullBright ? MeshBuilder.ᡊᙃ : MeshBuilder.ᡈᙃ);
+							bool northFullBright = Block.LightValues[northValue.type] > 0;
+							float _stabilityIncline = (northFullBright ? MeshBuilder.lightFactorTop : MeshBuilder.lightFactorNorth);
 							// Stability is read from the neighbour's chunk at its wrapped local
 							// coordinate.
-							byte _stabilityPercent = neighborBlocks.Chunk(0, -1).GetStability(i, y, World.ᡍᙂ(j - 1));
+							byte _stabilityPercent = neighborBlocks.Chunk(0, -1).GetStability(i, y, World.toBlockXZ(j - 1));
 							faceVertices[0] = cubeVertices[3];
 							faceVertices[1] = cubeVertices[0];
 							faceVertices[2] = cubeVertices[1];
@@ -327,12 +327,12 @@ public class ChunkMeshBuilder
 					if ((facesDrawnFullBitfield & 4) == 0)
 					{
 						BlockValue southValue = neighborBlocks[0, y, 1];
-						Block southBlock = Block.Blocks[southValue.ᣆᙂ];
+						Block southBlock = Block.Blocks[southValue.type];
 						if (southBlock.Shape.isRenderFace(southValue, BlockFace.South, blockValue))
 						{
-							bool southFullBright = Block.LightValues[southValue.ᣆᙂ] > 0;
-							float _stabilityIncline2 = (southFullBright ? MeshBuilder.ᡊᙃ : MeshBuilder.ᡉᙃ);
-							byte _stabilityPercent2 = neighborBlocks.Chunk(0, 1).GetStability(i, y, World.ᡍᙂ(j + 1));
+							bool southFullBright = Block.LightValues[southValue.type] > 0;
+							float _stabilityIncline2 = (southFullBright ? MeshBuilder.lightFactorTop : MeshBuilder.lightFactorSouth);
+							byte _stabilityPercent2 = neighborBlocks.Chunk(0, 1).GetStability(i, y, World.toBlockXZ(j + 1));
 							faceVertices[0] = cubeVertices[4];
 							faceVertices[1] = cubeVertices[7];
 							faceVertices[2] = cubeVertices[6];
@@ -347,12 +347,12 @@ public class ChunkMeshBuilder
 					if ((facesDrawnFullBitfield & 0x10) == 0)
 					{
 						BlockValue eastValue = neighborBlocks[-1, y, 0];
-						Block eastBlock = Block.Blocks[eastValue.ᣆᙂ];
+						Block eastBlock = Block.Blocks[eastValue.type];
 						if (eastBlock.Shape.isRenderFace(eastValue, BlockFace.East, blockValue))
 						{
-							bool eastFullBright = Block.LightValues[eastValue.ᣆᙂ] > 0;
-							float _stabilityIncline3 = (eastFullBright ? MeshBuilder.ᡊᙃ : MeshBuilder.ᡇᙃ);
-							byte _stabilityPercent3 = neighborBlocks.Chunk(-1, 0).GetStability(World.ᡍᙂ(i - 1), y, j);
+							bool eastFullBright = Block.LightValues[eastValue.type] > 0;
+							float _stabilityIncline3 = (eastFullBright ? MeshBuilder.lightFactorTop : MeshBuilder.lightFactorEast);
+							byte _stabilityPercent3 = neighborBlocks.Chunk(-1, 0).GetStability(World.toBlockXZ(i - 1), y, j);
 							faceVertices[0] = cubeVertices[0];
 							faceVertices[1] = cubeVertices[4];
 							faceVertices[2] = cubeVertices[5];
@@ -367,12 +367,12 @@ public class ChunkMeshBuilder
 					if ((facesDrawnFullBitfield & 0x20) == 0)
 					{
 						BlockValue westValue = neighborBlocks[1, y, 0];
-						Block westBlock = Block.Blocks[westValue.ᣆᙂ];
+						Block westBlock = Block.Blocks[westValue.type];
 						if (westBlock.Shape.isRenderFace(westValue, BlockFace.West, blockValue))
 						{
-							bool westFullBright = Block.LightValues[westValue.ᣆᙂ] > 0;
-							float _stabilityIncline4 = (westFullBright ? MeshBuilder.ᡊᙃ : MeshBuilder.ᡋᙃ);
-							byte _stabilityPercent4 = neighborBlocks.Chunk(1, 0).GetStability(World.ᡍᙂ(i + 1), y, j);
+							bool westFullBright = Block.LightValues[westValue.type] > 0;
+							float _stabilityIncline4 = (westFullBright ? MeshBuilder.lightFactorTop : MeshBuilder.lightFactorWest);
+							byte _stabilityPercent4 = neighborBlocks.Chunk(1, 0).GetStability(World.toBlockXZ(i + 1), y, j);
 							faceVertices[0] = cubeVertices[7];
 							faceVertices[1] = cubeVertices[3];
 							faceVertices[2] = cubeVertices[2];
@@ -387,11 +387,11 @@ public class ChunkMeshBuilder
 					if ((facesDrawnFullBitfield & 1) == 0)
 					{
 						BlockValue aboveValue = neighborBlocks[0, y + 1, 0];
-						Block aboveBlock = Block.Blocks[aboveValue.ᣆᙂ];
+						Block aboveBlock = Block.Blocks[aboveValue.type];
 						if (aboveBlock.Shape.isRenderFace(aboveValue, BlockFace.Bottom, blockValue))
 						{
-							bool aboveFullBright = Block.LightValues[aboveValue.ᣆᙂ] > 0;
-							float _stabilityIncline5 = (aboveFullBright ? MeshBuilder.ᡊᙃ : MeshBuilder.ᡆᙃ);
+							bool aboveFullBright = Block.LightValues[aboveValue.type] > 0;
+							float _stabilityIncline5 = (aboveFullBright ? MeshBuilder.lightFactorTop : MeshBuilder.lightFactorBottom);
 							byte _stabilityPercent5 = neighborBlocks.Chunk(0, 0).GetStability(i, y + 1, j);
 							faceVertices[0] = cubeVertices[2];
 							faceVertices[1] = cubeVertices[1];
@@ -407,13 +407,13 @@ public class ChunkMeshBuilder
 					if ((facesDrawnFullBitfield & 2) == 0)
 					{
 						BlockValue belowValue = neighborBlocks[0, y - 1, 0];
-						Block belowBlock = Block.Blocks[belowValue.ᣆᙂ];
+						Block belowBlock = Block.Blocks[belowValue.type];
 						if (belowBlock.Shape.isRenderFace(belowValue, BlockFace.Top, blockValue))
 						{
-							bool belowFullBright = Block.LightValues[belowValue.ᣆᙂ] > 0;
+							bool belowFullBright = Block.LightValues[belowValue.type] > 0;
 							// Both branches pick the same value, so a top surface uses one incline
 							// whether or not it emits light.
-							float _stabilityIncline6 = (belowFullBright ? MeshBuilder.ᡊᙃ : MeshBuilder.ᡊᙃ);
+							float _stabilityIncline6 = (belowFullBright ? MeshBuilder.lightFactorTop : MeshBuilder.lightFactorTop);
 							byte _stabilityPercent6 = neighborBlocks.Chunk(0, 0).GetStability(i, y - 1, j);
 							faceVertices[0] = cubeVertices[0];
 							faceVertices[1] = cubeVertices[3];
@@ -442,7 +442,7 @@ public class ChunkMeshBuilder
 		// Finalizes every mesh builder once, after all columns in the range are emitted.
 		for (int k = 0; k < _meshes.Length; k++)
 		{
-			_meshes[k].ᠢᙂ();
+			_meshes[k].CopyListsToArrays();
 		}
 	}
 }

@@ -22,18 +22,18 @@ public class ChunkProviderGenerateFlat : ChunkProviderDisc
 		world = _worldData;
 		// The bounds are centred on zero; with integer division an odd dimension of 5 gives -2 to
 		// 2.
-		world.ᡳᙃ.x = -dimension / 2;
-		world.ᡳᙃ.y = -dimension / 2;
-		world.ᡀᙃ.x = dimension / 2;
-		world.ᡀᙃ.y = dimension / 2;
+		world.ChunkMinPos.x = -dimension / 2;
+		world.ChunkMinPos.y = -dimension / 2;
+		world.ChunkMaxPos.x = dimension / 2;
+		world.ChunkMaxPos.y = dimension / 2;
 		return true;
 	}
 
 	public override void GetChunk(int _x, int _z)
 	{
-		Chunk chunk = Chunk.ᣡᙂ.AllocSync(true);
-		chunk.ᣤᙂ = _x;
-		chunk.ᣦᙂ = _z;
+		Chunk chunk = Chunk.Pool.AllocSync(true);
+		chunk.X = _x;
+		chunk.Z = _z;
 		for (int i = 0; i < WorldAccess.ChunkBlockXDim; i++)
 		{
 			for (int j = 0; j < WorldAccess.ChunkBlockZDim; j++)
@@ -50,9 +50,9 @@ public class ChunkProviderGenerateFlat : ChunkProviderDisc
 				}
 			}
 		}
-		chunk.ᣞᙂ = true;
-		chunk.ᣀᙂ = false;
-		chunk.ᣙᙂ = false;
+		chunk.NeedsRegeneration = true;
+		chunk.NeedsDecoration = false;
+		chunk.NeedsLightCalculation = false;
 		// The chunk cache is shared, so adding to it happens under its sync root.
 		lock (world.ChunkCache.GetSyncRoot())
 		{

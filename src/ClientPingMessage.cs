@@ -24,8 +24,8 @@ public class ClientPingMessage : NetPackage {
     foreach (ClientInfo client in _clients)
     {
       // Ignore players without an entity
-      int entityId = _cm.ᤔ(client.clientId);
-      if (entityId == Entity.ᙯᙃ)
+      int entityId = _cm.GetEntityIdOfClient(client.clientId);
+      if (entityId == Entity.InvalidEntityId)
         continue;
 
       Entity2 entityPlayer = (Entity2)_world.GetEntity(entityId);

@@ -144,25 +144,25 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
     }
 
     /// <summary>The connected clients, as a copy that may change while it is walked.</summary>
-    public List<ClientInfo> ᤒ()
+    public List<ClientInfo> GetClients()
     {
         lock (clients)
             return new List<ClientInfo>(clients.Values);
     }
 
-    /// <summary>The entity id of the client's player, or Entity.ᙯᙃ.</summary>
-    public int ᤔ(int _clientId)
+    /// <summary>The entity id of the client's player, or Entity.InvalidEntityId.</summary>
+    public int GetEntityIdOfClient(int _clientId)
     {
         ClientInfo ci;
         lock (clients)
-            return clients.TryGetValue(_clientId, out ci) ? ci.entityId : Entity.ᙯᙃ;
+            return clients.TryGetValue(_clientId, out ci) ? ci.entityId : Entity.InvalidEntityId;
     }
 
     /// <summary>
     /// Disconnects the client: what was queued for it goes out first, then its link closes and its
     /// player leaves the world. The flag tells that the client has gone already.
     /// </summary>
-    public void qp(int _clientId, bool _bClientGone)
+    public void DisconnectClient(int _clientId, bool _bClientGone)
     {
         ClientInfo ci;
         lock (clients)
@@ -190,7 +190,7 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
 
     public void SendToConnectedClients(int _entityId, int _channel, NetPackage _package)
     {
-        foreach (ClientInfo ci in ᤒ())
+        foreach (ClientInfo ci in GetClients())
         {
             if (_entityId == Entity.InvalidEntityId || ci.entityId == _entityId)
                 ci.netConnection.EnqueuePackage(_package);
@@ -199,7 +199,7 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
 
     public void SendToConnectedClients(int _entityId, NetPackageDestination _destination, List<NetPackage> _packages)
     {
-        foreach (ClientInfo ci in ᤒ())
+        foreach (ClientInfo ci in GetClients())
         {
             if (ci.entityId == _entityId)
                 ci.netConnection.EnqueuePackage(_packages);
@@ -209,7 +209,7 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
     /// <summary>Sends to every client whose player is not the given entity.</summary>
     public void SendToClientsExcept(int _excludeEntityId, NetPackage _package)
     {
-        foreach (ClientInfo ci in ᤒ())
+        foreach (ClientInfo ci in GetClients())
         {
             if (ci.entityId != _excludeEntityId || ci.entityId == Entity.InvalidEntityId)
                 ci.netConnection.EnqueuePackage(_package);
@@ -229,7 +229,7 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
     {
         if (!isSentToClients(_entity))
             return;
-        foreach (ClientInfo ci in ᤒ())
+        foreach (ClientInfo ci in GetClients())
         {
             if (ci.entityId != Entity.InvalidEntityId && ci.entityId != _entity.entityId)
                 ci.netConnection.EnqueuePackage(_package);
@@ -311,7 +311,7 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
         {
             Debug.Log("Player " + _playerName + " is banned until " + until);
             ci.netConnection.EnqueuePackage(new KickPackage("Banned until " + until));
-            qp(_clientId, false);
+            DisconnectClient(_clientId, false);
             return;
         }
         EntityPlayer player = (EntityPlayer)EntityFactory.CreateEntity(new EntityCreationData { entityClass = EntityClass.FromString("player"), pos = cEntryPos });
@@ -436,15 +436,15 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
         if (Time.time >= nextPingTime && world != null)
         {
             nextPingTime = Time.time + cPingInterval;
-            List<ClientInfo> all = ᤒ();
+            List<ClientInfo> all = GetClients();
             if (all.Count > 0)
                 SendToConnectedClients(Entity.InvalidEntityId, 1, new ClientPingMessage(world, all, this));
         }
-        foreach (ClientInfo ci in ᤒ())
+        foreach (ClientInfo ci in GetClients())
         {
             if (ci.netConnection.StopRequested)
             {
-                qp(ci.clientId, true);
+                DisconnectClient(ci.clientId, true);
                 continue;
             }
             foreach (NetPackage p in ci.netConnection.TakeReceivedPackages())
@@ -506,7 +506,7 @@ public class ConnectionManager : SingletonMonoBehaviour<ConnectionManager>
             connectionToServer.Stop();
         connectionToServer = null;
         bEnteredGame = false;
-        foreach (ClientInfo ci in ᤒ())
+        foreach (ClientInfo ci in GetClients())
             ci.netConnection.Stop();
         lock (clients)
             clients.Clear();

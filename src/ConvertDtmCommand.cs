@@ -43,13 +43,13 @@ public class ConvertDtmCommand : ConsoleCommand {
 
                     Chunk chunk = new Chunk();
                     // The arithmetic shift floors, so block x = -32 gives chunk -2.
-                    chunk.ᣤᙂ = chunkX >> 4;
-                    chunk.ᣦᙂ = chunkZ >> 4;
+                    chunk.X = chunkX >> 4;
+                    chunk.Z = chunkZ >> 4;
 
                     WriteToChunk(chunk, arrayWithOffset, GameConstants.SeedSource);
                     chunk.ResetStability();
                     chunk.RefreshSunlight();
-                    chunk.ᣙᙂ = false;
+                    chunk.NeedsLightCalculation = false;
                     regionFileCache.AddChunk(chunk);
          
                 }
@@ -71,8 +71,8 @@ public class ConvertDtmCommand : ConsoleCommand {
 
     private void WriteToChunk(Chunk _chunk, ArrayWithOffset<byte> _heightdata, BlockValue _filler) {
         // Reverses the shift in Execute, so chunk -2 starts at block -32.
-        var offsetX = _chunk.ᣤᙂ << 4;
-        var offsetZ = _chunk.ᣦᙂ << 4;
+        var offsetX = _chunk.X << 4;
+        var offsetZ = _chunk.Z << 4;
 
         for (int x = 0; x < WorldAccess.ChunkBlockXDim; x++) {
             for (int z = 0; z < WorldAccess.ChunkBlockZDim; z++) {

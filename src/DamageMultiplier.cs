@@ -42,7 +42,7 @@ public class DamageMultiplier
         {
             throw new Exception("Attribute 'multiplier' missing on damage_bonus");
         }
-        float num = GameUtils.fj(_damageBonus.GetAttribute("multiplier"));
+        float num = GameUtils.ParseFloat(_damageBonus.GetAttribute("multiplier"));
         this.SetMultiplier(attribute, num);
     }
 }

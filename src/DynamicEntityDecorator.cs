@@ -17,10 +17,10 @@ internal class ObservedEntity
 
     public ObservedEntity(Entity _entity, bool _bLocalPlayer, int _viewDim)
     {
-        this.entityId = _entity.jn;
+        this.entityId = _entity.entityId;
         this.entity = _entity;
-        this.curChunkPos = new Vector3i(World.ᡏᙂ(GameUtils.fz(this.entity.GetPosition().x)), 0,
-            World.ᡏᙂ(GameUtils.fz(this.entity.GetPosition().z)));
+        this.curChunkPos = new Vector3i(World.toChunkXZ(GameUtils.Fastfloor(this.entity.GetPosition().x)), 0,
+            World.toChunkXZ(GameUtils.Fastfloor(this.entity.GetPosition().z)));
         this.bLocalPlayer = _bLocalPlayer;
         this.viewDim = _viewDim;
     }
@@ -51,7 +51,7 @@ public class DynamicEntityDecorator : IChunkCallback, IDynamicDecorator
     /// </summary>
     public bool Load(string _path, string _levelName)
     {
-        if (!GameUtils.fl(_path + "/" + _levelName + "/entities.xml"))
+        if (!GameUtils.FileExists(_path + "/" + _levelName + "/entities.xml"))
             return false;
         try
         {
@@ -85,7 +85,7 @@ public class DynamicEntityDecorator : IChunkCallback, IDynamicDecorator
         {
             foreach (Chunk chunk in (IEnumerable)this.world.ChunkCache.GetChunkArray())
             {
-                foreach (List<Entity> entityList in chunk.ᣔᙂ)
+                foreach (List<Entity> entityList in chunk.entityLists)
                 {
                     foreach (Entity entity in entityList)
                     {
@@ -132,8 +132,8 @@ public class DynamicEntityDecorator : IChunkCallback, IDynamicDecorator
             this.placedEntities.Clear();
             for (int index = 0; index < this.pendingEntities.Count; ++index)
             {
-                if (_chunk.ᣤᙂ == World.ᡏᙂ(GameUtils.fz(this.pendingEntities[index].pos.x)) &&
-                    _chunk.ᣦᙂ == World.ᡏᙂ(GameUtils.fz(this.pendingEntities[index].pos.z)))
+                if (_chunk.X == World.toChunkXZ(GameUtils.Fastfloor(this.pendingEntities[index].pos.x)) &&
+                    _chunk.Z == World.toChunkXZ(GameUtils.Fastfloor(this.pendingEntities[index].pos.z)))
                 {
                     EntityCreationData creationData = this.pendingEntities[index];
                     _chunk.AddEntityStub(creationData);
@@ -173,15 +173,15 @@ public class DynamicEntityDecorator : IChunkCallback, IDynamicDecorator
             return;
         lock (this.pendingEntities)
         {
-            for (int index1 = 0; index1 < _c.ᣔᙂ.Length; ++index1)
+            for (int index1 = 0; index1 < _c.entityLists.Length; ++index1)
             {
-                for (int index2 = 0; index2 < _c.ᣔᙂ[index1].Count; ++index2)
+                for (int index2 = 0; index2 < _c.entityLists[index1].Count; ++index2)
                 {
-                    if (_c.ᣔᙂ[index1][index2].IsSavedToFile())
+                    if (_c.entityLists[index1][index2].IsSavedToFile())
                     {
-                        EntityCreationData creationData = new EntityCreationData(_c.ᣔᙂ[index1][index2]);
+                        EntityCreationData creationData = new EntityCreationData(_c.entityLists[index1][index2]);
                         // The id is reset on the copied data before it waits to be placed again.
-                        creationData.id = Entity.ᙯᙃ;
+                        creationData.id = Entity.InvalidEntityId;
                         this.pendingEntities.Add(creationData);
                     }
                 }

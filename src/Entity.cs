@@ -9,8 +9,6 @@ public class Entity : MonoBehaviour
 
     public static int InvalidId { get { return InvalidEntityId; } }
 
-    public static int ᙯᙃ { get { return InvalidEntityId; } }
-
     public const int DefaultHealth = 100;
 
     public int entityId = InvalidEntityId;
@@ -33,11 +31,7 @@ public class Entity : MonoBehaviour
     public int EntityId { get { return entityId; } set { entityId = value; } }
 
     public ref int entityClassId => ref entityClass;
-    public ref int jn => ref entityId;
-    public ref Vector3 ᣧᙂ => ref position;
     public ref Vector3 Position => ref position;
-    public ref Bounds ᙧᙃ => ref boundingBox;
-
     public Vector3 motion;
     public ref Vector3 Motion => ref motion;
     // Scales the push of the input; webs cut it, each move restores it before touching blocks.
@@ -104,16 +98,6 @@ public class Entity : MonoBehaviour
     }
 
     public float GetDistanceSq(Entity _other)
-    {
-        return GetDistanceSq(_other.position);
-    }
-
-    public float ke(Vector3 _pos)
-    {
-        return GetDistanceSq(_pos);
-    }
-
-    public float ke(Entity _other)
     {
         return GetDistanceSq(_other.position);
     }

@@ -36,49 +36,19 @@ public class Entity2 : Entity
     public bool Jumping;
     public bool Climbing;
     public bool isCollidedHorizontally;
-    public bool ᝄᙃ;
-    public float jq;
+    public float attackPitchOffset;
     public float moveForward, moveStrafe;
     public float speedWander = 0.3f, speedApproach = 0.5f, speedApproachNight = 0.8f, speedPanic = 0.8f;
     public IAvatarController avatarController;
     public Dictionary<string, Transform> bodyParts = new Dictionary<string, Transform>();
 
     public ref float yaw => ref rotationYaw;
-    public ref Vector3 ᝎᙃ => ref motion;
-    public ref bool ᝏᙃ => ref onGround;
-    public ref float jz => ref moveForward;
-    public ref float ᝀᙃ => ref moveStrafe;
-    public ref int ᙬᙃ => ref entityClass;
-
-    public World jm
-    {
-        get
-        {
-            return world;
-        }
-    }
 
     public bool IsCollidedHorizontally
     {
         get
         {
             return isCollidedHorizontally;
-        }
-    }
-
-    public bool ᝆᙃ
-    {
-        get
-        {
-            return IsDead;
-        }
-    }
-
-    public bool ᝇᙃ
-    {
-        get
-        {
-            return isEntityRemote;
         }
     }
 
@@ -181,11 +151,6 @@ public class Entity2 : Entity
         return navigator;
     }
 
-    public PathNavigator ᥖ()
-    {
-        return navigator;
-    }
-
     public EntityMoveHelper GetMoveHelper()
     {
         return moveHelper;
@@ -201,11 +166,6 @@ public class Entity2 : Entity
         return rand;
     }
 
-    public System.Random ᥗ()
-    {
-        return rand;
-    }
-
     public bool IsAlive()
     {
         return !IsDead && Health > 0;
@@ -217,11 +177,6 @@ public class Entity2 : Entity
     }
 
     public Entity2 GetAttackTarget()
-    {
-        return attackTarget;
-    }
-
-    public Entity2 mw()
     {
         return attackTarget;
     }
@@ -328,13 +283,13 @@ public class Entity2 : Entity
     /// <summary>
     /// Turns toward the entity by at most the given degrees.
     /// </summary>
-    public void ᥟ(Entity _target, float _maxYaw, float _maxPitch)
+    public void FaceTowards(Entity _target, float _maxYaw, float _maxPitch)
     {
         Vector3 p = _target is Entity2 ? ((Entity2)_target).getHeadPosition() : _target.position;
-        ᥟ(p.x, p.y, p.z, _maxYaw, _maxPitch);
+        FaceTowards(p.x, p.y, p.z, _maxYaw, _maxPitch);
     }
 
-    public void ᥟ(float _x, float _y, float _z, float _maxYaw, float _maxPitch)
+    public void FaceTowards(float _x, float _y, float _z, float _maxYaw, float _maxPitch)
     {
         Vector3 d = new Vector3(_x, _y, _z) - getHeadPosition();
         float pitch = -Mathf.Atan2(d.y, new Vector2(d.x, d.z).magnitude) * Mathf.Rad2Deg;
@@ -410,22 +365,12 @@ public class Entity2 : Entity
         return homePosition;
     }
 
-    public BlockPosition mv()
-    {
-        return homePosition;
-    }
-
     public int GetMaximumHomeDistance()
     {
         return maxHomeDistance;
     }
 
-    public int ᥔ()
-    {
-        return maxHomeDistance;
-    }
-
-    public bool ᥚ()
+    public bool HasHomeArea()
     {
         return maxHomeDistance >= 0;
     }
@@ -433,11 +378,6 @@ public class Entity2 : Entity
     public bool IsWithinHomeDistance(int _x, int _y, int _z)
     {
         return maxHomeDistance < 0 || homePosition.DistanceSquaredTo(_x, _y, _z) < (float)maxHomeDistance * maxHomeDistance;
-    }
-
-    public bool ᥙ(int _x, int _y, int _z)
-    {
-        return IsWithinHomeDistance(_x, _y, _z);
     }
 
     public bool IsWithinHomeDistanceCurrentPosition()
@@ -462,16 +402,6 @@ public class Entity2 : Entity
     {
         Block2 m = materialAt(0.4f);
         return m != null && m.IsLiquid && m == Block2.Lava;
-    }
-
-    public bool kd()
-    {
-        return IsInWater();
-    }
-
-    public bool kg()
-    {
-        return IsInLava();
     }
 
     public bool IsInOtherLiquid()
@@ -587,7 +517,7 @@ public class Entity2 : Entity
     /// <summary>
     /// Dies at once (kills itself).
     /// </summary>
-    public void kh()
+    public void Kill()
     {
         if (IsAlive())
         {
@@ -739,7 +669,6 @@ public class Entity2 : Entity
             }
         }
         isCollidedHorizontally = dx != _move.x || dz != _move.z;
-        ᝄᙃ = isCollidedHorizontally;
         onGround = groundHit;
         if (dy != _move.y)
             motion.y = 0f;

@@ -8,8 +8,6 @@ public class EntityItem : Entity
     public ItemStack itemStack;
     public float lifetime;
 
-    public WorldAccess jm { get { return world; } }
-
     /// <summary>
     /// One tick on the server: the item falls to the solid ground under it, and goes when its
     /// lifetime (in seconds) ends.

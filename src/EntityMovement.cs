@@ -10,35 +10,35 @@ public class EntityMovement : Entity2
 	public override void Travel(float _mStrafe, float _mForward)
 	{
 		// Free fall: gravity 0.08 per tick, 2% vertical drag and 9% horizontal drag.
-		if (ᝆᙃ)
+		if (IsDead)
 		{
-			moveEntity(ᝎᙃ);
-			ᝎᙃ.y -= 0.08f;
-			ᝎᙃ.y *= 0.98f;
-			ᝎᙃ.x *= 0.91f;
-			ᝎᙃ.z *= 0.91f;
+			moveEntity(motion);
+			motion.y -= 0.08f;
+			motion.y *= 0.98f;
+			motion.x *= 0.91f;
+			motion.z *= 0.91f;
 			return;
 		}
-		// The kd and kg branches push with factor 0.02 and keep 80% and 50% of velocity each tick.
-		if (kd())
+		// The IsInWater and IsInLava branches push with factor 0.02 and keep 80% and 50% of velocity each tick.
+		if (IsInWater())
 		{
 			MoveWithFactor(_mStrafe, _mForward, 0.02f);
-			moveEntity(ᝎᙃ);
-			ᝎᙃ *= 0.8f;
+			moveEntity(motion);
+			motion *= 0.8f;
 			return;
 		}
-		if (kg())
+		if (IsInLava())
 		{
 			MoveWithFactor(_mStrafe, _mForward, 0.02f);
-			moveEntity(ᝎᙃ);
-			ᝎᙃ *= 0.5f;
+			moveEntity(motion);
+			motion *= 0.5f;
 			return;
 		}
 		float num = 0.91f;
-		if (ᝏᙃ)
+		if (onGround)
 		{
 			num = 0.55f;
-			int block = jm.GetBlock(GameUtils.fz(ᣧᙂ.x), GameUtils.fz(ᙧᙃ.min.y) - 1, GameUtils.fz(ᣧᙂ.z)).ᣆᙂ;
+			int block = world.GetBlock(GameUtils.Fastfloor(position.x), GameUtils.Fastfloor(boundingBox.min.y) - 1, GameUtils.Fastfloor(position.z)).type;
 			if (block > 0)
 			{
 				num = Block.Blocks[block].DefaultStepHeight * 0.91f;
@@ -47,19 +47,19 @@ public class EntityMovement : Entity2
 		// Push scales inversely with friction cubed. 0.546 cubed is about 0.163, so on plain
 		// ground the factor is about 0.1.
 		float num2 = 0.163f / (num * num * num);
-		MoveWithFactor(_mStrafe, _mForward, (!ᝏᙃ) ? 0.02f : (0.1f * num2));
+		MoveWithFactor(_mStrafe, _mForward, (!onGround) ? 0.02f : (0.1f * num2));
 		// Friction is read again after the move input, just before the move.
 		num = 0.91f;
-		if (ᝏᙃ)
+		if (onGround)
 		{
 			num = 0.5460001f;
-			int block = jm.GetBlock(GameUtils.fz(ᣧᙂ.x), GameUtils.fz(ᙧᙃ.min.y) - 1, GameUtils.fz(ᣧᙂ.z)).ᣆᙂ;
+			int block = world.GetBlock(GameUtils.Fastfloor(position.x), GameUtils.Fastfloor(boundingBox.min.y) - 1, GameUtils.Fastfloor(position.z)).type;
 			if (block > 0)
 			{
 				num = Block.Blocks[block].DefaultStepHeight * 0.91f;
 			}
 		}
-		moveEntity(ᝎᙃ);
-		ᝎᙃ *= num;
+		moveEntity(motion);
+		motion *= num;
 	}
 }

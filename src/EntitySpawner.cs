@@ -43,8 +43,8 @@ public class EntitySpawner
 		Entity entity = EntityFactory.CreateEntity(new EntityCreationData { entityClass = classId });
 		entity.world = _world;
 		Vector3 pos;
-		if (entity is at)
-			pos = ((at)entity).GetSpawnPosition();
+		if (entity is EntityEnemy)
+			pos = ((EntityEnemy)entity).GetSpawnPosition();
 		else
 		{
 			int x, y, z;

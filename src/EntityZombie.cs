@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Base zombie covering bone lookup, spawn point, hit marks on the texture and a run-speed setting.
 /// </summary>
-public class EntityZombie : at
+public class EntityZombie : EntityEnemy
 {
 	public EntityZombie()
 	{
@@ -45,7 +45,7 @@ public class EntityZombie : at
 		int y;
 		int z;
 		// Vector3.zero signals that no spawn point was found.
-		if (jm.FindRandomSpawnPointEverywhere(out x, out y, out z))
+		if (world.FindRandomSpawnPointEverywhere(out x, out y, out z))
 		{
 			return new Vector3((float)x, (float)y, (float)z);
 		}

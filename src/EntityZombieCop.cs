@@ -19,15 +19,15 @@ public class EntityZombieCop : EntityZombie
 	public override void OnUpdateEntity()
 	{
 		base.OnUpdateEntity();
-		// Nothing below runs while ᝇᙃ is set.
-		if (ᝇᙃ)
+		// Nothing below runs while isEntityRemote is set.
+		if (isEntityRemote)
 		{
 			return;
 		}
 		// Health > 0 keeps a dead cop from warning.
 		if (!explosionWarned && Health > 0 && Health < GetMaxHealth() * 0.4f)
 		{
-			gameManager.PlaySoundAtEntity(jn, "Enemies/Acid_Puking_Hulk/hulkexplodewarning", false);
+			gameManager.PlaySoundAtEntity(entityId, "Enemies/Acid_Puking_Hulk/hulkexplodewarning", false);
 			explosionWarned = true;
 			explosionCountdown = 100;
 		}
@@ -41,11 +41,11 @@ public class EntityZombieCop : EntityZombie
 		}
 		// explosionCountdown -1 marks it as armed. A ParticleIndex of 0 disables exploding for
 		// this class.
-		if (!ᝆᙃ && explosionCountdown != -1 && EntityClass.list[ᙬᙃ].explosionData.ParticleIndex > 0)
+		if (!IsDead && explosionCountdown != -1 && EntityClass.list[entityClass].explosionData.ParticleIndex > 0)
 		{
-			Entity2 target = mw();
+			Entity2 target = GetAttackTarget();
 			// 9 is 3 squared.
-			if ((explosionWarned && explosionCountdown == 0) || (target != null && target.ke(this) < 9f && CanSee(target)))
+			if ((explosionWarned && explosionCountdown == 0) || (target != null && target.GetDistanceSq(this) < 9f && CanSee(target)))
 			{
 				explosionCountdown = -1;
 				SpecialAttack2 = true;
@@ -53,20 +53,20 @@ public class EntityZombieCop : EntityZombie
 				detonationTimer = 30;
 			}
 		}
-		if (!ᝆᙃ && explosionCountdown == -1 && detonationTimer == 0)
+		if (!IsDead && explosionCountdown == -1 && detonationTimer == 0)
 		{
 			SetModelLayer(GameConstants.BitIndexA);
 			// Setting -1 makes the blast fire only once.
 			detonationTimer = -1;
-			gameManager.ExplosionServer(GetPosition(), base.transform.rotation, EntityClass.list[ᙬᙃ].explosionData.ParticleIndex, EntityClass.list[ᙬᙃ].explosionData.BlockRadius, EntityClass.list[ᙬᙃ].explosionData.EntityRadius, jn, 0f);
+			gameManager.ExplosionServer(GetPosition(), base.transform.rotation, EntityClass.list[entityClass].explosionData.ParticleIndex, EntityClass.list[entityClass].explosionData.BlockRadius, EntityClass.list[entityClass].explosionData.EntityRadius, entityId, 0f);
 			timeStayAfterDeath = 0;
-			kh();
+			Kill();
 		}
 		if (explosionCountdown == -1 && detonationTimer == -1)
 		{
 			// After the blast, horizontal velocity loses 30% per update.
-			ᝎᙃ.x *= 0.7f;
-			ᝎᙃ.z *= 0.7f;
+			motion.x *= 0.7f;
+			motion.z *= 0.7f;
 		}
 	}
 

@@ -19,12 +19,12 @@ public class GUIWindow
     }
 
     /// <summary>The window's rectangle (the same storage as mWindowRect).</summary>
-    public ref Rect មᙃ
+    public ref Rect WindowRect
     {
         get { return ref this.mWindowRect; }
     }
 
-    public void rb(float _x, float _y)
+    public void SetPosition(float _x, float _y)
     {
         this.mWindowRect.x = _x;
         this.mWindowRect.y = _y;

@@ -109,7 +109,7 @@ public class GUIWindowManager : MonoBehaviour
     public void RecenterAllWindows(int _w, int _h)
     {
         foreach (GUIWindow w in this.windows.Values)
-            w.rb(((float)_w - w.មᙃ.width) / 2f, ((float)_h - w.មᙃ.height) / 2f);
+            w.SetPosition(((float)_w - w.WindowRect.width) / 2f, ((float)_h - w.WindowRect.height) / 2f);
     }
 
     protected void Update()
@@ -136,7 +136,7 @@ public class GUIWindowManager : MonoBehaviour
         {
             GUIWindow w = open[i];
             w.ResizeToContent();
-            Rect r = w.មᙃ;
+            Rect r = w.WindowRect;
             if (r.width > 0f && r.height > 0f)
                 GUI.Box(r, string.Empty);
             GUI.BeginGroup(r);

@@ -24,15 +24,10 @@ public class GameConsole : MonoBehaviour
     }
 
     /// <summary>Queues a command line for the next frame.</summary>
-    public void ᝈᙂ(string _line)
+    public void QueueCommandLine(string _line)
     {
         lock (pendingLines)
             pendingLines.Enqueue(_line);
-    }
-
-    public void ᝉᙂ(string _text)
-    {
-        Output(_text);
     }
 
     public void Output(string _text)

@@ -161,7 +161,7 @@ public class GameConstants
 
     public static int FullBlockDamage = 8;
     public static bool sinkBillboards = true;
-    public static bool ᤂᙂ = true;
+    public static bool smoothTerrain = true;
     public static float ItemDropLifetime = 60f;
     public static int ExplosionLayerMask = -1;
     public static int CollisionMeshLayer = GameConstants.BitIndexB;

@@ -32,11 +32,6 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         return world != null && world.IsEditor();
     }
 
-    public bool ᙓᙂ()
-    {
-        return IsEditMode();
-    }
-
     public GameStatsManager gameStatsManager = new GameStatsManager();
 
     protected void Awake()
@@ -371,7 +366,7 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         LootContainer2 container = (_entityId != -1 ? world.GetTileEntity(_entityId) : world.GetTileEntity(new Vector3i(_x, _y, _z))) as LootContainer2;
         if (container != null)
             (lootManager ?? (lootManager = new LootManager(this))).LootContainerOpened(container, Network.isServer);
-        if (container != null && _clientId == ss.localClientId)
+        if (container != null && _clientId == sessionState.localClientId)
         {
             CraftingWindow wdw = (CraftingWindow)windowManager.GetWindow(CraftingWindow.WindowName);
             wdw.SetLootContainer(Localization.Localize(_entityId != -1 ? world.GetEntity(_entityId).name : Block.Blocks[world.GetBlock(new Vector3i(_x, _y, _z)).type].GetBlockName()), container);
@@ -437,7 +432,7 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
     private void startWorld()
     {
         m_ChunkManager.Initialize(world, chunkProvider, world.ChunkMinPos == Vector2i.zero && world.ChunkMaxPos == Vector2i.zero);
-        world.ᡦᙃ = new TickAccumulator(24000f / (60f * Mathf.Max(1, GamePrefs.GetInt(EnumGamePrefs.DayNightLength))));
+        world.worldTicks = new TickAccumulator(24000f / (60f * Mathf.Max(1, GamePrefs.GetInt(EnumGamePrefs.DayNightLength))));
         physicsCalculator = new PhysicsCalculator();
         physicsCalculator.Initialize(this, world);
         WorldGameObject wgo = (WorldGameObject)Object.FindObjectOfType(typeof(WorldGameObject));
@@ -504,8 +499,8 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
             m_ChunkManager.SendChunksToClients(bCalculated, ConnectionManager.Instance.GetNetServer());
         m_ChunkManager.SignalRegeneration();
         m_ChunkManager.CopyChunkStep();
-        world.ᡦᙃ.Advance();
-        for (int i = 0; i < world.ᡦᙃ.WholeTicks; i++)
+        world.worldTicks.Advance();
+        for (int i = 0; i < world.worldTicks.WholeTicks; i++)
         {
             world.worldTime++;
             world.GetWBT().Tick(m_ChunkManager.GetChunksAroundPlayers(), world.GetLocalPlayer());
@@ -682,7 +677,7 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
             world.ChunkCache.RemoveChunk(_chunkKey);
     }
 
-    public GameSessionState ss = new GameSessionState();
+    public GameSessionState sessionState = new GameSessionState();
     public EntitySpawnerList entitySpawners = new EntitySpawnerList();
     private TickAccumulator entityTicks;
     private bool bNewGame;
@@ -741,7 +736,7 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
         windowManager.enableMouseCallback = player;
         world.localPlayer = player;
         world.localPlayerId = player.entityId;
-        ss.iz = player;
+        sessionState.localPlayer = player;
         AudioManager.currentLocalAudioSource = player.GetComponent<AudioSource>() ?? player.gameObject.AddComponent<AudioSource>();
         world.SpawnEntityInWorld(player, false);
         player.Respawn(world.IsRemote() ? RespawnType.EnterMultiplayer : (bNewGame ? RespawnType.NewGame : RespawnType.LoadedGame));
@@ -866,7 +861,7 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
     {
         get
         {
-            return ss;
+            return sessionState;
         }
     }
 
@@ -874,7 +869,7 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
     {
         get
         {
-            return ss;
+            return sessionState;
         }
     }
 
@@ -882,7 +877,7 @@ public class GameManager : MonoBehaviour, IGameManager, IChunkGameObjectCreator,
     {
         get
         {
-            return ss.iz;
+            return sessionState.localPlayer;
         }
     }
 

@@ -4,7 +4,7 @@
 /// </summary>
 public class GameSessionState
 {
-	public EntityPlayerLocal iz;
+	public EntityPlayerLocal localPlayer;
 
 	public RespawnType respawnType;
 
@@ -14,7 +14,7 @@ public class GameSessionState
 	{
 		get
 		{
-			return iz;
+			return localPlayer;
 		}
 	}
 
@@ -22,7 +22,7 @@ public class GameSessionState
 	{
 		get
 		{
-			return iz;
+			return localPlayer;
 		}
 	}
 
@@ -30,7 +30,7 @@ public class GameSessionState
 	{
 		get
 		{
-			return iz;
+			return localPlayer;
 		}
 	}
 
@@ -38,7 +38,7 @@ public class GameSessionState
 	{
 		get
 		{
-			return iz;
+			return localPlayer;
 		}
 	}
 
@@ -46,7 +46,7 @@ public class GameSessionState
 	{
 		get
 		{
-			return iz;
+			return localPlayer;
 		}
 	}
 }

@@ -30,10 +30,8 @@ public class GameUtils
 
     public static string GetGameDir(string _relPath) { return GetDataPath(_relPath); }
 
-    public static string gp(string _relPath) { return GetDataPath(_relPath); }
-
     /// <summary>The data folder itself (the ban file lives there).</summary>
-    public static string gq()
+    public static string GetDataDir()
     {
         return Application.dataPath;
     }
@@ -51,8 +49,6 @@ public class GameUtils
     }
 
     public static bool FileExists(string _path) { return File.Exists(_path); }
-
-    public static bool fl(string _path) { return File.Exists(_path); }
 
     public static byte[] ReadAllBytes(string _path) { return File.ReadAllBytes(_path); }
 
@@ -73,8 +69,6 @@ public class GameUtils
 
     public static float ParseFloat(string _s) { return float.Parse(_s, CultureInfo.InvariantCulture); }
 
-    public static float fj(string _s) { return ParseFloat(_s); }
-
     /// <summary>"x,y,z" to a vector.</summary>
     public static Vector3 ParseVector3(string _s)
     {
@@ -83,8 +77,6 @@ public class GameUtils
     }
 
     public static int Fastfloor(float _f) { int i = (int)_f; return (_f < i) ? i - 1 : i; }
-
-    public static int fz(float _f) { return Fastfloor(_f); }
 
     public static int Floor(float _f) { return Fastfloor(_f); }
 
@@ -106,8 +98,6 @@ public class GameUtils
     public static int Max(int _a, int _b) { return _a > _b ? _a : _b; }
 
     public static float Max(float _a, float _b) { return _a > _b ? _a : _b; }
-
-    public static int ga(int _a, int _b) { return Max(_a, _b); }
 
     public static float FastMin(float _a, float _b) { return _a < _b ? _a : _b; }
 
@@ -136,7 +126,7 @@ public class GameUtils
     }
 
     /// <summary>A label with a shadow one pixel down and right.</summary>
-    public static void fy(Rect _rect, string _text, GUIStyle _style, Color _shadow, Color _color)
+    public static void DrawLabelWithShadow(Rect _rect, string _text, GUIStyle _style, Color _shadow, Color _color)
     {
         Color old = _style.normal.textColor;
         _style.normal.textColor = _shadow;

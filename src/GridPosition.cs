@@ -10,10 +10,10 @@ public class GridPosition {
     }
 
     /// <summary>
-    /// Each axis goes through GameUtils.fz before storing.
+    /// Each axis goes through GameUtils.Fastfloor before storing.
     /// </summary>
     public GridPosition(UnityEngine.Vector3 _other)
-        : this(GameUtils.fz(_other.x), GameUtils.fz(_other.y), GameUtils.fz(_other.z)) {
+        : this(GameUtils.Fastfloor(_other.x), GameUtils.Fastfloor(_other.y), GameUtils.Fastfloor(_other.z)) {
     }
 
     public override bool Equals(object _other) {

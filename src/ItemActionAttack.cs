@@ -25,8 +25,8 @@ public class ItemActionAttack : ItemAction
 			return;
 		}
 		Vector3 from = holder.getHeadPosition();
-		// jq lowers the swing below the look (a creature hitting a low block).
-		Vector3 dir = Quaternion.Euler(holder.rotationPitch - holder.jq, holder.rotationYaw, 0f) * Vector3.forward;
+		// attackPitchOffset lowers the swing below the look (a creature hitting a low block).
+		Vector3 dir = Quaternion.Euler(holder.rotationPitch - holder.attackPitchOffset, holder.rotationYaw, 0f) * Vector3.forward;
 		for (float d = 0f; d <= Range; d += 0.1f)
 		{
 			Vector3i pos = World.WorldToBlockPos(from + dir * d);

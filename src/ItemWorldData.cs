@@ -14,7 +14,7 @@ public class ItemWorldData
 	public ItemWorldData(IGameManager _gm, ItemValue _itemValue, EntityItem _entityItem, int _belongsEntityId)
 	{
 		gameManager = _gm;
-		world = _entityItem.jm;
+		world = _entityItem.world;
 		entityItem = _entityItem;
 		belongsEntityId = _belongsEntityId;
 	}

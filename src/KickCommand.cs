@@ -27,16 +27,16 @@ public class KickCommand : ConsoleCommand {
                 }
             }
 
-            foreach (EntityPlayer player in gameManager.World.ᡡᙃ.Values) {
+            foreach (EntityPlayer player in gameManager.World.Players.Values) {
                 // Exact match that ignores spaces and case, so "JohnDoe" finds "John Doe". Unlike
                 // ban, there is no prefix match.
                 if (player.EntityName.Replace(" ", string.Empty).ToLower() == username.Replace(" ", string.Empty).ToLower()) {
-                    m_Console.ᝉᙂ(string.Format("Kicking Player {0}", username));
-                    SingletonMonoBehaviour<ConnectionManager>.Instance.SendToConnectedClients(player.jn, 1, new KickPackage(reason));
+                    m_Console.Output(string.Format("Kicking Player {0}", username));
+                    SingletonMonoBehaviour<ConnectionManager>.Instance.SendToConnectedClients(player.entityId, 1, new KickPackage(reason));
 
-                    foreach (ClientInfo clientInfo in SingletonMonoBehaviour<ConnectionManager>.Instance.ᤒ()) {
-                        if (player.jn == SingletonMonoBehaviour<ConnectionManager>.Instance.ᤔ(clientInfo.clientId)) {
-                            SingletonMonoBehaviour<ConnectionManager>.Instance.qp(clientInfo.clientId, false);
+                    foreach (ClientInfo clientInfo in SingletonMonoBehaviour<ConnectionManager>.Instance.GetClients()) {
+                        if (player.entityId == SingletonMonoBehaviour<ConnectionManager>.Instance.GetEntityIdOfClient(clientInfo.clientId)) {
+                            SingletonMonoBehaviour<ConnectionManager>.Instance.DisconnectClient(clientInfo.clientId, false);
                         }
                     }
 
@@ -45,7 +45,7 @@ public class KickCommand : ConsoleCommand {
                 }
             }
         } else {
-            m_Console.ᝉᙂ("Invalid syntax. " + GetHelp());
+            m_Console.Output("Invalid syntax. " + GetHelp());
         }
     }
 

@@ -6,7 +6,7 @@ public class LootManager {
 	}
 
 	public void LootContainerOpened(LootContainer2 _tileEntity, bool _bSendToClients) {
-		if (this.gameManager.ᙓᙂ()) {
+		if (this.gameManager.IsEditMode()) {
 			return;
 		}
 		if (_tileEntity.bTouched) {
@@ -17,7 +17,7 @@ public class LootManager {
 		}
 		bool isEmpty = _tileEntity.IsEmpty();
 		_tileEntity.bTouched = true;
-		_tileEntity.worldTimeTouched = this.gameManager.World.ᡧᙃ;
+		_tileEntity.worldTimeTouched = this.gameManager.World.worldTime;
 		if (!isEmpty) {
 			return;
 		}

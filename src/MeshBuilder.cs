@@ -13,17 +13,17 @@ public class MeshBuilder
 	/// <summary>
 	/// Light factor per side of a block: top and full-bright faces, north, south, east, west, bottom.
 	/// </summary>
-	public static float ᡊᙃ = 1f;
+	public static float lightFactorTop = 1f;
 
-	public static float ᡈᙃ = 0.8f;
+	public static float lightFactorNorth = 0.8f;
 
-	public static float ᡉᙃ = 0.8f;
+	public static float lightFactorSouth = 0.8f;
 
-	public static float ᡇᙃ = 0.65f;
+	public static float lightFactorEast = 0.65f;
 
-	public static float ᡋᙃ = 0.65f;
+	public static float lightFactorWest = 0.65f;
 
-	public static float ᡆᙃ = 0.5f;
+	public static float lightFactorBottom = 0.5f;
 
 	public static Vector3 defaultNormal = Vector3.up;
 
@@ -104,7 +104,7 @@ public class MeshBuilder
 	/// Finishes a build: takes the lists over into the arrays that FillMesh hands to a mesh. Does
 	/// nothing if nothing was added since the last call.
 	/// </summary>
-	public void ᠢᙂ()
+	public void CopyListsToArrays()
 	{
 		if (arrVertices != null && arrVertices.Length == Vertices.Count && arrTriangles.Length == Triangles.Count)
 		{
@@ -121,7 +121,7 @@ public class MeshBuilder
 
 	public void FillMesh(Mesh _mesh, MeshFilter _meshFilter)
 	{
-		ᠢᙂ();
+		CopyListsToArrays();
 		_mesh.Clear();
 		_mesh.vertices = arrVertices;
 		_mesh.uv = arrUvs;
@@ -321,20 +321,20 @@ public class MeshBuilder
 	/// </summary>
 	public void AddSimpleTri(Vector3 _v0, Vector2 _uv0, Vector3 _v1, Vector2 _uv1, Vector3 _v2, Vector2 _uv2, Vector3 _v3, Vector2 _uv3, Vector3 _normal, Vector4 _tangent, Rect _uv, byte _sun, byte _block)
 	{
-		Color c = Lighting.ToColor(_sun, _block, ᡊᙃ);
+		Color c = Lighting.ToColor(_sun, _block, lightFactorTop);
 		addQuad(_v0, _uv0, c, _v1, _uv1, c, _v2, _uv2, c, _v3, _uv3, c, _uv, new Rect(0f, 0f, 0f, 0f), _normal, _tangent);
 	}
 
 	private void addBlockQuad(Vector3 _v0, Vector3 _v1, Vector3 _v2, Vector3 _v3, BlockValue _blockValue, BlockFace _face, byte _sun, byte _block, int _meshIndex, Vector3 _normal, Vector4 _tangent)
 	{
-		Color c = Lighting.ToColor(_sun, _block, ᡊᙃ);
+		Color c = Lighting.ToColor(_sun, _block, lightFactorTop);
 		Rect uv = Block.Blocks[_blockValue.type].GetUvRect(_meshIndex, _face, _v0, _blockValue);
 		addQuad(_v0, BlockShape.uvZero, c, _v1, BlockShape.uvRightBot, c, _v2, BlockShape.uvOne, c, _v3, BlockShape.uvLeftTop, c, uv, WorldAccess.MapDamageToUVRect(_blockValue), _normal, _tangent);
 	}
 
 	private void addBlockTriangle(Vector3 _v0, Vector3 _v1, Vector3 _v2, BlockValue _blockValue, Vector2[] _uvs, BlockFace _face, byte _sun, byte _block, Vector3 _normal)
 	{
-		Color c = Lighting.ToColor(_sun, _block, ᡊᙃ);
+		Color c = Lighting.ToColor(_sun, _block, lightFactorTop);
 		addTriangle(_v0, _uvs[0], c, _v1, _uvs[1], c, _v2, _uvs[2], c, WorldAccess.MapBlockToUVRect(_blockValue, _face), WorldAccess.MapDamageToUVRect(_blockValue), _normal);
 	}
 

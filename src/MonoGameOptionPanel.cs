@@ -178,8 +178,8 @@ public class MonoGameOptionPanel : MonoBehaviour
 		bool isNotDefault = !gameName.Equals("Default");
 		// A save counts as existing only if its main.ttw is present, so a save folder without that
 		// file does not block the name.
-		bool isUnique = !File.Exists(GameUtils.gp("Data/Worlds") + "/" + worldName + "/Saves/" + gameName + "/main.ttw");
-		bool realLevelCheck = File.Exists(GameUtils.gp("Data/Worlds") + "/" + worldName + "/main.ttw");
+		bool isUnique = !File.Exists(GameUtils.GetDataPath("Data/Worlds") + "/" + worldName + "/Saves/" + gameName + "/main.ttw");
+		bool realLevelCheck = File.Exists(GameUtils.GetDataPath("Data/Worlds") + "/" + worldName + "/main.ttw");
 
 		// Only ASCII letters, digits and spaces pass, since the name becomes a folder under Saves.
 		Regex containsSpecialChars = new Regex("[^a-zA-Z0-9 ]");
@@ -263,7 +263,7 @@ public class MonoGameOptionPanel : MonoBehaviour
 				LevelName.text = _levelList[selectedItem].RealName;
 			LevelDescription.text = _levelList[selectedItem].Description;
 
-			string filename = "file://" + GameUtils.gp("Data/Worlds") + "/" + selectedItem + "/map_thumbnail.jpg";
+			string filename = "file://" + GameUtils.GetDataPath("Data/Worlds") + "/" + selectedItem + "/map_thumbnail.jpg";
 			StartCoroutine(LoadPreview(filename));
 		}
 	}
@@ -283,7 +283,7 @@ public class MonoGameOptionPanel : MonoBehaviour
 
 	protected void CreateLevelList()
 	{
-		DirectoryInfo dir = new DirectoryInfo(GameUtils.gp("Data/Worlds"));
+		DirectoryInfo dir = new DirectoryInfo(GameUtils.GetDataPath("Data/Worlds"));
 
 		DirectoryInfo[] Dirs = dir.GetDirectories();
 		foreach (var d in Dirs)
@@ -291,7 +291,7 @@ public class MonoGameOptionPanel : MonoBehaviour
 			LevelInfo levelInfo = new LevelInfo();
 			string filename = d.FullName + "/map_info.xml";
 			levelInfo.RealName = d.Name;
-			if(!GameUtils.fl(filename))
+			if(!GameUtils.FileExists(filename))
 			{
 				// Worlds without map_info.xml are offered only in the "Creative" mode.
 				levelInfo.GameModes = new string[]{"Creative"};
@@ -501,7 +501,7 @@ public class MonoGameOptionPanel : MonoBehaviour
 		List<string> modPackagesList = new List<string>();
 		List<string> modPackagesEnabledList = new List<string>();
 
-		DirectoryInfo dirInfoRoot = new DirectoryInfo(GameUtils.gp("Data/Worlds"));
+		DirectoryInfo dirInfoRoot = new DirectoryInfo(GameUtils.GetDataPath("Data/Worlds"));
 
 		UIGrid grid = SaveGameList.GetComponent<UIGrid>();
 		DirectoryInfo[] levelDirs = dirInfoRoot.GetDirectories();

@@ -45,7 +45,7 @@ public class NetPackageWorldInfo : NetPackage
 			return;
 		}
 		GamePrefs.Set(EnumGamePrefs.DayNightLength, dayNightLength);
-		_world.ᡦᙃ = new TickAccumulator(24000f / (60f * Mathf.Max(1, dayNightLength)));
+		_world.worldTicks = new TickAccumulator(24000f / (60f * Mathf.Max(1, dayNightLength)));
 		_world.worldTime = worldTime;
 		Debug.Log("World time " + worldTime + ", day length " + dayNightLength + " min");
 	}

@@ -78,7 +78,7 @@ public class NetTelnetServer {
                         break;
                     }
                     if (!line.IsEmpty<char>()) {
-                        this.console.ᝈᙂ(line);
+                        this.console.QueueCommandLine(line);
                         this.curLine = string.Empty;
                     }
                     Thread.Sleep(50);

@@ -47,21 +47,21 @@ public class NoiseManager {
 		if (!noisySounds.TryGetValue(clipName.ToLower(), out noise)) {
 			return;
 		}
-		Vector3i blockPos = World.ᡑᙂ(_position);
+		Vector3i blockPos = World.WorldToBlockPos(_position);
 		Chunk chunkFromWorldPos = this.world.GetChunkFromWorldPos(blockPos);
 		if (chunkFromWorldPos == null) {
 			return;
 		}
 		int rangeSq = noise.Range * noise.Range;
-		for (int i = chunkFromWorldPos.ᣤᙂ - 2; i <= chunkFromWorldPos.ᣤᙂ + 2; i++) {
-			for (int j = chunkFromWorldPos.ᣦᙂ - 2; j <= chunkFromWorldPos.ᣦᙂ + 2; j++) {
+		for (int i = chunkFromWorldPos.X - 2; i <= chunkFromWorldPos.X + 2; i++) {
+			for (int j = chunkFromWorldPos.Z - 2; j <= chunkFromWorldPos.Z + 2; j++) {
 				Chunk chunk = this.world.GetChunk(i, 0, j);
 				if (chunk != null) {
 					for (int k = (blockPos.y >> 4) - 1; k <= (blockPos.y >> 4) + 1; k++) {
-						if (k >= 0 && k < chunk.ᣔᙂ.Length && chunk.ᣔᙂ[k] != null) {
-							foreach (Entity entity in chunk.ᣔᙂ[k]) {
-								if (entity.jn != _entityThatCausedSound) {
-									double distSq = entity.ke(_position);
+						if (k >= 0 && k < chunk.entityLists.Length && chunk.entityLists[k] != null) {
+							foreach (Entity entity in chunk.entityLists[k]) {
+								if (entity.entityId != _entityThatCausedSound) {
+									double distSq = entity.GetDistanceSq(_position);
 									if (distSq <= (double)rangeSq) {
 										entity.OnNoiseNearby(_position, noise);
 									}

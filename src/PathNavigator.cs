@@ -163,21 +163,6 @@ public class PathNavigator
         return currentPath;
     }
 
-    public NodeCursor លᙂ()
-    {
-        return GetPath();
-    }
-
-    public bool ហᙂ()
-    {
-        return IsPathDone();
-    }
-
-    public void ឳᙂ()
-    {
-        ClearPath();
-    }
-
     public void UpdateNavigation()
     {
         ++totalTicks;

@@ -100,11 +100,6 @@ public class PathNode
 		return dx * dx + dy * dy + dz * dz;
 	}
 
-	public float adb(int _x, int _y, int _z)
-	{
-		return SqrDistanceTo(_x, _y, _z);
-	}
-
 	public Vector3 GetWorldPosition(Entity entity)
 	{
 		// Centres wider entities: width 1 gives (int)2*0.5 = +1, width 0.5 gives (int)1.5*0.5 =

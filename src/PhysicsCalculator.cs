@@ -62,13 +62,13 @@ public class PhysicsCalculator
         // The removed position is recorded before its neighbours are queued; empty neighbours are
         // skipped, stability 0 goes to the isolation search and partial stability below 15 to the
         // weight check.
-        this.changeTracker.ᢦ(new Vector3i(_worldX, _worldY, _worldZ));
+        this.changeTracker.RecordRemoval(new Vector3i(_worldX, _worldY, _worldZ));
         Vector3i position = new Vector3i(_worldX, _worldY, _worldZ);
         foreach (Vector3i curPosition in Vector3i.AllDirections)
         {
             Vector3i neighbor = position + curPosition;
             BlockValue block = this.world.GetBlock(neighbor);
-            if (block.ᣆᙂ != 0)
+            if (block.type != 0)
             {
                 int stability = this.world.GetStability(neighbor);
                 if (stability == 0)
@@ -80,7 +80,7 @@ public class PhysicsCalculator
     }
     public void OnBlockChanged(int _worldX, int _worldY, int _worldZ, BlockValue _blockValue)
     {
-        this.changeTracker.ᢥ(new Vector3i(_worldX, _worldY, _worldZ), _blockValue);
+        this.changeTracker.RecordChange(new Vector3i(_worldX, _worldY, _worldZ), _blockValue);
         // Once the queue holds maxStabilityQueue entries, further changes are not checked at all.
         if (this.stabilityQueue.Count >= this.maxStabilityQueue)
             return;
@@ -103,7 +103,7 @@ public class PhysicsCalculator
             {
                 Vector3i neighbor = curPosition + intVector3;
                 BlockValue block = this.world.GetBlock(neighbor);
-                if (block.ᣆᙂ != 0 && !visited.Contains(neighbor))
+                if (block.type != 0 && !visited.Contains(neighbor))
                 {
                     visited.Add(neighbor);
                     // A group reaching maxIsolatedBlocks (default 1000) is treated as too large to
@@ -151,7 +151,7 @@ public class PhysicsCalculator
             foreach (Vector3i current in currentLayer)
             {
                 BlockValue block1 = this.world.GetBlock(current);
-                totalMass += Block.Blocks[block1.ᣆᙂ].Material.ឧᙃ;
+                totalMass += Block.Blocks[block1.type].Material.Mass;
                 foreach (Vector3i intVector3 in Vector3i.AllDirectionsShuffled)
                 {
                     Vector3i friendPosition = current + intVector3;
@@ -161,7 +161,7 @@ public class PhysicsCalculator
                     if (stability == 15)
                     {
                         BlockValue block2 = this.world.GetBlock(friendPosition);
-                        int strength = block1.ᢈ(block2);
+                        int strength = block1.GetJointStrength(block2);
                         supportStrength += strength;
                         anchoredStrength += strength;
                         this.listBlockSkipping.Add(friendPosition);
@@ -172,7 +172,7 @@ public class PhysicsCalculator
                         if (intVector3.Equals(Vector3i.down))
                             supportStrength += 100000;
                         else
-                            supportStrength += block1.ᢈ(this.world.GetBlock(friendPosition));
+                            supportStrength += block1.GetJointStrength(this.world.GetBlock(friendPosition));
                     }
                 }
             }
@@ -223,7 +223,7 @@ public class PhysicsCalculator
                     if (listIntVector3HashSet.Add(neighbor))
                     {
                         BlockValue block2 = this.world.GetBlock(neighbor);
-                        supportStrength += block1.ᢈ(block2);
+                        supportStrength += block1.GetJointStrength(block2);
                         if (intVector3.Equals(Vector3i.down))
                             supportStrength += 100000;
                     }
@@ -367,7 +367,7 @@ public class PhysicsCalculator
             {
                 // A position emptied since it was queued is skipped so no falling block is spawned
                 // from air.
-                if (this.world.GetBlock(request.position).ᣆᙂ != 0)
+                if (this.world.GetBlock(request.position).type != 0)
                     this.world.AddFallingBlock(request.position.x, request.position.y, request.position.z, false);
             }
             this.fallingQueue.Clear();
@@ -380,7 +380,7 @@ public class PhysicsCalculator
 
     private int GetBlockMass(Vector3i position)
     {
-        return Block.Blocks[this.world.GetBlock(position).ᣆᙂ].Material.ឧᙃ;
+        return Block.Blocks[this.world.GetBlock(position).type].Material.Mass;
     }
 
     public class StabilityBounds

@@ -51,7 +51,7 @@ public class PlayerMoveController : MonoBehaviour
 		{
 			return;
 		}
-		if (!this.gameManager.ss.playerState.Spawned)
+		if (!this.gameManager.sessionState.playerState.Spawned)
 		{
 			if (this.respawnTime > 0f)
 			{
@@ -219,14 +219,14 @@ public class PlayerMoveController : MonoBehaviour
 
 	private void UpdateRespawnStatus()
 	{
-		if (this.gameManager.ss.playerState.Spawned)
+		if (this.gameManager.sessionState.playerState.Spawned)
 		{
 			return;
 		}
 		// This block runs only on the first frame of a respawn sequence, and bLastRespawnActive
 		// guards it. The spawn window reference is cleared here so the switch below opens the
 		// window again.
-		if (!this.bLastRespawnActive && !this.gameManager.ss.playerState.Spawned)
+		if (!this.bLastRespawnActive && !this.gameManager.sessionState.playerState.Spawned)
 		{
 			this.spawnWindow = null;
 			this.entityPlayer.BeforePlayerRespawn(this.respawnReason);
@@ -393,8 +393,8 @@ public class PlayerMoveController : MonoBehaviour
 
 	public void Respawn(RespawnType _type)
 	{
-		this.gameManager.ss.respawnType = _type;
-		this.gameManager.ss.playerState.Spawned = false;
+		this.gameManager.sessionState.respawnType = _type;
+		this.gameManager.sessionState.playerState.Spawned = false;
 		this.respawnReason = _type;
 		// Types that are not listed here, such as Teleport and EnterMultiplayer, keep whatever
 		// respawnTime was left over.
@@ -436,9 +436,9 @@ public class PlayerMoveController : MonoBehaviour
 				Debug.Log("1. Spawn pos: Sleeping Bag From Map: " + spawnPosition);
 			}
 		}
-		if (spawnPosition.Equals(SpawnPosition.Undef) && !this.gameManager.ss.playerState.lastSpawnPosition.Equals(SpawnPosition.Undef))
+		if (spawnPosition.Equals(SpawnPosition.Undef) && !this.gameManager.sessionState.playerState.lastSpawnPosition.Equals(SpawnPosition.Undef))
 		{
-			spawnPosition = this.gameManager.ss.playerState.lastSpawnPosition;
+			spawnPosition = this.gameManager.sessionState.playerState.lastSpawnPosition;
 			Debug.Log("2. Spawn pos: last spawn pos: " + spawnPosition);
 		}
 		if (spawnPosition.Equals(SpawnPosition.Undef))
@@ -497,7 +497,7 @@ public class PlayerMoveController : MonoBehaviour
 		}
 		if (this.respawnTime <= 0f && base.transform.position.y < 0f)
 		{
-			this.gameManager.ss.playerState.Respawn(RespawnType.FallenDown);
+			this.gameManager.sessionState.playerState.Respawn(RespawnType.FallenDown);
 		}
 		bool flag = this.gameManager.windowManager.GetWindow(CreativeMenuWindow.CreativeMenuWindowName).IsOpen;
 		bool flag2 = this.gameManager.IsEditMode() || GamePrefs.GetBool(EnumGamePrefs.DebugMenuEnabled);
@@ -873,7 +873,7 @@ public class PlayerMoveController : MonoBehaviour
 				{
 					this.entityPlayer.AimingGun = false;
 					Vector3i worldPos = lootContainer.ToWorldPos();
-					this.gameManager.LootContainerOpenedServer(worldPos.x, worldPos.y, worldPos.z, lootContainer.entityId, this.gameManager.ss.localClientId);
+					this.gameManager.LootContainerOpenedServer(worldPos.x, worldPos.y, worldPos.z, lootContainer.entityId, this.gameManager.sessionState.localClientId);
 				}
 				else if (entityItem != null)
 				{

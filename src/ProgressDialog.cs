@@ -31,7 +31,7 @@ public class ProgressDialog : GUIWindow
     {
         base.DrawWindow(_inputActive);
         // Recentres the window on every draw, so it follows screen resizes.
-        this.rb(((float)Screen.width - base.មᙃ.width) / 2f, ((float)Screen.height - base.មᙃ.height) / 2f);
+        this.SetPosition(((float)Screen.width - base.WindowRect.width) / 2f, ((float)Screen.height - base.WindowRect.height) / 2f);
         // Text sizes are measured only after text changes, not every frame.
         if (this.bSizesDirty)
         {
@@ -43,10 +43,10 @@ public class ProgressDialog : GUIWindow
             }
         }
         // Centred within the 500-wide window by the measured text width.
-        GameUtils.fy(new Rect((500f - this.textSize.x) / 2f, 23f, 300f, 60f), this.text, GUIWindowManager.DefaultGUIStyle, Color.black, Color.white);
+        GameUtils.DrawLabelWithShadow(new Rect((500f - this.textSize.x) / 2f, 23f, 300f, 60f), this.text, GUIWindowManager.DefaultGUIStyle, Color.black, Color.white);
         if (this.subText != null)
         {
-            GameUtils.fy(new Rect((500f - this.subTextSize.x) / 2f, 39f, 300f, 60f), this.subText, GUIWindowManager.DefaultGUIStyle, Color.black, Color.white);
+            GameUtils.DrawLabelWithShadow(new Rect((500f - this.subTextSize.x) / 2f, 39f, 300f, 60f), this.subText, GUIWindowManager.DefaultGUIStyle, Color.black, Color.white);
         }
         // A negative progress hides the bar entirely.
         if (this.progress >= 0f)

@@ -22,8 +22,8 @@ public class StandardTerrainMediumCaves : ITerrainGenerator
         int valleyOffset = 0;
         // The chunk index times its size gives the chunk's world origin, so noise runs on
         // seamlessly across neighbouring chunks.
-        int globalCoordX = chunk.cx * WorldAccess.ChunkBlockXDim;
-        int globalCoordZ = chunk.cz * WorldAccess.ChunkBlockZDim;
+        int globalCoordX = chunk.X * WorldAccess.ChunkBlockXDim;
+        int globalCoordZ = chunk.Z * WorldAccess.ChunkBlockZDim;
 
         for (int x = 0; x < WorldAccess.ChunkBlockXDim; ++x)
         {

@@ -24,10 +24,10 @@ public class StandardTerrainMethodNoCaves : ITerrainGenerator
 
         for (int x = 0; x < WorldAccess.ChunkBlockXDim; ++x)
         {
-            int globalX = chunk.cx * WorldAccess.ChunkBlockXDim + x + (valleyOffset);
+            int globalX = chunk.X * WorldAccess.ChunkBlockXDim + x + (valleyOffset);
             for (int z = 0; z < WorldAccess.ChunkBlockZDim; ++z)
             {
-                int globalZ = chunk.cz * WorldAccess.ChunkBlockZDim + z;
+                int globalZ = chunk.Z * WorldAccess.ChunkBlockZDim + z;
                 // The world's full block height is passed as the column height, not a per-column
                 // value.
                 GenerateTerrainColumn(chunk, x, z, globalX, globalZ, worldData.LevelBlockYDim);

@@ -16,7 +16,7 @@ public class TS_FloraGenerator {
 	public void processChunk(Chunk c){
 		// ^ binds looser than + and *, so this is hash ^ (cx + 39*(cz + 39*cy)). The same seed and
 		// chunk always give the same flora.
-		System.Random random = new System.Random(sLevelSeed.GetHashCode() ^ c.cx + 39 * (c.cz + 39 * c.cy));
+		System.Random random = new System.Random(sLevelSeed.GetHashCode() ^ c.X + 39 * (c.Z + 39 * c.Y));
 
         // Go through the chunk column by column (x/z), ordered by height 
         for (int h = 0; h < 255; h++)

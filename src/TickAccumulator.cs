@@ -6,7 +6,6 @@ public class TickAccumulator
 	private double lastTime;
 	public int WholeTicks;
 	public float FractionalTicks;
-	public ref float vy => ref FractionalTicks;
 	private float timeScale;
 	public float PendingTicks;
 	private long lastMillis;

@@ -8,7 +8,7 @@ public class VertexOffsetHelper
 	/// corner moves a sixteenth of a block up or down for each solid cell more or fewer than half,
 	/// so flat ground keeps its corners and edges round off. Any other solid block keeps it fixed.
 	/// </summary>
-	public static Vector3 afo(ChunkCacheNeighborBlocks _blocks, Vector3 _worldPos, Vector3 _corner)
+	public static Vector3 GetCornerOffset(ChunkCacheNeighborBlocks _blocks, Vector3 _worldPos, Vector3 _corner)
 	{
 		int cx = (int)_corner.x;
 		int cy = (int)_worldPos.y + (int)_corner.y;

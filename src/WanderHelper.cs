@@ -45,21 +45,21 @@ public class WanderHelper
 
 	private static Vector3 FindPosition(Entity2 entity, int horizontalRange, int verticalRange, Vector3 direction)
 	{
-		System.Random random = entity.ᥗ();
+		System.Random random = entity.GetRandom();
 		bool flag = false;
 		int num = 0;
 		int num2 = 0;
 		int num3 = 0;
 		bool flag2;
-		if (!entity.ᥚ())
+		if (!entity.HasHomeArea())
 		{
 			flag2 = false;
 		}
 		else
 		{
-			double num4 = entity.mv().ᣩ(GameUtils.fz(entity.ᣧᙂ.x), GameUtils.fz(entity.ᣧᙂ.y), GameUtils.fz(entity.ᣧᙂ.z)) + 4.0;
-			// When flag2 is set, every pick must also pass ᥙ.
-			flag2 = (num4 < (double)((float)entity.ᥔ() + (float)horizontalRange));
+			double num4 = entity.GetHomePosition().DistanceTo(GameUtils.Fastfloor(entity.position.x), GameUtils.Fastfloor(entity.position.y), GameUtils.Fastfloor(entity.position.z)) + 4.0;
+			// When flag2 is set, every pick must also pass IsWithinHomeDistance.
+			flag2 = (num4 < (double)((float)entity.GetMaximumHomeDistance() + (float)horizontalRange));
 		}
 		for (int i = 0; i < 10; i++)
 		{
@@ -72,10 +72,10 @@ public class WanderHelper
 			{
 				continue;
 			}
-			num5 += GameUtils.fz(entity.ᣧᙂ.x);
-			num6 += GameUtils.fz(entity.ᣧᙂ.y);
-			num7 += GameUtils.fz(entity.ᣧᙂ.z);
-			if (flag2 && !entity.ᥙ(num5, num6, num7))
+			num5 += GameUtils.Fastfloor(entity.position.x);
+			num6 += GameUtils.Fastfloor(entity.position.y);
+			num7 += GameUtils.Fastfloor(entity.position.z);
+			if (flag2 && !entity.IsWithinHomeDistance(num5, num6, num7))
 			{
 				continue;
 			}

@@ -53,13 +53,13 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
     private BlockTickManager blockTickManager;
     private LightProcessor lightProcessor;
     /// <summary>
-    /// The world's ticks; its fraction (vy) is the part of the next tick already passed.
+    /// The world's ticks; its fraction (FractionalTicks) is the part of the next tick already passed.
     /// </summary>
-    public TickAccumulator ᡦᙃ;
+    public TickAccumulator worldTicks;
     /// <summary>
     /// The sky light (0..15) of the last sky update.
     /// </summary>
-    public int ᡤᙃ = 15;
+    public int skyLight = 15;
     private System.Random rand = new System.Random();
 
     public World(GameManager _gameManager, EntityPlayer _localPlayer, WorldChunkCache _chunkCache, IChunkProvider _chunkProvider, bool _bEditor)
@@ -73,14 +73,6 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         lightProcessor = new LightProcessor(this);
     }
 
-    public ref ulong ᡧᙃ => ref worldTime;
-    public ref Vector2i ᡳᙃ => ref ChunkMinPos;
-    public ref Vector2i ᡀᙃ => ref ChunkMaxPos;
-    public ref Vector2i ᡣᙃ => ref ChunkMinPos;
-    public ref Vector2i ᡢᙃ => ref ChunkMaxPos;
-
-    public DictionaryList<int, EntityPlayer> ᡡᙃ { get { return Players; } }
-
     public static Vector3i WorldToBlockPos(Vector3 _pos)
     {
         return new Vector3i(Mathf.FloorToInt(_pos.x), Mathf.FloorToInt(_pos.y), Mathf.FloorToInt(_pos.z));
@@ -91,22 +83,12 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         return WorldToBlockPos(_pos);
     }
 
-    public static Vector3i ᡑᙂ(Vector3 _pos)
-    {
-        return WorldToBlockPos(_pos);
-    }
-
     /// <summary>
     /// The chunk coordinate of a block coordinate (floored, so -1 is in chunk -1).
     /// </summary>
     public static int toChunkXZ(int _v)
     {
         return _v >> WorldAccess.ChunkBlockXPow;
-    }
-
-    public static int ᡏᙂ(int _v)
-    {
-        return toChunkXZ(_v);
     }
 
     /// <summary>
@@ -122,19 +104,9 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         return toBlockXZ(_v);
     }
 
-    public static int ᡍᙂ(int _v)
-    {
-        return toBlockXZ(_v);
-    }
-
     public static int ToBlockY(int _v)
     {
         return _v & WorldAccess.ChunkBlockYDimM1;
-    }
-
-    public static int ᡎᙂ(int _v)
-    {
-        return ToBlockY(_v);
     }
 
     /// <summary>
@@ -180,7 +152,7 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
     /// Sky brightness 0..1 from the sun's height: full from well before noon to well after, none
     /// at night.
     /// </summary>
-    public float ᡄᙂ(float _partialTicks)
+    public float GetSkyBrightness(float _partialTicks)
     {
         float angle = WorldEnvironment.GetSmoothedDayTime(worldTime, _partialTicks) * Mathf.PI * 2f;
         return Mathf.Clamp01(Mathf.Cos(angle) * 2f + 0.5f);
@@ -189,9 +161,9 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
     /// <summary>
     /// The sky light level, 4 at night to 15 by day.
     /// </summary>
-    public int ᠰᙂ(float _partialTicks)
+    public int GetSkyLight(float _partialTicks)
     {
-        return 4 + (int)(ᡄᙂ(_partialTicks) * 11f);
+        return 4 + (int)(GetSkyBrightness(_partialTicks) * 11f);
     }
 
     /// <summary>
@@ -202,17 +174,17 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         return Mathf.Cos(WorldEnvironment.GetSmoothedDayTime(worldTime, 0f) * Mathf.PI * 2f) > 0f;
     }
 
-    public Color ᡂᙂ(float _partialTicks)
+    public Color GetCloudColor(float _partialTicks)
     {
         return skyTinted(1f, 1f, 1f, _partialTicks);
     }
 
-    public Color ᡵᙂ(float _partialTicks)
+    public Color GetLevelBorderColor(float _partialTicks)
     {
         return skyTinted(0.5f, 0.55f, 0.6f, _partialTicks);
     }
 
-    public Color ᡃᙂ(float _partialTicks)
+    public Color GetWaterColor(float _partialTicks)
     {
         return skyTinted(0.1f, 0.3f, 0.5f, _partialTicks);
     }
@@ -222,7 +194,7 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
     /// </summary>
     private Color skyTinted(float _r, float _g, float _b, float _partialTicks)
     {
-        float v = 0.1f + 0.9f * ᡄᙂ(_partialTicks);
+        float v = 0.1f + 0.9f * GetSkyBrightness(_partialTicks);
         return new Color(_r * v, _g * v, _b * v, 1f);
     }
 
@@ -384,12 +356,12 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
         System.Array.Clear(_displacement, 0, _displacement.Length);
         Chunk c = GetChunkFromWorldPos(_pos);
         ChunkCacheNeighborChunks nc = new ChunkCacheNeighborChunks(this);
-        if (!GameConstants.ᤂᙂ || c == null || !nc.Init(c))
+        if (!GameConstants.smoothTerrain || c == null || !nc.Init(c))
             return;
         ChunkCacheNeighborBlocks nb = new ChunkCacheNeighborBlocks();
         nb.Init(nc, toBlockXZ(_pos.x), toBlockXZ(_pos.z));
         for (int i = 0; i < _displacement.Length; i++)
-            _displacement[i] = VertexOffsetHelper.afo(nb, _pos.ToVector3(), BlockShapeCube.Cube[i]);
+            _displacement[i] = VertexOffsetHelper.GetCornerOffset(nb, _pos.ToVector3(), BlockShapeCube.Cube[i]);
     }
 
     public TileEntity GetTileEntity(Vector3i _pos)
@@ -487,7 +459,7 @@ public class World : WorldAccess, IChunkAccess, IBlockAccess
             RemoveEntity(_e.entityId);
             return;
         }
-        List<Entity> list = c == null ? null : c.ᣔᙂ[Mathf.Clamp((int)_e.position.y >> 4, 0, c.ᣔᙂ.Length - 1)];
+        List<Entity> list = c == null ? null : c.entityLists[Mathf.Clamp((int)_e.position.y >> 4, 0, c.entityLists.Length - 1)];
         if (list == _e.chunkEntities && (list == null || list.Contains(_e)))
             return;
         if (_e.chunkEntities != null)

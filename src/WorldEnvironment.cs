@@ -26,7 +26,7 @@ public class WorldEnvironment {
 			Color color = this.CalcFogColor(1f, true);
 			RenderSettings.fogColor = color;
 			Camera.main.backgroundColor = color;
-			float dayTime = (float)((double)(this.world.ᡧᙃ % 24000ul) / 24000.0);
+			float dayTime = (float)((double)(this.world.worldTime % 24000ul) / 24000.0);
 			float fogAlpha = this.colorSpectrums.GetFogColor(dayTime).a;
 			RenderSettings.fogDensity = Mathf.Lerp(0.0001f, 0.005f, fogAlpha);
 			RenderSettings.fogStartDistance = Mathf.Lerp(50f, 0f, fogAlpha);
@@ -43,20 +43,20 @@ public class WorldEnvironment {
 	}
 
 	private Color CalcFogColor(float _partialTicks, bool _bUseLookDirection) {
-		if (this.world.GetLocalPlayer() == null || this.world.GetLocalPlayer().jn == Entity.ᙯᙃ) {
+		if (this.world.GetLocalPlayer() == null || this.world.GetLocalPlayer().entityId == Entity.InvalidEntityId) {
 			return Color.white;
 		}
-		float angle = GetSmoothedDayTime(this.world.ᡧᙃ, _partialTicks) * 3.1415927f * 2f;
+		float angle = GetSmoothedDayTime(this.world.worldTime, _partialTicks) * 3.1415927f * 2f;
 		Vector3 sunDirection = (Mathf.Sin(angle) <= 0f) ? new Vector3(-1f, 0f, 0.5f) : new Vector3(1f, 0f, -0.5f);
 		float lookFactor = _bUseLookDirection ? Vector3.Dot(this.world.GetLocalPlayer().GetCameraLook(_partialTicks), sunDirection) : 1f;
 		if (lookFactor < 0f) {
 			lookFactor = 0f;
 		}
-		float dayTime = (float)((double)(this.world.ᡧᙃ % 24000ul) / 24000.0);
+		float dayTime = (float)((double)(this.world.worldTime % 24000ul) / 24000.0);
 		Color fogColor = this.colorSpectrums.GetFogColor(dayTime);
 		if (lookFactor > 0f) {
 			Color sunlightColor = this.colorSpectrums.GetSunlightColor(dayTime);
-			float brightness = Mathf.Min(this.world.ᡄᙂ(_partialTicks) * 1.3f, 1f);
+			float brightness = Mathf.Min(this.world.GetSkyBrightness(_partialTicks) * 1.3f, 1f);
 			float blend = lookFactor * brightness * this.colorSpectrums.GetSunColor(dayTime).a;
 			fogColor = fogColor * (1f - blend) + sunlightColor * blend;
 		}
@@ -66,13 +66,13 @@ public class WorldEnvironment {
 	public Color GetSunlightColor() {
 		Color color = GameConstants.HighlightColor;
 		if (this.world.IsDaytime()) {
-			color = this.colorSpectrums.GetSunlightColor((float)((double)(this.world.ᡧᙃ % 24000ul) / 24000.0));
+			color = this.colorSpectrums.GetSunlightColor((float)((double)(this.world.worldTime % 24000ul) / 24000.0));
 		}
 		return color;
 	}
 
 	private void UpdateSunAndMoon() {
-		float angle = -1f * GetSmoothedDayTime(this.world.ᡧᙃ, this.world.ᡦᙃ.vy) * 360f;
+		float angle = -1f * GetSmoothedDayTime(this.world.worldTime, this.world.worldTicks.FractionalTicks) * 360f;
 		if (angle < 0f) {
 			angle += 360f;
 		}
@@ -91,7 +91,7 @@ public class WorldEnvironment {
 		GameObject moonObject = this.worldGameObject.m_LightMoon.gameObject;
 		moonObject.light.color = new Color(color.r, color.g, color.b, 1f);
 		moonObject.SetActive(!this.world.IsDaytime());
-		color.a = 1f - (float)this.world.ᡤᙃ / 16f;
+		color.a = 1f - (float)this.world.skyLight / 16f;
 		Shader.SetGlobalColor("_SunMoonlight", color);
 		if (this.world.IsDaytime()) {
 			Shader.SetGlobalVector("_SunMoonlightPosition", sunObject.transform.position);
@@ -106,7 +106,7 @@ public class WorldEnvironment {
 		if (this.world.GetLocalPlayer() == null) {
 			return;
 		}
-		Vector3 position = this.world.GetLocalPlayer().ᣧᙂ;
+		Vector3 position = this.world.GetLocalPlayer().position;
 		position.y = (this.worldGameObject.m_SunAndMoonPlane.transform.position).y;
 		this.worldGameObject.m_SunAndMoonPlane.transform.position = position;
 		this.worldGameObject.m_SunAndMoonLight.transform.position = position;
@@ -120,14 +120,14 @@ public class WorldEnvironment {
 		if (this.world.GetLocalPlayer() == null) {
 			return;
 		}
-		this.world.ᡤᙃ = this.world.ᠰᙂ(this.world.ᡦᙃ.vy);
-		float dayTime = (float)((double)(this.world.ᡧᙃ % 24000ul) / 24000.0);
-		float brightness = this.world.ᡄᙂ(1f);
+		this.world.skyLight = this.world.GetSkyLight(this.world.worldTicks.FractionalTicks);
+		float dayTime = (float)((double)(this.world.worldTime % 24000ul) / 24000.0);
+		float brightness = this.world.GetSkyBrightness(1f);
 		Color skyColor = this.colorSpectrums.GetSkyColor(dayTime);
 		this.worldGameObject.m_SkyPlane.renderer.material.SetColor("_MainColor", skyColor);
 		this.worldGameObject.m_Horizon.renderer.material.SetColor("_ColorTop", skyColor);
 		this.worldGameObject.m_Horizon.renderer.material.SetColor("_ColorBottom", new Color(brightness, brightness, brightness));
-		ulong shiftedTime = (this.world.ᡧᙃ + 8000ul) % 24000ul;
+		ulong shiftedTime = (this.world.worldTime + 8000ul) % 24000ul;
 		if (shiftedTime > 3000ul && shiftedTime < 16000ul) {
 			this.worldGameObject.m_Horizon.renderer.material.SetColor("_ColorSunset", this.colorSpectrums.GetSunlightColor(dayTime));
 			this.worldGameObject.m_Horizon.renderer.material.SetColor("_ColorSundown", new Color(brightness, brightness, brightness));
@@ -135,16 +135,16 @@ public class WorldEnvironment {
 			this.worldGameObject.m_Horizon.renderer.material.SetColor("_ColorSunset", new Color(brightness, brightness, brightness));
 			this.worldGameObject.m_Horizon.renderer.material.SetColor("_ColorSundown", this.colorSpectrums.GetSunlightColor(dayTime));
 		}
-		Color color = this.world.ᡂᙂ(this.world.ᡦᙃ.vy);
+		Color color = this.world.GetCloudColor(this.world.worldTicks.FractionalTicks);
 		if (GamePrefs.GetBool(EnumGamePrefs.OptionsImageEffects)) {
 			color *= 0.85f;
 		}
 		this.worldGameObject.m_CloudPlane.renderer.material.SetColor("_MainColor", color);
-		Color color2 = this.world.ᡵᙂ(this.world.ᡦᙃ.vy);
+		Color color2 = this.world.GetLevelBorderColor(this.world.worldTicks.FractionalTicks);
 		this.worldGameObject.m_LevelBorderBox.renderer.material.color = color2;
-		Color sunColor = this.colorSpectrums.GetSunColor((float)(this.world.ᡧᙃ % 24000ul) / 24000f);
+		Color sunColor = this.colorSpectrums.GetSunColor((float)(this.world.worldTime % 24000ul) / 24000f);
 		this.worldGameObject.m_PlaneSun.gameObject.renderer.material.SetColor("_MainColor", sunColor);
-		Color color3 = this.world.ᡃᙂ(this.world.ᡦᙃ.vy);
+		Color color3 = this.world.GetWaterColor(this.world.worldTicks.FractionalTicks);
 		foreach (Transform current in this.worldGameObject.m_WaterPlanes) {
 			current.gameObject.renderer.material.color = color3;
 		}

@@ -41,9 +41,9 @@ public class WorldGameObject : MonoBehaviour {
 
 	public void CreateLevelBorderBox(World _world) {
 		RenderCube renderCube = this.m_LevelBorderBox.GetComponent<RenderCube>();
-		if (renderCube != null && (_world.ᡳᙃ != Vector2i.zero || _world.ᡀᙃ != Vector2i.zero)) {
-			float xSize = (float)(_world.ᡢᙃ.x - _world.ᡣᙃ.x + 1) * WorldAccess.ChunkBlockXDim;
-			float ySize = (float)(_world.ᡢᙃ.y - _world.ᡣᙃ.y + 1) * WorldAccess.ChunkBlockZDim;
+		if (renderCube != null && (_world.ChunkMinPos != Vector2i.zero || _world.ChunkMaxPos != Vector2i.zero)) {
+			float xSize = (float)(_world.ChunkMaxPos.x - _world.ChunkMinPos.x + 1) * WorldAccess.ChunkBlockXDim;
+			float ySize = (float)(_world.ChunkMaxPos.y - _world.ChunkMinPos.y + 1) * WorldAccess.ChunkBlockZDim;
 			this.m_LevelBorderBox.localScale = new Vector3(xSize - 0.01f, 500f, ySize - 0.01f);
 		}
 	}
@@ -100,7 +100,7 @@ public class WorldGameObject : MonoBehaviour {
 	}
 
 	protected void Update() {
-		if (this.gameManager.ss.iz == null) {
+		if (this.gameManager.sessionState.localPlayer == null) {
 			return;
 		}
 		if (this.gameManager.m_ChunkManager == null) {
@@ -110,10 +110,10 @@ public class WorldGameObject : MonoBehaviour {
 			return;
 		}
 		this.updateTimer.Restart();
-		int playerChunkX = (int)this.gameManager.ss.iz.ᣧᙂ.x >> WorldAccess.ChunkBlockXPow;
-		int playerChunkZ = (int)this.gameManager.ss.iz.ᣧᙂ.z >> WorldAccess.ChunkBlockZPow;
-		foreach (ChunkGameObject chunkGameObject in this.gameManager.m_ChunkManager.ᣰ()) {
-			int distSq = (playerChunkX - chunkGameObject.chunk.ᣤᙂ) * (playerChunkX - chunkGameObject.chunk.ᣤᙂ) + (playerChunkZ - chunkGameObject.chunk.ᣦᙂ) * (playerChunkZ - chunkGameObject.chunk.ᣦᙂ);
+		int playerChunkX = (int)this.gameManager.sessionState.localPlayer.position.x >> WorldAccess.ChunkBlockXPow;
+		int playerChunkZ = (int)this.gameManager.sessionState.localPlayer.position.z >> WorldAccess.ChunkBlockZPow;
+		foreach (ChunkGameObject chunkGameObject in this.gameManager.m_ChunkManager.GetDisplayedGameObjects()) {
+			int distSq = (playerChunkX - chunkGameObject.chunk.X) * (playerChunkX - chunkGameObject.chunk.X) + (playerChunkZ - chunkGameObject.chunk.Z) * (playerChunkZ - chunkGameObject.chunk.Z);
 			bool bNear = distSq < 25;
 			bool bMiddle = distSq < 49;
 			bool bFar = distSq < 64;

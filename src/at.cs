@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// A hostile creature: its model and body parts, its ragdoll and its avatar.
 /// </summary>
-public class at : EntityMovement
+public class EntityEnemy : EntityMovement
 {
 	public Transform modelTransform;
 
@@ -138,7 +138,7 @@ public class at : EntityMovement
 	public override void OnUpdateEntity()
 	{
 		base.OnUpdateEntity();
-		if (ᝇᙃ || !IsAlive())
+		if (isEntityRemote || !IsAlive())
 			return;
 		if (avatarController != null)
 			avatarController.SetWalkingSpeed(moveForward);

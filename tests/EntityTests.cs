@@ -188,7 +188,7 @@ public class EntityTests
                 Assert.NotNull(w.GetChunkFromWorldPos(World.WorldToBlockPos(e.GetPosition())));
                 Assert.Contains(EntityGroups.list["ZombiesAll"], g => g.entityClassId == e.entityClass);
             }
-            ((Entity2)list[0]).kh();
+            ((Entity2)list[0]).Kill();
             Frames(200, () => zombies().Count == 5 && !zombies().Contains(list[0]));
             Assert.Equal(5, zombies().Count);
             Assert.DoesNotContain(list[0], zombies());
@@ -214,7 +214,7 @@ public class EntityTests
             GameManager gm = (GameManager)UnityEngine.Object.FindObjectOfType(typeof(GameManager));
             Frames(400, () => gm.windowManager != null && gm.windowManager.IsWindowOpen(SpawnWindow.ID));
             EntityPlayerLocal player = gm.myPlayer;
-            Assert.Same(player, gm.ss.playerState);
+            Assert.Same(player, gm.sessionState.playerState);
             Assert.False(player.Spawned);
             Assert.True(gm.windowManager.IsWindowOpen(SpawnWindow.ID));
             Press(inputs.inputKey[8], 1);

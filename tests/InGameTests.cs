@@ -25,13 +25,13 @@ public class InGameTests
         cm.AddComponent<ConnectionManager>().IsPersistant = true;
         UnityEngine.Object.DontDestroyOnLoad(cm);
         Network.InitializeServer(8, 0, false);
-        for (int i = 0; i < 3000 && !(GameManager.IsGameStarted && FindGM() != null && FindGM().ss.iz != null); i++)
+        for (int i = 0; i < 3000 && !(GameManager.IsGameStarted && FindGM() != null && FindGM().sessionState.localPlayer != null); i++)
         {
             Player.Frame(0.02f);
             Thread.Sleep(2);
         }
         GameManager gm = FindGM();
-        Assert.NotNull(gm.ss.iz);
+        Assert.NotNull(gm.sessionState.localPlayer);
         return gm;
     }
 
@@ -95,7 +95,7 @@ public class InGameTests
     {
         InGame(gm =>
         {
-            EntityPlayerLocal player = gm.ss.iz;
+            EntityPlayerLocal player = gm.sessionState.localPlayer;
             player.inventory.SetItem(0, Stack("planks", 5));
             NGUIWindowManager.Instance.Open(EnumNGUIWindow.QuickAccess);
             gm.windowManager.Open(EnumNGUIWindow.Bag.ToString(), false);
@@ -147,7 +147,7 @@ public class InGameTests
             NGuiInvGrid grid = GridOf(EnumNGUIWindow.Crafting, "InvGridCrafting");
             NGuiInvGrid crafted = GridOf(EnumNGUIWindow.Crafting, "InvGridCrafted");
             NGuiList list = Wdw(EnumNGUIWindow.Crafting).Find("ListCraftable").GetComponent<NGuiList>();
-            Assert.True(gm.ss.iz.bag.AddItem(Stack("wood", 3)));
+            Assert.True(gm.sessionState.localPlayer.bag.AddItem(Stack("wood", 3)));
             Assert.Equal(new[] { "planks" }, Texts(list));
 
             UICamera.Click(ItemIn(bag, 0), -1);
@@ -191,7 +191,7 @@ public class InGameTests
                 Assert.True(UICamera.Click(Row(list, "planks")));
                 NGuiInvGrid grid = GridOf(EnumNGUIWindow.CraftingEditor, "InvGridCrafting");
                 Assert.Equal(Stack("wood", 1), grid.GetItemStack()[4]);
-                gm.ss.iz.bag.AddItem(Stack("stick", 1));
+                gm.sessionState.localPlayer.bag.AddItem(Stack("stick", 1));
                 UICamera.Click(ItemIn(GridOf(EnumNGUIWindow.Bag, "InvGridBag"), 0), -1);
                 UICamera.Click(Slot(grid, 0).gameObject, -1);
                 Assert.True(UICamera.Click(Wdw(EnumNGUIWindow.CraftingEditor).Find("btnSave").gameObject));
@@ -217,7 +217,7 @@ public class InGameTests
             LootContainer.lootList[1].bDestroyOnClose = true;
             try
             {
-                gm.LootContainerOpenedServer(pos.x, pos.y, pos.z, -1, gm.ss.localClientId);
+                gm.LootContainerOpenedServer(pos.x, pos.y, pos.z, -1, gm.sessionState.localClientId);
                 Assert.True(gm.windowManager.IsWindowOpen(CraftingWindow.WindowName));
                 LootContainer2 te = (LootContainer2)gm.World.GetTileEntity(pos);
                 NGuiInvGrid loot = GridOf(EnumNGUIWindow.LootContainer, "InvGridLootContainer");
@@ -290,7 +290,7 @@ public class InGameTests
     {
         InGame(gm =>
         {
-            EntityPlayerLocal player = gm.ss.iz;
+            EntityPlayerLocal player = gm.sessionState.localPlayer;
             Chunk far = null;
             foreach (Chunk c in gm.World.ChunkCache.GetChunkArray())
                 if (far == null || (c.GetWorldPos().ToVector3() - player.position).sqrMagnitude > (far.GetWorldPos().ToVector3() - player.position).sqrMagnitude)
@@ -339,8 +339,8 @@ public class InGameTests
                 other.Score = 50;
                 other.KilledZombies = 3;
                 other.pingToServer = 42;
-                gm.ss.iz.EntityName = "Me";
-                gm.ss.iz.Score = 10;
+                gm.sessionState.localPlayer.EntityName = "Me";
+                gm.sessionState.localPlayer.Score = 10;
                 GameStats.Set(EnumGameStats.GameState, 2);
                 GameStats.Set(EnumGameStats.TimeLimitThisRound, 7);
                 gm.windowManager.Open(EnumNGUIWindow.ScoreBoard.ToString(), false);
@@ -429,17 +429,17 @@ public class InGameTests
 
             // Chunk layers by distance from the player's chunk: a chunk 7 away keeps only its far layers.
             ChunkGameObject shown = null;
-            for (int i = 0; i < 1000 && gm.m_ChunkManager.ᣰ().Count == 0; i++)
+            for (int i = 0; i < 1000 && gm.m_ChunkManager.GetDisplayedGameObjects().Count == 0; i++)
             {
                 Player.Frame(0.02f);
                 Thread.Sleep(2);
             }
-            foreach (ChunkGameObject cgo in gm.m_ChunkManager.ᣰ())
+            foreach (ChunkGameObject cgo in gm.m_ChunkManager.GetDisplayedGameObjects())
                 shown = cgo;
             Chunk chunk = shown.chunk;
             shown.chunk = new Chunk();
-            shown.chunk.X = (int)gm.ss.iz.position.x / 16 + 7;
-            shown.chunk.Z = (int)gm.ss.iz.position.z / 16;
+            shown.chunk.X = (int)gm.sessionState.localPlayer.position.x / 16 + 7;
+            shown.chunk.Z = (int)gm.sessionState.localPlayer.position.z / 16;
             for (int i = 0; i < 60; i++)
             {
                 Player.Frame(0.02f);

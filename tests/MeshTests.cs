@@ -82,7 +82,7 @@ public class MeshTests
 		Set(world, 2, 10, 2, B("water"));
 		Set(world, 12, 10, 12, B("torch"));
 		MeshBuilder[] meshes = Rebuild(world);
-		Assert.True(world.GetChunk(0, 0).ᣚᙂ);
+		Assert.True(world.GetChunk(0, 0).IsMeshBuilt);
 		Assert.Equal(10, meshes.Length);
 
 		// One stone alone: 6 quads on its cell's boundary, facing out, textured by its tile.
@@ -109,7 +109,7 @@ public class MeshTests
 			}
 			if (opaque.Normals[i].z > 0.5f)
 			{
-				Assert.Equal(new Color(MeshBuilder.ᡈᙃ, 0f, 1f, 0f), opaque.Colors[i]);
+				Assert.Equal(new Color(MeshBuilder.lightFactorNorth, 0f, 1f, 0f), opaque.Colors[i]);
 			}
 		}
 

@@ -191,7 +191,7 @@ public partial class NetworkTests
             back.Process(world, null);
             Assert.Equal(123456UL, world.worldTime);
             Assert.Equal(25, GamePrefs.GetInt(EnumGamePrefs.DayNightLength));
-            Assert.NotNull(world.ᡦᙃ);
+            Assert.NotNull(world.worldTicks);
         }
         finally
         {
@@ -264,11 +264,11 @@ public partial class NetworkTests
             TcpClient erin = new TcpClient(new IPEndPoint(IPAddress.Parse("127.0.0.2"), 0));
             erin.Connect(IPAddress.Loopback, port);
             NetworkUtils.writeInt(erin.GetStream(), 21);
-            Assert.True(FramesUntil(() => ConnectionManager.Instance.ᤒ().Any(ci => ci.clientId == 21)));
-            Assert.Equal("127.0.0.2", ConnectionManager.Instance.ᤒ().First(ci => ci.clientId == 21).networkPlayer.ipAddress);
+            Assert.True(FramesUntil(() => ConnectionManager.Instance.GetClients().Any(ci => ci.clientId == 21)));
+            Assert.Equal("127.0.0.2", ConnectionManager.Instance.GetClients().First(ci => ci.clientId == 21).networkPlayer.ipAddress);
             ConnectionManager.Instance.RequestToEnterGame(21, "Erin");
-            gm.GetComponent<GameConsole>().ᝈᙂ("ban Erin 2 hours");
-            Assert.True(FramesUntil(() => ConnectionManager.Instance.ᤒ().Count == 0));
+            gm.GetComponent<GameConsole>().QueueCommandLine("ban Erin 2 hours");
+            Assert.True(FramesUntil(() => ConnectionManager.Instance.GetClients().Count == 0));
             Assert.True(gm.banFile.IsBanned("Someone", "127.0.0.2", out DateTime _));
             Assert.False(gm.banFile.IsBanned("Someone", "127.0.0.1", out DateTime _));
             erin.Close();

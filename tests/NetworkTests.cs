@@ -100,7 +100,7 @@ public partial class NetworkTests
         Application.Quit();
         Player.Frame(0.05f);
         GamePrefs.Set(EnumGamePrefs.DedicatedServer, false);
-        File.Delete(GameUtils.gq() + "/" + GamePrefs.GetString(EnumGamePrefs.BanFileName));
+        File.Delete(GameUtils.GetDataDir() + "/" + GamePrefs.GetString(EnumGamePrefs.BanFileName));
         Directory.Delete(WorldUtils.GetSaveGameDir(), true);
         Player.Reset();
     }
@@ -185,7 +185,7 @@ public partial class NetworkTests
             PlayerIdPacket id = Receive<PlayerIdPacket>(c, got);
             Assert.NotNull(id);
             Assert.Equal("John Doe", ((EntityPlayer)gm.World.GetEntity(id.entityId)).EntityName);
-            Assert.Equal(id.entityId, ConnectionManager.Instance.ᤔ(7));
+            Assert.Equal(id.entityId, ConnectionManager.Instance.GetEntityIdOfClient(7));
             Assert.NotNull(Receive<ChunkPacket>(c, got));
 
             gm.World.SetBlockRPC(new Vector3i(3, 200, 3), new BlockValue(1));
@@ -221,7 +221,7 @@ public partial class NetworkTests
             gm.World.RemoveEntity(before.entityId);
 
             c.Stop();
-            Assert.True(FramesUntil(() => ConnectionManager.Instance.ᤒ().Count == 0));
+            Assert.True(FramesUntil(() => ConnectionManager.Instance.GetClients().Count == 0));
             Assert.Null(gm.World.GetEntity(id.entityId));
         }
         finally
@@ -290,7 +290,7 @@ public partial class NetworkTests
             Assert.True(FramesUntil(() => Application.isQuitting));
             Player.Frame(0.05f);
             Assert.True(File.Exists(WorldUtils.GetSaveGameDir() + "/main.ttw"));
-            string ban = File.ReadAllText(GameUtils.gq() + "/" + GamePrefs.GetString(EnumGamePrefs.BanFileName));
+            string ban = File.ReadAllText(GameUtils.GetDataDir() + "/" + GamePrefs.GetString(EnumGamePrefs.BanFileName));
             Assert.StartsWith("Bob#127.0.0.1#", ban);
             DateTime until = Convert.ToDateTime(ban.Trim().Split('#')[2]);
             Assert.InRange((until - DateTime.Now).TotalMinutes, 118, 121);
@@ -408,7 +408,7 @@ public partial class NetworkTests
     public void BanFileKeepsActiveBansAcrossLoadsSkipsBrokenLinesAndDropsExpiredOnes()
     {
         GamePrefs.Set(EnumGamePrefs.BanFileName, "ban-" + Guid.NewGuid().ToString("N") + ".txt");
-        string path = GameUtils.gq() + "/" + GamePrefs.GetString(EnumGamePrefs.BanFileName);
+        string path = GameUtils.GetDataDir() + "/" + GamePrefs.GetString(EnumGamePrefs.BanFileName);
         BanFile bans = new BanFile();
         bans.Add("zed", "127.0.0.1", DateTime.Now.AddHours(1));
         bans.Add("old", "127.0.0.2", DateTime.Now.AddMinutes(-1));

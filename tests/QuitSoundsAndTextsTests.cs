@@ -165,7 +165,7 @@ public class QuitSoundsAndTextsTests
             for (int i = 0; i < 100 && !gm.windowManager.IsWindowOpen(SpawnWindow.ID); i++)
                 Player.Frame(0.05f);
             Press(inputs.inputKey[8]);
-            Assert.True(gm.ss.iz.Spawned);
+            Assert.True(gm.sessionState.localPlayer.Spawned);
             _test(gm, inputs);
         });
     }
@@ -175,7 +175,7 @@ public class QuitSoundsAndTextsTests
     {
         Spawned((gm, inputs) =>
         {
-            Ray look = gm.ss.iz.GetLookRay();
+            Ray look = gm.sessionState.localPlayer.GetLookRay();
             Vector3i at = World.worldToBlockPos(look.origin + look.direction.normalized * 2f);
             gm.World.SetBlockRPC(at, Block.FindBlock("chest"));
             Frames(2);
@@ -194,7 +194,7 @@ public class QuitSoundsAndTextsTests
     {
         Spawned((gm, inputs) =>
         {
-            EntityPlayerLocal player = gm.ss.iz;
+            EntityPlayerLocal player = gm.sessionState.localPlayer;
             player.inventory.SetItem(player.inventory.holdingItemIdx, new ItemStack(ItemClass.GetItem("planks"), 30));
             Frames(1);
             HashSet<string> played = new HashSet<string>();

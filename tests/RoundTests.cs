@@ -59,7 +59,7 @@ public class RoundTests
                 Input.SetKey(inputs.inputKey[8], true);
                 Player.Frame(0.05f);
                 Input.SetKey(inputs.inputKey[8], false);
-                EntityPlayerLocal me = gm.ss.iz;
+                EntityPlayerLocal me = gm.sessionState.localPlayer;
                 // Not killed by the creatures that spawn in the minute.
                 me.godMode = true;
                 me.EntityName = "Me";

@@ -278,7 +278,7 @@ public class StreamingTests
 			Assert.True(wgo.m_LightMoon.gameObject.activeSelf);
 			Color nightSky = wgo.m_SkyPlane.renderer.material.GetColor("_MainColor");
 			Assert.True(nightSky.b < morningSky.b);
-			Assert.True(world.ᠰᙂ(0f) < 15);
+			Assert.True(world.GetSkyLight(0f) < 15);
 		});
 	}
 

@@ -286,8 +286,8 @@ public class WorldStorageTests
         disk.Position = 0;
         d.load(new BinaryReader(disk), Chunk.MAX_VERSION);
         Assert.Equal(disk.Length, disk.Position);
-        Assert.Equal(-3, d.ᣤᙂ);
-        Assert.Equal(7, d.ᣦᙂ);
+        Assert.Equal(-3, d.X);
+        Assert.Equal(7, d.Z);
         Assert.Equal(0x31005u, d.GetBlock(4, 20, 5).rawData);
         Assert.Equal(9, d.getLight(4, 21, 5, Chunk.LIGHT_TYPE.BLOCK));
         Assert.Equal(11, d.getLight(4, 19, 5, Chunk.LIGHT_TYPE.SUN));
