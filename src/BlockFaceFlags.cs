@@ -8,27 +8,27 @@ public class BlockFaceFlags
 	public static BlockFaceFlag FrontSidesFromPosition(Vector3i _blockPos, Vector3 _pos)
 	{
 		BlockFaceFlag result = BlockFaceFlag.None;
-		if (_pos.x < (float)_blockPos.x)
+		if (_pos.x < _blockPos.x)
 		{
 			result |= BlockFaceFlag.West;
 		}
-		else if (_pos.x > (float)(_blockPos.x + 1))
+		else if (_pos.x > _blockPos.x + 1)
 		{
 			result |= BlockFaceFlag.East;
 		}
-		if (_pos.z < (float)_blockPos.z)
+		if (_pos.z < _blockPos.z)
 		{
 			result |= BlockFaceFlag.South;
 		}
-		else if (_pos.z > (float)(_blockPos.z + 1))
+		else if (_pos.z > _blockPos.z + 1)
 		{
 			result |= BlockFaceFlag.North;
 		}
-		if (_pos.y < (float)_blockPos.y)
+		if (_pos.y < _blockPos.y)
 		{
 			result |= BlockFaceFlag.Bottom;
 		}
-		else if (_pos.y > (float)(_blockPos.y + 1))
+		else if (_pos.y > _blockPos.y + 1)
 		{
 			result |= BlockFaceFlag.Top;
 		}

@@ -62,11 +62,11 @@ public class BlockShapeRotatedAbstract : BlockShape
 		byte rotation = _blockValue.rotation;
 		if (rotation < 4)
 		{
-			return Quaternion.AngleAxis(90f * (float)rotation, Vector3.up);
+			return Quaternion.AngleAxis(90f * rotation, Vector3.up);
 		}
 		if (rotation < 8)
 		{
-			return Quaternion.AngleAxis(90f * (float)(rotation - 4), Vector3.up) * Quaternion.AngleAxis(180f, Vector3.forward);
+			return Quaternion.AngleAxis(90f * (rotation - 4), Vector3.up) * Quaternion.AngleAxis(180f, Vector3.forward);
 		}
 		return Quaternion.identity;
 	}

@@ -53,8 +53,8 @@ public class CustomInputs : SingletonMonoBehaviour<CustomInputs>
         }
         for (int i = 0; i < this.inputKey.Length; i++)
         {
-            float x = 20f + (float)(i / 9) * 440f;
-            float y = 20f + (float)(i % 9) * 35f;
+            float x = 20f + (i / 9) * 440f;
+            float y = 20f + (i % 9) * 35f;
             GUI.Label(new Rect(x, y, 200f, 30f), InputNames[i]);
             if (GUI.Button(new Rect(x + 210f, y, 200f, 30f), (this.waitingForKey == i) ? "press a key" : this.inputKey[i].ToString()))
                 this.waitingForKey = i;

@@ -30,7 +30,7 @@ public class GUICompList : GUIComp
 	{
 		for (int i = 0; i < this.entries.Length; i++)
 		{
-			if (GUI.Button(new Rect(this.rect.x, this.rect.y + (float)(i * RowHeight), this.rect.width, (float)RowHeight), this.rowText(i)))
+			if (GUI.Button(new Rect(this.rect.x, this.rect.y + i * RowHeight, this.rect.width, RowHeight), this.rowText(i)))
 				this.click(i);
 		}
 	}

@@ -15,7 +15,7 @@ public class GUIWindow
     public GUIWindow(string _id, int _w, int _h, bool _resizable)
     {
         this.id = _id;
-        this.mWindowRect = new Rect((float)(Screen.width - _w) / 2f, (float)(Screen.height - _h) / 2f, (float)_w, (float)_h);
+        this.mWindowRect = new Rect((Screen.width - _w) / 2f, (Screen.height - _h) / 2f, _w, _h);
     }
 
     /// <summary>The window's rectangle (the same storage as mWindowRect).</summary>

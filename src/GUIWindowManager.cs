@@ -109,7 +109,7 @@ public class GUIWindowManager : MonoBehaviour
     public void RecenterAllWindows(int _w, int _h)
     {
         foreach (GUIWindow w in this.windows.Values)
-            w.SetPosition(((float)_w - w.WindowRect.width) / 2f, ((float)_h - w.WindowRect.height) / 2f);
+            w.SetPosition((_w - w.WindowRect.width) / 2f, (_h - w.WindowRect.height) / 2f);
     }
 
     protected void Update()

@@ -24,7 +24,7 @@ public class GameStatsPacket : NetPackage
 
 	public override void Read(BinaryReader _reader)
 	{
-		this.gameState = (int)_reader.ReadSByte();
+		this.gameState = _reader.ReadSByte();
 		this.timeLimitThisRound = _reader.ReadInt32();
 		this.cheatMode = _reader.ReadBoolean();
 	}

@@ -34,7 +34,7 @@ public class MainMenuWindow : GUIWindow
     public override void DrawWindow(bool _inputActive)
     {
         base.DrawWindow(_inputActive);
-        this.SetPosition(((float)Screen.width - this.mWindowRect.width) / 2f, ((float)Screen.height - this.mWindowRect.height) / 2f);
+        this.SetPosition((Screen.width - this.mWindowRect.width) / 2f, (Screen.height - this.mWindowRect.height) / 2f);
         GUI.Label(new Rect(20f, 15f, 360f, 22f), this.title, GUIWindowManager.DefaultGUIStyle);
         GUI.Label(new Rect(20f, 40f, 360f, 22f), this.error, GUIWindowManager.DefaultGUIStyle);
         if (base.DrawButton("OK"))

@@ -16,7 +16,7 @@ public class Minimap
 			return;
 		}
 		Color color = (_bBlink && (int)(Time.time * 2f) % 2 == 1) ? _blinkColor : _color;
-		Rect rect = new Rect((float)(_x - _size / 2), (float)(_y - _size / 2), (float)_size, (float)_size);
+		Rect rect = new Rect(_x - _size / 2, _y - _size / 2, _size, _size);
 		GUI.DrawTexture(rect, (_icon != null) ? _icon : GUIHelper.GetColorTexture(color));
 		if (_text != null)
 		{

@@ -286,7 +286,7 @@ public class PlayerMoveController : MonoBehaviour
 					spawnPosition = new SpawnPosition(new Vector3i(0f, GameConstants.cSpawnErrorPos.y, 0f), 0f);
 				}
 				// The spawn position is already centred in its block column.
-				this.entityPlayer.SetRespawnPosition(new Vector3((float)spawnPosition.position.x, GameConstants.cSpawnErrorPos.y, (float)spawnPosition.position.z));
+				this.entityPlayer.SetRespawnPosition(new Vector3(spawnPosition.position.x, GameConstants.cSpawnErrorPos.y, spawnPosition.position.z));
 				this.entityPlayer.SetRespawnRotation(spawnPosition.heading, 0f);
 				this.ShowSpawnWindow();
 				return;

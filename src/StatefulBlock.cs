@@ -28,7 +28,7 @@ public abstract class StatefulBlock : SoilDependentBlock
         // Needs a light value of at least 9 above. Meta is the growth stage.
         if (_world.GetBlockLightValue(_blockPos + Vector3i.up) >= 9)
         {
-            if ((int)_blockValue.Meta >= this.GetMaxGrowthStage())
+            if (_blockValue.Meta >= this.GetMaxGrowthStage())
             {
                 return;
             }

@@ -37,6 +37,6 @@ public class VertexOffsetHelper
 				}
 			}
 		}
-		return (solid == 0) ? Vector3.zero : new Vector3(0f, (float)(solid - 4) / 16f, 0f);
+		return (solid == 0) ? Vector3.zero : new Vector3(0f, (solid - 4) / 16f, 0f);
 	}
 }

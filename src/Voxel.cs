@@ -49,7 +49,7 @@ public class Voxel
 		{
 			step[i] = d[i] > 0f ? 1 : (d[i] < 0f ? -1 : 0);
 			tDelta[i] = step[i] != 0 ? Mathf.Abs(1f / d[i]) : float.PositiveInfinity;
-			tMax[i] = step[i] > 0 ? ((float)(cell[i] + 1) - o[i]) / d[i] : (step[i] < 0 ? ((float)cell[i] - o[i]) / d[i] : float.PositiveInfinity);
+			tMax[i] = step[i] > 0 ? (cell[i] + 1 - o[i]) / d[i] : (step[i] < 0 ? (cell[i] - o[i]) / d[i] : float.PositiveInfinity);
 		}
 		float t = 0f;
 		while (t <= _distance)
