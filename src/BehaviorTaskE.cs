@@ -118,10 +118,6 @@ public class BehaviorTaskE : AITask
 		{
 			Entity.SetLookPosition(canSeeTarget ? target.getHeadPosition() : Vector3.zero);
 			Entity.FaceTowards(target, 30f, 30f);
-			if (Entity.inventory.holdingItem.AttackAction == null)
-			{
-				return;
-			}
 			// A swing only happens once the timeout has run down to zero.
 			attackTimeout = GameUtils.Max(attackTimeout - 1, 0);
 			if (attackTimeout > 0)
