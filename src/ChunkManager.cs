@@ -996,7 +996,8 @@ public class ChunkManager
 			ChunkGameObject chunkGameObject = this.chunkGameObjectByKey[_chunkKey];
 			this.chunkGameObjectByKey.Remove(_chunkKey);
 			this.chunkGameObject_reuseQueue.Add(chunkGameObject);
-			chunkGameObject.chunk = null;
+			chunkGameObject.SetChunk(null);
+			chunkGameObject.gameObject.SetActive(false);
 		}
 	}
 

@@ -7,23 +7,21 @@ public class DependentBlock : Block
 	public override void OnChunkBlockRemoved(WorldAccess _world, Chunk _chunk, int _x, int _y, int _z, BlockValue _blockValue)
 	{
 		base.OnChunkBlockRemoved(_world, _chunk, _x, _y, _z, _blockValue);
-		if (_world.GetBlock(new Vector3i(_x + 1, _y, _z)).Equals(SiblingBlockValue))
+		if (_world.GetBlock(new Vector3i(_x + 1, _y, _z)).type == SiblingBlockValue.type)
 		{
-			// Sets the cell through this chunk with local coordinates, so the neighbour is assumed
-			// to lie in the same chunk.
-			_chunk.SetBlock(_world, World.ToBlockXZ(_x + 1), World.ToBlockY(_y), World.ToBlockXZ(_z), BlockValue.Air);
+			_world.GetChunkFromWorldPos(_x + 1, _y, _z).SetBlock(_world, World.ToBlockXZ(_x + 1), World.ToBlockY(_y), World.ToBlockXZ(_z), BlockValue.Air);
 		}
-		else if (_world.GetBlock(new Vector3i(_x, _y, _z + 1)).Equals(SiblingBlockValue))
+		else if (_world.GetBlock(new Vector3i(_x, _y, _z + 1)).type == SiblingBlockValue.type)
 		{
-			_chunk.SetBlock(_world, World.ToBlockXZ(_x), World.ToBlockY(_y), World.ToBlockXZ(_z + 1), BlockValue.Air);
+			_world.GetChunkFromWorldPos(_x, _y, _z + 1).SetBlock(_world, World.ToBlockXZ(_x), World.ToBlockY(_y), World.ToBlockXZ(_z + 1), BlockValue.Air);
 		}
-		else if (_world.GetBlock(new Vector3i(_x - 1, _y, _z)).Equals(SiblingBlockValue))
+		else if (_world.GetBlock(new Vector3i(_x - 1, _y, _z)).type == SiblingBlockValue.type)
 		{
-			_chunk.SetBlock(_world, World.ToBlockXZ(_x - 1), World.ToBlockY(_y), World.ToBlockXZ(_z), BlockValue.Air);
+			_world.GetChunkFromWorldPos(_x - 1, _y, _z).SetBlock(_world, World.ToBlockXZ(_x - 1), World.ToBlockY(_y), World.ToBlockXZ(_z), BlockValue.Air);
 		}
-		else if (_world.GetBlock(new Vector3i(_x, _y, _z - 1)).Equals(SiblingBlockValue))
+		else if (_world.GetBlock(new Vector3i(_x, _y, _z - 1)).type == SiblingBlockValue.type)
 		{
-			_chunk.SetBlock(_world, World.ToBlockXZ(_x), World.ToBlockY(_y), World.ToBlockXZ(_z - 1), BlockValue.Air);
+			_world.GetChunkFromWorldPos(_x, _y, _z - 1).SetBlock(_world, World.ToBlockXZ(_x), World.ToBlockY(_y), World.ToBlockXZ(_z - 1), BlockValue.Air);
 		}
 	}
 }

@@ -52,14 +52,6 @@ public struct ItemStack : IEquatable<ItemStack>
 		return !IsEmpty() && itemValue.Equals(_other.itemValue) && CanStackWith(_other.count);
 	}
 
-	/// <summary>
-	/// True when at least one of _other fits on this stack.
-	/// </summary>
-	public bool CanStackPartly(ItemStack _other)
-	{
-		return !IsEmpty() && itemValue.Equals(_other.itemValue) && CanStackWith(1);
-	}
-
 	public ItemStack Clone()
 	{
 		return this;

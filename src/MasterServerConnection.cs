@@ -28,8 +28,10 @@ public abstract class MasterServerConnection
 		{
 			Network.incomingPassword = GamePrefs.GetString(EnumGamePrefs.ServerPassword);
 		}
-		// Password protection follows Network.incomingPassword, which may already be set even when
-		// the server password pref is empty.
+		else
+		{
+			Network.incomingPassword = string.Empty;
+		}
 		LocalGameInfo.IsPasswordProtected = Network.incomingPassword.Length > 0;
 		LocalGameInfo.LevelName = GamePrefs.GetString(EnumGamePrefs.GameWorld);
 		LocalGameInfo.MaxPlayers = GamePrefs.GetInt(EnumGamePrefs.ServerMaxPlayerCount);

@@ -379,11 +379,11 @@ public class NGuiInvGrid : MonoBehaviour
 
 		// find stack
 		int idx = -1;
-		// The whole count goes to the first stack that can take any part of it. Only then is the
-		// first empty slot used.
+		// The whole count goes to the first stack that can take all of it. Only then is the first
+		// empty slot used.
 		for (int i = 0; idx == -1 && i < items.Length; i++)
 		{
-			if (items[i].CanStackPartly(_itemStack))
+			if (items[i].CanStackWith(_itemStack))
 			{
 				items[i].count += _itemStack.count;
 				idx = i;

@@ -17,6 +17,8 @@ public class NetConnection {
 	protected int channel;
 
 	protected System.Collections.Generic.List<NetPackage> sendQueue = new System.Collections.Generic.List<NetPackage>();
+	// The writer swaps sendQueue for another list, so the queue is locked through this object.
+	protected readonly object sendQueueLock = new object();
 	protected System.Collections.Generic.List<NetPackage> receivedPackages = new System.Collections.Generic.List<NetPackage>();
 	protected System.Threading.AutoResetEvent writerThreadWaitHandle = new System.Threading.AutoResetEvent(false);
 
@@ -55,7 +57,7 @@ public class NetConnection {
     public virtual void EnqueuePackage(NetPackage _package)
     {
         // buffer package
-        lock (sendQueue) {
+        lock (sendQueueLock) {
             sendQueue.Add(_package);
 			// Only an estimate, reset to zero when the writer takes the queue.
 			estimatedSendStreamSize += _package.GetSizeInBytes();
@@ -65,7 +67,7 @@ public class NetConnection {
 	public virtual void EnqueuePackage(System.Collections.Generic.List<NetPackage> _packages)
 	{
 		// buffer package
-		lock (sendQueue) {
+		lock (sendQueueLock) {
 			sendQueue.AddRange(_packages);
 			foreach (NetPackage _package in _packages) {
 				estimatedSendStreamSize += _package.GetSizeInBytes();
@@ -76,7 +78,7 @@ public class NetConnection {
     // send all buffered packages
     // will be called by main thread
     public virtual void WakeWriterIfQueued() {
-        lock (sendQueue)
+        lock (sendQueueLock)
         {
             if (sendQueue.Count > 0)
             {
@@ -206,7 +208,7 @@ public class NetConnection {
                 int bufferedPackages = 0;
                 // Peek the count under the lock, then sleep without holding it so enqueuers are
                 // not blocked.
-                lock (sendQueue) {
+                lock (sendQueueLock) {
                     bufferedPackages = sendQueue.Count;
                 }
                 
@@ -216,7 +218,7 @@ public class NetConnection {
 
                 // Swapping lists lets producers keep enqueuing while this batch is serialized
                 // outside the lock.
-                lock (sendQueue)
+                lock (sendQueueLock)
                 {
                     // Swap write/read queue
                     System.Collections.Generic.List<NetPackage> backupPackages = lastProcessedPackages;

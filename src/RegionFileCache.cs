@@ -110,32 +110,41 @@ public class RegionFileCache : WorldChunkCache
                 int chunkX = WorldChunkCache.extractX(key);
                 int chunkZ = WorldChunkCache.extractZ(key);
 
-                // Copy header (magic number and version)
-                Stream outStrm = regionAccess.GetOutputStream(saveDirectory, chunkX, chunkZ);
-                // The first 8 bytes (magic plus version) are written uncompressed, because
-                // loadChunk reads them with a plain BinaryReader before opening the zip stream.
-                byte[] version = new byte[8];
-                pms.Read(version, 0, version.Length);
-                outStrm.Write(version, 0, version.Length);
-                // Add compressing stream
-                ZipOutputStream strmDeflate = new ZipOutputStream(outStrm);
-                strmDeflate.SetLevel(3);
-                ZipEntry entry = new ZipEntry("" + chunkX + "/" + chunkZ);
-                strmDeflate.PutNextEntry(entry);
-
-                StreamUtils.Copy(pms, strmDeflate, tempToZipBuf);
-                // Closing the zip stream must not close outStrm, which is closed explicitly below.
-                strmDeflate.IsStreamOwner = false;
-                strmDeflate.Close();
-                outStrm.Close();
-                pooledMemoryStreams.FreeSync(pms);
-
-                lock (availableChunks)
+                try
                 {
-                    // Registered only after the write, so containsChunkIngame reports true only
-                    // for chunks that have reached disk.
-                    availableChunks.Add(makeKey(chunkX, chunkZ));
+                    // Copy header (magic number and version)
+                    Stream outStrm = regionAccess.GetOutputStream(saveDirectory, chunkX, chunkZ);
+                    // The first 8 bytes (magic plus version) are written uncompressed, because
+                    // loadChunk reads them with a plain BinaryReader before opening the zip stream.
+                    byte[] version = new byte[8];
+                    pms.Read(version, 0, version.Length);
+                    outStrm.Write(version, 0, version.Length);
+                    // Add compressing stream
+                    ZipOutputStream strmDeflate = new ZipOutputStream(outStrm);
+                    strmDeflate.SetLevel(3);
+                    ZipEntry entry = new ZipEntry("" + chunkX + "/" + chunkZ);
+                    strmDeflate.PutNextEntry(entry);
+
+                    StreamUtils.Copy(pms, strmDeflate, tempToZipBuf);
+                    // Closing the zip stream must not close outStrm, which is closed explicitly below.
+                    strmDeflate.IsStreamOwner = false;
+                    strmDeflate.Close();
+                    outStrm.Close();
+
+                    lock (availableChunks)
+                    {
+                        // Registered only after the write, so containsChunkIngame reports true only
+                        // for chunks that have reached disk.
+                        availableChunks.Add(makeKey(chunkX, chunkZ));
+                    }
                 }
+                catch (Exception e)
+                {
+                    // A chunk that can't be written is logged and lost; the thread goes on with
+                    // the others.
+                    Debug.LogError("ERROR: " + e);
+                }
+                pooledMemoryStreams.FreeSync(pms);
                 bSaving = false;
             }
         }

@@ -332,9 +332,9 @@ public class RenderDisplacedCube
                     }
                     if ((bool)this.previewMesh)
                     {
-                        // This tests the block already at the focus position. A false result tints
-                        // the preview red.
-                        bool overlapping = Block.Blocks[block.type].CanPlaceBlockAt(_world, _focusPosition, block);
+                        // This tests the held block at the focus position. A false result tints the
+                        // preview red.
+                        bool overlapping = Block.Blocks[this.previewBlock.type].CanPlaceBlockAt(_world, _focusPosition, this.previewBlock);
                         float _v = this.transparency;
                         // Scaled by squared-distance ratio. At 1.25 units, 1.5625 / 6.25 gives a
                         // factor of 0.25.

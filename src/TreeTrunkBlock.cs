@@ -11,11 +11,12 @@ public class TreeTrunkBlock : Block
 
 	public override void OnBlockValueChanged(WorldAccess _world, int _x, int _y, int _z, BlockValue _oldBlockValue, BlockValue _newBlockValue)
 	{
-		// Over 7 damage, the server flags the trunk and schedules an update in 20 ticks; the Meta
-		// change only affects this local copy.
-		if (!_world.IsRemote() && _newBlockValue.Damage > 7)
+		// Over 7 damage, the server flags the trunk (stored, so the flag is set once) and schedules
+		// an update in 20 ticks.
+		if (!_world.IsRemote() && _newBlockValue.Damage > 7 && _newBlockValue.Meta == 0)
 		{
 			_newBlockValue.Meta = 1;
+			_world.SetBlockRPC(new Vector3i(_x, _y, _z), _newBlockValue);
 			_world.GetWBT().AddScheduledBlockUpdate(new Vector3i(_x, _y, _z), _newBlockValue.Type, 20);
 			_world.GetGameManager().GetRPCNetworkView().RPC("RPC_PlaySoundAtPosition", RPCMode.All, new Vector3(_x, _y, _z), "trunkbreaks", 0, 100);
 		}

@@ -9,11 +9,9 @@ public class clskinetify : MonoBehaviour {
     Rigidbody[] rigidbodies = GetComponentsInChildren<Rigidbody>();
     foreach (Rigidbody body in rigidbodies) {
     body.isKinematic = false;
-    if (varsource != null && varsource.GetComponent<Rigidbody>() != null) {
-    // Runs once per child body, so with 4 bodies the source gains 4 units/s upward; with none it
-    // gains nothing.
-    varsource.GetComponent<Rigidbody>().AddForce(Vector3.up, ForceMode.VelocityChange);
     }
+    if (varsource != null && varsource.GetComponent<Rigidbody>() != null) {
+    varsource.GetComponent<Rigidbody>().AddForce(Vector3.up, ForceMode.VelocityChange);
     }
 }
 }

@@ -120,6 +120,16 @@ public class BlockTests
         Assert.Equal(1, player.inventory.holdingItemStack.count);
         Assert.False(Block.Blocks[B("cornSeed").type].CanPlaceBlockAt(w, P(2, Floor + 2, 0), B("cornSeed")));
         Assert.True(Block.Blocks[B("cornSeed").type].CanPlaceBlockAt(w, P(4, Floor + 1, 0), B("cornSeed")));
+
+        // A turned sleeping bag whose foot lies over a chunk border takes the foot with it.
+        BlockValue bed = B("sleepingBag"), foot = B("sleepingBagFoot");
+        bed.rotation = foot.rotation = 1;
+        w.SetBlockRPC(P(0, Floor + 1, 0), B("stone"));
+        w.SetBlockRPC(P(15, Floor + 1, 0), bed);
+        w.SetBlockRPC(P(16, Floor + 1, 0), foot);
+        w.SetBlockRPC(P(15, Floor + 1, 0), BlockValue.Air);
+        Assert.Equal(BlockValue.Air, w.GetBlock(16, Floor + 1, 0));
+        Assert.Equal(B("stone"), w.GetBlock(0, Floor + 1, 0));
     }
 
     [Fact]
@@ -356,6 +366,9 @@ public class BlockTests
         Bag bag = new Bag();
         Assert.True(bag.AddItem(new ItemStack(I("planks"), 12)));
         Assert.Equal(new ItemStack(I("planks"), 12), bag.GetSlots()[0]);
+        // A stack that can't take the whole count stays within its size; the count goes to an empty slot.
+        Assert.True(bag.AddItem(new ItemStack(I("planks"), ItemClass.list[I("planks").type].StackNumber - 2)));
+        Assert.Equal(new ItemStack(I("planks"), 12), bag.GetSlots()[0]);
     }
 
     [Fact]
@@ -424,6 +437,12 @@ public class BlockTests
         Assert.Equal(BlockValue.Air, w.GetBlock(0, Floor + 2, 0));
         Assert.Equal(3, w.GetBlock(0, Floor + 1, 0).damage);
         Assert.Equal(I("wood"), Assert.Single(Drops(w)).itemValue);
+
+        // Once flagged, a trunk under trunk takes the whole damage until its tick.
+        w.SetBlockRPC(P(2, Floor + 1, 0), B("treeTrunk"));
+        w.SetBlockRPC(P(2, Floor + 2, 0), B("treeTrunk"));
+        Assert.Equal(8, trunk.DamageBlock(w, P(2, Floor + 1, 0), w.GetBlock(2, Floor + 1, 0), 24f, -1));
+        Assert.Equal(11, trunk.DamageBlock(w, P(2, Floor + 1, 0), w.GetBlock(2, Floor + 1, 0), 3f, -1));
     }
 
     [Fact]

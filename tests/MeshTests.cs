@@ -429,5 +429,10 @@ public class MeshTests
 		Assert.Equal(24, preview.sharedMesh.vertexCount);
 		AssertBox(Box(-0.5f, -0.5f, -0.5f, 0.5f, 0.5f, 0.5f), preview.sharedMesh.bounds);
 		AssertNear(new Vector3(8.5f, 10.5f, 8.5f), preview.transform.position);
+		// A held sapling can't stand on stone: its preview over the stone is tinted red.
+		player.inventory.SetSlot(0, new ItemStack(B("sapling").ToItemValue(), 1));
+		focus.Update(true, world, new Vector3i(8, 11, 8), player, false);
+		Transform previews = GameObject.Find("BlockPreview").transform;
+		Assert.Equal(1f, previews.GetChild(previews.childCount - 1).GetComponent<Renderer>().material.GetFloat("_OverwriteRed"));
 	}
 }

@@ -482,9 +482,17 @@ public partial class NetworkTests
             Assert.Equal("secret", new GameServerInfo(cached.ToString()).GetPassword());
             Assert.StartsWith("-1111742957:", GamePrefs.GetString(EnumGamePrefs.ServerPasswordCache));
             self.Disconnect();
+
+            // A game hosted without a password after one with a password asks for none.
+            GamePrefs.Set(EnumGamePrefs.ServerPassword, "secret");
+            Assert.True(new FavoriteServers().LocalGameInfo.IsPasswordProtected);
+            GamePrefs.Set(EnumGamePrefs.ServerPassword, string.Empty);
+            Assert.False(new FavoriteServers().LocalGameInfo.IsPasswordProtected);
+            Assert.Equal(string.Empty, Network.incomingPassword);
         }
         finally
         {
+            GamePrefs.Set(EnumGamePrefs.ServerPassword, string.Empty);
             GamePrefs.Set(EnumGamePrefs.FavoriteServersList, string.Empty);
             GamePrefs.Set(EnumGamePrefs.ServerPasswordCache, string.Empty);
             Player.Reset();

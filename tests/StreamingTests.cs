@@ -167,6 +167,9 @@ public class StreamingTests
 			Mesh opaque = shown.m_MeshesGO[AtlasRegistry.OpaqueIndex].GetComponent<MeshFilter>().sharedMesh;
 			Assert.True(opaque.triangles.Length > 0);
 			Assert.Equal(new Vector3(cx * 16, 0f, cz * 16), shown.transform.position);
+			// A chunk that the server removes is no longer shown.
+			gm.RemoveChunk(WorldChunkCache.makeKey(cx, cz));
+			Assert.False(shown.gameObject.activeSelf);
 		});
 	}
 

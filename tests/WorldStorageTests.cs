@@ -203,6 +203,20 @@ public class WorldStorageTests
         }
         for (int i = 0; i < 60; i++)
             Assert.Equal(7, cache.GetChunk(WorldChunkCache.makeKey(i, -i)).GetBlock(5, 10).type);
+
+        // A chunk whose region file can't be written is lost; the chunks after it are still saved.
+        Directory.CreateDirectory(Path.Combine(dir, "r.9.9.7rg"));
+        foreach (int x in new[] { 300, 70 })
+        {
+            Chunk c = new Chunk();
+            c.X = x;
+            c.Z = x;
+            c.SetBlockRaw(5, 10, new BlockValue(7));
+            c.NeedsSaving = true;
+            cache.AddChunk(c);
+            Chunk back = cache.GetChunk(WorldChunkCache.makeKey(x, x));
+            Assert.Equal(x == 300 ? -1 : 7, back == null ? -1 : back.GetBlock(5, 10).type);
+        }
         cache.Cleanup();
         Directory.Delete(dir, true);
     }
