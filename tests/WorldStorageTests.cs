@@ -190,14 +190,19 @@ public class WorldStorageTests
     {
         string dir = Path.Combine(Path.GetTempPath(), "ws-drop-" + Guid.NewGuid().ToString("N"));
         RegionFileCache cache = new RegionFileCache(dir, dir, 0, true);
-        for (int i = 0; i < 70; i++)
+        // A changed chunk with block 7 at (5, 10), dropped as soon as it is added.
+        Action<int, int> drop = (x, z) =>
         {
             Chunk c = new Chunk();
-            c.X = i;
-            c.Z = -i;
+            c.X = x;
+            c.Z = z;
             c.SetBlockRaw(5, 10, new BlockValue(7));
             c.NeedsSaving = true;
             cache.AddChunk(c);
+        };
+        for (int i = 0; i < 70; i++)
+        {
+            drop(i, -i);
             if (i >= 60)
                 Assert.Equal(7, cache.GetChunk(WorldChunkCache.makeKey(i, -i)).GetBlock(5, 10).type);
         }
@@ -206,17 +211,10 @@ public class WorldStorageTests
 
         // A chunk whose region file can't be written is lost; the chunks after it are still saved.
         Directory.CreateDirectory(Path.Combine(dir, "r.9.9.7rg"));
-        foreach (int x in new[] { 300, 70 })
-        {
-            Chunk c = new Chunk();
-            c.X = x;
-            c.Z = x;
-            c.SetBlockRaw(5, 10, new BlockValue(7));
-            c.NeedsSaving = true;
-            cache.AddChunk(c);
-            Chunk back = cache.GetChunk(WorldChunkCache.makeKey(x, x));
-            Assert.Equal(x == 300 ? -1 : 7, back == null ? -1 : back.GetBlock(5, 10).type);
-        }
+        drop(300, 300);
+        Assert.Null(cache.GetChunk(WorldChunkCache.makeKey(300, 300)));
+        drop(70, 70);
+        Assert.Equal(7, cache.GetChunk(WorldChunkCache.makeKey(70, 70)).GetBlock(5, 10).type);
         cache.Cleanup();
         Directory.Delete(dir, true);
     }
